@@ -1,0 +1,12 @@
+/// <summary>
+/// Order matters: Max is the count and the index size of the per-type parent arrays.
+/// </summary>
+public enum SceneItemType
+{
+    Walk,
+    Monster,
+    Coin,
+    Symbol,
+    Foreground,
+    Max,
+}

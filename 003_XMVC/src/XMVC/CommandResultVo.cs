@@ -1,0 +1,7 @@
+namespace XMVC {
+    public class CommandResultVo
+    {
+        public string CommandName;
+        public CommandResoultCode Result;
+    }
+}

@@ -1,0 +1,140 @@
+using UnityEngine;
+
+using Common;
+
+/// <summary>
+/// Tutorial pointer that sends presses and clicks on the hand to the control it points at.
+/// </summary>
+public class UIGuide : UIBase {
+    #region mb life
+
+    protected override void Init()
+    {
+        base.Init();
+        UIEventListener uiEvent = UIEventListener.Get(objHand);
+        uiEvent.RegisterClick(OnClic);
+        uiEvent.RegisterPress(OnPress);
+        Close();
+    }
+
+    protected override void OnShow()
+    {
+        base.OnShow();
+
+        moreInfo = (MoreInfo)param;
+        if (moreInfo != null)
+        {
+            GuideParam com = moreInfo.ReceiveObj.GetComponent<GuideParam>();
+            if (com == null)
+            {
+                imgHand.transform.localEulerAngles = Vector3.zero;
+            }
+            else
+            {
+                // This rotation adds to the current one instead of setting it, so two showings in
+                // a row with GuideParam cancel each other out.
+                imgHand.transform.Rotate(new Vector3(0f, -180f, 0f));
+            }
+        }
+    }
+
+    protected override void OnClose()
+    {
+        base.OnClose();
+    }
+
+    #endregion
+
+
+    #region real func
+
+    void Update()
+    {
+        if (this.moreInfo != null)
+        {
+            // The value (285, -70, 0) means the hand should follow ReceiveObj each frame; any
+            // other value is used as a fixed local position.
+            if (this.moreInfo.HandLocalpos != new Vector3(285f, -70f, 0f))
+            {
+                GuideParam com = this.moreInfo.ReceiveObj.GetComponent<GuideParam>();
+                Vector3 pos = this.moreInfo.ReceiveObj.transform.position;
+                if (com == null)
+                {
+                    // With no GuideParam the hand sits 0.18 world units right of and below the
+                    // target, at z -1 so that it draws in front.
+                    pos.y -= 0.18f;
+                    pos.x += 0.18f;
+                    pos.z = -1;
+                }
+                else
+                {
+                    pos = com.Pos;
+                    pos.z = 0f;
+                }
+                this.objHand.transform.position = pos;
+            }
+            else
+            {
+                this.objHand.transform.localPosition = this.moreInfo.HandLocalpos;
+            }
+        }  
+    }
+
+
+
+    /// <summary>
+    /// The press is passed to the target's UIEventListener, so the target reacts as if it had been
+    /// touched itself.
+    /// </summary>
+    void OnPress(GameObject ob , bool state)
+    {
+        if(ob == objHand)
+        {
+            if(moreInfo.ReceiveObj != null)
+            {
+                UIEventListener uiEvent = moreInfo.ReceiveObj.GetComponent<UIEventListener>();
+                if(uiEvent!=null)
+                {
+                    uiEvent.OnPress(state);
+                }
+            }
+        }
+    }
+
+    void OnClic(GameObject ob)
+    {
+        if(ob == objHand)
+        {
+            if(moreInfo.ReceiveObj!=null)
+            {
+                UIEventListener uiEvent = moreInfo.ReceiveObj.GetComponent<UIEventListener>();
+                if(uiEvent!=null)
+                {
+                    uiEvent.OnClick();
+                }
+            }
+        }
+    }
+    #endregion
+
+    #region property
+
+    [SerializeField]
+    private GameObject objHand =null;
+
+    [SerializeField]
+    private UISprite imgHand = null;
+    
+    private MoreInfo moreInfo;
+    
+    public class MoreInfo
+    {
+        public Vector3 HandLocalpos;
+
+        public GameObject ReceiveObj;
+    }
+
+
+
+    #endregion
+}

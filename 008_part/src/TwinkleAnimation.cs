@@ -1,0 +1,105 @@
+using UnityEngine;
+
+/// <summary>
+/// Blinks every SkinnedMeshRenderer in children, toggling FPS times per second for Duration
+/// seconds, or forever when Loop is set.
+/// </summary>
+[AddComponentMenu( "X/Animation/TwinkleAnimation" )]
+public class TwinkleAnimation : MonoBehaviour {
+	
+	public void Play()
+	{
+		// A call while already running does not restart the timer, so the blink is not extended.
+		if( !enabled )
+		{
+			tick = 0;
+			
+			enabled = true;
+		}
+	}
+	
+	/// <summary>
+	/// Re-enables every renderer so the model is never left hidden.
+	/// </summary>
+	public void Stop()
+	{
+		enabled = false;
+		
+		index = 0;
+		max = skinned.Length;
+		while( index < max )
+		{
+			skinned[index].enabled = true;
+			
+			index ++;
+		}
+		
+		show = true;
+	}
+	
+	public bool Loop = false;
+	
+	public float FPS = 20;
+	
+	public float Duration = 1;
+	
+	private float nextTime;
+	
+	private float frequence;
+	
+	private float tick;
+	
+	private bool show;
+	
+	private SkinnedMeshRenderer[] skinned;
+		
+	private int index;
+	
+	private int max;
+	
+	private void Start()
+	{
+		skinned = transform.GetComponentsInChildren<SkinnedMeshRenderer>();
+		
+		if( FPS <= 0 )
+		{
+			enabled = false;
+		}
+		
+		// Always disabled at start; only Play runs it. FPS 20 toggles every 0.05 s.
+		enabled = false;
+		frequence = 1.0f/FPS;
+	}
+	
+	private void Update()
+	{
+		if( skinned == null )
+		{
+			return;
+		}
+		
+		tick += Time.deltaTime;
+		
+		if( tick > Duration && !Loop )
+		{
+			Stop();
+			return;
+		}
+		
+		if( Time.time > nextTime )
+		{
+			nextTime = Time.time + frequence;
+			
+			index = 0;
+			max = skinned.Length;
+			while( index < max )
+			{
+				skinned[index].enabled = !show;
+				
+				index ++;
+			}
+			
+			show = !show;
+		}
+	}
+}
