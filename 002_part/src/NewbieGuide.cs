@@ -65,6 +65,13 @@ public class NewbieGuide : MonoBehaviour
         Jet, //使用喷气器
         KillMonster,//击杀前方怪
         SpeedUpChangeDir,//吃加速翻地板掉头
+        // The names Fight uses, matched by their hint text.
+        SingleClick = Jet,
+        DoubleClick = Jump,
+        TripleClick = JumpAgain,
+        BattleSkillOk = KillMonster,
+        Speed_up = SpeedUP,
+        RunDistance = SpeedUpChangeDir,
     }
     private uint id;
 

@@ -76,7 +76,7 @@ namespace XSocketClient
         /// </summary>
         /// <param name="name">账号</param>
         /// <param name="callback">结果回调</param>
-        public static bool Register(string name,string pwd,CustomerAction<int,short,NetworkVOBase> callback)
+        public static bool Register(string name,string pwd,CustomerAction<int,short,NetworkVOBase> callback = null)
         {
             if (!Connected)
             {
@@ -100,7 +100,7 @@ namespace XSocketClient
         /// <param name="pwd">密码</param>
         /// <param name="callback">结果回调</param>
         /// <returns></returns>
-        public static bool Login(string name, string pwd,CustomerAction<int, short, NetworkVOBase> callback)
+        public static bool Login(string name, string pwd,CustomerAction<int, short, NetworkVOBase> callback = null)
         {
             if (!Connected)
             {
@@ -121,7 +121,7 @@ namespace XSocketClient
         /// <param name="scoreType">成绩类型</param>
         /// <param name="scoreNum">成绩值</param>
         /// <param name="callback">结果处理回调</param>
-        public static bool UpdateScore(short scoreType, int scoreNum, CustomerAction<int, short, NetworkVOBase> callback)
+        public static bool UpdateScore(short scoreType, int scoreNum, CustomerAction<int, short, NetworkVOBase> callback = null)
         {
             if (!Connected||scoreNum<=0||scoreType<=0)
             {
@@ -139,7 +139,7 @@ namespace XSocketClient
         /// <param name="scoreType">成绩类型</param>
         /// <param name="callback">结果回调</param>
         /// <returns></returns>
-        public static bool GetRank(short scoreType,CustomerAction<int, short, NetworkVOBase> callback)
+        public static bool GetRank(short scoreType,CustomerAction<int, short, NetworkVOBase> callback = null)
         {
             if (!Connected||scoreType<=0)
             {
@@ -155,7 +155,7 @@ namespace XSocketClient
         /// </summary>
         /// <param name="callback">签到回调</param>
         /// <returns>登陆后，才能签到</returns>
-        public static bool SignIn(CustomerAction<int, short, NetworkVOBase> callback)
+        public static bool SignIn(CustomerAction<int, short, NetworkVOBase> callback = null)
         {
             if (!Connected )
             {
@@ -171,7 +171,7 @@ namespace XSocketClient
         /// </summary>
         /// <param name="callback">回调</param>
         /// <returns></returns>
-        public static bool GetSignInfo(CustomerAction<int, short, NetworkVOBase> callback)
+        public static bool GetSignInfo(CustomerAction<int, short, NetworkVOBase> callback = null)
         {
             if (!Connected)
             {
@@ -189,7 +189,7 @@ namespace XSocketClient
         /// <param name="shareType">分享的平台</param>
         /// <param name="callback">回调</param>
         /// <returns></returns>
-        public static bool Share(int shareType,CustomerAction<int, short, NetworkVOBase> callback)
+        public static bool Share(int shareType,CustomerAction<int, short, NetworkVOBase> callback = null)
         {
             if (!Connected )
             {

@@ -123,8 +123,7 @@ namespace XSocketClient
                     {
                         return false;
                     }
-                    sendSocketAsynEvnetArgs.SetBuffer(buf.Data, 0, count);
-                    socket.SendAsync(sendSocketAsynEvnetArgs);
+                    socket.Send(buf.Data, 0, count, SocketFlags.None);
                 }
                 catch (Exception e)
                 {
@@ -192,29 +191,32 @@ namespace XSocketClient
 
         public void Update()
         {
-           if (receiveState == null||receiveState.receiveBuff.Count<1)
-           {
-               return;
-           }
-            int offset = 0;
-            short messageCode,messageType, returnCode;
-            for (int i = 0, max = receiveState.receiveBuff.Count; i < max; i++)
+            lock (receiveLock)
             {
-                messageCode = BitConvert.GetInt16(receiveState.receiveBuff[i], ref offset);
-                messageType=BitConvert.GetInt16(receiveState.receiveBuff[i], ref offset);
-                if (messageType==GlobalConstantNet.MsgEvnet)
+               if (receiveState == null||receiveState.receiveBuff.Count<1)
+               {
+                   return;
+               }
+                int offset = 0;
+                short messageCode,messageType, returnCode;
+                for (int i = 0, max = receiveState.receiveBuff.Count; i < max; i++)
                 {
-                    HandleEvent(messageCode,receiveState.receiveBuff[i]);
+                    messageCode = BitConvert.GetInt16(receiveState.receiveBuff[i], ref offset);
+                    messageType=BitConvert.GetInt16(receiveState.receiveBuff[i], ref offset);
+                    if (messageType==GlobalConstantNet.MsgEvnet)
+                    {
+                        HandleEvent(messageCode,receiveState.receiveBuff[i]);
+                    }
+                    else if (messageType==GlobalConstantNet.MsgResponse)
+                    {
+                        offset = 18;
+                        returnCode = BitConvert.GetInt16(receiveState.receiveBuff[i], ref offset);
+                        HandleResponse(returnCode,messageCode,receiveState.receiveBuff[i]);
+                    }
+                    offset = 0;
                 }
-                else if (messageType==GlobalConstantNet.MsgResponse)
-                {
-                    offset = 18;
-                    returnCode = BitConvert.GetInt16(receiveState.receiveBuff[i], ref offset);
-                    HandleResponse(returnCode,messageCode,receiveState.receiveBuff[i]);
-                }
-                offset = 0;
+                receiveState.receiveBuff.Clear();
             }
-            receiveState.receiveBuff.Clear();
         }
 
         /// <summary>
@@ -278,7 +280,7 @@ namespace XSocketClient
                         receiveState.ReceiveData(e.BytesTransferred,e.Offset);
                         if (!receiveState.WorkSocket.ReceiveAsync(receiveSocketAsynEvnetArgs))
                         {
-                            socket.ReceiveAsync(e);
+                            HandReceive(sender, e);
                         }
                     }
                 }
@@ -328,8 +330,8 @@ namespace XSocketClient
         {
             mClientDone.Reset();
             IPEndPoint point = new IPEndPoint(IPAddress.Parse(ip), port);
-            //创建socket
-            if (socket == null)
+            //创建socket (a socket closed by Disconnect cannot connect again)
+            if (socket == null || !socket.Connected)
             {
                 socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             }
@@ -338,13 +340,11 @@ namespace XSocketClient
             connnectEventArgs.RemoteEndPoint = point;
             connnectEventArgs.Completed += (sender, e) =>
             {
-                if (e.SocketError == SocketError.Success)
-                {
-                    mClientDone.Set();
-                }
+                mClientDone.Set();
             };
             socket.ConnectAsync(connnectEventArgs);
-            if (mClientDone.WaitOne(timeOut))
+            // Set on success and on refusal alike, so a refused connect does not wait out the time-out.
+            if (mClientDone.WaitOne(timeOut) && socket.Connected)
             {
                 SetConnectOk();
             }
@@ -441,6 +441,7 @@ namespace XSocketClient
                 }
                 if (index == 0)
                 {
+                    int start = offset;
                     dataLength = BitConvert.GetInt32(Buff, ref offset);
                     if (dataLength < 24)
                     {
@@ -453,21 +454,21 @@ namespace XSocketClient
                         data = new List<byte>(Math.Min(dataLength, GlobalConstantNet.BufferMaxSize));
                         for (int i = 0; i < count; i++)
                         {
-                            data.Add(Buff[i]);
+                            data.Add(Buff[start + i]);
                         }
                         index = count;
                     }
                     else
                     {
                         data = new List<byte>(Math.Min(dataLength, GlobalConstantNet.BufferMaxSize));
-                        for (int i = 0; i < count; i++)
+                        for (int i = 0; i < dataLength; i++)
                         {
-                            data.Add(Buff[i]);
+                            data.Add(Buff[start + i]);
                         }
                         HandData(data,dataLength);
                         index = 0;
                         data = null;
-                        ReceiveData(count - dataLength, dataLength);
+                        ReceiveData(count - dataLength, start + dataLength);
                     }
                 }
                 else if(data.Count+count>=dataLength)
@@ -476,21 +477,21 @@ namespace XSocketClient
                     index = dataLength-data.Count;
                     for (; offset1 < index; offset1++)
                     {
-                         data.Add(Buff[offset1]);
+                         data.Add(Buff[offset + offset1]);
                     }
                     HandData(data,dataLength);
                     index = 0;
                     data = null;
                     if (count - offset1 > 0)
                     {
-                        ReceiveData(count - offset1, offset1);
+                        ReceiveData(count - offset1, offset + offset1);
                     }
                 }
                 else
                 {
                     for (int i = 0; i < count; i++)
                     {
-                        data.Add(Buff[i]);
+                        data.Add(Buff[offset + i]);
                     }
                     index += count;
                 }

@@ -439,7 +439,7 @@ public class FightBefore : UIBase, IXMediator
         #region Icon
         Icon iconTemp = null;
         Icon iconTemp2 = null;
-        Rune rune = null;
+        XDB.Rune rune = null;
 
         //符文
         for (int i = 0; i < 6; i++)

@@ -59,7 +59,7 @@ public class NetTest : MonoBehaviour {
                     msg += "Register\n";
                 break;
             case Code.CodeLogin:
-                Login login = vo as Login;
+                XSocketClient.Login login = vo as XSocketClient.Login;
                 if (login == null)
                     return;
                 if (login.ReturnCode == 96)
@@ -120,7 +120,10 @@ public class NetTest : MonoBehaviour {
     private void OnGUI()
     {
         if (GUILayout.Button("Connect"))
-            NetworkFacade.Contect("192.168.1.129", 29000);
+        {
+            string[] address = ResourceWraper.LoadText("Config/Server").Trim().Split(':');
+            NetworkFacade.Contect(address[0], int.Parse(address[1]));
+        }
         if(GUILayout.Button("Reg"))
             Debug.Log( NetworkFacade.Register("hhhhh","1234",HandleResponse));
         if (GUILayout.Button("Login"))

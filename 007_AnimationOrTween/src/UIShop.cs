@@ -123,7 +123,7 @@ public class UIShop : UIBase, IXMediator
         Helper.SetActiveSelf(bottomClone.gameObject, true);
         Stuff tempStuff=null;
         Icon tempIcon=null;
-        Weapon tempWeapon=null;
+        XDB.Weapon tempWeapon=null;
         string path = string.Empty;
         int temp = -1;
         // Weapon IDs 1 to 3 are fixed. Each weapon's WeaponFragIds must hold at least 6 entries,

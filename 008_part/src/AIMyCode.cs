@@ -146,6 +146,9 @@ public class BattleAI : AIBase
     {
         pos = transform.position;
         Id = SceneManager.Instance.MonsterId;
+        // The battle monster is the core's current NPC; AddNPC_G fills NPCProxy with its data.
+        GameCoreFacade.Instance.CurrentNPC = this;
+        GlobalMessageRouter.Instance.Notify("AddNPC_G", Id);
         // The slot index must match the region's enum value, since getRegion indexes by it.
         attackedRegion = new AttackedRegion[4];
         if (Ankle != null)

@@ -20,7 +20,11 @@ public class AnimationController : MonoBehaviour
 		Jet = 7,
 		Die = 8,
 		PlayingSmart = 9,
-		Max = 10
+		Max = 10,
+		// The hero preview's stance and run use the Idle and Run clips; None means no clip, as Max.
+		AttackIdle = Idle,
+		AttackRun = Run,
+		None = Max
 	}
 	
 	public Animation PlayerAnimation;

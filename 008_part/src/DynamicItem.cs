@@ -1,4 +1,5 @@
 using UnityEngine;
+using XUtility;
 
 /// <summary>
 /// Moving hazard that is destroyed when the player touches it or gets more than 3 units past it.

@@ -1,6 +1,7 @@
 public enum NPCAttckedRegion
 {
 		Ankle,		//0	脚踝
+		Forward = Ankle,	//0 the counter-attack's low strike, dodged downward as at the ankle
 		Neck,		//1 脖子
 		Waist,		//2 腰部
 		Chest,		//3 胸部

@@ -209,7 +209,7 @@ public class PlayerBehaviour : MonoBehaviour
 	/// </summary>
 	public void Attacked()
 	{
-		controller.Fsm.Transmit(MoveState.Attacked);
+		controller.Fsm.Transmit((int)PlayerMoveCtrl.FSMEvnetKey.Attacked);
 	}
 
 	/// <summary>
@@ -338,7 +338,7 @@ public class PlayerBehaviour : MonoBehaviour
 			return 0;
 
 		int id = Convert.ToInt32(skillId);
-		Skill xs = DBFacade.Instance.SkillDB.Get(id);
+		XDB.Skill xs = DBFacade.Instance.SkillDB.Get(id);
 
 		if (xs == null || string.IsNullOrEmpty(xs.ActionRes))
 			return 0;

@@ -148,7 +148,7 @@ public class SceneManager : MonoBehaviour
 										dynamicBlockItem.Pos = items [extendSceneGroup].transform.position;
 										// A vertical dynamic block suppresses the next configured
 										// item for this screen.
-										if (dynamicBlockItem.Direction == DynamicItemDirection.Vertical) {
+										if (dynamicBlockItem.Direction == DynamicItem.MoveDirection.Vertical) {
 												canSpawnNext = false;
 										}
 								}

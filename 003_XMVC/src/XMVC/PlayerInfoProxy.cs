@@ -1050,7 +1050,7 @@ namespace XMVC
                     return;
                 if (temp.Level > 0)
                 {
-                    Skill skillDB = DBFacade.Instance.SkillDB.Get(gunDB.SkillIds[temp.Level - 1]);
+                    XDB.Skill skillDB = DBFacade.Instance.SkillDB.Get(gunDB.SkillIds[temp.Level - 1]);
                     if (skillDB != null)
                     {                        
                         BuffBehaviour theBuffBehaviour= UseBuff(skillDB.BuffId, false);
@@ -1066,7 +1066,7 @@ namespace XMVC
                 RoleInit petDB = DBFacade.Instance.RoleInitDB.Get(Pet);
                 if (petDB != null)
                 {
-                    Skill skillDB = DBFacade.Instance.SkillDB.Get(petDB.InitSkillIds[0]);
+                    XDB.Skill skillDB = DBFacade.Instance.SkillDB.Get(petDB.InitSkillIds[0]);
                     if(skillDB!=null)
                     {                        
                         BuffBehaviour theBuffBehaviour= UseBuff(skillDB.BuffId, false); 

@@ -1,14 +1,32 @@
 namespace XMVC
 {
 	///道具类型定义
+	/// Bit flags: one EventPlayerMoneyChange may name several currencies (tested with &).
+	[System.Flags]
 	public enum MoneyType 
 	{
 		///默认货币钱
-		gold,
+		gold = 1,
 		///金币
-		glod,
+		glod = gold,
 		///血钻
-		diamond
+		diamond = 2,
+		RedSoul = 4,
+		BlueSoul = 8,
+		Coin = gold,
+		COIN = gold,
+		GOLD = gold,
+		E_Coin = gold,
+		MT_Coin = gold,
+		// Gems are the crystals of PlayerInfoVO.Crystal.
+		Crystal = diamond,
+		Gem = diamond,
+		GEM = diamond,
+		E_Gem = diamond,
+		MT_Gem = diamond,
+		MT_RedSoul = RedSoul,
+		MT_BlueSoul = BlueSoul,
+		MT_All = gold | diamond | RedSoul | BlueSoul
 	}
 
 	/// 物品VO

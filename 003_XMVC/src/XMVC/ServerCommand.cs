@@ -36,12 +36,14 @@ namespace XMVC
                     {
                         ServerProxy serverProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyServer) as ServerProxy;
                         serverProxy.Start();
-                        string s = "192.168.1.140";
+                        // The server address ships as a setting: "ip:port" in Config/Server.
+                        string[] address = XUtility.ResourceWraper.LoadText("Config/Server").Trim().Split(':');
+                        string s = address[0];
                         if (notification.Body != null)
                         {
                             s = (string)notification.Body;
                         }
-                        NetworkFacade.Contect(s, 29000);
+                        NetworkFacade.Contect(s, int.Parse(address[1]));
                     }
                     break;
                 case Events.CommandBuyByRMB:

@@ -70,6 +70,7 @@ namespace XMVC
             // Assigned after the update is registered but still inside Execute, so the enumerator
             // exists before the first LoadConfig tick runs.
             enumerator = delegates.GetEnumerator();
+            SendNotification(XApplication.CommandConnectServer);
             GlobalLog.Log("StartCommand Succed");
         }
 

@@ -31,7 +31,7 @@ namespace PureMVC.Patterns
 		/// <summary>
 		/// Local reference to the <c>Facade</c>.
 		/// </summary>
-		private IFacade m_facade = Facade.Instance;
+		private IFacade m_facade = PureMVC.Patterns.Facade.Instance;
 		/// <summary>
 		/// Convenience method to send a <c>Notification</c>.
 		/// </summary>

@@ -1,0 +1,201 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// The host: does the Unity player's part (scenes, frames, a player's hands and eyes) and leaves
+/// everything else to the game. Commands come one a line on standard input:
+/// tap NAME [X Y] | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit
+/// </summary>
+public static class Program
+{
+    const float FrameTime = 1f / 30f;
+
+    // Frames run after each command so that its results show.
+    const int SettleFrames = 3;
+
+    public static void Main()
+    {
+        Engine.ResourcesPath = FindResources();
+        Scenes.Register();
+        Engine.LoadScene(0);
+        Run(SettleFrames);
+
+        string line;
+        while (!Engine.Quitting && (line = Console.In.ReadLine()) != null)
+        {
+            string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                continue;
+            }
+            if (words[0] == "quit")
+            {
+                break;
+            }
+            try
+            {
+                Do(words);
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(line + ": " + ex.Message);
+            }
+        }
+        if (!Engine.Quitting)
+        {
+            Application.Quit();
+        }
+    }
+
+    static void Do(string[] words)
+    {
+        switch (words[0])
+        {
+            case "tap":
+                GameObject target = Find(words[1]);
+                if (words.Length >= 4)
+                {
+                    // Where the finger touches the screen, for screens that read the position.
+                    Input.mousePosition = new Vector3(Number(words[2]), Number(words[3]), 0f);
+                }
+                UICamera.Tap(target);
+                break;
+            case "press":
+                UICamera.Press(Find(words[1]), true);
+                break;
+            case "release":
+                UICamera.Press(Find(words[1]), false);
+                break;
+            case "drag":
+                UICamera.Drag(Find(words[1]), new Vector2(Number(words[2]), Number(words[3])));
+                break;
+            case "key":
+                Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                break;
+            case "wait":
+                Run((int)Math.Round(Number(words[1]) / FrameTime));
+                return;
+            case "show":
+                Show();
+                return;
+            default:
+                throw new ArgumentException("commands: tap NAME [X Y] | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit");
+        }
+        Run(SettleFrames);
+    }
+
+    static void Run(int frames)
+    {
+        for (int i = 0; i < frames && !Engine.Quitting; i++)
+        {
+            Engine.Step(FrameTime);
+        }
+    }
+
+    static float Number(string text)
+    {
+        return float.Parse(text, CultureInfo.InvariantCulture);
+    }
+
+    // An object by name or by the end of its path ("Login/startGame"); an active one if any.
+    static GameObject Find(string name)
+    {
+        GameObject found = null;
+        foreach (GameObject go in Engine.AllObjects)
+        {
+            string path = PathOf(go);
+            if (path == name || path.EndsWith("/" + name, StringComparison.Ordinal))
+            {
+                if (go.activeInHierarchy)
+                {
+                    return go;
+                }
+                found = found ?? go;
+            }
+        }
+        if (found == null)
+        {
+            throw new ArgumentException("no object named " + name);
+        }
+        return found;
+    }
+
+    static string PathOf(GameObject go)
+    {
+        string path = go.name;
+        for (Transform t = go.transform.parent; t != null; t = t.parent)
+        {
+            path = t.name + "/" + path;
+        }
+        return path;
+    }
+
+    // The open screens, each with its shown texts, sprites and button states.
+    static void Show()
+    {
+        foreach (GameObject go in Engine.AllObjects)
+        {
+            if (!go.activeInHierarchy || go.GetComponent<UIBase>() == null)
+            {
+                continue;
+            }
+            string root = PathOf(go) + "/";
+            Console.WriteLine("[" + go.GetComponent<UIBase>().GetType().Name + "] " + PathOf(go));
+            foreach (GameObject child in Engine.AllObjects)
+            {
+                string path = PathOf(child);
+                if (!child.activeInHierarchy || !path.StartsWith(root, StringComparison.Ordinal))
+                {
+                    continue;
+                }
+                string state = Describe(child);
+                if (state.Length > 0)
+                {
+                    Console.WriteLine("  " + path.Substring(root.Length) + ":" + state);
+                }
+            }
+        }
+        Console.Out.Flush();
+    }
+
+    static string Describe(GameObject go)
+    {
+        StringBuilder state = new StringBuilder();
+        UILabel label = go.GetComponent<UILabel>();
+        if (label != null && !string.IsNullOrEmpty(label.text))
+        {
+            state.Append(" \"" + label.text.Replace("\n", "\\n") + "\"");
+        }
+        UISprite sprite = go.GetComponent<UISprite>();
+        if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
+        {
+            state.Append(" [" + sprite.spriteName + "]");
+        }
+        UIImageButton button = go.GetComponent<UIImageButton>();
+        if (button != null)
+        {
+            state.Append(button.isEnabled ? " (enabled)" : " (disabled)");
+        }
+        return state.ToString();
+    }
+
+    // The Resources folder: the first folder above the working folder or the executable that
+    // holds Resources/Config.
+    static string FindResources()
+    {
+        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+        {
+            for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+            {
+                if (Directory.Exists(Path.Combine(dir.FullName, "Resources", "Config")))
+                {
+                    return Path.Combine(dir.FullName, "Resources");
+                }
+            }
+        }
+        throw new DirectoryNotFoundException("no Resources/Config above " + Directory.GetCurrentDirectory());
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for the NGUI widget kit: moves the local position from 'from' to 'to'.
+using UnityEngine;
+
+public class TweenPosition : UITweener
+{
+    public Vector3 from;
+    public Vector3 to;
+
+    public Vector3 position
+    {
+        get
+        {
+            return transform.localPosition;
+        }
+        set
+        {
+            transform.localPosition = value;
+        }
+    }
+
+    protected override void OnUpdate(float factor)
+    {
+        position = from * (1f - factor) + to * factor;
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the PureMVC framework: the observers and mediators notifications are sent to.
+namespace PureMVC.Interfaces
+{
+    public interface IView
+    {
+        void RegisterObserver(string notificationName, IObserver observer);
+        void NotifyObservers(INotification notification);
+        void RegisterMediator(IMediator mediator);
+        IMediator RetrieveMediator(string mediatorName);
+        IMediator RemoveMediator(string mediatorName);
+    }
+}
