@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// The host: does the Unity player's part (scenes, frames, a player's hands and eyes) and leaves
 /// everything else to the game. Commands come one a line on standard input:
-/// tap NAME [X Y] | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit
+/// tap NAME | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit
 /// </summary>
 public static class Program
 {
@@ -55,13 +55,7 @@ public static class Program
         switch (words[0])
         {
             case "tap":
-                GameObject target = Find(words[1]);
-                if (words.Length >= 4)
-                {
-                    // Where the finger touches the screen, for screens that read the position.
-                    Input.mousePosition = new Vector3(Number(words[2]), Number(words[3]), 0f);
-                }
-                UICamera.Tap(target);
+                UICamera.Tap(Find(words[1]));
                 break;
             case "press":
                 UICamera.Press(Find(words[1]), true);
@@ -82,7 +76,7 @@ public static class Program
                 Show();
                 return;
             default:
-                throw new ArgumentException("commands: tap NAME [X Y] | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit");
+                throw new ArgumentException("commands: tap NAME | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit");
         }
         Run(SettleFrames);
     }
@@ -144,21 +138,43 @@ public static class Program
             }
             string root = PathOf(go) + "/";
             Console.WriteLine("[" + go.GetComponent<UIBase>().GetType().Name + "] " + PathOf(go));
+            // Widgets under one parent share a line: "parent: name state, name state".
+            Transform group = null;
+            StringBuilder line = new StringBuilder();
             foreach (GameObject child in Engine.AllObjects)
             {
                 string path = PathOf(child);
-                if (!child.activeInHierarchy || !path.StartsWith(root, StringComparison.Ordinal))
+                string state = child.activeInHierarchy && path.StartsWith(root, StringComparison.Ordinal) ? Describe(child) : "";
+                if (state.Length == 0)
                 {
                     continue;
                 }
-                string state = Describe(child);
-                if (state.Length > 0)
+                path = path.Substring(root.Length);
+                int cut = path.LastIndexOf('/');
+                if (child.transform.parent != group || cut < 0)
                 {
-                    Console.WriteLine("  " + path.Substring(root.Length) + ":" + state);
+                    Flush(line);
+                    group = child.transform.parent;
+                    line.Append("  " + (cut < 0 ? "" : path.Substring(0, cut) + ": "));
                 }
+                else
+                {
+                    line.Append(", ");
+                }
+                line.Append(child.name + state);
             }
+            Flush(line);
         }
         Console.Out.Flush();
+    }
+
+    static void Flush(StringBuilder line)
+    {
+        if (line.Length > 0)
+        {
+            Console.WriteLine(line.ToString());
+            line.Clear();
+        }
     }
 
     static string Describe(GameObject go)
