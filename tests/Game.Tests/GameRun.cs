@@ -1,0 +1,39 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+/// <summary>
+/// Runs the start (example/) as a player would: a fresh process in its own working folder
+/// (where the device's PlayerPrefs live), fed typed commands, and returns what it printed.
+/// </summary>
+public class GameRun
+{
+    public string Folder { get; } = Directory.CreateTempSubdirectory("game-run-").FullName;
+    public string Output { get; private set; }
+    public string Errors { get; private set; }
+
+    public string Play(params string[] commands)
+    {
+        string exe = typeof(Scenes).Assembly.Location;
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + exe + "\"")
+        {
+            WorkingDirectory = Folder,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        using (Process process = Process.Start(info))
+        {
+            var errors = process.StandardError.ReadToEndAsync();
+            process.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
+            process.StandardInput.Close();
+            Output = process.StandardOutput.ReadToEnd();
+            if (!process.WaitForExit(120000))
+            {
+                process.Kill();
+            }
+            Errors = errors.Result;
+        }
+        return Output;
+    }
+}
