@@ -129,42 +129,21 @@ namespace XUtility
 
         public static bool EqualInt(int[] a, int[] b)
         {
-            if (a == null || b == null)
-            {
-                return a == b;
-            }
-            if (a.Length != b.Length)
-            {
-                return false;
-            }
-            for (int i = 0; i < a.Length; i++)
-            {
-                if (a[i] != b[i])
-                {
-                    return false;
-                }
-            }
-            return true;
+            return EqualArray(a, b);
         }
 
         public static bool EqualVector3(Vector3[] a, Vector3[] b)
+        {
+            return EqualArray(a, b);
+        }
+
+        static bool EqualArray<T>(T[] a, T[] b)
         {
             if (a == null || b == null)
             {
                 return a == b;
             }
-            if (a.Length != b.Length)
-            {
-                return false;
-            }
-            for (int i = 0; i < a.Length; i++)
-            {
-                if (a[i] != b[i])
-                {
-                    return false;
-                }
-            }
-            return true;
+            return System.Linq.Enumerable.SequenceEqual(a, b);
         }
 
         /// <summary>
