@@ -50,7 +50,7 @@ public static class Program
         }
     }
 
-    static void Do(string[] words)
+    public static void Do(string[] words)
     {
         switch (words[0])
         {
@@ -200,7 +200,7 @@ public static class Program
 
     // The Resources folder: the first folder above the working folder or the executable that
     // holds Resources/Config.
-    static string FindResources()
+    public static string FindResources()
     {
         foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
         {

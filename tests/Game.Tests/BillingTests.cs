@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Real-money purchases: the payment stand-in answers unpaid, so these runs go through GameRun.
+public class BillingTests
+{
+    // A device whose player has cleared level 11, so level 12 (index 11, the paid one) is open.
+    static GameRun AtLevel12()
+    {
+        GameRun game = new GameRun();
+        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "i\tCurrentProgressMap2\t10\n");
+        return game;
+    }
+
+    [Fact]
+    public void UnpaidMallCardGrantsNothing()
+    {
+        GameRun game = new GameRun();
+        string shown = game.Play("wait 5", "tap startGame", "wait 30", "tap gem", "tap Buy", "show",
+            "tap GameMessage/confirm", "wait 1", "show");
+        Assert.Contains("textTip \"确定要购买吗?\"", shown);
+        Assert.Contains("gemNum \"0\"", shown.Substring(shown.LastIndexOf("[Main]")));
+        Assert.DoesNotContain("Crystal", File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt")));
+        Assert.DoesNotContain("Exception", game.Errors);
+        Assert.DoesNotContain("Payment answer", game.Errors);
+    }
+
+    [Fact]
+    public void UnpaidLevel12StaysUnboughtAndAsksAgain()
+    {
+        GameRun game = AtLevel12();
+        string shown = game.Play("wait 5", "tap startGame", "wait 2", "tap BigMap/backGround", "wait 1",
+            "press Level12/levelPrefab(Clone)/button", "release Level12/levelPrefab(Clone)/button",
+            "tap GameMessage/confirm", "wait 1",
+            "press Level12/levelPrefab(Clone)/button", "release Level12/levelPrefab(Clone)/button", "show");
+        Assert.Contains("[GameMessage]", shown);
+        Assert.Contains("充值6人民币可解锁全部关卡", shown);
+        Assert.DoesNotContain("[FightBefore]", shown);
+        Assert.DoesNotContain("IsBuyScene", File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt")));
+    }
+}
+
+// The paid answer can only be set in-process. The game's statics (PureMVC facade, proxies) live for
+// the whole process, so every in-process game run belongs in this one class.
+public class InProcessGameTests
+{
+    static string Play(params string[] commands)
+    {
+        StringWriter shown = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(shown);
+        try
+        {
+            foreach (string command in commands)
+            {
+                Program.Do(command.Split(' '));
+            }
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return shown.ToString();
+    }
+
+    [Fact]
+    public void PaidMallCardAndPaidLevel12GrantTheirGoods()
+    {
+        string folder = Directory.CreateTempSubdirectory("game-paid-").FullName;
+        Engine.PlayerPrefsPath = Path.Combine(folder, "PlayerPrefs.txt");
+        File.WriteAllText(Engine.PlayerPrefsPath, "i\tCurrentProgressMap2\t10\n");
+        Engine.ResourcesPath = Program.FindResources();
+        Scenes.Register();
+        Engine.LoadScene(0);
+        AndroidPayment.AnswerPaid = true;
+
+        // Card 0 of the gems tab (60 crystals), then card 0 of the coins tab (mall id 5: 5000 coins).
+        string shown = Play("wait 5", "tap startGame", "wait 2", "tap gem", "tap Buy", "tap GameMessage/confirm", "wait 1",
+            "tap iconTag1", "tap Buy", "tap GameMessage/confirm", "wait 1", "show");
+        Assert.Contains("gemNum \"60\"", shown);
+        Assert.Contains("coinNum \"9000\"", shown);
+        Assert.Contains("i\tCrystal\t60", File.ReadAllText(Engine.PlayerPrefsPath));
+
+        // Level 12 bought: saved, two of each rune, and its button now opens FightBefore.
+        shown = Play("tap Mall/closeUI", "tap BigMap/backGround", "wait 1",
+            "press Level12/levelPrefab(Clone)/button", "release Level12/levelPrefab(Clone)/button",
+            "tap GameMessage/confirm", "wait 1",
+            "press Level12/levelPrefab(Clone)/button", "release Level12/levelPrefab(Clone)/button", "show");
+        Assert.Contains("[FightBefore]", shown);
+        string saved = File.ReadAllText(Engine.PlayerPrefsPath);
+        Assert.Contains("i\tIsBuyScene\t1", saved);
+        Assert.Contains("BagsCount\t2,2,2,2,2,2", saved);
+    }
+}
