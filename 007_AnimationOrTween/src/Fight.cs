@@ -1282,10 +1282,12 @@ public class Fight : UIBase, IXMediator
                     {
                         tempGaintHp = (float)npcVO.Hp / (float)npcVO.MaxHp;
                     }
-                    if (giantHp != null)
+                    // Before AddNPC_G the boss part has no NPC yet.
+                    if (npcVO == null)
                     {
-                        giantHP.text = (string.Empty + (int)npcVO.Hp);
+                        break;
                     }
+                    giantHP.text = (string.Empty + (int)npcVO.Hp);
                     // The first hit is measured from the giant's max HP. After that, each change
                     // is measured from the last HP shown.
                     if (preGiantHp <= 0)

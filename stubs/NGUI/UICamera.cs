@@ -57,7 +57,7 @@ public class UICamera : MonoBehaviour
     }
 
     /// <summary>
-    /// A tap on the object: OnPress(true), OnPress(false) and OnClick, if it can be touched.
+    /// A tap on the object: OnPress(true), OnPress(false), OnClick and OnMouseDown, if it can be touched.
     /// </summary>
     public static bool Tap(GameObject go)
     {
@@ -69,6 +69,8 @@ public class UICamera : MonoBehaviour
         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        // As Unity does for a collider under the mouse.
+        go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
         return true;
     }
 
