@@ -127,7 +127,8 @@ public static class Program
         return path;
     }
 
-    // The open screens, each with its shown texts, sprites and button states.
+    // The open screens, each with its shown texts, sprites, textures, slider values, list scroll
+    // positions and button states.
     static void Show()
     {
         foreach (GameObject go in Engine.AllObjects)
@@ -189,6 +190,21 @@ public static class Program
         if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
         {
             state.Append(" [" + sprite.spriteName + "]");
+        }
+        UITexture texture = go.GetComponent<UITexture>();
+        if (texture != null && texture.mainTexture != null && !string.IsNullOrEmpty(texture.mainTexture.name))
+        {
+            state.Append(" <" + texture.mainTexture.name + ">");
+        }
+        UISlider slider = go.GetComponent<UISlider>();
+        if (slider != null)
+        {
+            state.Append(" =" + slider.sliderValue.ToString("0.###", CultureInfo.InvariantCulture));
+        }
+        UIDraggablePanel panel = go.GetComponent<UIDraggablePanel>();
+        if (panel != null)
+        {
+            state.Append(" x=" + panel.transform.localPosition.x.ToString(CultureInfo.InvariantCulture));
         }
         UIImageButton button = go.GetComponent<UIImageButton>();
         if (button != null)

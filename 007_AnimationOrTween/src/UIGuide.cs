@@ -52,8 +52,8 @@ public class UIGuide : UIBase {
     {
         if (this.moreInfo != null)
         {
-            // The value (285, -70, 0) means the hand should follow ReceiveObj each frame; any
-            // other value is used as a fixed local position.
+            // The hand follows ReceiveObj each frame; only the value (285, -70, 0) is used as a
+            // fixed local position.
             if (this.moreInfo.HandLocalpos != new Vector3(285f, -70f, 0f))
             {
                 GuideParam com = this.moreInfo.ReceiveObj.GetComponent<GuideParam>();

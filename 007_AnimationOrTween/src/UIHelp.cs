@@ -42,6 +42,7 @@ public class UIHelp : UIBase {
 	protected override void Init() {
 		base.Init();
 		UIEventListener.Get(reward).RegisterClick(OnClick);
+		UIEventListener.Get(uiPanel.gameObject).RegisterDrag(OnDrag);
 		Close();
 	}
 	

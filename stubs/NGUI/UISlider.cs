@@ -12,8 +12,19 @@ public class UISlider : MonoBehaviour
     /// </summary>
     public int numberOfSteps = 0;
 
+    /// <summary>
+    /// The bar's size in pixels: a drag along it moves the value by delta.x / fullSize.x.
+    /// </summary>
+    public Vector2 fullSize = new Vector2(100f, 20f);
+
     [SerializeField]
     private float rawValue = 1f;
+
+    // A player's drag on the slider's collider moves the thumb along the bar.
+    void OnDrag(Vector2 delta)
+    {
+        sliderValue = rawValue + delta.x / fullSize.x;
+    }
 
     public float sliderValue
     {
