@@ -72,13 +72,6 @@ public class WeaponIofo : UIBase
             dictBuff.Add(i, textBuff);
             dictUpgrade.Add(i, upgrade);
         }
-        for (int i = 0; i < 6;i++)
-        {
-            if(playVO.Weapons.ContainsKey(i))
-            {
-                buffLevel[i] = playVO.Weapons[i].Level*10;
-            }
-        }
         Close();
     }
 
@@ -127,6 +120,14 @@ public class WeaponIofo : UIBase
         string iconName = string.Empty;
         int index = 0;
         Icon icon = null;
+        // Read on every show, so a weapon forged since start-up shows its bonus.
+        for (int i = 0; i < 6;i++)
+        {
+            if(playVO.Weapons.ContainsKey(i))
+            {
+                buffLevel[i] = playVO.Weapons[i].Level*10;
+            }
+        }
         if (null != currentInfo)
         {
             // Weapon 0 can never be forged, only upgraded.
