@@ -2,12 +2,14 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 
 /// <summary>
 /// The host: does the Unity player's part (scenes, frames, a player's hands and eyes) and leaves
 /// everything else to the game. Commands come one a line on standard input:
 /// tap NAME | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit
+/// The argument "NetTest" starts the developers' network panel scene instead of scene 0.
 /// </summary>
 public static class Program
 {
@@ -16,11 +18,11 @@ public static class Program
     // Frames run after each command so that its results show.
     const int SettleFrames = 3;
 
-    public static void Main()
+    public static void Main(string[] args)
     {
         Engine.ResourcesPath = FindResources();
         Scenes.Register();
-        Engine.LoadScene(0);
+        Engine.LoadScene(args.Length > 0 && args[0] == "NetTest" ? Scenes.NetTestScene : 0);
         Run(SettleFrames);
 
         string line;
@@ -55,7 +57,11 @@ public static class Program
         switch (words[0])
         {
             case "tap":
-                UICamera.Tap(Find(words[1]));
+                // A button of an OnGUI panel by its label, else an object.
+                if (!Engine.PressButton(words[1]))
+                {
+                    UICamera.Tap(Find(words[1]));
+                }
                 break;
             case "press":
                 UICamera.Press(Find(words[1]), true);
@@ -86,6 +92,8 @@ public static class Program
         for (int i = 0; i < frames && !Engine.Quitting; i++)
         {
             Engine.Step(FrameTime);
+            // A frame takes real time on a device: server replies arrive between frames.
+            Thread.Sleep(1);
         }
     }
 
@@ -130,6 +138,10 @@ public static class Program
     // The open screens, each with its shown texts, sprites and button states.
     static void Show()
     {
+        if (Engine.GUIControls.Count > 0)
+        {
+            Console.WriteLine("[OnGUI] " + string.Join(" ", Engine.GUIControls).Replace("\n", "\\n"));
+        }
         foreach (GameObject go in Engine.AllObjects)
         {
             if (!go.activeInHierarchy || go.GetComponent<UIBase>() == null)

@@ -216,6 +216,8 @@ public class UIRanking : UIBase, IXMediator
                 // The row object is named after its index. For example, the third row is named
                 // "2".
                 tempGo.transform.name = string.Empty + i;
+                // The template is hidden after the first list, so a later clone starts hidden too.
+                Helper.SetActiveSelf(tempGo, true);
                 tempRank = tempGo.GetComponent<RankPrefab>();
                 dictRanks.Add(i, tempRank);
             }

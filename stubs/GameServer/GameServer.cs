@@ -180,6 +180,7 @@ namespace GameServer
                             }
                             body.UInt64(account.Uid).Int16(scoreType);
                             WriteRank(body, scoreType, account);
+                            Console.WriteLine("Rank type " + scoreType + " for " + account.Name);
                             break;
                         }
                     case CodeSignIn:
@@ -215,6 +216,7 @@ namespace GameServer
                             // Gifts claimed in the current cycle; slot Count is today's when not signed yet.
                             body.UInt64(account.Uid).Int32(signedToday ? account.SignCount : account.SignCount % SignInCycle);
                             body.Int32(signedToday ? 0 : 1);
+                            Console.WriteLine("SignInInfo " + account.Name + " count " + account.SignCount + (signedToday ? " signed today" : ""));
                             break;
                         }
                     case CodeShare:

@@ -434,16 +434,27 @@ namespace UnityEngine
     {
     }
 
-    // Immediate-mode GUI: nothing is drawn and no button is ever pressed.
+    // Immediate-mode GUI: nothing is drawn; the controls are listed, and a button is pressed by
+    // the host (Engine.PressButton) once.
     public static class GUILayout
     {
+        internal static readonly List<string> drawn = new List<string>();
+        internal static string pressed;
+
         public static bool Button(string text, params GUILayoutOption[] options)
         {
-            return false;
+            drawn.Add("(" + text + ")");
+            if (pressed != text)
+            {
+                return false;
+            }
+            pressed = null;
+            return true;
         }
 
         public static string TextArea(string text, params GUILayoutOption[] options)
         {
+            drawn.Add("\"" + text + "\"");
             return text;
         }
     }

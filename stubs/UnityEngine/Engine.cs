@@ -143,10 +143,42 @@ namespace UnityEngine
                     Call(mb, "LateUpdate");
                 }
             }
+            RunGUI();
             RunDestroyQueue();
             sceneObjects.RemoveAll(go => go.destroyed);
             behaviours.RemoveAll(mb => mb.destroyed);
             Input.frameKeys.Clear();
+        }
+
+        // Presses the immediate-mode GUI button with this label on the next frame; false if the
+        // last frame drew no such button.
+        public static bool PressButton(string label)
+        {
+            if (!GUILayout.drawn.Contains("(" + label + ")"))
+            {
+                return false;
+            }
+            GUILayout.pressed = label;
+            return true;
+        }
+
+        // The controls the last frame's OnGUI calls drew: "(label)" for a button, "\"text\"" for a text area.
+        public static IReadOnlyList<string> GUIControls
+        {
+            get { return GUILayout.drawn; }
+        }
+
+        private static void RunGUI()
+        {
+            GUILayout.drawn.Clear();
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+            {
+                if (mb.started && IsRunning(mb))
+                {
+                    Call(mb, "OnGUI");
+                }
+            }
+            GUILayout.pressed = null;
         }
 
         public static void Reset()
@@ -186,6 +218,8 @@ namespace UnityEngine
             Input.pendingKeys.Clear();
             Input.frameKeys.Clear();
             Input.mousePosition = Vector3.zero;
+            GUILayout.drawn.Clear();
+            GUILayout.pressed = null;
             PlayerPrefs.Unload();
         }
 

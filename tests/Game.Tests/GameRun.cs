@@ -11,11 +11,13 @@ public class GameRun
     public string Folder { get; } = Directory.CreateTempSubdirectory("game-run-").FullName;
     public string Output { get; private set; }
     public string Errors { get; private set; }
+    // Command-line arguments of the start, e.g. "NetTest".
+    public string Arguments { get; set; } = "";
 
     public string Play(params string[] commands)
     {
         string exe = typeof(Scenes).Assembly.Location;
-        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + exe + "\"")
+        ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + exe + "\" " + Arguments)
         {
             WorkingDirectory = Folder,
             RedirectStandardInput = true,

@@ -1,0 +1,122 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+/// <summary>
+/// The game server stand-in on the game's address (Config/Server) for the tests of this class.
+/// </summary>
+public sealed class ServerFixture : IDisposable
+{
+    private readonly Process server;
+
+    public ServerFixture()
+    {
+        string dll = typeof(GameServer.Program).Assembly.Location;
+        server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" 29000")
+        {
+            RedirectStandardOutput = true,
+        });
+        // Ready once it listens; later lines are read off so that its output never blocks it.
+        using (ManualResetEventSlim listening = new ManualResetEventSlim())
+        {
+            server.OutputDataReceived += (sender, e) => listening.Set();
+            server.BeginOutputReadLine();
+            listening.Wait(30000);
+        }
+    }
+
+    public void Dispose()
+    {
+        server.Kill();
+        server.WaitForExit();
+        server.Dispose();
+    }
+}
+
+public class ServerTests : IClassFixture<ServerFixture>
+{
+    // From the title through the opening story to Main over the small map.
+    static readonly string[] ToMain = { "wait 5", "tap startGame", "wait 30" };
+
+    // Level 1 the first time: the guide has a rune bought with coins, then the start asks for the sign-in.
+    static readonly string[] FirstFight = ToMain.Concat(new[] { "tap Level1/levelPrefab(Clone)/button", "wait 1",
+        "tap itemPrefab(Clone)", "tap BuyRune/coin", "tap startFight", "wait 2" }).ToArray();
+
+    static string[] Then(string[] start, params string[] more)
+    {
+        return start.Concat(more).ToArray();
+    }
+
+    static string DeviceAccount(GameRun game)
+    {
+        return File.ReadAllText(Path.Combine(game.Folder, "DeviceId.txt")).Trim().Substring(0, 5);
+    }
+
+    [Fact]
+    public void RankingListsTheServersRanksPerTabAndGoesBackToMain()
+    {
+        new GameRun { Arguments = "NetTest" }.Play("tap Connect", "tap Reg", "wait 2", "tap Login", "wait 2", "tap Score", "wait 2");
+        GameRun game = new GameRun();
+        // The level tab has no scores (its list empties), the star tab has the panel's.
+        string shown = game.Play(Then(ToMain, "tap Main/ranking", "wait 2", "tap byLevel", "wait 2", "tap byStar", "wait 2",
+            "show", "tap closeUI", "show"));
+        Assert.Contains("byStar [But_yeqian_active]", shown);
+        Assert.Contains("itemOwn1 \"" + DeviceAccount(game) + "\"", shown);
+        Assert.Contains("0: playerRank \"1\", playerName \"hhhhh\", playerValue \"11123\"", shown);
+        string back = shown.Substring(shown.LastIndexOf("[UIGuide]"));
+        Assert.True(back.Contains("[Main]") && back.Contains("[SmallMap]") && !back.Contains("[UIRanking]"), shown);
+        Assert.DoesNotContain("Exception", game.Errors);
+    }
+
+    [Fact]
+    public void GameLogsInAtStartAndItsScoreComesBackRanked()
+    {
+        GameRun game = new GameRun();
+        // A skill upgrade raises the fight score, which the game sends to the server.
+        string shown = game.Play(Then(ToMain, "tap Main/skill", "tap upgrade0", "tap BuyTip/coin", "wait 2",
+            "tap Main/ranking", "wait 2", "show"));
+        Assert.Contains("itemOwn2 \"100\"", shown);
+        Assert.Contains("playerName \"" + DeviceAccount(game) + "\", playerValue \"100\"", shown);
+    }
+
+    [Fact]
+    public void DailyAwardGrantsTodaysGiftOnceAndTheServerRefusesASecondClaim()
+    {
+        GameRun game = new GameRun();
+        string shown = game.Play(Then(FirstFight, "show", "tap awardReceive0", "show", "wait 2", "show"));
+        Assert.Contains("awardReceive0 (enabled)", shown);
+        Assert.Contains("awardReceive1 (disabled)", shown);
+        Assert.Contains("awardNum0 \"5555\"", shown);
+        Assert.Contains("toTopText \"Coin5555\"", shown);
+        Assert.Single(Regex.Matches(shown, @"\[DailyAward\]"));
+        // 3800 coins after the rune, plus the gift.
+        Assert.Contains("coinNum \"9355\"", shown);
+
+        // The same device reinstalled: signed in today, so no award is offered.
+        GameRun again = new GameRun();
+        File.Copy(Path.Combine(game.Folder, "DeviceId.txt"), Path.Combine(again.Folder, "DeviceId.txt"));
+        string second = again.Play(Then(FirstFight, "show"));
+        Assert.Contains("[Plot]", second);
+        Assert.DoesNotContain("[DailyAward]", second);
+    }
+
+    [Fact]
+    public void NetTestPanelButtonsSendRequestsAndLogTheAnswers()
+    {
+        GameRun panel = new GameRun { Arguments = "NetTest" };
+        string shown = panel.Play("tap Connect", "tap Reg", "wait 2", "tap Login", "wait 2", "tap Score", "wait 2",
+            "tap Rank", "wait 2", "tap Getsignin", "wait 2", "tap signin", "wait 2", "tap signin", "wait 2",
+            "tap share", "wait 2", "show", "tap Main", "wait 1", "show");
+        Assert.Contains("(Connect) (Reg) (Login) (Score) (Rank) (Getsignin) (signin) (share) (Main)", shown);
+        // The second sign-in of the day is refused with the same count.
+        Assert.Contains("Login\\nGetSigninInfo0TrueSignin1Signin1CodeShare\\n\"", shown);
+        Assert.Contains("Rank1AccounthhhhhScoreNum11123", panel.Errors);
+        Assert.Contains("Err_MT_Signin_Today_Already", panel.Errors);
+        // Main leaves the panel's scene.
+        Assert.Single(Regex.Matches(shown, @"\[OnGUI\]"));
+    }
+}
