@@ -87,7 +87,7 @@ public static class BattleScenes
         go.AddComponent<AudioManager>();
         PlayerMoveCtrl move = go.AddComponent<PlayerMoveCtrl>();
         move.Height = 128f;
-        move.JumpSpeed = 7f;
+        move.JumpSpeed = 400f;
         move.AutoRun = !battle;
         move.IsBattle = battle;
         Scenes.Set(move, "pivot", Pivot.Bottom);
@@ -121,30 +121,43 @@ public static class BattleScenes
         return manager;
     }
 
-    // The six lists of a story run, in pixels from the screen's left edge (the floor is at y -314).
+    // The lists of a story run, in pixels from the screen's left edge (the floor is at y -314).
+    // Both screens step through SceneInfos 0, 1, 2, ... on their own, so the run shows screen 0's
+    // list 0, screen 1's list 0, screen 0's list 1 and so on; lists 3-5 are the same coin rows.
     static void StoryLists(SceneItemsManager items, Transform screen)
     {
         string root = XUtility.Helper.GetFullName(screen);
         List<SceneItemsConfig> configs = new List<SceneItemsConfig>();
-        // 0: a row of coins.
-        configs.Add(List(Coins(root, 600f, -270f, 10)));
-        // 1: coins with a red and a blue soul.
-        configs.Add(List(Coins(root, 600f, -270f, 6), Item(root, "HongHun", SceneItemType.Coin, 1500f, -270f), Item(root, "LanHun", SceneItemType.Coin, 1800f, -270f)));
-        // 2: a symbol (rune 0, level 1) and a hinder.
-        SceneItemsConfig.ConfigInfo symbol = Item(root, "Items/Anchor", SceneItemType.Symbol, 800f, -270f);
-        SetInfo(symbol, "id", 0);
-        SetInfo(symbol, "count", 1);
-        configs.Add(List(symbol, Item(root, "Items/Hinder", SceneItemType.Foreground, 2000f, -290f)));
-        // 3: a ledge with coins above it.
-        SceneItemsConfig walk = List(Item(root, "Items/Ledge", SceneItemType.Walk, 1200f, -200f), Coins(root, 1150f, -150f, 5));
-        walk.WalkNumber = 1;
-        configs.Add(walk);
-        // 4: a roadside monster (Monster row 1).
-        SceneItemsConfig.ConfigInfo monster = Item(root, "Items/Anchor", SceneItemType.Monster, 2400f, -314f);
-        SetInfo(monster, "id", 1);
-        configs.Add(List(monster));
-        // 5: coins again.
-        configs.Add(List(Coins(root, 900f, -270f, 10)));
+        if (screen.name == "Screen0")
+        {
+            // 0: coins, a red and a blue soul, then a roadside monster (Monster row 1).
+            SceneItemsConfig.ConfigInfo monster = Item(root, "Items/Anchor", SceneItemType.Monster, 3000f, -314f);
+            SetInfo(monster, "id", 1);
+            configs.Add(List(Coins(root, 600f, -270f, 10), Item(root, "HongHun", SceneItemType.Coin, 1700f, -270f),
+                Item(root, "LanHun", SceneItemType.Coin, 2000f, -270f), monster));
+            // 1: a long row of coins, 2: coins.
+            configs.Add(List(Coins(root, 200f, -270f, 30)));
+            configs.Add(List(Coins(root, 600f, -270f, 20)));
+        }
+        else
+        {
+            // 0: a symbol (rune 5, level 1: coins count double) with coins after it, a hinder, and
+            // a ledge with coins above it, out of reach from the floor.
+            SceneItemsConfig.ConfigInfo symbol = Item(root, "Items/Anchor", SceneItemType.Symbol, 400f, -270f);
+            SetInfo(symbol, "id", 5);
+            SetInfo(symbol, "count", 1);
+            SceneItemsConfig walk = List(symbol, Coins(root, 600f, -270f, 5), Item(root, "Items/Hinder", SceneItemType.Foreground, 1600f, -290f),
+                Item(root, "Items/Ledge", SceneItemType.Walk, 2600f, -250f), Coins(root, 2500f, -150f, 5), Coins(root, 3000f, -270f, 5));
+            walk.WalkNumber = 1;
+            configs.Add(walk);
+            // 1, 2: long rows of coins.
+            configs.Add(List(Coins(root, 200f, -270f, 30)));
+            configs.Add(List(Coins(root, 600f, -270f, 20)));
+        }
+        for (int i = configs.Count; i < 6; i++)
+        {
+            configs.Add(List(Coins(root, 900f, -270f, 10)));
+        }
         Scenes.Set(items, "configs", configs);
         items.Sequence = true;
     }

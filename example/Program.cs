@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// The host: does the Unity player's part (scenes, frames, a player's hands and eyes) and leaves
 /// everything else to the game. Commands come one a line on standard input:
-/// tap NAME | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit
+/// tap NAME | press NAME | release NAME | drag NAME DX DY | click X Y | key KEYCODE | wait SECONDS | show | quit
 /// </summary>
 public static class Program
 {
@@ -66,6 +66,11 @@ public static class Program
             case "drag":
                 UICamera.Drag(Find(words[1]), new Vector2(Number(words[2]), Number(words[3])));
                 break;
+            case "click":
+                // A tap on the game at a screen point (pixels from the bottom left).
+                Input.mousePosition = new Vector3(Number(words[1]), Number(words[2]), 0f);
+                Engine.PressKey(KeyCode.Mouse0);
+                break;
             case "key":
                 Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
                 break;
@@ -76,7 +81,7 @@ public static class Program
                 Show();
                 return;
             default:
-                throw new ArgumentException("commands: tap NAME | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit");
+                throw new ArgumentException("commands: tap NAME | press NAME | release NAME | drag NAME DX DY | click X Y | key KEYCODE | wait SECONDS | show | quit");
         }
         Run(SettleFrames);
     }
@@ -164,6 +169,22 @@ public static class Program
                 line.Append(child.name + state);
             }
             Flush(line);
+        }
+        // The running character: where it is and what it does.
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        PlayerMoveCtrl move = player == null ? null : player.GetComponent<PlayerMoveCtrl>();
+        if (move != null)
+        {
+            Vector3 p = player.transform.position;
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[Player] {0:0.0} {1:0.0} {2}", p.x, p.y, move.State));
+        }
+        foreach (GameObject go in Engine.AllObjects)
+        {
+            if (go.activeInHierarchy && go.GetComponent<AIBase>() != null)
+            {
+                Vector3 p = go.transform.position;
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[Monster] {0:0.0} {1:0.0}", p.x, p.y));
+            }
         }
         Console.Out.Flush();
     }

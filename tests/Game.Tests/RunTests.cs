@@ -1,0 +1,145 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// The rules of a story run (level 5, whose Fight HUD has the boost and Attack buttons), played
+// from the level's Start button. The run's lists are built in example/BattleScenes.cs: coins,
+// souls and a roadside monster on the first screen; a symbol, coins, a hinder and a ledge on the
+// second; long coin rows after them.
+public class RunTests
+{
+    // A device past level 10 with two of each rune stone in the bag.
+    static GameRun Game()
+    {
+        GameRun game = new GameRun();
+        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"),
+            "i\tCurrentProgressMap2\t10\ns\tBagsID\t6,7,8,9,10,11\ns\tBagsCount\t2,2,2,2,2,2\n");
+        return game;
+    }
+
+    static string[] Level5(params string[] more)
+    {
+        string[] start =
+        {
+            "wait 5", "tap startGame", "wait 2", "tap BigMap/backGround", "wait 1",
+            "press Level5/levelPrefab(Clone)/button", "release Level5/levelPrefab(Clone)/button", "wait 1",
+            "tap startFight", "wait 1", "tap skip",
+        };
+        string[] all = new string[start.Length + more.Length];
+        start.CopyTo(all, 0);
+        more.CopyTo(all, start.Length);
+        return all;
+    }
+
+    // The show blocks of the Fight screen, one a show.
+    static string[] Shows(string shown)
+    {
+        return Regex.Split(shown, @"(?=\[Fight\] )").Where(s => s.StartsWith("[Fight]")).ToArray();
+    }
+
+    static string Saved(GameRun game)
+    {
+        return File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"));
+    }
+
+    [Fact]
+    public void PlayerJumpsTwiceAndBoostsOnMp()
+    {
+        GameRun game = Game();
+        string[] shows = Shows(game.Play(Level5("wait 2", "show", "key Space", "wait 0.2", "show",
+            "key Space", "wait 0.3", "show", "press whiff", "wait 0.5", "show", "release whiff", "wait 3", "show")));
+        Assert.Contains("-4.9 Run", shows[0]);
+        Assert.Contains(" JumpUp", shows[1]);
+        Assert.Contains(" JumpAgain", shows[2]);
+        // The boost (only in the air) spends MP, shown on the gas label; it refills on the ground.
+        Assert.Contains(" SpeedUp", shows[3]);
+        Match gas = Regex.Match(shows[3], "gasValue \"(\\d+)/(\\d+)\"");
+        Assert.True(int.Parse(gas.Groups[1].Value) < int.Parse(gas.Groups[2].Value), shows[3]);
+        gas = Regex.Match(shows[4], "gasValue \"(\\d+)/(\\d+)\"");
+        Assert.Equal(gas.Groups[2].Value, gas.Groups[1].Value);
+        Assert.Contains("-4.9 Run", shows[4]);
+        Assert.DoesNotContain("Exception", game.Errors);
+    }
+
+    [Fact]
+    public void PickupsCountSoulsSymbolAndHinder()
+    {
+        GameRun game = Game();
+        string[] shows = Shows(game.Play(Level5("wait 9", "show", "wait 4.6", "show", "wait 1", "show")));
+        // The first screen's ten coins; its red and blue souls raised the HP and MP levels.
+        Assert.Contains("coinNum \"10\"", shows[0]);
+        Assert.Contains("gasValue \"120/120\"", shows[0]);
+        // The symbol (rune 5) counts the next five coins double; then the hinder takes 10 HP.
+        Assert.Contains("coinNum \"20\"", shows[1]);
+        Assert.Contains("hpInfo \"-10\"", shows[1]);
+        Assert.DoesNotContain("hpInfo", shows[2]);
+        string saved = Saved(game);
+        Assert.Contains("i\tHpLevel\t", saved);
+        Assert.Contains("i\tMpLevel\t", saved);
+        Assert.DoesNotContain("Exception", game.Errors);
+    }
+
+    [Fact]
+    public void EnoughCoinsOpenTheTimedHiddenArea()
+    {
+        GameRun game = Game();
+        string[] shows = Shows(game.Play(Level5("wait 39", "show", "wait 6", "show", "wait 8", "show")));
+        // Level 5 needs 68 coins: the hidden area stops the clock while the player runs on, then
+        // puts the player back where it was entered.
+        Assert.Contains("coinNum \"68\"", shows[0]);
+        Assert.Equal(Label(shows[0], "secondNum"), Label(shows[1], "secondNum"));
+        Assert.True(Label(shows[2], "distanceValue") > Label(shows[1], "distanceValue"), shows[2]);
+        Assert.DoesNotContain("Exception", game.Errors);
+    }
+
+    [Fact]
+    public void RoadsideMonsterWarnsAndDiesToTheAttackButton()
+    {
+        GameRun game = Game();
+        string[] shows = Shows(game.Play(Level5("wait 6.3", "show", "tap Attack", "wait 0.5", "show")));
+        Assert.Contains("npcWarning [npcWarning]", shows[0]);
+        Assert.Contains("[Monster]", shows[0]);
+        Assert.DoesNotContain("[Monster]", shows[1]);
+        Assert.Contains("soulRemark [soulRemark]", shows[1]);
+    }
+
+    [Fact]
+    public void RuneUsesUpItsStoneAndDoublesCoins()
+    {
+        GameRun game = Game();
+        string[] shows = Shows(game.Play(Level5("tap addCoin", "wait 2", "show")));
+        // Rune 5 (coins count double) from the bag: the first row's coins after the tap count
+        // twice (ten coins, a few of them passed before the tap).
+        Assert.InRange(Label(shows[0], "coinNum"), 15, 20);
+        Assert.Contains("BagsCount\t2,2,2,2,2,1", Saved(game));
+    }
+
+    [Fact]
+    public void PauseResumesRetriesAndQuitsToTheMaps()
+    {
+        string[] pause = { "wait 2", "tap pauseGame", "wait 1", "show" };
+        GameRun game = Game();
+        string shown = game.Play(Level5(pause.Concat(new[] { "tap GameMessage/closeUI", "wait 2", "show" }).ToArray()));
+        Assert.Contains("textTip \"是否退出\"", shown);
+        string[] shows = Shows(shown);
+        Assert.True(X(shows[1]) > X(shows[0]) + 9, shown);
+        shows = Shows(Game().Play(Level5(pause.Concat(new[] { "tap GameMessage/confirm", "wait 2", "show" }).ToArray())));
+        // Retry starts the run again from its beginning.
+        Assert.True(X(shows[1]) < X(shows[0]), shows[1]);
+        shown = Game().Play(Level5(pause.Concat(new[] { "tap GameMessage/cancel", "wait 2", "show" }).ToArray()));
+        string after = shown.Substring(shown.LastIndexOf("[GameMessage]"));
+        Assert.Contains("[SmallMap]", after);
+        Assert.DoesNotContain("[Fight]", after);
+    }
+
+    static int Label(string show, string name)
+    {
+        return int.Parse(Regex.Match(show, name + " \"(\\d+)\"").Groups[1].Value);
+    }
+
+    static float X(string show)
+    {
+        return float.Parse(Regex.Match(show, @"\[Player\] (-?[\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+    }
+}
