@@ -7,7 +7,8 @@ using UnityEngine;
 /// <summary>
 /// The host: does the Unity player's part (scenes, frames, a player's hands and eyes) and leaves
 /// everything else to the game. Commands come one a line on standard input:
-/// tap NAME | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit
+/// tap NAME [X Y] | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit
+/// (a tap lands on the object's centre, or at screen pixel X Y of the 960x640 screen)
 /// </summary>
 public static class Program
 {
@@ -55,7 +56,14 @@ public static class Program
         switch (words[0])
         {
             case "tap":
-                UICamera.Tap(Find(words[1]));
+                if (words.Length > 3)
+                {
+                    UICamera.Tap(Find(words[1]), new Vector2(Number(words[2]), Number(words[3])));
+                }
+                else
+                {
+                    UICamera.Tap(Find(words[1]));
+                }
                 break;
             case "press":
                 UICamera.Press(Find(words[1]), true);
@@ -76,7 +84,7 @@ public static class Program
                 Show();
                 return;
             default:
-                throw new ArgumentException("commands: tap NAME | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit");
+                throw new ArgumentException("commands: tap NAME [X Y] | press NAME | release NAME | drag NAME DX DY | key KEYCODE | wait SECONDS | show | quit");
         }
         Run(SettleFrames);
     }
@@ -127,7 +135,7 @@ public static class Program
         return path;
     }
 
-    // The open screens, each with its shown texts, sprites and button states.
+    // The open screens, each with its shown texts, sprites, textures and button states.
     static void Show()
     {
         foreach (GameObject go in Engine.AllObjects)
@@ -189,6 +197,11 @@ public static class Program
         if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
         {
             state.Append(" [" + sprite.spriteName + "]");
+        }
+        UITexture texture = go.GetComponent<UITexture>();
+        if (texture != null && texture.mainTexture != null)
+        {
+            state.Append(" <" + texture.mainTexture.name + ">");
         }
         UIImageButton button = go.GetComponent<UIImageButton>();
         if (button != null)

@@ -8,8 +8,8 @@ namespace XUtility
     /// Loads and leaves the levels. A level is loaded additively (the screens of scene 1 stay) as
     /// the scene named "Scene" + sceneId (the run, or the whole level for a boss-only level);
     /// LoadBattle then replaces it by the scene named "Fight" + fightId (the boss part). The start
-    /// registers builders under these names. Loading raises "Load_Scene_Start_G"; the engine
-    /// builds the scene at the start of the next frame, when Progress goes from 0 to 1. Leaving
+    /// registers builders under these names. Loading raises "Load_Scene_Start_G"; Progress rises
+    /// over the next frames and reaches 1 when the engine has built the scene. Leaving
     /// destroys, at the end of the frame, every root object made since the level began loading.
     /// </summary>
     public static class SceneWraper

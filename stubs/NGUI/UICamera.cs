@@ -66,6 +66,20 @@ public class UICamera : MonoBehaviour
             return false;
         }
         BeginTouch(go);
+        return Tap(go, currentTouch.pos);
+    }
+
+    /// <summary>
+    /// A tap on the object at a screen position (what lies under the finger there).
+    /// </summary>
+    public static bool Tap(GameObject go, Vector2 pos)
+    {
+        if (!CanTouch(go))
+        {
+            return false;
+        }
+        currentTouch.pos = pos;
+        currentTouch.delta = Vector2.zero;
         go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
@@ -112,6 +126,12 @@ public class UICamera : MonoBehaviour
     private static bool CanTouch(GameObject go)
     {
         if (go == null || !go.activeInHierarchy)
+        {
+            return false;
+        }
+        // A disabled button's collider is off.
+        UIImageButton button = go.GetComponent<UIImageButton>();
+        if (button != null && !button.isEnabled)
         {
             return false;
         }

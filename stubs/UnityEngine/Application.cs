@@ -128,7 +128,7 @@ namespace UnityEngine
             get { return Engine.LoadedLevel; }
         }
 
-        // Loads happen at the start of the next frame.
+        // Loads happen at the start of the next frame; an asynchronous one takes a few frames.
         public static void LoadLevel(int index)
         {
             Engine.QueueLoad(index, false);
@@ -151,22 +151,22 @@ namespace UnityEngine
 
         public static AsyncOperation LoadLevelAsync(int index)
         {
-            return Engine.QueueLoad(index, false);
+            return Engine.QueueLoad(index, false, Engine.AsyncLoadFrames);
         }
 
         public static AsyncOperation LoadLevelAsync(string name)
         {
-            return Engine.QueueLoad(Engine.SceneIndex(name), false);
+            return Engine.QueueLoad(Engine.SceneIndex(name), false, Engine.AsyncLoadFrames);
         }
 
         public static AsyncOperation LoadLevelAdditiveAsync(int index)
         {
-            return Engine.QueueLoad(index, true);
+            return Engine.QueueLoad(index, true, Engine.AsyncLoadFrames);
         }
 
         public static AsyncOperation LoadLevelAdditiveAsync(string name)
         {
-            return Engine.QueueLoad(Engine.SceneIndex(name), true);
+            return Engine.QueueLoad(Engine.SceneIndex(name), true, Engine.AsyncLoadFrames);
         }
 
         public static void Quit()

@@ -761,16 +761,19 @@ namespace UnityEngine
             return -1;
         }
 
-        internal static AsyncOperation QueueLoad(int index, bool additive)
+        // Frames an asynchronous scene load takes, its progress rising meanwhile.
+        internal const int AsyncLoadFrames = 6;
+
+        internal static AsyncOperation QueueLoad(int index, bool additive, int frames = 1)
         {
-            AsyncOperation op = new AsyncOperation();
+            AsyncOperation op = new AsyncOperation { length = frames };
             pendingLoads.Add(new PendingLoad { Index = index, Additive = additive, Operation = op });
             return op;
         }
 
         private static void RunPendingLoads()
         {
-            while (pendingLoads.Count > 0)
+            while (pendingLoads.Count > 0 && ++pendingLoads[0].Operation.frames >= pendingLoads[0].Operation.length)
             {
                 PendingLoad load = pendingLoads[0];
                 pendingLoads.RemoveAt(0);

@@ -129,6 +129,9 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
+        // Frames the load has taken so far, and how many it takes.
+        internal int frames;
+        internal int length = 1;
 
         public bool isDone
         {
@@ -137,7 +140,7 @@ namespace UnityEngine
 
         public float progress
         {
-            get { return done ? 1f : 0f; }
+            get { return done ? 1f : (float)frames / length; }
         }
     }
 }

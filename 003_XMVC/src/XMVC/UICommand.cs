@@ -237,6 +237,7 @@ namespace XMVC
 						if ( data.AwardIDs[sceneProxy.RewardRecord[id]] == 3 )
 						{
 							proxy.GetCrystal( data.AwardNums[sceneProxy.RewardRecord[id]] );
+							proxy.Save();
 						}
 						sceneProxy.UpdateRewardRecord( id );
 					}
