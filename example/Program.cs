@@ -8,8 +8,9 @@ using UnityEngine;
 /// <summary>
 /// The host: does the Unity player's part (scenes, frames, a player's hands and eyes) and leaves
 /// everything else to the game. Commands come one a line on standard input:
-/// tap NAME | press NAME | release NAME | drag NAME DX DY | click X Y | key KEYCODE | wait SECONDS | show | quit
-/// The argument "NetTest" starts the developers' network panel scene instead of scene 0.
+/// tap NAME [X Y] | press NAME | release NAME | drag NAME DX DY | click X Y | key KEYCODE | wait SECONDS | show | quit
+/// (a tap lands on the object's centre, or at screen pixel X Y of the 960x640 screen; click X Y taps the
+/// game world there). The argument "NetTest" starts the developers' network panel scene instead of scene 0.
 /// </summary>
 public static class Program
 {
@@ -58,7 +59,15 @@ public static class Program
         {
             case "tap":
                 // A button of an OnGUI panel by its label, else an object.
-                if (!Engine.PressButton(words[1]))
+                if (Engine.PressButton(words[1]))
+                {
+                    break;
+                }
+                if (words.Length > 3)
+                {
+                    UICamera.Tap(Find(words[1]), new Vector2(Number(words[2]), Number(words[3])));
+                }
+                else
                 {
                     UICamera.Tap(Find(words[1]));
                 }
@@ -87,7 +96,7 @@ public static class Program
                 Show();
                 return;
             default:
-                throw new ArgumentException("commands: tap NAME | press NAME | release NAME | drag NAME DX DY | click X Y | key KEYCODE | wait SECONDS | show | quit");
+                throw new ArgumentException("commands: tap NAME [X Y] | press NAME | release NAME | drag NAME DX DY | click X Y | key KEYCODE | wait SECONDS | show | quit");
         }
         Run(SettleFrames);
     }
