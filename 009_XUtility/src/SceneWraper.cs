@@ -9,8 +9,9 @@ namespace XUtility
     /// the scene named "Scene" + sceneId (the run, or the whole level for a boss-only level);
     /// LoadBattle then replaces it by the scene named "Fight" + fightId (the boss part). The start
     /// registers builders under these names. Loading raises "Load_Scene_Start_G"; Progress rises
-    /// over the next frames and reaches 1 when the engine has built the scene. Leaving
-    /// destroys, at the end of the frame, every root object made since the level began loading.
+    /// over the next frames and reaches 1 when the engine has built the scene (the boss part is
+    /// built at once). Leaving destroys, at the end of the frame, every root object made since the
+    /// level began loading.
     /// </summary>
     public static class SceneWraper
     {
@@ -42,7 +43,7 @@ namespace XUtility
 
         public static float Progress
         {
-            get { return loading == null ? 0 : loading.progress; }
+            get { return loading == null ? 1 : loading.progress; }
         }
 
         /// <summary>
@@ -70,12 +71,15 @@ namespace XUtility
         }
 
         /// <summary>
-        /// Goes from the run to the boss part of the current level.
+        /// Goes from the run to the boss part of the current level. The boss part is built at the
+        /// start of the next frame, so no frame runs without a player.
         /// </summary>
         public static void LoadBattle()
         {
             DestroyLevel();
-            StartLoading("Fight" + fightIndex);
+            loading = null;
+            Application.LoadLevelAdditive("Fight" + fightIndex);
+            GlobalMessageRouter.Instance.Notify("Load_Scene_Start_G", null);
         }
 
         /// <summary>

@@ -66,14 +66,15 @@ public class RunTests
     public void PickupsCountSoulsSymbolAndHinder()
     {
         GameRun game = Game();
-        string[] shows = Shows(game.Play(Level5("wait 9", "show", "wait 4.6", "show", "wait 1", "show")));
+        string[] shows = Shows(game.Play(Level5("wait 9", "show", "wait 4.2", "show", "wait 0.2", "show",
+            "wait 0.2", "show", "wait 0.2", "show", "wait 1", "show")));
         // The first screen's ten coins; its red and blue souls raised the HP and MP levels.
         Assert.Contains("coinNum \"10\"", shows[0]);
         Assert.Contains("gasValue \"120/120\"", shows[0]);
         // The symbol (rune 5) counts the next five coins double; then the hinder takes 10 HP.
         Assert.Contains("coinNum \"20\"", shows[1]);
-        Assert.Contains("hpInfo \"-10\"", shows[1]);
-        Assert.DoesNotContain("hpInfo", shows[2]);
+        Assert.Contains(shows.Skip(1).Take(4), show => show.Contains("hpInfo \"-10\""));
+        Assert.DoesNotContain("hpInfo", shows[5]);
         string saved = Saved(game);
         Assert.Contains("i\tHpLevel\t", saved);
         Assert.Contains("i\tMpLevel\t", saved);

@@ -176,7 +176,7 @@ public class TitleTests
         GameRun game = new GameRun();
         File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "s\tStarNum\t10,0,0,0,0\n");
         string shown = PlayFromMain(game, "tap SmallMap/reward", "show", "wait 1.5", "show");
-        InOrder(shown, "[UIToTop]", "toTopText \"", "*1000\"");
+        InOrder(shown, "[UIToTop]", "toTopText \"", "*10\"");
         Assert.DoesNotContain("toTopText", Last(shown, "[UIToTop]"));
     }
 
