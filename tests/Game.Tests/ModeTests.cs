@@ -1,0 +1,101 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class ModeTests
+{
+    // BigMap's mode buttons open at 10-40 stars. Stars come from story levels, whose boss part
+    // cannot yet be won from the start, so no play path reaches them: the device save holds 40.
+    static GameRun WithStars()
+    {
+        GameRun game = new GameRun();
+        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "s\tStarNum\t40,0,0,0,0\n");
+        return game;
+    }
+
+    // Through the opening story to BigMap, then a mode button and FightBefore's start.
+    static string[] Mode(string button, params string[] more)
+    {
+        string[] start = { "wait 5", "tap startGame", "wait 28", "tap forward", "wait 1", "press " + button, "release " + button, "wait 1" };
+        string[] all = new string[start.Length + 2 + more.Length];
+        start.CopyTo(all, 0);
+        all[start.Length] = "tap startFight";
+        all[start.Length + 1] = "wait 2";
+        more.CopyTo(all, start.Length + 2);
+        return all;
+    }
+
+    // Plays a mode for some seconds, shows its end and leaves it.
+    static string PlayMode(GameRun game, string button, int seconds)
+    {
+        return game.Play(Mode(button, "wait " + seconds, "show", "tap forward", "wait 1"));
+    }
+
+    static string Prefs(GameRun game)
+    {
+        return File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"));
+    }
+
+    [Fact]
+    public void CoinModeEndsOnTimeAndFightBeforeShowsTheBestCoins()
+    {
+        GameRun game = WithStars();
+        string shown = PlayMode(game, "coinMode", 35);
+        Assert.Contains("recordName [Icon_tiaozhanchenggong]", shown);
+        Assert.Contains("awardIcon0 [Coin], awardNum0 \"600\"", shown);
+        int coins = int.Parse(Regex.Match(shown, "levelInfo1 \"(\\d+)\"").Groups[1].Value);
+        Assert.True(coins > 0, shown);
+        // Next time, FightBefore shows the record kept on leaving.
+        shown = game.Play("wait 5", "tap startGame", "wait 28", "tap forward", "wait 1", "press coinMode", "release coinMode", "wait 1", "show");
+        int record = int.Parse(Regex.Match(shown, "infoValue1 \"(\\d+)\"").Groups[1].Value);
+        Assert.True(record >= coins, shown);
+        Assert.DoesNotContain("Exception", game.Errors);
+    }
+
+    [Fact]
+    public void EscapeModeEndsWhenTheGiantCatchesThePlayerAfterTwoHits()
+    {
+        GameRun game = WithStars();
+        string shown = PlayMode(game, "escapeMode", 20);
+        Assert.Contains("recordName [Icon_tiaozhanshibai]", shown);
+        Assert.Matches("levelInfo0 \"[1-9]\\d*米\"", shown);
+        // The record is coins, distance, red and blue souls.
+        Assert.Matches("gameRecordVO\\w+\t0,[1-9][\\d.]*,0,0", Prefs(game));
+    }
+
+    [Fact]
+    public void RuneModeReachesItsDistanceForARuneStoneAndKeepsTheSouls()
+    {
+        GameRun game = WithStars();
+        string shown = PlayMode(game, "runeMode", 30);
+        Assert.Contains("recordName [Icon_tiaozhanchenggong]", shown);
+        Assert.Matches("awardIcon0 \\[Stone_\\w+\\], awardNum0 \"1\"", shown);
+        // Five blue souls lie on the first stretch of road.
+        Assert.Matches("gameRecordVO\\w+\t0,0,0,5\n", Prefs(game));
+    }
+
+    [Fact]
+    public void KillModeIsLostWhenTheSixtySecondsRunOut()
+    {
+        GameRun game = WithStars();
+        string shown = game.Play(Mode("killMode", "wait 30", "show", "wait 50", "show"));
+        int over = shown.IndexOf("[PassLevel]");
+        Assert.True(over > 0, shown);
+        Assert.Contains("[Fight]", shown.Substring(0, over));
+        Assert.Contains("recordName [Icon_tiaozhanshibai]", shown.Substring(over));
+        Assert.Contains("levelInfo4 \"1\"", shown.Substring(over));
+    }
+
+    [Fact]
+    public void AWorseRunKeepsTheBestRecord()
+    {
+        GameRun game = WithStars();
+        PlayMode(game, "escapeMode", 20);
+        string best = Regex.Match(Prefs(game), "gameRecordVO\\w+\t[^\n]*").Value;
+        Assert.NotEqual("", best);
+        // Quit from the pause box three seconds in: a shorter run.
+        string shown = game.Play(Mode("escapeMode", "wait 3", "tap pauseGame", "wait 1", "tap cancel", "wait 1", "show"));
+        Assert.Contains("[BigMap]", shown);
+        Assert.Contains(best + "\n", Prefs(game));
+    }
+}
