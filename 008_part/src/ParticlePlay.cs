@@ -221,9 +221,8 @@ public class ParticlePlay : MonoBehaviour
             }
         }
 
-        // Set so the Stop branch below is not skipped by its early return and really stops the
-        // children.
-        activeParticle = true;
+        // Set so that neither Play nor Stop below is skipped by its early return.
+        activeParticle = !PlayOnStart;
 
         if (PlayOnStart)
             Play();
