@@ -18,7 +18,7 @@ namespace XUtility
         private static SceneMode mode;
         private static int fightIndex;
         private static AsyncOperation loading;
-        private static HashSet<GameObject> before;
+        private static HashSet<Object> before;
 
         /// <summary>
         /// Row of the Scene table of the level being played (-1 before any).
@@ -53,7 +53,7 @@ namespace XUtility
         {
             if (before == null)
             {
-                before = new HashSet<GameObject>(Engine.AllObjects);
+                before = new HashSet<Object>(Object.FindObjectsOfType(typeof(GameObject)));
             }
             else
             {
@@ -105,7 +105,7 @@ namespace XUtility
         private static void DestroyLevel()
         {
             List<GameObject> roots = new List<GameObject>();
-            foreach (GameObject go in Engine.AllObjects)
+            foreach (GameObject go in Object.FindObjectsOfType(typeof(GameObject)))
             {
                 if (go.transform.parent == null && !before.Contains(go) && go != CustomerUpdate.DriverObject)
                 {

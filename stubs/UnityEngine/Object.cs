@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the base Object (Unity's null semantics, Destroy, Instantiate), ScriptableObject and the script attributes.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -71,6 +72,20 @@ namespace UnityEngine
             {
                 go.transform.root.gameObject.dontDestroyOnLoad = true;
             }
+        }
+
+        // The active game objects of the scene; only GameObject is asked for.
+        public static Object[] FindObjectsOfType(System.Type type)
+        {
+            List<Object> found = new List<Object>();
+            foreach (GameObject go in Engine.AllObjects)
+            {
+                if (go.activeInHierarchy && type.IsInstanceOfType(go))
+                {
+                    found.Add(go);
+                }
+            }
+            return found.ToArray();
         }
 
         public static Object Instantiate(Object original)
