@@ -90,6 +90,11 @@ public static class BattleScenes
         move.JumpSpeed = 7f;
         move.AutoRun = !battle;
         move.IsBattle = battle;
+        if (battle)
+        {
+            // A boss part does not run: its jets take their speed (pixels a second) from here.
+            move.RunSpeed = 320f;
+        }
         Scenes.Set(move, "pivot", Pivot.Bottom);
         Scenes.Set(go.AddComponent<PlayerBehaviour>(), "modelParent", go.transform.Find("modelParent").gameObject);
         return move;

@@ -360,7 +360,7 @@ public class AIAttackFsm : FSMState
         timer += Time.deltaTime;
         if (timer >= animationLength)
         {
-            // The literal 5 is the Die key value in AIStateKey.
+            // The literal 5 is the Idle key value in AIStateKey.
             Machine.SetState(5);
         }
     }

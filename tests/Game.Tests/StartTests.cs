@@ -11,4 +11,18 @@ public class StartTests
         Assert.True(shown.IndexOf("[Login]") >= 0 && shown.IndexOf("[Login]") < afterTap, shown);
         Assert.DoesNotContain("Exception", game.Errors);
     }
+
+    [Fact]
+    public void AfterLevel1IsWonStartOpensTheWorldMap()
+    {
+        GameRun game = new GameRun();
+        // The first session wins level 1 and quits; the second starts on the same saved data.
+        game.Play(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(BossTests.ToLevel1Boss, BossTests.Fight(120))));
+        Assert.Contains("i\tCurrentProgressMap2\t0", System.IO.File.ReadAllText(System.IO.Path.Combine(game.Folder, "PlayerPrefs.txt")));
+        string shown = game.Play("wait 5", "tap startGame", "wait 2", "show");
+        Assert.Contains("[Main]", shown);
+        Assert.Contains("[BigMap]", shown);
+        Assert.DoesNotContain("[UIStory]", shown);
+        Assert.DoesNotContain("Exception", game.Errors);
+    }
 }
