@@ -449,9 +449,10 @@ namespace UnityEngine
 
         private static uint Next()
         {
+            // Unlike a device, every run starts from the same seed, so a typed run replays the same.
             if (!seeded)
             {
-                InitState(Environment.TickCount);
+                InitState(20141214);
             }
             uint t = s0 ^ (s0 << 11);
             s0 = s1;
