@@ -301,7 +301,7 @@ public static class BattleScenes
 
     // ---- item lists ----
 
-    static SceneItemsConfig List(params SceneItemsConfig.ConfigInfo[] infos)
+    public static SceneItemsConfig List(params SceneItemsConfig.ConfigInfo[] infos)
     {
         SceneItemsConfig config = new SceneItemsConfig();
         foreach (SceneItemsConfig.ConfigInfo info in infos)
@@ -312,7 +312,7 @@ public static class BattleScenes
     }
 
     // An item under the screen's child for its type, at (x, y) pixels.
-    static SceneItemsConfig.ConfigInfo Item(string screen, string path, SceneItemType type, float x, float y)
+    public static SceneItemsConfig.ConfigInfo Item(string screen, string path, SceneItemType type, float x, float y)
     {
         SceneItemsConfig.ConfigInfo info = new SceneItemsConfig.ConfigInfo();
         info.ItemType = type;
@@ -324,7 +324,7 @@ public static class BattleScenes
     }
 
     // count coins on a straight line 100 pixels apart.
-    static SceneItemsConfig.ConfigInfo Coins(string screen, float x, float y, int count)
+    public static SceneItemsConfig.ConfigInfo Coins(string screen, float x, float y, int count)
     {
         SceneItemsConfig.ConfigInfo info = Item(screen, "Items/Anchor", SceneItemType.Coin, x, y);
         info.Count = count;

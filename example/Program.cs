@@ -208,6 +208,22 @@ public static class Program
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[Monster] {0:0.0} {1:0.0}", p.x, p.y));
             }
         }
+        // The run's scene items per screen, each with how many pieces (coins) it holds.
+        foreach (GameObject go in Engine.AllObjects)
+        {
+            if (go.activeInHierarchy && go.GetComponent<SceneItemsManager>() != null)
+            {
+                StringBuilder items = new StringBuilder("[Items] " + go.name + ":");
+                foreach (Transform type in go.transform)
+                {
+                    foreach (Transform item in type)
+                    {
+                        items.Append(" " + item.name + " " + item.childCount + (item.gameObject.activeInHierarchy ? "" : " (hidden)") + ",");
+                    }
+                }
+                Console.WriteLine(items.ToString().TrimEnd(','));
+            }
+        }
         Console.Out.Flush();
     }
 

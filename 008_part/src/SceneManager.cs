@@ -363,7 +363,12 @@ public class SceneManager : MonoBehaviour
 												}
 										} else {
 												itemsConfig [i] = sceneVO.SceneInfos;
-												items [i].Next (itemsConfig [i] [0]);
+												// A scene without SceneInfos lets its lists switch by themselves, as SpawnItem does.
+												if (itemsConfig [i] != null) {
+													items [i].Next (itemsConfig [i] [0]);
+												} else {
+													items [i].Next ();
+												}
 										}
 								} else {
 										items [i].Next ();

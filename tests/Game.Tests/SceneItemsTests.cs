@@ -1,11 +1,124 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Scene items and effects through their public calls, on objects made in this process (the
-// snapshot's own caller is Unity's editor tool, not part of the game).
+// Scene items and effects. The runs of story levels 1, 2 and 5 are played from the start (their
+// scenes in example/ItemScenes.cs and BattleScenes.cs; `show` lists each screen's items with
+// their pieces). Components with nothing to show, and the snapshot whose caller is Unity's editor
+// tool, are tried through their public calls on objects made in this process.
 public class SceneItemsTests
 {
+    // Story level n (1-based button) from the map, on a device past level 10.
+    static string[] Level(int button, params string[] more)
+    {
+        string name = "Level" + button + "/levelPrefab(Clone)/button";
+        return new[] { "wait 5", "tap startGame", "wait 2", "tap BigMap/backGround", "wait 1", "press " + name,
+            "release " + name, "wait 1", "tap startFight", "wait 1", "tap skip" }.Concat(more).ToArray();
+    }
+
+    static string[] Play(params string[] commands)
+    {
+        GameRun game = new GameRun();
+        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "i\tCurrentProgressMap2\t10\n");
+        string shown = game.Play(commands);
+        Assert.DoesNotContain("Exception", game.Errors);
+        return Regex.Split(shown, @"(?=\[Fight\] )").Where(s => s.StartsWith("[Fight]")).ToArray();
+    }
+
+    static string Line(string show, string start)
+    {
+        return show.Split('\n').First(l => l.StartsWith(start));
+    }
+
+    static float X(string show)
+    {
+        return float.Parse(Regex.Match(show, @"\[Player\] (-?[\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    [Fact]
+    public void GuideBoxPausesTheRunUntilItsHintIsTapped()
+    {
+        // Level 1 opens with Fight's gas hint; the first box on the way asks for a jump.
+        string[] shows = Play(Level(2, "tap Fight/backGround", "wait 3", "show", "wait 1", "show",
+            "tap Fight/backGround", "wait 1", "show"));
+        Assert.Contains("guideRemark \"[fff17e]点击屏幕任意位置[-],角色执行一段跳动作\"", shows[0]);
+        Assert.Equal(X(shows[0]), X(shows[1]));
+        Assert.InRange(X(shows[0]), 14f, 15f);
+        Assert.DoesNotContain("guideRemark", shows[2]);
+        Assert.True(X(shows[2]) > X(shows[1]) + 3, shows[2]);
+    }
+
+    [Fact]
+    public void ListsSwitchInTurnAndAtRandomAndSpawnTheirItems()
+    {
+        // Level 2's lists: screen 0 in turn, screen 1 at random; its guide boxes enable Attack
+        // and show the soul hint.
+        string[] shows = Play(Level(3, "wait 0.3", "show", "wait 3", "show", "tap Fight/backGround", "wait 4", "show",
+            "tap Fight/backGround", "wait 5", "show", "wait 11", "show"));
+        // A grid of 13 coins and 2 souls and 7 coins on a curve; the hinder of chance 0 never comes.
+        Assert.Equal("[Items] Screen0: CoinGrid(Clone) 15, CoinAnchor(Clone) 7", Line(shows[0], "[Items] Screen0"));
+        Assert.Contains("Attack (disabled)", shows[0]);
+        // The top row of the grid is out of reach, so are the coins on the curve's hump.
+        Assert.Contains("Screen0: CoinGrid(Clone) 5,", shows[1]);
+        Assert.Contains("Attack (enabled)", shows[1]);
+        Assert.Contains("Screen0: CoinGrid(Clone) 5, CoinAnchor(Clone) 3", shows[2]);
+        Assert.Contains("guideRemark \"跑酷过程中", shows[2]);
+        // Screen 0 moved on to its next list: a monster and a platform that made its three coins.
+        Assert.Equal("[Items] Screen0: MonsterAnchor(Clone) 1, ForegroundPlatform(Clone) 3", Line(shows[3], "[Items] Screen0"));
+        Assert.Contains("[Monster]", shows[3]);
+        // Screen 1 was moved ahead and took another of its lists.
+        Assert.NotEqual(Line(shows[0], "[Items] Screen1"), Line(shows[4], "[Items] Screen1"));
+        Assert.DoesNotContain("Hinder", string.Join("", shows));
+    }
+
+    [Fact]
+    public void HiddenAreaHidesTheListsAndBringsThemBack()
+    {
+        string[] shows = Play(Level(5, "wait 30", "show", "wait 9", "show", "wait 13", "show"));
+        Assert.DoesNotContain("(hidden)", shows[0]);
+        Assert.Contains("[Items] Screen0: CoinAnchor(Clone) 20 (hidden)", shows[1]);
+        Assert.Contains("[Items] Screen0: CoinAnchor(Clone)", shows[2]);
+        Assert.DoesNotContain("(hidden)", shows[2]);
+    }
+
+    [Fact]
+    public void CustomColliderBuildsItsMeshAndBackFaces()
+    {
+        GameObject go = new GameObject("TestMesh");
+        CustomCollider box = go.AddComponent<CustomCollider>();
+        MeshCollider collider = go.GetComponent<MeshCollider>();
+        // Awake with no vertices: a unit quad.
+        Assert.Equal(4, collider.sharedMesh.vertexCount);
+        Vector3[] tall = { Vector3.zero, new Vector3(0f, 2f, 0f), new Vector3(3f, 2f, 0f) };
+        box.BuildMesh(tall, new[] { 0, 1, 2 });
+        Assert.Equal(new Vector3(3f, 2f, 0f), collider.sharedMesh.bounds.max);
+        box.BothSide = true;
+        Assert.Equal(new[] { 0, 1, 2, 2, 1, 0 }, collider.sharedMesh.triangles);
+        box.BothSide = false;
+        Assert.Equal(new[] { 0, 1, 2 }, collider.sharedMesh.triangles);
+        Object.Destroy(go);
+    }
+
+    [Fact]
+    public void UVAnimationScrollsItsTextureAndWrapsPastOne()
+    {
+        GameObject go = new GameObject("TestWaterfall");
+        go.AddComponent<MeshRenderer>();
+        UVAnimation uv = go.AddComponent<UVAnimation>();
+        ItemScenes.Scroll(uv, 0f, 0.5f);
+        Engine.Step(0.5f);
+        Engine.Step(0.5f);
+        Material material = go.GetComponent<MeshRenderer>().material;
+        Assert.Equal(0.5f, material.GetTextureOffset("_MainTex").y, 3);
+        Engine.Step(0.5f);
+        Engine.Step(0.5f);
+        Engine.Step(0.5f);
+        Assert.Equal(0f, material.GetTextureOffset("_MainTex").y, 3);
+        Object.Destroy(go);
+    }
     [Fact]
     public void SnapshotRoundTripsAManagersLists()
     {
