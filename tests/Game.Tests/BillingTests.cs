@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -66,7 +68,7 @@ public class InProcessGameTests
     }
 
     [Fact]
-    public void PaidMallCardAndPaidLevel12GrantTheirGoods()
+    public void PaidMallCardLevel12AndSmsReviveGrantTheirGoods()
     {
         string folder = Directory.CreateTempSubdirectory("game-paid-").FullName;
         Engine.PlayerPrefsPath = Path.Combine(folder, "PlayerPrefs.txt");
@@ -92,5 +94,26 @@ public class InProcessGameTests
         string saved = File.ReadAllText(Engine.PlayerPrefsPath);
         Assert.Contains("i\tIsBuyScene\t1", saved);
         Assert.Contains("BagsCount\t2,2,2,2,2,2", saved);
+
+        // Level 12 played until the giant kills the player twice: the first revive costs 40 of
+        // the 60 crystals, the second is offered by SMS and, paid, gives what the paid revive grants.
+        string full = HpRow(Play("tap startFight", "wait 2", "show"));
+        shown = Play("wait 300", "tap GameMessage/confirm", "wait 300", "show", "tap GameMessage/confirm", "wait 1", "show");
+        Assert.Contains("textTip \"是否使用短信复活？\"", shown);
+        string after = shown.Substring(shown.LastIndexOf("[Fight]"));
+        Assert.Equal(full, HpRow(after));
+        Assert.DoesNotContain("[GameMessage]", after);
+        Assert.DoesNotContain("[PassLevel]", shown);
+        Assert.Contains("i\tCrystal\t20", File.ReadAllText(Engine.PlayerPrefsPath));
+        // Back in the fight: the spots the player taps take the giant's HP.
+        string giant = Regex.Match(after, "giantHP \"[0-9]+\"").Value;
+        shown = Play(BossTests.Fight(6).Concat(new[] { "show" }).ToArray());
+        Assert.NotEqual(giant, Regex.Match(shown.Substring(shown.LastIndexOf("[Fight]")), "giantHP \"[0-9]+\"").Value);
+    }
+
+    // The HUD's HP pips, e.g. "hpValue0 [Icon_xue01] hpValue1 [Icon_xue01] ...".
+    static string HpRow(string shown)
+    {
+        return string.Join(" ", Regex.Matches(shown.Substring(shown.LastIndexOf("[Fight]")), @"hpValue\d+ \[\w+\]"));
     }
 }

@@ -61,7 +61,7 @@ public class ServerTests : IClassFixture<ServerFixture>
     {
         new GameRun { Arguments = "NetTest" }.Play("tap Connect", "tap Reg", "wait 2", "tap Login", "wait 2", "tap Score", "wait 2");
         GameRun game = new GameRun();
-        // The level tab has no scores (its list empties), the star tab has the panel's.
+        // The level tab may have no scores yet (its list empties), the star tab has the panel's.
         string shown = game.Play(Then(ToMain, "tap Main/ranking", "wait 2", "tap byLevel", "wait 2", "tap byStar", "wait 2",
             "show", "tap closeUI", "show"));
         Assert.Contains("byStar [But_yeqian_active]", shown);
@@ -81,6 +81,31 @@ public class ServerTests : IClassFixture<ServerFixture>
             "tap Main/ranking", "wait 2", "show"));
         Assert.Contains("itemOwn2 \"100\"", shown);
         Assert.Contains("playerName \"" + DeviceAccount(game) + "\", playerValue \"100\"", shown);
+    }
+
+    [Fact]
+    public void WonLevelsScoresReachTheServerAndComeBackRanked()
+    {
+        GameRun game = new GameRun();
+        // Level 1 won, back to the map, then the level and star tabs of the ranking.
+        string shown = game.Play(BossTests.ToLevel1Boss.Concat(BossTests.Fight(120)).Concat(new[] { "wait 2",
+            "tap PassLevel/forward", "wait 1", "tap Main/ranking", "wait 2", "tap byLevel", "wait 2", "show",
+            "tap byStar", "wait 2", "show" }).ToArray());
+        string saved = File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"));
+        Assert.Contains("i\tCurrentProgressMap2\t0", saved);
+        string account = DeviceAccount(game);
+        int second = shown.LastIndexOf("[UIRanking]");
+        string level = shown.Substring(0, second);
+        Assert.Contains("byLevel [But_yeqian_active]", level);
+        Assert.Contains("playerName \"" + account + "\", playerValue \"1\"", level);
+        Assert.Contains("itemOwn2 \"1\"", level);
+        // The star tab shows the stars saved for the level.
+        int stars = Regex.Matches(Regex.Match(saved, "StarC\t(.*)").Groups[1].Value, "True").Count;
+        Assert.True(stars > 0, saved);
+        string star = shown.Substring(second);
+        Assert.Contains("byStar [But_yeqian_active]", star);
+        Assert.Contains("playerName \"" + account + "\", playerValue \"" + stars + "\"", star);
+        Assert.Contains("itemOwn2 \"" + stars + "\"", star);
     }
 
     [Fact]
