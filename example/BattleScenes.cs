@@ -203,7 +203,7 @@ public static class BattleScenes
         Engine.RegisterPrefab("HongHun", () => Pickup("HongHun", ItemBehaviour.ItemType.RedSoul, 1f));
         Engine.RegisterPrefab("LanHun", () => Pickup("LanHun", ItemBehaviour.ItemType.BlueSoul, 1f));
         Engine.RegisterPrefab("Symbol", () => Pickup("Symbol", ItemBehaviour.ItemType.Symbol, 0f));
-        Engine.RegisterPrefab("Items/Hinder", () => Pickup("Hinder", ItemBehaviour.ItemType.Hinder, 10f));
+        Engine.RegisterPrefab("Items/Hinder", () => Pickup("Hinder", ItemBehaviour.ItemType.Hinder, 1f));
         Engine.RegisterPrefab("Items/Anchor", () => new GameObject("Anchor"));
         Engine.RegisterPrefab("Items/Ledge", () =>
         {
@@ -286,7 +286,7 @@ public static class BattleScenes
         item.TriggerSize = new Vector2(0.5f, 0.5f);
         Scenes.Set(item, "direction", direction);
         Scenes.Set(item, "speed", 2f);
-        Scenes.Set(item, "changeValue", 10f);
+        Scenes.Set(item, "changeValue", 1f);
         return go;
     }
 

@@ -207,6 +207,11 @@ public static class Program
                 Vector3 p = go.transform.position;
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[Monster] {0:0.0} {1:0.0}", p.x, p.y));
             }
+            if (go.activeInHierarchy && go.GetComponent<DynamicItem>() != null)
+            {
+                Vector3 p = go.transform.position;
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[Block] {0} {1:0.0} {2:0.0}", go.name, p.x, p.y));
+            }
         }
         // The run's scene items per screen, each with how many pieces (coins) it holds.
         foreach (GameObject go in Engine.AllObjects)

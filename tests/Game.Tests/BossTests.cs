@@ -88,7 +88,7 @@ public class BossTests
     public void UndodgedHitsKillThePlayerWhoDeclinesTheReviveAndLoses()
     {
         GameRun game = AtLevel4();
-        string shown = game.Play(Concat(toLevel4Boss, new[] { "wait 100", "show", "tap GameMessage/cancel", "wait 1", "show" }));
+        string shown = game.Play(Concat(toLevel4Boss, new[] { "wait 130", "show", "tap GameMessage/cancel", "wait 1", "show" }));
         int dead = shown.IndexOf("[GameMessage]");
         Assert.True(dead > 0, shown);
         // Each failed dodge cost HP until none was left; then the (paid, by SMS) revive is offered.
@@ -103,7 +103,7 @@ public class BossTests
     public void UnpaidReviveGrantsNothing()
     {
         GameRun game = AtLevel4();
-        string shown = game.Play(Concat(toLevel4Boss, new[] { "wait 100", "tap GameMessage/confirm", "wait 2", "show" }));
+        string shown = game.Play(Concat(toLevel4Boss, new[] { "wait 130", "tap GameMessage/confirm", "wait 2", "show" }));
         string after = shown.Substring(shown.LastIndexOf("[Fight]"));
         Assert.Contains("hpValue0 [Icon_xue02]", after);
         Assert.DoesNotContain("[GameMessage]", after);
@@ -115,10 +115,11 @@ public class BossTests
     public void CrystalReviveRestoresHp()
     {
         GameRun game = AtLevel4("i\tCrystal\t40\n");
-        string shown = game.Play(Concat(toLevel4Boss, new[] { "wait 100", "show", "tap GameMessage/confirm", "wait 1", "show" }));
+        string shown = game.Play(Concat(toLevel4Boss, new[] { "wait 130", "show", "tap GameMessage/confirm", "wait 1", "show" }));
         string after = shown.Substring(shown.LastIndexOf("[Fight]"));
         Assert.Contains("textTip \"", shown.Substring(shown.IndexOf("[GameMessage]")));
-        Assert.Contains("hpValue17 [Icon_xue01]", after);
+        // Full HP again: as many pips as at the start of the fight (level 4's run raised two HP levels).
+        Assert.Contains("hpValue10 [Icon_xue01]\n  hpValue11 [Icon_xue02]", after);
         Assert.Contains("i\tCrystal\t0", Saved(game));
     }
 

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -84,6 +85,21 @@ public class ModeTests
         Assert.Contains("[Fight]", shown.Substring(0, over));
         Assert.Contains("recordName [Icon_tiaozhanshibai]", shown.Substring(over));
         Assert.Contains("levelInfo4 \"1\"", shown.Substring(over));
+    }
+
+    [Fact]
+    public void KillModeIsWonByKillingTheGiantWithinTheMinute()
+    {
+        // Every skill at level 8: the giant's 2400 HP go within the 60 seconds.
+        GameRun game = new GameRun();
+        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"),
+            "s\tStarNum\t40,0,0,0,0\ns\tSkills\t7,15,23,31,39,47,55,63,71,79,87,95,96,97\n");
+        string shown = game.Play(Mode("killMode", BossTests.Fight(70).Concat(new[] { "wait 3", "show" }).ToArray()));
+        string over = shown.Substring(shown.LastIndexOf("[PassLevel]"));
+        Assert.Contains("recordName [Icon_tiaozhanchenggong]", over);
+        // The kill-mode level goes up, and is kept.
+        Assert.Contains("levelInfo4 \"2\"", over);
+        Assert.Contains("i\tMassacreModelLevel\t2", Prefs(game));
     }
 
     [Fact]

@@ -33,7 +33,7 @@ public class RunTests
     }
 
     // The show blocks of the Fight screen, one a show.
-    static string[] Shows(string shown)
+    public static string[] Shows(string shown)
     {
         return Regex.Split(shown, @"(?=\[Fight\] )").Where(s => s.StartsWith("[Fight]")).ToArray();
     }
@@ -71,9 +71,9 @@ public class RunTests
         // The first screen's ten coins; its red and blue souls raised the HP and MP levels.
         Assert.Contains("coinNum \"10\"", shows[0]);
         Assert.Contains("gasValue \"120/120\"", shows[0]);
-        // The symbol (rune 5) counts the next five coins double; then the hinder takes 10 HP.
+        // The symbol (rune 5) counts the next five coins double; then the hinder takes 1 HP.
         Assert.Contains("coinNum \"20\"", shows[1]);
-        Assert.Contains(shows.Skip(1).Take(4), show => show.Contains("hpInfo \"-10\""));
+        Assert.Contains(shows.Skip(1).Take(4), show => show.Contains("hpInfo \"-1\""));
         Assert.DoesNotContain("hpInfo", shows[5]);
         string saved = Saved(game);
         Assert.Contains("i\tHpLevel\t", saved);

@@ -12,7 +12,7 @@ using Xunit;
 public class SceneItemsTests
 {
     // Story level n (1-based button) from the map, on a device past level 10.
-    static string[] Level(int button, params string[] more)
+    public static string[] Level(int button, params string[] more)
     {
         string name = "Level" + button + "/levelPrefab(Clone)/button";
         return new[] { "wait 5", "tap startGame", "wait 2", "tap BigMap/backGround", "wait 1", "press " + name,

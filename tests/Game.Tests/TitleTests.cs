@@ -96,7 +96,7 @@ public class TitleTests
     public void PressingTheSoulBarsShowsTheTipUntilRelease()
     {
         string shown = PlayFromMain(new GameRun(), "press Main/redSoul", "show", "release Main/redSoul", "show");
-        InOrder(shown, "tipPanel: tipRed0 \"100\", tipRed1 \"20\", tipRed2 \"0/8\", tipRed3 \"100\", tipBlue0 \"100\"");
+        InOrder(shown, "tipPanel: tipRed0 \"100\", tipRed1 \"20\", tipRed2 \"0/8\", tipRed3 \"9\", tipBlue0 \"100\"");
         Assert.DoesNotContain("tipPanel", Last(shown, "[Main]"));
     }
 

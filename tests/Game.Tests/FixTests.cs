@@ -1,0 +1,66 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// The run's HUD against the data (HP in pips, rune buff icons), moving blocks and ledges, played
+// from a level's Start button on a device past level 10.
+public class FixTests
+{
+    static string[] Play(int level, params string[] more)
+    {
+        GameRun game = new GameRun();
+        System.IO.File.WriteAllText(System.IO.Path.Combine(game.Folder, "PlayerPrefs.txt"), "i\tCurrentProgressMap2\t10\n");
+        string[] shows = RunTests.Shows(game.Play(SceneItemsTests.Level(level, more)));
+        Assert.DoesNotContain("Exception", game.Errors);
+        return shows;
+    }
+
+    // How many HP pips are lit.
+    static int Pips(string show)
+    {
+        return Regex.Matches(show, @"hpValue\d+ \[Icon_xue01\]").Count;
+    }
+
+    [Fact]
+    public void HpShowsInPipsAndARuneSymbolShowsItsBuffIcon()
+    {
+        // Level 5: two souls, then a rune symbol (coins count double), then a hinder.
+        string[] shows = Play(5, "wait 1", "show", "wait 2", "show", "wait 7", "show", "wait 4", "show", "wait 2", "show");
+        // The hero's 9 HP; the first red soul raises two HP levels of one HP each: 11 pips, "+2".
+        Assert.Equal(9, Pips(shows[0]));
+        Assert.Equal(11, Pips(shows[1]));
+        Assert.Contains("addRedText \"+2\"", shows[1]);
+        // The symbol's buff shows its icon in its rune's slot for the buff's 5 seconds.
+        Assert.DoesNotContain("buffItem", shows[1]);
+        Assert.Contains("buffItem5 [Buff_Fortune]", shows[2]);
+        // The hinder takes one pip.
+        Assert.Equal(10, Pips(shows[3]));
+        Assert.DoesNotContain("buffItem", shows[4]);
+    }
+
+    [Fact]
+    public void MovingBlockRollsAtThePlayerAndHurts()
+    {
+        // Level 6's Scene row has a rolling stone sure to come with each screen's second list.
+        string[] shows = Play(6, "wait 32", "show", "wait 1", "show", "wait 0.5", "show");
+        Assert.DoesNotContain("[Block]", shows[0]);
+        Match block = Regex.Match(shows[1], @"\[Block\] RollingStone\(Clone\) ([\d.]+)");
+        Assert.True(block.Success, shows[1]);
+        Assert.Contains("npcWarning [npcWarning]", shows[1]);
+        // It rolled into the player: gone, one HP less.
+        Assert.DoesNotContain("[Block]", shows[2]);
+        Assert.Contains("hpInfo \"-1\"", shows[2]);
+        Assert.Equal(Pips(shows[1]) - 1, Pips(shows[2]));
+    }
+
+    [Fact]
+    public void LedgeHoldsThePlayerWhoJumpsOntoIt()
+    {
+        // Level 5's ledge (x 87.4-91.4, one unit above the floor) on the second screen.
+        string[] shows = Play(5, "wait 15.3", "key Space", "wait 1.4", "show", "wait 0.4", "show", "wait 1.5", "show");
+        Assert.Matches(@"\[Player\] 8\d\.\d -3\.9 Run", shows[0]);
+        Assert.Matches(@"\[Player\] 9\d\.\d -3\.9 Run", shows[1]);
+        // Past its end the player drops back to the floor.
+        Assert.Contains(" -4.9 Run", shows[2]);
+    }
+}
