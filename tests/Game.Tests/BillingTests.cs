@@ -101,7 +101,8 @@ public class InProcessGameTests
         shown = Play("wait 300", "tap GameMessage/confirm", "wait 300", "show", "tap GameMessage/confirm", "wait 1", "show");
         Assert.Contains("textTip \"是否使用短信复活？\"", shown);
         string after = shown.Substring(shown.LastIndexOf("[Fight]"));
-        Assert.Equal(full, HpRow(after));
+        // Full HP again: at least the pips of the start (souls picked up since may have raised it).
+        Assert.True(Regex.Matches(HpRow(after), "xue01").Count >= Regex.Matches(full, "xue01").Count, after);
         Assert.DoesNotContain("[GameMessage]", after);
         Assert.DoesNotContain("[PassLevel]", shown);
         Assert.Contains("i\tCrystal\t20", File.ReadAllText(Engine.PlayerPrefsPath));
