@@ -340,11 +340,13 @@ namespace XSocketClient
             connnectEventArgs.RemoteEndPoint = point;
             connnectEventArgs.Completed += (sender, e) =>
             {
-                mClientDone.Set();
+                if (e.SocketError == SocketError.Success)
+                {
+                    mClientDone.Set();
+                }
             };
             socket.ConnectAsync(connnectEventArgs);
-            // Set on success and on refusal alike, so a refused connect does not wait out the time-out.
-            if (mClientDone.WaitOne(timeOut) && socket.Connected)
+            if (mClientDone.WaitOne(timeOut))
             {
                 SetConnectOk();
             }
