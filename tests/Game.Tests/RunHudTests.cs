@@ -4,7 +4,7 @@ using Xunit;
 
 // The run's HUD against the data (HP in pips, rune buff icons), moving blocks and ledges, played
 // from a level's Start button on a device past level 10.
-public class FixTests
+public class RunHudTests
 {
     static string[] Play(int level, params string[] more)
     {
