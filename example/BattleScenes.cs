@@ -135,11 +135,16 @@ public static class BattleScenes
         List<SceneItemsConfig> configs = new List<SceneItemsConfig>();
         if (screen.name == "Screen0")
         {
-            // 0: coins, a red and a blue soul, then a roadside monster (Monster row 1).
+            // 0: coins, a red and a blue soul, then a roadside monster (Monster row 1); high above
+            // the coins a jet point with a speed symbol (rune 6) that only a jet reaches.
             SceneItemsConfig.ConfigInfo monster = Item(root, "Items/Anchor", SceneItemType.Monster, 3000f, -314f);
             SetInfo(monster, "id", 1);
+            SceneItemsConfig.ConfigInfo speed = Item(root, "Items/Anchor", SceneItemType.Symbol, 1200f, 320f);
+            SetInfo(speed, "id", 6);
+            SetInfo(speed, "count", 1);
             configs.Add(List(Coins(root, 600f, -270f, 10), Item(root, "HongHun", SceneItemType.Coin, 1700f, -270f),
-                Item(root, "LanHun", SceneItemType.Coin, 2000f, -270f), monster));
+                Item(root, "LanHun", SceneItemType.Coin, 2000f, -270f), monster,
+                Item(root, "Effects/Effect_Scene_ChuFaDian", SceneItemType.Foreground, 1200f, 256f), speed));
             // 1: a long row of coins, 2: coins.
             configs.Add(List(Coins(root, 200f, -270f, 30)));
             configs.Add(List(Coins(root, 600f, -270f, 20)));
@@ -215,6 +220,7 @@ public static class BattleScenes
         Engine.RegisterPrefab("DynamicBlock/RollingStone", () => Block("RollingStone", DynamicItem.MoveDirection.Horizontal));
         Engine.RegisterPrefab("DynamicBlock/FallingIcicle", () => Block("FallingIcicle", DynamicItem.MoveDirection.Vertical));
         Engine.RegisterPrefab("NPC", RoadsideMonster);
+        Engine.RegisterPrefab("Effects/Effect_Scene_ChuFaDian", JetPoint);
         Engine.RegisterPrefab("AttackedRegion", () =>
         {
             GameObject go = new GameObject("AttackedRegion");
@@ -239,7 +245,7 @@ public static class BattleScenes
     static readonly string[] effects =
     {
         "Effect_Body_BeiJi", "Effect_Buff_XiJinXing", "Effect_JR_BeiJi", "Effect_JR_SiWang", "Effect_JiYun", "Effect_PenQi",
-        "Effect_Scene_ChuFaDian", "Scene/Effect_Scene_ZhuanChang", "Effect_MaxJR_GongJi", "Effect_LianJi_JiaoHuai_02_TuoWei",
+        "Scene/Effect_Scene_ZhuanChang", "Effect_MaxJR_GongJi", "Effect_LianJi_JiaoHuai_02_TuoWei",
         "Buff/Effect_Burn", "Buff/Effect_Fury", "Buff/Effect_Heal", "Buff/Effect_Magnet", "Buff/Effect_Shield", "Buff/Effect_Slow",
         "Buff/Effect_Speed", "Buff/Effect_SpeedTrail", "Monster/Effect_Counter", "Monster/Effect_Dust", "Monster/Effect_Roar",
         "Monster/Effect_Smash", "Skill/Effect_RunKick", "Skill/Effect_RunKick_Valkyrie", "Skill/Effect_RunSlash",
@@ -253,6 +259,16 @@ public static class BattleScenes
     {
         GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
         go.AddComponent<ParticlePlay>();
+        return go;
+    }
+
+    // The flashing point a tap jets the player to (DistanceScene lays these too): its box is
+    // 64 pixels, a world unit in a screen's pixel space.
+    static GameObject JetPoint()
+    {
+        GameObject go = Effect("Effect_Scene_ChuFaDian");
+        go.AddComponent<JetPoint>();
+        go.GetComponent<BoxCollider2D>().size = new Vector2(64f, 64f);
         return go;
     }
 

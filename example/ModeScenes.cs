@@ -4,7 +4,8 @@ using UnityEngine;
 /// What the scenes of BigMap's four bonus modes hold (Scene rows 200-203, by their PassTime):
 /// 200 coin mode, an endless timed run (InfiniteScene); 201 escape, a chase (PursueScene and a
 /// PursueAI giant); 202 rune mode, a distance run (DistanceScene); 203 kill mode, a timed boss
-/// fight (MassacreScene). Endless and distance runs have no floor: the road is their blocks.
+/// fight (MassacreScene). Endless and distance runs have no floor: the road is their blocks, and
+/// the coin mode's stretches end in a pit to jump.
 /// </summary>
 public static class ModeScenes
 {
@@ -17,6 +18,9 @@ public static class ModeScenes
     // A texture (one stretch of a run) in world units: 3600 pixels.
     const float TextureWidth = 56.25f;
 
+    // The gap at the end of a coin-mode stretch, in world units (a jump clears about 6).
+    const float Pit = 3f;
+
     public static void Register()
     {
         Engine.RegisterScene(ModeIndex + 200, "Scene200", BuildCoin);
@@ -24,14 +28,15 @@ public static class ModeScenes
         Engine.RegisterScene(ModeIndex + 202, "Scene202", BuildRune);
         Engine.RegisterScene(ModeIndex + 203, "Scene203", BuildKill);
         Engine.RegisterPrefab("Modes/Road", Road);
+        Engine.RegisterPrefab("Modes/PitRoad", PitRoad);
         Engine.RegisterPrefab("Modes/Hurdles", Hurdles);
         Engine.RegisterPrefab("Modes/SoulRoad", SoulRoad);
     }
 
-    // Coin mode: 30 s of road, coin rows on every stretch.
+    // Coin mode: 30 s of road, coin rows on every stretch; a fall into a pit ends it.
     static void BuildCoin()
     {
-        Run<InfiniteScene>("Modes/Road", out _).RunTime = 30;
+        Run<InfiniteScene>("Modes/PitRoad", out _).RunTime = 30;
     }
 
     // Escape mode: hurdles on the floor; the giant close behind catches the player after two hits.
@@ -91,6 +96,16 @@ public static class ModeScenes
         GameObject go = new GameObject("Road");
         WalkCollider ledge = go.AddComponent<WalkCollider>();
                 ledge.TriggerSize = TextureWidth / 2f + 0.5f;
+        return go;
+    }
+
+    // A stretch of road that stops a pit short of the stretch's end.
+    static GameObject PitRoad()
+    {
+        GameObject go = new GameObject("PitRoad");
+        WalkCollider ledge = go.AddComponent<WalkCollider>();
+        ledge.TriggerCenter = new Vector2(-Pit / 2f, 0f);
+        ledge.TriggerSize = (TextureWidth - Pit) / 2f;
         return go;
     }
 

@@ -127,6 +127,10 @@ namespace UnityEngine
             RunPendingLoads();
             AnswerPayments();
             RunStarts();
+            if (Input.frameKeys.Contains(KeyCode.Mouse0))
+            {
+                MouseDown();
+            }
             foreach (MonoBehaviour mb in behaviours.ToArray())
             {
                 if (mb.started && IsRunning(mb))
@@ -271,6 +275,46 @@ namespace UnityEngine
                 Activate(c);
             }
             return c;
+        }
+
+        // As Unity does before Update: a mouse press sends OnMouseDown to a script whose object's
+        // collider lies under the mouse, seen through the main camera (a box in x and y).
+        private static void MouseDown()
+        {
+            Camera camera = Camera.main;
+            if (camera == null)
+            {
+                return;
+            }
+            Vector3 point = camera.ScreenToWorldPoint(Input.mousePosition);
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+            {
+                if (mb.started && IsRunning(mb) && FindMethod(mb.GetType(), "OnMouseDown", false) != null && UnderPoint(mb.gameObject, point))
+                {
+                    Call(mb, "OnMouseDown");
+                    return;
+                }
+            }
+        }
+
+        private static bool UnderPoint(GameObject go, Vector3 point)
+        {
+            Bounds box;
+            BoxCollider2D box2D = go.GetComponent<BoxCollider2D>();
+            Collider collider = go.GetComponent<Collider>();
+            if (box2D != null && box2D.enabled)
+            {
+                box = new Bounds(go.transform.TransformPoint(box2D.center), Vector3.Scale(box2D.size, go.transform.lossyScale));
+            }
+            else if (collider != null && collider.enabled)
+            {
+                box = collider.bounds;
+            }
+            else
+            {
+                return false;
+            }
+            return Math.Abs(point.x - box.center.x) <= box.extents.x && Math.Abs(point.y - box.center.y) <= box.extents.y;
         }
 
         private static bool IsRunning(Behaviour b)

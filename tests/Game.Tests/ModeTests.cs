@@ -41,7 +41,8 @@ public class ModeTests
     public void CoinModeEndsOnTimeAndFightBeforeShowsTheBestCoins()
     {
         GameRun game = WithStars();
-        string shown = PlayMode(game, "coinMode", 35);
+        // A jump clears the pit at the end of the second stretch.
+        string shown = game.Play(Mode("coinMode", "wait 18", "key Space", "wait 17", "show", "tap forward", "wait 1"));
         Assert.Contains("recordName [Icon_tiaozhanchenggong]", shown);
         Assert.Contains("awardIcon0 [Coin], awardNum0 \"600\"", shown);
         int coins = int.Parse(Regex.Match(shown, "levelInfo1 \"(\\d+)\"").Groups[1].Value);

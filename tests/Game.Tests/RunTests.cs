@@ -134,6 +134,57 @@ public class RunTests
         Assert.DoesNotContain("[Fight]", after);
     }
 
+    [Fact]
+    public void TapOnAJetPointJetsThePlayerThereAndATapElsewhereJumps()
+    {
+        // The first list's jet point floats at (11.25, 4), screen pixel (627, 576) just after
+        // the start.
+        GameRun game = Game();
+        string[] shows = Shows(game.Play(Level5("click 627 576", "show", "wait 0.6", "show", "wait 4", "click 627 576", "show")));
+        Assert.Contains(" Jet", shows[0]);
+        Assert.DoesNotContain("ChuFaDian", shows[0]);
+        Assert.Matches(@"\[Player\] 11\.\d 3\.\d Jet", shows[1]);
+        // The point is used up: the same tap now only jumps.
+        Assert.Contains(" JumpUp", shows[2]);
+        Assert.DoesNotContain("Exception", game.Errors);
+    }
+
+    [Fact]
+    public void SpeedSymbolAtTheJetPointShowsItsCountdown()
+    {
+        GameRun game = Game();
+        string[] shows = Shows(game.Play(Level5("show", "click 627 576", "wait 1", "show", "wait 4", "show", "wait 6", "show")));
+        // Rune 6's buff 301 (10 s): one stack, a draining bar.
+        Assert.DoesNotContain("buffCountDown", shows[0]);
+        Assert.Contains("buffValue \"1\"", shows[1]);
+        float first = Slider(shows[1], "buffCountDown");
+        float later = Slider(shows[2], "buffCountDown");
+        Assert.InRange(first, 0.85f, 0.99f);
+        Assert.InRange(later, 0.4f, 0.6f);
+        Assert.DoesNotContain("buffCountDown", shows[3]);
+    }
+
+    [Fact]
+    public void FallingIntoAPitEndsTheEndlessRun()
+    {
+        // The coin mode from BigMap (40 stars saved); its second stretch ends in a pit.
+        GameRun game = new GameRun();
+        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "s\tStarNum\t40,0,0,0,0\n");
+        string shown = game.Play("wait 5", "tap startGame", "wait 28", "tap forward", "wait 1", "press coinMode", "release coinMode",
+            "wait 1", "tap startFight", "wait 21", "show", "wait 2", "show");
+        // Below the road (y -4.6) the player falls through the floor line until the run ends.
+        int cut = shown.IndexOf("[Player]");
+        Assert.Matches(@"^\[Player\] 10\d\.\d -[5-6]\.\d JumpDown", shown.Substring(cut));
+        Assert.DoesNotContain("[PassLevel]", shown.Substring(0, cut));
+        Assert.Contains("recordName [Icon_tiaozhanshibai]", shown.Substring(cut));
+        Assert.DoesNotContain("Exception", game.Errors);
+    }
+
+    static float Slider(string show, string name)
+    {
+        return float.Parse(Regex.Match(show, name + @" =([\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
     static int Label(string show, string name)
     {
         return int.Parse(Regex.Match(show, name + " \"(\\d+)\"").Groups[1].Value);
