@@ -12,7 +12,7 @@ public class BillingTests
     static GameRun AtLevel12()
     {
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "i\tCurrentProgressMap2\t10\n");
+        game.Saved = "i\tCurrentProgressMap2\t10\n";
         return game;
     }
 
@@ -24,7 +24,7 @@ public class BillingTests
             "tap GameMessage/confirm", "wait 1", "show");
         Assert.Contains("textTip \"确定要购买吗?\"", shown);
         Assert.Contains("gemNum \"0\"", shown.Substring(shown.LastIndexOf("[Main]")));
-        Assert.DoesNotContain("Crystal", File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt")));
+        Assert.DoesNotContain("Crystal", game.Saved);
         Assert.DoesNotContain("Exception", game.Errors);
         Assert.DoesNotContain("Payment answer", game.Errors);
     }
@@ -40,7 +40,7 @@ public class BillingTests
         Assert.Contains("[GameMessage]", shown);
         Assert.Contains("充值6人民币可解锁全部关卡", shown);
         Assert.DoesNotContain("[FightBefore]", shown);
-        Assert.DoesNotContain("IsBuyScene", File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt")));
+        Assert.DoesNotContain("IsBuyScene", game.Saved);
     }
 }
 

@@ -18,7 +18,7 @@ public class BossTests
     static GameRun AtLevel4(string saved = "")
     {
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "i\tCurrentProgressMap2\t2\n" + saved);
+        game.Saved = "i\tCurrentProgressMap2\t2\n" + saved;
         return game;
     }
 
@@ -60,11 +60,6 @@ public class BossTests
         return all.ToArray();
     }
 
-    static string Saved(GameRun game)
-    {
-        return File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"));
-    }
-
     [Fact]
     public void SkillsOnTheBodySpotsKillTheGiantAndTheResultsAreSaved()
     {
@@ -78,7 +73,7 @@ public class BossTests
         Assert.Contains("recordName [Icon_tongguanchenggong]", result);
         Assert.Contains("awardNum0 \"300\"", result);
         Assert.Contains("next (enabled)", result);
-        string saved = Saved(game);
+        string saved = game.Saved;
         Assert.Contains("i\tCurrentProgressMap2\t0", saved);
         Assert.Contains("s\tStarC\t0,True", saved);
         Assert.DoesNotContain("Exception", game.Errors);
@@ -95,7 +90,7 @@ public class BossTests
         Assert.Contains("hpValue0 [Icon_xue02]", shown.Substring(0, dead));
         Assert.Contains("textTip \"是否使用短信复活？\"", shown);
         Assert.Contains("recordName [Icon_tongguanshibai]", shown.Substring(shown.LastIndexOf("[PassLevel]")));
-        Assert.Contains("i\tCurrentProgressMap2\t2", Saved(game));
+        Assert.Contains("i\tCurrentProgressMap2\t2", game.Saved);
         Assert.DoesNotContain("Exception", game.Errors);
     }
 
@@ -120,7 +115,7 @@ public class BossTests
         Assert.Contains("textTip \"", shown.Substring(shown.IndexOf("[GameMessage]")));
         // Full HP again: as many pips as at the start of the fight (level 4's run raised two HP levels).
         Assert.Contains("hpValue10 [Icon_xue01]\n  hpValue11 [Icon_xue02]", after);
-        Assert.Contains("i\tCrystal\t0", Saved(game));
+        Assert.Contains("i\tCrystal\t0", game.Saved);
     }
 
     [Fact]

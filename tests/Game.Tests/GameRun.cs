@@ -11,6 +11,15 @@ public class GameRun
     public string Folder { get; } = Directory.CreateTempSubdirectory("game-run-").FullName;
     public string Output { get; private set; }
     public string Errors { get; private set; }
+
+    /// <summary>
+    /// The device's saved data (PlayerPrefs.txt in the run's folder); set it to start from a save.
+    /// </summary>
+    public string Saved
+    {
+        get { return File.ReadAllText(Path.Combine(Folder, "PlayerPrefs.txt")); }
+        set { File.WriteAllText(Path.Combine(Folder, "PlayerPrefs.txt"), value); }
+    }
     // Command-line arguments of the start, e.g. "NetTest".
     public string Arguments { get; set; } = "";
 

@@ -14,7 +14,7 @@ public class MapTests
     static GameRun Saved(params string[] prefs)
     {
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), string.Join("\n", prefs).Replace(' ', '\t'));
+        game.Saved = string.Join("\n", prefs).Replace(' ', '\t');
         return game;
     }
 
@@ -34,11 +34,6 @@ public class MapTests
         {
             Assert.Contains(part, text);
         }
-    }
-
-    static string Prefs(GameRun game)
-    {
-        return File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"));
     }
 
     [Fact]
@@ -78,7 +73,7 @@ public class MapTests
             "Level13: firstLevelPath120 [Icon_point_normal]", "toTopText \"Crystal*10\"");
         // The next milestone needs 25 stars.
         Assert.Contains("haveStar \"25\"\n  reward (disabled)", shown.Replace("\r", ""));
-        Assert.Contains("RewardRecord\t1,0,0,0,0", Prefs(game));
+        Assert.Contains("RewardRecord\t1,0,0,0,0", game.Saved);
 
         shown = game.Play("wait 5", "tap startGame", "wait 1", "show");
         Assert.Contains("gemNum \"10\"", shown);
@@ -103,7 +98,7 @@ public class MapTests
         string shown = FromSmallMap(game, "press " + Level2, "release " + Level2, "wait 1", "tap itemPrefab(Clone)", "show",
             "tap BuyRune/addBuynum", "tap BuyRune/gem", "tap BuyRune/coin", "show");
         AssertAll(shown, "itemName \"Speed Stone\"", "gem (disabled)", "coinNum \"3600\"", "runNum0 \"2\"");
-        AssertAll(Prefs(game), "Coin\t3600", "Crystal\t0", "BagsID\t6\n", "BagsCount\t2\n");
+        AssertAll(game.Saved, "Coin\t3600", "Crystal\t0", "BagsID\t6\n", "BagsCount\t2\n");
     }
 
     [Fact]

@@ -10,7 +10,7 @@ public class ModeTests
     static GameRun WithStars()
     {
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "s\tStarNum\t40,0,0,0,0\n");
+        game.Saved = "s\tStarNum\t40,0,0,0,0\n";
         return game;
     }
 
@@ -30,11 +30,6 @@ public class ModeTests
     static string PlayMode(GameRun game, string button, int seconds)
     {
         return game.Play(Mode(button, "wait " + seconds, "show", "tap forward", "wait 1"));
-    }
-
-    static string Prefs(GameRun game)
-    {
-        return File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"));
     }
 
     [Fact]
@@ -62,7 +57,7 @@ public class ModeTests
         Assert.Contains("recordName [Icon_tiaozhanshibai]", shown);
         Assert.Matches("levelInfo0 \"[1-9]\\d*米\"", shown);
         // The record is coins, distance, red and blue souls.
-        Assert.Matches("gameRecordVO\\w+\t0,[1-9][\\d.]*,0,0", Prefs(game));
+        Assert.Matches("gameRecordVO\\w+\t0,[1-9][\\d.]*,0,0", game.Saved);
     }
 
     [Fact]
@@ -73,7 +68,7 @@ public class ModeTests
         Assert.Contains("recordName [Icon_tiaozhanchenggong]", shown);
         Assert.Matches("awardIcon0 \\[Stone_\\w+\\], awardNum0 \"1\"", shown);
         // Five blue souls lie on the first stretch of road.
-        Assert.Matches("gameRecordVO\\w+\t0,0,0,5\n", Prefs(game));
+        Assert.Matches("gameRecordVO\\w+\t0,0,0,5\n", game.Saved);
     }
 
     [Fact]
@@ -93,14 +88,13 @@ public class ModeTests
     {
         // Every skill at level 8: the giant's 2400 HP go within the 60 seconds.
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"),
-            "s\tStarNum\t40,0,0,0,0\ns\tSkills\t7,15,23,31,39,47,55,63,71,79,87,95,96,97\n");
+        game.Saved = "s\tStarNum\t40,0,0,0,0\ns\tSkills\t7,15,23,31,39,47,55,63,71,79,87,95,96,97\n";
         string shown = game.Play(Mode("killMode", BossTests.Fight(70).Concat(new[] { "wait 3", "show" }).ToArray()));
         string over = shown.Substring(shown.LastIndexOf("[PassLevel]"));
         Assert.Contains("recordName [Icon_tiaozhanchenggong]", over);
         // The kill-mode level goes up, and is kept.
         Assert.Contains("levelInfo4 \"2\"", over);
-        Assert.Contains("i\tMassacreModelLevel\t2", Prefs(game));
+        Assert.Contains("i\tMassacreModelLevel\t2", game.Saved);
     }
 
     [Fact]
@@ -108,11 +102,11 @@ public class ModeTests
     {
         GameRun game = WithStars();
         PlayMode(game, "escapeMode", 20);
-        string best = Regex.Match(Prefs(game), "gameRecordVO\\w+\t[^\n]*").Value;
+        string best = Regex.Match(game.Saved, "gameRecordVO\\w+\t[^\n]*").Value;
         Assert.NotEqual("", best);
         // Quit from the pause box three seconds in: a shorter run.
         string shown = game.Play(Mode("escapeMode", "wait 3", "tap pauseGame", "wait 1", "tap cancel", "wait 1", "show"));
         Assert.Contains("[BigMap]", shown);
-        Assert.Contains(best + "\n", Prefs(game));
+        Assert.Contains(best + "\n", game.Saved);
     }
 }

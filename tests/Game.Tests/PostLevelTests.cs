@@ -11,7 +11,7 @@ public class PostLevelTests
     static GameRun WinLevel30(out string shown, params string[] then)
     {
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "i\tCurrentProgressMap2\t28\n");
+        game.Saved = "i\tCurrentProgressMap2\t28\n";
         string[] start =
         {
             "wait 5", "tap startGame", "wait 2", "tap BigMap/backGround", "wait 1",
@@ -49,7 +49,7 @@ public class PostLevelTests
         string map = shown.Substring(shown.LastIndexOf("[Main]"));
         Assert.DoesNotContain("[UIStory]", map);
         Assert.Contains("mapPanel1/Level31/levelPrefab(Clone): button [Level_Desert_normal] (enabled)", map);
-        string saved = File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"));
+        string saved = game.Saved;
         Assert.Contains("i\tCurrentProgressMap2\t29", saved);
         // Guide flag 12 keeps the story from playing again.
         Assert.Matches("IsGuide\t([01],){12}1,", saved);

@@ -9,7 +9,7 @@ public class RunHudTests
     static string[] Play(int level, params string[] more)
     {
         GameRun game = new GameRun();
-        System.IO.File.WriteAllText(System.IO.Path.Combine(game.Folder, "PlayerPrefs.txt"), "i\tCurrentProgressMap2\t10\n");
+        game.Saved = "i\tCurrentProgressMap2\t10\n";
         string[] shows = RunTests.Shows(game.Play(SceneItemsTests.Level(level, more)));
         Assert.DoesNotContain("Exception", game.Errors);
         return shows;

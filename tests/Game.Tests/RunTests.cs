@@ -13,8 +13,7 @@ public class RunTests
     static GameRun Game()
     {
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"),
-            "i\tCurrentProgressMap2\t10\ns\tBagsID\t6,7,8,9,10,11\ns\tBagsCount\t2,2,2,2,2,2\n");
+        game.Saved = "i\tCurrentProgressMap2\t10\ns\tBagsID\t6,7,8,9,10,11\ns\tBagsCount\t2,2,2,2,2,2\n";
         return game;
     }
 
@@ -36,11 +35,6 @@ public class RunTests
     public static string[] Shows(string shown)
     {
         return Regex.Split(shown, @"(?=\[Fight\] )").Where(s => s.StartsWith("[Fight]")).ToArray();
-    }
-
-    static string Saved(GameRun game)
-    {
-        return File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"));
     }
 
     [Fact]
@@ -75,7 +69,7 @@ public class RunTests
         Assert.Contains("coinNum \"20\"", shows[1]);
         Assert.Contains(shows.Skip(1).Take(4), show => show.Contains("hpInfo \"-1\""));
         Assert.DoesNotContain("hpInfo", shows[5]);
-        string saved = Saved(game);
+        string saved = game.Saved;
         Assert.Contains("i\tHpLevel\t", saved);
         Assert.Contains("i\tMpLevel\t", saved);
         Assert.DoesNotContain("Exception", game.Errors);
@@ -113,7 +107,7 @@ public class RunTests
         // Rune 5 (coins count double) from the bag: the first row's coins after the tap count
         // twice (ten coins, a few of them passed before the tap).
         Assert.InRange(Label(shows[0], "coinNum"), 15, 20);
-        Assert.Contains("BagsCount\t2,2,2,2,2,1", Saved(game));
+        Assert.Contains("BagsCount\t2,2,2,2,2,1", game.Saved);
     }
 
     [Fact]
@@ -169,7 +163,7 @@ public class RunTests
     {
         // The coin mode from BigMap (40 stars saved); its second stretch ends in a pit.
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "s\tStarNum\t40,0,0,0,0\n");
+        game.Saved = "s\tStarNum\t40,0,0,0,0\n";
         string shown = game.Play("wait 5", "tap startGame", "wait 28", "tap forward", "wait 1", "press coinMode", "release coinMode",
             "wait 1", "tap startFight", "wait 21", "show", "wait 2", "show");
         // Below the road (y -4.6) the player falls through the floor line until the run ends.

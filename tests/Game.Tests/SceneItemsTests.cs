@@ -22,7 +22,7 @@ public class SceneItemsTests
     static string[] Play(params string[] commands)
     {
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "i\tCurrentProgressMap2\t10\n");
+        game.Saved = "i\tCurrentProgressMap2\t10\n";
         string shown = game.Play(commands);
         Assert.DoesNotContain("Exception", game.Errors);
         return Regex.Split(shown, @"(?=\[Fight\] )").Where(s => s.StartsWith("[Fight]")).ToArray();

@@ -91,7 +91,7 @@ public class ServerTests : IClassFixture<ServerFixture>
         string shown = game.Play(BossTests.ToLevel1Boss.Concat(BossTests.Fight(120)).Concat(new[] { "wait 2",
             "tap PassLevel/forward", "wait 1", "tap Main/ranking", "wait 2", "tap byLevel", "wait 2", "show",
             "tap byStar", "wait 2", "show" }).ToArray());
-        string saved = File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"));
+        string saved = game.Saved;
         Assert.Contains("i\tCurrentProgressMap2\t0", saved);
         string account = DeviceAccount(game);
         int second = shown.LastIndexOf("[UIRanking]");

@@ -16,11 +16,6 @@ public class ShopTests
         return shown;
     }
 
-    static string Saved(GameRun game)
-    {
-        return File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"));
-    }
-
     // What the last `show` printed (Main, the hub, stays open under every screen here).
     static string Last(string shown)
     {
@@ -40,8 +35,8 @@ public class ShopTests
         Assert.Contains("showLevel \"Lv2\"", upgraded);
         Assert.Contains("coinNum \"3000\"", upgraded);
         Assert.Contains("iconTag0 [Icon_0_active]", Last(shown));
-        Assert.Contains("Runes\t1,1,1,2,1,1", Saved(game));
-        Assert.Contains("Coin\t3000", Saved(game));
+        Assert.Contains("Runes\t1,1,1,2,1,1", game.Saved);
+        Assert.Contains("Coin\t3000", game.Saved);
     }
 
     [Fact]
@@ -53,8 +48,8 @@ public class ShopTests
         Assert.Contains("skillLevel0 \"Lv2\"", upgraded);
         Assert.Contains("skillRemark0 \"A rising cut at the giant's neck (Lv2: x3 damage)\"", upgraded);
         Assert.Contains("skillName0 \"Waist Spin\"", Last(shown));
-        Assert.Contains("Skills\t0,8,16,25,32,40,", Saved(game));
-        Assert.Contains("Coin\t3000", Saved(game));
+        Assert.Contains("Skills\t0,8,16,25,32,40,", game.Saved);
+        Assert.Contains("Coin\t3000", game.Saved);
     }
 
     [Fact]
@@ -64,8 +59,8 @@ public class ShopTests
         string shown = Play(game, "tap Main/weapon", "tap upgrade0", "tap BuyTip/coin", "tap upgrade0", "tap BuyTip/coin", "show");
         Assert.Contains("skillLevel0 \"Lv2\"", Last(shown));
         Assert.Contains("skillRemark0 \"Coins fly to you from 3 units\"", Last(shown));
-        Assert.Contains("PassiveSkillLevel\t2", Saved(game));
-        Assert.Contains("Coin\t2500", Saved(game));
+        Assert.Contains("PassiveSkillLevel\t2", game.Saved);
+        Assert.Contains("Coin\t2500", game.Saved);
     }
 
     // Six fragments from the shop, forged in the Forge, equipped, and still so after a restart.
@@ -83,8 +78,8 @@ public class ShopTests
         Assert.Contains("weaponState1 [Icon_yizhuangbei]", Last(shown));
         Assert.Contains("weaponState0 [Icon_weizhuangbei]", Last(shown));
         Assert.Contains("textBuff \"武器伤害提升10%\"", Last(shown));
-        Assert.Contains("WeaponsID\t0,1", Saved(game));
-        Assert.Contains("Coin\t400", Saved(game));
+        Assert.Contains("WeaponsID\t0,1", game.Saved);
+        Assert.Contains("Coin\t400", game.Saved);
 
         shown = Play(game, "tap Main/weapon", "show");
         Assert.Contains("weaponState1 [Icon_yizhuangbei]", Last(shown));
@@ -96,8 +91,8 @@ public class ShopTests
         GameRun game = new GameRun();
         string shown = Play(game, "tap Main/weapon", "tap forge0", "tap WeaponIofo/upgrade", "tap BuyTip/coin", "tap forge0", "show");
         Assert.Contains("textBuff \"武器伤害提升20%\"", Last(shown));
-        Assert.Contains("WeaponsLevel\t2", Saved(game));
-        Assert.Contains("Coin\t3000", Saved(game));
+        Assert.Contains("WeaponsLevel\t2", game.Saved);
+        Assert.Contains("Coin\t3000", game.Saved);
     }
 
     [Fact]
@@ -111,8 +106,8 @@ public class ShopTests
         Assert.Contains("heroCoinWorth \"3000\"", shown.Substring(0, owned));
         Assert.DoesNotContain("heroCoinWorth", shown.Substring(owned, shown.IndexOf("目前没有足够的货币") - owned));
         Assert.Contains("iconTag0 [Icon_0_active]", Last(shown));
-        Assert.Contains("pets\t5", Saved(game));
-        Assert.Contains("defaultPet\t5", Saved(game));
+        Assert.Contains("pets\t5", game.Saved);
+        Assert.Contains("defaultPet\t5", game.Saved);
     }
 
     [Fact]
@@ -125,8 +120,8 @@ public class ShopTests
         Assert.Contains("buyNum \"3\"", shown);
         Assert.Contains("coinValue \"600\"", shown);
         Assert.Contains("coinNum \"3400\"", Last(shown));
-        Assert.Contains("BagsID\t6", Saved(game));
-        Assert.Contains("BagsCount\t3", Saved(game));
+        Assert.Contains("BagsID\t6", game.Saved);
+        Assert.Contains("BagsCount\t3", game.Saved);
     }
 
     // The payment side answers unpaid: the card asks, then nothing is granted.
@@ -140,7 +135,7 @@ public class ShopTests
         Assert.Contains("textTip \"确定要购买吗?\"", shown);
         Assert.DoesNotContain("[GameMessage]", Last(shown));
         Assert.Contains("coinNum \"4000\"", Last(shown));
-        Assert.DoesNotContain("Coin\t", Saved(game));
+        Assert.DoesNotContain("Coin\t", game.Saved);
     }
 
     // A saved purse of 20000 coins: four strengthenings take a rune to its top level (1000 + 2000 + 3500 + 5000 coins), where the
@@ -149,12 +144,12 @@ public class ShopTests
     public void RuneStopsAtTopLevel()
     {
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "i\tCoin\t20000\n");
+        game.Saved = "i\tCoin\t20000\n";
         string[] strengthen = { "tap strengThen", "tap BuyTip/coin" };
         string shown = Play(game, new[] { "tap rune" }.Concat(Enumerable.Repeat(strengthen, 4).SelectMany(s => s)).Concat(new[] { "show" }).ToArray());
         Assert.Contains("showLevel \"Lv5\"", Last(shown));
         Assert.Contains("strengThen (disabled)", Last(shown));
-        Assert.Contains("Runes\t5,1,1,1,1,1", Saved(game));
-        Assert.Contains("Coin\t8500", Saved(game));
+        Assert.Contains("Runes\t5,1,1,1,1,1", game.Saved);
+        Assert.Contains("Coin\t8500", game.Saved);
     }
 }

@@ -39,11 +39,6 @@ public class TitleTests
         return shown.Substring(i);
     }
 
-    static string Saved(GameRun game)
-    {
-        return File.ReadAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"));
-    }
-
     [Fact]
     public void OpeningEndsInMainWithPlayerDataAndLockedRoster()
     {
@@ -85,7 +80,7 @@ public class TitleTests
     public void ArrowsScrollTheRosterWithinItsBounds()
     {
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "i\tCurrentProgressMap2\t3\n");
+        game.Saved = "i\tCurrentProgressMap2\t3\n";
         string shown = game.Play("wait 5", "tap startGame", "wait 1", "tap Main/leftMove", "show",
             "tap Main/rightMove", "tap Main/rightMove", "show", "tap Main/rightMove", "tap Main/rightMove",
             "tap Main/rightMove", "show", "tap Main/leftMove", "show");
@@ -106,7 +101,7 @@ public class TitleTests
         GameRun game = new GameRun();
         PlayFromMain(game, "tap Main/set", "drag SystemSet/musicPower -100 0", "drag SystemSet/soundPower -100 0",
             "tap SystemSet/cutSound", "drag SystemSet/volume -25 0", "tap SystemSet/habit");
-        string saved = Saved(game);
+        string saved = game.Saved;
         Assert.Contains("Music\t0", saved);
         Assert.Contains("Sound\t0", saved);
         Assert.Contains("Volume\t0.625", saved);
@@ -128,8 +123,8 @@ public class TitleTests
             "tap SystemSet/cutSound", "tap SystemSet/cutSound", "tap SystemSet/cutSound", "tap SystemSet/cutSound",
             "tap SystemSet/cutSound", "tap SystemSet/cutSound", "tap SystemSet/cutSound", "show");
         InOrder(shown, "musicBack [Icon_kai]", "volume =1", "musicBack [Icon_guan]", "volume =0");
-        Assert.Matches(@"(?m)^f\tVolume\t0\r?$", Saved(game));
-        Assert.Matches(@"(?m)^i\tMusic\t0\r?$", Saved(game));
+        Assert.Matches(@"(?m)^f\tVolume\t0\r?$", game.Saved);
+        Assert.Matches(@"(?m)^i\tMusic\t0\r?$", game.Saved);
     }
 
     [Fact]
@@ -174,7 +169,7 @@ public class TitleTests
     public void StarRewardRaisesANoticeThatGoesAway()
     {
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "s\tStarNum\t10,0,0,0,0\n");
+        game.Saved = "s\tStarNum\t10,0,0,0,0\n";
         string shown = PlayFromMain(game, "tap SmallMap/reward", "show", "wait 1.5", "show");
         InOrder(shown, "[UIToTop]", "toTopText \"", "*10\"");
         Assert.DoesNotContain("toTopText", Last(shown, "[UIToTop]"));
@@ -184,7 +179,7 @@ public class TitleTests
     public void StartWaitsForTheIntroAndSkipsTheOpeningWithProgress()
     {
         GameRun game = new GameRun();
-        File.WriteAllText(Path.Combine(game.Folder, "PlayerPrefs.txt"), "i\tCurrentProgressMap2\t3\n");
+        game.Saved = "i\tCurrentProgressMap2\t3\n";
         string shown = game.Play("wait 3", "tap startGame", "show", "wait 2", "tap startGame", "show");
         InOrder(shown, "[Login]", "[Main]", "[BigMap]");
         Assert.DoesNotContain("[UIStory]", shown);
