@@ -149,8 +149,8 @@ public static class Program
         return path;
     }
 
-    // The open screens, each with its shown texts, sprites, textures, slider values, list scroll
-    // positions and button states.
+    // The open screens, each with its shown texts, sprites, textures, slider values, panel (and
+    // list scroll) positions and button states.
     static void Show()
     {
         if (Engine.GUIControls.Count > 0)
@@ -264,7 +264,7 @@ public static class Program
         {
             state.Append(" =" + slider.sliderValue.ToString("0.###", CultureInfo.InvariantCulture));
         }
-        UIDraggablePanel panel = go.GetComponent<UIDraggablePanel>();
+        Component panel = (Component)go.GetComponent<UIDraggablePanel>() ?? go.GetComponent<UIPanel>();
         if (panel != null)
         {
             state.Append(" x=" + panel.transform.localPosition.x.ToString(CultureInfo.InvariantCulture));

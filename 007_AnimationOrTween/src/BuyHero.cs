@@ -245,15 +245,14 @@ public class BuyHero : UIBase, IXMediator
             {
                 speedValue.text = DBFacade.Instance.RoleInitDB.Get(heroInfo.ID).InitSp.ToString();
             }
-            // A price of -1 means the item is not sold for that currency. The label then keeps
-            // whatever text it last had.
-            if (DBFacade.Instance.RoleInitDB.Get(heroInfo.ID).CoinMoney != -1 && heroCoinWorth!=null)
+            // A price of -1 means the item is not sold for that currency: the label is left blank.
+            if (heroCoinWorth!=null)
             {
-                heroCoinWorth.text= DBFacade.Instance.RoleInitDB.Get(heroInfo.ID).CoinMoney+"";
+                heroCoinWorth.text= DBFacade.Instance.RoleInitDB.Get(heroInfo.ID).CoinMoney != -1 ? DBFacade.Instance.RoleInitDB.Get(heroInfo.ID).CoinMoney+"" : "";
             }
-            if (DBFacade.Instance.RoleInitDB.Get(heroInfo.ID).GemMoney != -1 && heroGemWorth!=null)
+            if (heroGemWorth!=null)
             {
-                heroGemWorth.text = DBFacade.Instance.RoleInitDB.Get(heroInfo.ID).GemMoney+"";
+                heroGemWorth.text = DBFacade.Instance.RoleInitDB.Get(heroInfo.ID).GemMoney != -1 ? DBFacade.Instance.RoleInitDB.Get(heroInfo.ID).GemMoney+"" : "";
             }
         }
     }

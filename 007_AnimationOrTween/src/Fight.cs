@@ -482,12 +482,12 @@ public class Fight : UIBase, IXMediator
         {
             attackSkillVO = skillProxy.Get(96);
         }
-        if(UITool.Instance.ByHand == "LeftHand")
+        if(GameSettingVO.LeftHand)
         {
             thumbPanel.transform.localPosition = new Vector3(0, 0, 0);
             Attack.transform.localPosition = new Vector3(400, -150, 0);
         }
-        else if(UITool.Instance.ByHand == "RightHand")
+        else
         {
             thumbPanel.transform.localPosition = new Vector3(800, 0, 0);
             Attack.transform.localPosition = new Vector3(-400, -150, 0);

@@ -53,6 +53,8 @@ public class Login : UIBase
 		bg.RegisterClick(OnClick);
 		bg = UIEventListener.Get(playbackAnimation.gameObject);
 		bg.RegisterClick(OnClick);
+		bg = UIEventListener.Get(ratingForGame.gameObject);
+		bg.RegisterClick(OnClick);
 		
 		
 		Helper.SetActive(exitGame.gameObject, true);

@@ -708,7 +708,8 @@ public class SmallMap : UIBase, IXMediator {
 
     /// <summary>
     /// Shows the next unclaimed star milestone of the current region. RewardRecord is the index of
-    /// that milestone, and once every milestone is claimed the display is left unchanged. Example:
+    /// that milestone; once every milestone is claimed the chest is off and the notice names the
+    /// last reward. Example:
     /// with AwardStars {10, 20, 30}, a record of 1 and 25 stars, the button is enabled for the
     /// 20-star reward.
     /// </summary>
@@ -720,6 +721,9 @@ public class SmallMap : UIBase, IXMediator {
 
         int exceptionLevel = sceneProxy.RewardRecord[UITool.Instance.BigMapLevel];
         if (exceptionLevel >= dta.AwardIDs.Length) {
+            reward.isEnabled = false;
+            Helper.SetActive(tempEffectObj, false);
+            tempRewardName = DBFacade.Instance.IconDB.Get(DBFacade.Instance.StuffDB.Get(dta.AwardIDs[exceptionLevel - 1]).Icon).Name + "*" + dta.AwardNums[exceptionLevel - 1];
             return;
         }
         reward.isEnabled = sceneProxy.StarNum[UITool.Instance.BigMapLevel] >= dta.AwardStars[exceptionLevel];

@@ -15,16 +15,12 @@ public class UIMask : MonoBehaviour
     }
 
     /// <summary>
-    /// Logic2 stops matching once a second panel is found, and starts again after a reset sets
-    /// isBreak[1] back to false.
+    /// Logic2 runs after Logic, so an open second panel keeps the mask on the second layer.
     /// </summary>
     void Update()
     {
         Logic();
-        if(!isBreak[1])
-        {
-            Logic2();
-        }
+        Logic2();
     }
     #endregion
 

@@ -12,6 +12,9 @@ public class UICamera : MonoBehaviour
 
     private static List<UICamera> list = new List<UICamera>();
 
+    // The object that took the last press and has not been released.
+    private static GameObject held;
+
     /// <summary>
     /// The touch of the event being sent.
     /// </summary>
@@ -89,16 +92,25 @@ public class UICamera : MonoBehaviour
     }
 
     /// <summary>
-    /// Only OnPress(pressed). A release reaches an active object even if its collider went off
-    /// while it was held.
+    /// Only OnPress(pressed). A release goes to the object that took the press, as NGUI sends it,
+    /// if that is still active (even if its collider went off while it was held).
     /// </summary>
     public static bool Press(GameObject go, bool pressed)
     {
+        if (!pressed)
+        {
+            go = held;
+            held = null;
+        }
         if (pressed ? !CanTouch(go) : go == null || !go.activeInHierarchy)
         {
             return false;
         }
-        BeginTouch(go);
+        if (pressed)
+        {
+            held = go;
+            BeginTouch(go);
+        }
         go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
         return true;
     }

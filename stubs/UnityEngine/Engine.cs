@@ -131,27 +131,27 @@ namespace UnityEngine
             {
                 MouseDown();
             }
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-            {
-                if (mb.started && IsRunning(mb))
-                {
-                    Call(mb, "Update");
-                }
-            }
+            RunPass("Update");
             RunCoroutines();
             RunInvokes();
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-            {
-                if (mb.started && IsRunning(mb))
-                {
-                    Call(mb, "LateUpdate");
-                }
-            }
+            RunPass("LateUpdate");
             RunGUI();
             RunDestroyQueue();
             sceneObjects.RemoveAll(go => go.destroyed);
             behaviours.RemoveAll(mb => mb.destroyed);
             Input.frameKeys.Clear();
+        }
+
+        // As Unity does: a behaviour enabled during the pass gets its first call on the next frame.
+        private static void RunPass(string method)
+        {
+            foreach (MonoBehaviour mb in behaviours.FindAll(b => b.started && IsRunning(b)))
+            {
+                if (IsRunning(mb))
+                {
+                    Call(mb, method);
+                }
+            }
         }
 
         // Presses the immediate-mode GUI button with this label on the next frame; false if the

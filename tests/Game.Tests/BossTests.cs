@@ -95,14 +95,16 @@ public class BossTests
     }
 
     [Fact]
-    public void UnpaidReviveGrantsNothing()
+    public void UnpaidReviveGrantsNothingAndTheSavedHandPlacesTheControls()
     {
-        GameRun game = AtLevel4();
+        // Right hand chosen in an earlier session.
+        GameRun game = AtLevel4("i\tLeftHand\t0\n");
         string shown = game.Play(Concat(toLevel4Boss, new[] { "wait 130", "tap GameMessage/confirm", "wait 2", "show" }));
         string after = shown.Substring(shown.LastIndexOf("[Fight]"));
         Assert.Contains("hpValue0 [Icon_xue02]", after);
         Assert.DoesNotContain("[GameMessage]", after);
         Assert.DoesNotContain("[PassLevel]", shown);
+        Assert.Contains("thumbPanel x=800", after);
         Assert.DoesNotContain("Exception", game.Errors);
     }
 

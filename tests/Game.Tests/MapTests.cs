@@ -75,8 +75,12 @@ public class MapTests
         Assert.Contains("haveStar \"25\"\n  reward (disabled)", shown.Replace("\r", ""));
         Assert.Contains("RewardRecord\t1,0,0,0,0", game.Saved);
 
-        shown = game.Play("wait 5", "tap startGame", "wait 1", "show");
-        Assert.Contains("gemNum \"10\"", shown);
+        // Next session, at the region's last milestone: its claim names the 50 crystals it gives,
+        // on top of the 10 kept, and the chest goes off.
+        game.Saved = game.Saved.Replace("RewardRecord\t1,", "RewardRecord\t4,").Replace("StarNum\t12,", "StarNum\t90,");
+        shown = FromSmallMap(game, "show", "tap SmallMap/reward", "show");
+        AssertAll(shown, "gemNum \"10\"", "toTopText \"Crystal*50\"", "gemNum \"60\"");
+        Assert.Contains("haveStar \"90\"\n  reward (disabled)", shown.Substring(shown.LastIndexOf("[SmallMap]")).Replace("\r", ""));
     }
 
     [Fact]
@@ -86,6 +90,7 @@ public class MapTests
         const string level14 = "Level14/levelPrefab(Clone)/button", level12 = "Level12/levelPrefab(Clone)/button";
         string shown = FromSmallMap(game, "press " + level14, "release " + level14, "show", "press " + level12, "release " + level12, "show",
             "tap GameMessage/cancel", "press " + Level2, "release " + Level2, "wait 1", "show");
+        Assert.DoesNotContain("[FightBefore]", shown.Split("[Main]")[1]);
         Assert.DoesNotContain("Forest 14", shown);
         AssertAll(shown, "充值6人民币可解锁全部关卡", "levelName \"Forest 2\"", "info1: infoValue1 \"64秒\"",
             "giantType \"Stone Giant\"", "passTime \"92秒\"");

@@ -62,8 +62,10 @@ public class TitleTests
     {
         string shown = PlayFromMain(new GameRun(), "tap Main/itemPlayer1", "show", "tap Main/btnPet", "show",
             "tap Main/itemPlayer0", "show");
-        InOrder(shown, "[BuyHero]", "heroName \"Ranger\"", "btnPet: Background [But_chongwu_pressed]",
+        InOrder(shown, "[BuyHero]", "heroGemWorth \"50\"", "heroName \"Ranger\"", "btnPet: Background [But_chongwu_pressed]",
             "itemPlayerIcon5 <Head_Phoenix>", "lockmark0 [Icon_lock]", "heroName \"Fox\"");
+        // Fox is not sold for gems: no price is shown, not even Ranger's.
+        Assert.DoesNotContain("heroGemWorth", Last(shown, "[BuyHero]"));
     }
 
     [Fact]
@@ -140,22 +142,30 @@ public class TitleTests
     }
 
     [Fact]
-    public void ExitAsksFirstThenConfirmQuits()
+    public void ExitAsksFirstThenConfirmQuitsAndRatingIsSaved()
     {
-        string shown = new GameRun().Play("wait 5", "key Escape", "show", "tap GameMessage/cancel", "show",
-            "tap exitGame", "tap GameMessage/confirm", "show");
-        InOrder(shown, "[GameMessage]", "textTip \"确认退出吗?\"", "[Login]");
-        Assert.DoesNotContain("[GameMessage]", Last(shown, "[Login]"));
+        GameRun game = new GameRun();
+        string shown = game.Play("wait 5", "tap ratingForGame", "key Escape", "show", "tap GameMessage/cancel", "show",
+            "key Escape", "show", "tap GameMessage/cancel", "tap exitGame", "tap GameMessage/confirm", "show");
+        InOrder(shown, "[GameMessage]", "textTip \"确认退出吗?\"", "[Login]", "[GameMessage]");
         // The game has quit: the last show prints nothing.
-        Assert.Equal(2, Regex.Matches(shown, @"\[Login\]").Count);
+        Assert.Equal(3, Regex.Matches(shown, @"\[Login\]").Count);
+        Assert.Contains("IsRating\t1", game.Saved);
     }
 
     [Fact]
     public void MaskTapClosesTheTopPanel()
     {
-        string shown = PlayFromMain(new GameRun(), "tap Main/set", "show", "tap UIMask/background", "show");
-        InOrder(shown, "[SystemSet]", "[Main]");
-        Assert.DoesNotContain("[SystemSet]", Last(shown, "[Main]"));
+        string[] shows = PlayFromMain(new GameRun(), "tap Main/set", "show", "tap UIMask/background", "show",
+            "tap Main/rune", "tap runeEvent3", "tap strengThen", "show", "tap UIMask/background", "show",
+            "tap UIMask/background", "show").Split("[Main]");
+        Assert.Contains("[SystemSet]", shows[1]);
+        Assert.DoesNotContain("[SystemSet]", shows[2]);
+        // Over a second-layer panel the first tap closes that panel, the next the one beneath.
+        Assert.Contains("[BuyTip]", shows[3]);
+        Assert.Contains("[Rune]", shows[4]);
+        Assert.DoesNotContain("[BuyTip]", shows[4]);
+        Assert.DoesNotContain("[Rune]", shows[5]);
     }
 
     [Fact]
