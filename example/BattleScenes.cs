@@ -254,11 +254,17 @@ public static class BattleScenes
         "Skill/Effect_Skill_Waist_Valkyrie",
     };
 
-    // An effect: a particle player with nothing to draw.
+    // An effect: a particle player over its sprite sheet, 4 x 2 frames of 0.1 s on a looping
+    // grid (the sheet's material is the scene's blank placeholder).
     static GameObject Effect(string path)
     {
         GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
         go.AddComponent<ParticlePlay>();
+        SpriteAnimation sheet = go.AddComponent<SpriteAnimation>();
+        sheet.Row = 2;
+        sheet.Col = 4;
+        sheet.Speed = 0.1f;
+        sheet.Loop = true;
         return go;
     }
 

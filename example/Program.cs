@@ -229,6 +229,17 @@ public static class Program
                 Console.WriteLine(items.ToString().TrimEnd(','));
             }
         }
+        // The effects, each with the frame its sprite sheet shows; a stopped sheet holds its frame.
+        foreach (GameObject go in Engine.AllObjects)
+        {
+            SpriteAnimation sheet = go.activeInHierarchy && go.GetComponent<ParticlePlay>() != null ? go.GetComponentInChildren<SpriteAnimation>() : null;
+            if (sheet != null && sheet.material != null)
+            {
+                Vector2 cell = sheet.material.GetTextureOffset("_MainTex");
+                int frame = (int)Math.Round(cell.y * sheet.Row) * sheet.Col + (int)Math.Round(cell.x * sheet.Col);
+                Console.WriteLine("[Effect] " + go.name + " frame " + frame + (sheet.enabled ? "" : " (stopped)"));
+            }
+        }
         Console.Out.Flush();
     }
 

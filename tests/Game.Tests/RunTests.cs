@@ -97,6 +97,11 @@ public class RunTests
         Assert.Contains("[Monster]", shows[0]);
         Assert.DoesNotContain("[Monster]", shows[1]);
         Assert.Contains("soulRemark [soulRemark]", shows[1]);
+        // The coin pick-up's sprite sheet steps on while it plays; the kill's skill effect (Effect
+        // table) has stepped past its first frame.
+        Assert.Matches(@"^\d+$", Frame(shows[0], "Effect_Buff_XiJinXing"));
+        Assert.NotEqual(Frame(shows[0], "Effect_Buff_XiJinXing"), Frame(shows[1], "Effect_Buff_XiJinXing"));
+        Assert.Matches(@"^[1-7]$", Frame(shows[1], "Effect_Run(?:Kick|Slash)"));
     }
 
     [Fact]
@@ -140,6 +145,15 @@ public class RunTests
         Assert.Matches(@"\[Player\] 11\.\d 3\.\d Jet", shows[1]);
         // The point is used up: the same tap now only jumps.
         Assert.Contains(" JumpUp", shows[2]);
+
+        // The jet's trail steps through its sprite sheet during the jet and holds its frame once
+        // ParticlePlay stops it on arrival; the speed buff's effect (Effect table) steps on.
+        string trail = Frame(shows[1], "Effect_LianJi_JiaoHuai_02_TuoWei");
+        Assert.Matches(@"^[1-7]$", trail);
+        Assert.Equal(trail + " (stopped)", Frame(shows[2], "Effect_LianJi_JiaoHuai_02_TuoWei"));
+        Assert.Matches(@"^\d+$", Frame(shows[2], "Effect_Speed"));
+        Assert.NotEqual(Frame(shows[1], "Effect_Speed"), Frame(shows[2], "Effect_Speed"));
+
         Assert.DoesNotContain("Exception", game.Errors);
     }
 
@@ -172,6 +186,14 @@ public class RunTests
         Assert.DoesNotContain("[PassLevel]", shown.Substring(0, cut));
         Assert.Contains("recordName [Icon_tiaozhanshibai]", shown.Substring(cut));
         Assert.DoesNotContain("Exception", game.Errors);
+    }
+
+    // The frame an effect's sprite sheet shows, with " (stopped)" while it is stopped; null
+    // without the effect.
+    static string Frame(string show, string effect)
+    {
+        Match frame = Regex.Match(show, @"\[Effect\] " + effect + @"\(Clone\) frame (\d+(?: \(stopped\))?)");
+        return frame.Success ? frame.Groups[1].Value : null;
     }
 
     static float Slider(string show, string name)

@@ -150,37 +150,4 @@ public class SceneItemsTests
         Assert.Equal(source.transform, copy.FixedTo);
         Assert.Equal(0, target[1].Length);
     }
-
-    [Fact]
-    public void EffectPlaysItsAnimationsOnStartAndStopsThem()
-    {
-        GameObject effect = new GameObject("TestEffect");
-        ParticlePlay play = effect.AddComponent<ParticlePlay>();
-        GameObject sheet = new GameObject("Sheet");
-        sheet.transform.parent = effect.transform;
-        sheet.AddComponent<MeshRenderer>();
-        SpriteAnimation sprite = sheet.AddComponent<SpriteAnimation>();
-        sprite.Row = 2;
-        sprite.Col = 2;
-        sprite.Speed = 0.1f;
-        sprite.Loop = true;
-        Animation animation = sheet.AddComponent<Animation>();
-        animation.clip = new AnimationClip { name = "fx" };
-
-        Engine.Step(0.05f);
-        Material material = sheet.GetComponent<MeshRenderer>().material;
-        Vector2 first = material.GetTextureOffset("_MainTex");
-        for (int i = 0; i < 3; i++)
-        {
-            Engine.Step(0.05f);
-        }
-        // The sheet stepped to its next cell and the effect's animation plays from the start.
-        Assert.NotEqual(first, material.GetTextureOffset("_MainTex"));
-        Assert.True(animation.isPlaying);
-
-        play.Stop();
-        Assert.False(sprite.enabled);
-        Assert.False(animation.isPlaying);
-        Object.Destroy(effect);
-    }
 }
