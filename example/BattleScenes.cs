@@ -116,8 +116,11 @@ public static class BattleScenes
         for (int i = 0; i < 2; i++)
         {
             screen[i] = Node("Screen" + i, screens.transform).transform;
-            // A screen is a texture wide: 960 * 3.75 pixels; screen 0 starts at the left edge.
-            screen[i].localPosition = new Vector3(3600f * i - 480f, 0f, 0f);
+            // A screen is a texture wide (960 * 3.75 pixels) and a screen high, its origin at its
+            // bottom left corner: screen 0 starts at the view's left edge and both sit on its
+            // bottom edge, where the road is (the floor is that edge plus VerticalPadding 0.1);
+            // SceneManager lays the hidden area's coin rows at the origin, 0.2 and 0.5 above it.
+            screen[i].localPosition = new Vector3(3600f * i - 480f, -320f, 0f);
             anchors[i] = screen[i];
             lists(screen[i].gameObject.AddComponent<SceneItemsManager>(), screen[i]);
         }
@@ -126,7 +129,7 @@ public static class BattleScenes
         return manager;
     }
 
-    // The lists of a story run, in pixels from the screen's left edge (the floor is at y -314).
+    // The lists of a story run, in pixels from the screen's bottom left corner (the floor is at y 6).
     // Both screens step through SceneInfos 0, 1, 2, ... on their own, so the run shows screen 0's
     // list 0, screen 1's list 0, screen 0's list 1 and so on; lists 3-5 are the same coin rows.
     static void StoryLists(SceneItemsManager items, Transform screen)
@@ -137,36 +140,36 @@ public static class BattleScenes
         {
             // 0: coins, a red and a blue soul, then a roadside monster (Monster row 1); high above
             // the coins a jet point with a speed symbol (rune 6) that only a jet reaches.
-            SceneItemsConfig.ConfigInfo monster = Item(root, "Items/Anchor", SceneItemType.Monster, 3000f, -314f);
+            SceneItemsConfig.ConfigInfo monster = Item(root, "Items/Anchor", SceneItemType.Monster, 3000f, 6f);
             SetInfo(monster, "id", 1);
-            SceneItemsConfig.ConfigInfo speed = Item(root, "Items/Anchor", SceneItemType.Symbol, 1200f, 320f);
+            SceneItemsConfig.ConfigInfo speed = Item(root, "Items/Anchor", SceneItemType.Symbol, 1200f, 640f);
             SetInfo(speed, "id", 6);
             SetInfo(speed, "count", 1);
-            configs.Add(List(Coins(root, 600f, -270f, 10), Item(root, "HongHun", SceneItemType.Coin, 1700f, -270f),
-                Item(root, "LanHun", SceneItemType.Coin, 2000f, -270f), monster,
-                Item(root, "Effects/Effect_Scene_ChuFaDian", SceneItemType.Foreground, 1200f, 256f), speed));
+            configs.Add(List(Coins(root, 600f, 50f, 10), Item(root, "HongHun", SceneItemType.Coin, 1700f, 50f),
+                Item(root, "LanHun", SceneItemType.Coin, 2000f, 50f), monster,
+                Item(root, "Effects/Effect_Scene_ChuFaDian", SceneItemType.Foreground, 1200f, 576f), speed));
             // 1: a long row of coins, 2: coins.
-            configs.Add(List(Coins(root, 200f, -270f, 30)));
-            configs.Add(List(Coins(root, 600f, -270f, 20)));
+            configs.Add(List(Coins(root, 200f, 50f, 30)));
+            configs.Add(List(Coins(root, 600f, 50f, 20)));
         }
         else
         {
             // 0: a symbol (rune 5, level 1: coins count double) with coins after it, a hinder, and
             // a ledge with coins above it, out of reach from the floor.
-            SceneItemsConfig.ConfigInfo symbol = Item(root, "Items/Anchor", SceneItemType.Symbol, 400f, -270f);
+            SceneItemsConfig.ConfigInfo symbol = Item(root, "Items/Anchor", SceneItemType.Symbol, 400f, 50f);
             SetInfo(symbol, "id", 5);
             SetInfo(symbol, "count", 1);
-            SceneItemsConfig walk = List(symbol, Coins(root, 600f, -270f, 5), Item(root, "Items/Hinder", SceneItemType.Foreground, 1600f, -290f),
-                Item(root, "Items/Ledge", SceneItemType.Walk, 2600f, -250f), Coins(root, 2500f, -150f, 5), Coins(root, 3000f, -270f, 5));
+            SceneItemsConfig walk = List(symbol, Coins(root, 600f, 50f, 5), Item(root, "Items/Hinder", SceneItemType.Foreground, 1600f, 30f),
+                Item(root, "Items/Ledge", SceneItemType.Walk, 2600f, 70f), Coins(root, 2500f, 170f, 5), Coins(root, 3000f, 50f, 5));
             walk.WalkNumber = 1;
             configs.Add(walk);
             // 1, 2: long rows of coins.
-            configs.Add(List(Coins(root, 200f, -270f, 30)));
-            configs.Add(List(Coins(root, 600f, -270f, 20)));
+            configs.Add(List(Coins(root, 200f, 50f, 30)));
+            configs.Add(List(Coins(root, 600f, 50f, 20)));
         }
         for (int i = configs.Count; i < 6; i++)
         {
-            configs.Add(List(Coins(root, 900f, -270f, 10)));
+            configs.Add(List(Coins(root, 900f, 50f, 10)));
         }
         Scenes.Set(items, "configs", configs);
         items.Sequence = true;

@@ -89,32 +89,32 @@ public static class ItemScenes
         Scenes.Set(uv, "mParam", list);
     }
 
-    // Level 2's lists, in pixels from the screen's left edge (the floor is at y -314).
+    // Level 2's lists, in pixels from the screen's bottom left corner (the floor is at y 6).
     static void Lists(SceneItemsManager items, Transform screen)
     {
         string root = Helper.GetFullName(screen);
-        SceneItemsConfig.ConfigInfo arc = BattleScenes.Item(root, "Items/Anchor", SceneItemType.Coin, 2000f, -270f);
+        SceneItemsConfig.ConfigInfo arc = BattleScenes.Item(root, "Items/Anchor", SceneItemType.Coin, 2000f, 50f);
         // Seven coins over a hump: a quadratic Bezier through a raised middle point.
         arc.ID = (int)ShapeType.SecondBezierCurve;
         arc.Count = 7;
         arc.Vector3s = new List<Vector3> { Vector3.zero, new Vector3(300f, 300f, 0f), new Vector3(600f, 0f, 0f) };
-        SceneItemsConfig.ConfigInfo never = BattleScenes.Item(root, "Items/Hinder", SceneItemType.Foreground, 2500f, -290f);
+        SceneItemsConfig.ConfigInfo never = BattleScenes.Item(root, "Items/Hinder", SceneItemType.Foreground, 2500f, 30f);
         never.Chance = 0f;
-        SceneItemsConfig.ConfigInfo monster = BattleScenes.Item(root, "Items/Anchor", SceneItemType.Monster, 3000f, -314f);
+        SceneItemsConfig.ConfigInfo monster = BattleScenes.Item(root, "Items/Anchor", SceneItemType.Monster, 3000f, 6f);
         monster.ID = 1;
-        SceneItemsConfig.ConfigInfo symbol = BattleScenes.Item(root, "Items/Anchor", SceneItemType.Symbol, 2400f, -270f);
+        SceneItemsConfig.ConfigInfo symbol = BattleScenes.Item(root, "Items/Anchor", SceneItemType.Symbol, 2400f, 50f);
         symbol.ID = -1;
         symbol.Count = 1;
         // Two ledges, of which one is placed.
-        SceneItemsConfig ledges = BattleScenes.List(BattleScenes.Item(root, "Items/Ledge", SceneItemType.Walk, 1000f, -250f),
-            BattleScenes.Item(root, "Items/Ledge", SceneItemType.Walk, 2000f, -250f), BattleScenes.Coins(root, 900f, -150f, 5));
+        SceneItemsConfig ledges = BattleScenes.List(BattleScenes.Item(root, "Items/Ledge", SceneItemType.Walk, 1000f, 70f),
+            BattleScenes.Item(root, "Items/Ledge", SceneItemType.Walk, 2000f, 70f), BattleScenes.Coins(root, 900f, 170f, 5));
         ledges.WalkNumber = 1;
         List<SceneItemsConfig> configs = new List<SceneItemsConfig>
         {
-            BattleScenes.List(BattleScenes.Item(root, "Items/Grid", SceneItemType.Coin, 1300f, -150f), arc, never),
-            BattleScenes.List(BattleScenes.Item(root, "Items/Platform", SceneItemType.Foreground, 1000f, -314f), monster),
+            BattleScenes.List(BattleScenes.Item(root, "Items/Grid", SceneItemType.Coin, 1300f, 170f), arc, never),
+            BattleScenes.List(BattleScenes.Item(root, "Items/Platform", SceneItemType.Foreground, 1000f, 6f), monster),
             ledges,
-            BattleScenes.List(BattleScenes.Coins(root, 600f, -270f, 20), symbol),
+            BattleScenes.List(BattleScenes.Coins(root, 600f, 50f, 20), symbol),
         };
         Scenes.Set(items, "configs", configs);
         items.Sequence = screen.name == "Screen0";

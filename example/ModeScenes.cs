@@ -81,7 +81,7 @@ public static class ModeScenes
         {
             anchors[i] = new GameObject("Anchor").transform;
             anchors[i].parent = manager.Screens[i];
-            anchors[i].localPosition = new Vector3(0f, RoadY * 64f, 0f);
+            anchors[i].position = new Vector3(manager.Screens[i].position.x, RoadY, 0f);
             GameObject road = Object.Instantiate(Resources.Load<GameObject>("Modes/Road"));
             road.transform.position = anchors[i].position + new Vector3(TextureWidth / 2f, 0f, 0f);
             road.transform.parent = anchors[i];

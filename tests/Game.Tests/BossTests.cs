@@ -113,8 +113,9 @@ public class BossTests
         string shown = game.Play(Concat(toLevel4Boss, new[] { "wait 130", "show", "tap GameMessage/confirm", "wait 1", "show" }));
         string after = shown.Substring(shown.LastIndexOf("[Fight]"));
         Assert.Contains("textTip \"", shown.Substring(shown.IndexOf("[GameMessage]")));
-        // Full HP again: as many pips as at the start of the fight (level 4's run raised two HP levels).
-        Assert.Contains("hpValue10 [Icon_xue01]\n  hpValue11 [Icon_xue02]", after);
+        // Full HP again: as many pips as at the start of the fight (level 4's run raised three HP
+        // levels, the last with the hidden area's red souls).
+        Assert.Contains("hpValue11 [Icon_xue01]\n  hpValue12 [Icon_xue02]", after);
         Assert.Contains("i\tCrystal\t0", game.Saved);
     }
 

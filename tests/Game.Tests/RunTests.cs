@@ -79,11 +79,13 @@ public class RunTests
     public void EnoughCoinsOpenTheTimedHiddenArea()
     {
         GameRun game = Game();
-        string[] shows = Shows(game.Play(Level5("wait 39", "show", "wait 6", "show", "wait 8", "show")));
+        string[] shows = Shows(game.Play(Level5("wait 37", "show", "wait 6", "show", "wait 4", "show")));
         // Level 5 needs 68 coins: the hidden area stops the clock while the player runs on, then
         // puts the player back where it was entered.
-        Assert.Contains("coinNum \"68\"", shows[0]);
+        Assert.InRange(Label(shows[0], "coinNum"), 68, 75);
         Assert.Equal(Label(shows[0], "secondNum"), Label(shows[1], "secondNum"));
+        // Its coin rows lie on the road, so the running player collects them.
+        Assert.True(Label(shows[1], "coinNum") >= Label(shows[0], "coinNum") + 10, shows[1]);
         Assert.True(Label(shows[2], "distanceValue") > Label(shows[1], "distanceValue"), shows[2]);
         Assert.DoesNotContain("Exception", game.Errors);
     }
