@@ -38,21 +38,5 @@ namespace PureMVC.Core
             m_proxyMap.TryGetValue(proxyName, out proxy);
             return proxy;
         }
-
-        public IProxy RemoveProxy(string proxyName)
-        {
-            IProxy proxy;
-            if (m_proxyMap.TryGetValue(proxyName, out proxy))
-            {
-                m_proxyMap.Remove(proxyName);
-                proxy.OnRemove();
-            }
-            return proxy;
-        }
-
-        public bool HasProxy(string proxyName)
-        {
-            return m_proxyMap.ContainsKey(proxyName);
-        }
     }
 }

@@ -67,13 +67,6 @@ namespace PureMVC.Core
             mediator.OnRegister();
         }
 
-        public IMediator RetrieveMediator(string mediatorName)
-        {
-            IMediator mediator;
-            m_mediatorMap.TryGetValue(mediatorName, out mediator);
-            return mediator;
-        }
-
         public IMediator RemoveMediator(string mediatorName)
         {
             IMediator mediator;

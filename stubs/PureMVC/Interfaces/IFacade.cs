@@ -7,11 +7,8 @@ namespace PureMVC.Interfaces
     {
         void RegisterProxy(IProxy proxy);
         IProxy RetrieveProxy(string proxyName);
-        IProxy RemoveProxy(string proxyName);
-        bool HasProxy(string proxyName);
         void RegisterCommand(string notificationName, Type commandType);
         void RegisterMediator(IMediator mediator);
-        IMediator RetrieveMediator(string mediatorName);
         IMediator RemoveMediator(string mediatorName);
     }
 }

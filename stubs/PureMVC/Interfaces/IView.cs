@@ -6,7 +6,6 @@ namespace PureMVC.Interfaces
         void RegisterObserver(string notificationName, IObserver observer);
         void NotifyObservers(INotification notification);
         void RegisterMediator(IMediator mediator);
-        IMediator RetrieveMediator(string mediatorName);
         IMediator RemoveMediator(string mediatorName);
     }
 }

@@ -81,16 +81,6 @@ namespace PureMVC.Patterns
             return m_model.RetrieveProxy(proxyName);
         }
 
-        public IProxy RemoveProxy(string proxyName)
-        {
-            return m_model.RemoveProxy(proxyName);
-        }
-
-        public bool HasProxy(string proxyName)
-        {
-            return m_model.HasProxy(proxyName);
-        }
-
         public void RegisterCommand(string notificationName, Type commandType)
         {
             m_controller.RegisterCommand(notificationName, commandType);
@@ -99,11 +89,6 @@ namespace PureMVC.Patterns
         public void RegisterMediator(IMediator mediator)
         {
             m_view.RegisterMediator(mediator);
-        }
-
-        public IMediator RetrieveMediator(string mediatorName)
-        {
-            return m_view.RetrieveMediator(mediatorName);
         }
 
         public IMediator RemoveMediator(string mediatorName)

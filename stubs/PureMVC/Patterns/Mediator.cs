@@ -7,12 +7,10 @@ namespace PureMVC.Patterns
     public class Mediator : Notifier, IMediator
     {
         protected string m_mediatorName;
-        protected object m_viewComponent;
 
-        public Mediator(string mediatorName, object viewComponent = null)
+        public Mediator(string mediatorName)
         {
             m_mediatorName = mediatorName;
-            m_viewComponent = viewComponent;
         }
 
         public virtual string MediatorName
@@ -20,14 +18,6 @@ namespace PureMVC.Patterns
             get
             {
                 return m_mediatorName;
-            }
-        }
-
-        public virtual object ViewComponent
-        {
-            get
-            {
-                return m_viewComponent;
             }
         }
 
