@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
 
         // The host's clock: the sum of the unscaled frame times.
         public static float realtimeSinceStartup { get; internal set; }
@@ -21,34 +20,13 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
         Space = 32,
-        Alpha0 = 48,
-        Alpha1 = 49,
-        Alpha2 = 50,
-        Alpha3 = 51,
-        Alpha4 = 52,
-        Alpha5 = 53,
-        Alpha6 = 54,
-        Alpha7 = 55,
-        Alpha8 = 56,
-        Alpha9 = 57,
-        A = 97,
-        D = 100,
-        S = 115,
-        W = 119,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
         LeftArrow = 276,
-        Menu = 319,
-        Mouse0 = 323,
-        Mouse1 = 324,
-        Mouse2 = 325
+        Mouse0 = 323
     }
 
     public static class Input
@@ -69,20 +47,11 @@ namespace UnityEngine
         {
             return frameKeys.Contains(key);
         }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return frameKeys.Contains(key);
-        }
     }
 
     public enum ScreenOrientation
     {
-        Unknown = 0,
-        Portrait = 1,
-        PortraitUpsideDown = 2,
         LandscapeLeft = 3,
-        LandscapeRight = 4,
         AutoRotation = 5
     }
 
@@ -97,13 +66,6 @@ namespace UnityEngine
         public static bool autorotateToPortraitUpsideDown { get; set; }
     }
 
-    public enum RuntimePlatform
-    {
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11
-    }
-
     public static class Application
     {
         public static bool isPlaying
@@ -116,17 +78,7 @@ namespace UnityEngine
             get { return false; }
         }
 
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.Android; }
-        }
-
         public static int targetFrameRate { get; set; } = -1;
-
-        public static int loadedLevel
-        {
-            get { return Engine.LoadedLevel; }
-        }
 
         // Loads happen at the start of the next frame; an asynchronous one takes a few frames.
         public static void LoadLevel(int index)
@@ -134,29 +86,9 @@ namespace UnityEngine
             Engine.QueueLoad(index, false);
         }
 
-        public static void LoadLevel(string name)
-        {
-            Engine.QueueLoad(Engine.SceneIndex(name), false);
-        }
-
-        public static void LoadLevelAdditive(int index)
-        {
-            Engine.QueueLoad(index, true);
-        }
-
         public static void LoadLevelAdditive(string name)
         {
             Engine.QueueLoad(Engine.SceneIndex(name), true);
-        }
-
-        public static AsyncOperation LoadLevelAsync(int index)
-        {
-            return Engine.QueueLoad(index, false, Engine.AsyncLoadFrames);
-        }
-
-        public static AsyncOperation LoadLevelAsync(string name)
-        {
-            return Engine.QueueLoad(Engine.SceneIndex(name), false, Engine.AsyncLoadFrames);
         }
 
         public static AsyncOperation LoadLevelAdditiveAsync(int index)
@@ -214,11 +146,6 @@ namespace UnityEngine
                 filePath = value;
                 loaded = false;
             }
-        }
-
-        internal static void Unload()
-        {
-            loaded = false;
         }
 
         private static Dictionary<string, object> Values
@@ -282,11 +209,6 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
         public static int GetInt(string key, int defaultValue)
         {
             return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
@@ -295,11 +217,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value)
         {
             Values[key] = value;
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
         }
 
         public static float GetFloat(string key, float defaultValue)
@@ -312,11 +229,6 @@ namespace UnityEngine
             Values[key] = value;
         }
 
-        public static string GetString(string key)
-        {
-            return GetString(key, string.Empty);
-        }
-
         public static string GetString(string key, string defaultValue)
         {
             return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
@@ -325,21 +237,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Values[key] = value ?? string.Empty;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
         }
 
         public static void Save()
@@ -400,10 +297,7 @@ namespace UnityEngine
 
     public enum FullScreenMovieControlMode
     {
-        Full = 0,
-        Minimal = 1,
-        CancelOnInput = 2,
-        Hidden = 3
+        CancelOnInput = 2
     }
 
     public static class Handheld

@@ -44,20 +44,9 @@ namespace UnityEngine
             }
         }
 
-        public Material[] materials
-        {
-            get { return new[] { material }; }
-            set { material = value != null && value.Length > 0 ? value[0] : null; }
-        }
-
         public Bounds bounds
         {
             get { return new Bounds(transform.position, Vector3.zero); }
-        }
-
-        public bool isVisible
-        {
-            get { return enabled && gameObject.activeInHierarchy; }
         }
     }
 
@@ -109,8 +98,7 @@ namespace UnityEngine
 
     public enum ParticleSystemSimulationSpace
     {
-        Local = 0,
-        World = 1
+        Local = 0
     }
 
     public class ParticleSystem : Component
@@ -119,7 +107,6 @@ namespace UnityEngine
 
         public float startLifetime { get; set; } = 5f;
         public float startSize { get; set; } = 1f;
-        public ParticleSystemSimulationSpace simulationSpace { get; set; }
 
         public bool isPlaying
         {
@@ -259,8 +246,6 @@ namespace UnityEngine
     public enum CollisionFlags
     {
         None = 0,
-        Sides = 1,
-        Above = 2,
         Below = 4
     }
 
@@ -269,13 +254,11 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         public Vector3 center { get; set; }
-        public bool isGrounded { get; private set; }
 
         // Nothing to collide with: the transform moves by the whole motion.
         public CollisionFlags Move(Vector3 motion)
         {
             transform.position = transform.position + motion;
-            isGrounded = false;
             return CollisionFlags.None;
         }
     }
@@ -300,7 +283,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
 
         public bool isPlaying
         {
@@ -369,7 +351,6 @@ namespace UnityEngine
         public string name { get; internal set; }
         public float speed { get; set; } = 1f;
         public int layer { get; set; }
-        public float weight { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
 
         public float length
@@ -456,11 +437,6 @@ namespace UnityEngine
             }
         }
 
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            this[newName].clip = clip;
-        }
-
         public bool isPlaying
         {
             get
@@ -475,12 +451,6 @@ namespace UnityEngine
                 }
                 return false;
             }
-        }
-
-        public bool IsPlaying(string name)
-        {
-            Sync();
-            return states.TryGetValue(name, out AnimationState state) && state.playing;
         }
 
         public bool Play()
@@ -555,16 +525,6 @@ namespace UnityEngine
             {
                 s.playing = false;
                 s.RawTime = 0f;
-            }
-        }
-
-        public void Stop(string name)
-        {
-            Sync();
-            if (states.TryGetValue(name, out AnimationState state))
-            {
-                state.playing = false;
-                state.RawTime = 0f;
             }
         }
 

@@ -89,8 +89,6 @@ namespace UnityEngine
             get { return building == BuildMode.Prefab; }
         }
 
-        internal static int LoadedLevel { get; private set; }
-
         public static void RegisterScene(int index, string name, Action build)
         {
             scenes[index] = new Scene { Index = index, Name = name, Build = build };
@@ -116,7 +114,6 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = deltaTime;
             Time.realtimeSinceStartup += deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
@@ -183,48 +180,6 @@ namespace UnityEngine
                 }
             }
             GUILayout.pressed = null;
-        }
-
-        public static void Reset()
-        {
-            foreach (GameObject go in AllObjects)
-            {
-                if (go.transform.parent == null)
-                {
-                    DestroyNow(go);
-                }
-            }
-            sceneObjects.Clear();
-            behaviours.Clear();
-            coroutines.Clear();
-            invokes.Clear();
-            destroyQueue.Clear();
-            pendingLoads.Clear();
-            scenes.Clear();
-            prefabBuilders.Clear();
-            prefabs.Clear();
-            blankAssets.Clear();
-            payAnswers.Clear();
-            payTarget = null;
-            payMethod = null;
-            AndroidPayment.AnswerPaid = false;
-            building = BuildMode.None;
-            buildComponents = null;
-            suspend = 0;
-            Quitting = false;
-            LoadedLevel = 0;
-            Time.time = 0f;
-            Time.deltaTime = 0f;
-            Time.unscaledDeltaTime = 0f;
-            Time.realtimeSinceStartup = 0f;
-            Time.frameCount = 0;
-            Time.timeScale = 1f;
-            Input.pendingKeys.Clear();
-            Input.frameKeys.Clear();
-            Input.mousePosition = Vector3.zero;
-            GUILayout.drawn.Clear();
-            GUILayout.pressed = null;
-            PlayerPrefs.Unload();
         }
 
         // ---- registration and life cycle ----
@@ -379,7 +334,7 @@ namespace UnityEngine
                 Deactivate(c);
                 if (c is MonoBehaviour mb)
                 {
-                    StopCoroutines(mb, co => true);
+                    StopCoroutines(mb);
                 }
             }
             foreach (Transform child in go.transform.children.ToArray())
@@ -441,7 +396,7 @@ namespace UnityEngine
                         any = true;
                         if (Call(mb, "Start") is IEnumerator routine)
                         {
-                            StartCoroutine(mb, routine, "Start");
+                            StartCoroutine(mb, routine);
                         }
                     }
                 }
@@ -559,7 +514,7 @@ namespace UnityEngine
 
         // ---- coroutines and Invoke ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -570,7 +525,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { owner = mb, routine = routine, methodName = methodName };
+            Coroutine co = new Coroutine { owner = mb, routine = routine };
             co.stack.Push(routine);
             Advance(co);
             if (!co.done)
@@ -662,11 +617,11 @@ namespace UnityEngine
             coroutines.RemoveAll(co => co.done);
         }
 
-        internal static void StopCoroutines(MonoBehaviour mb, Predicate<Coroutine> match)
+        internal static void StopCoroutines(MonoBehaviour mb)
         {
             foreach (Coroutine co in coroutines)
             {
-                if (co.owner == mb && match(co))
+                if (co.owner == mb)
                 {
                     co.done = true;
                 }
@@ -682,16 +637,11 @@ namespace UnityEngine
         {
             foreach (InvokeEntry e in invokes)
             {
-                if (e.Owner == mb && (method == null || e.Method == method))
+                if (e.Owner == mb && e.Method == method)
                 {
                     e.Cancelled = true;
                 }
             }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return invokes.Exists(e => !e.Cancelled && e.Owner == mb && e.Method == method);
         }
 
         private static void RunInvokes()
@@ -871,13 +821,12 @@ namespace UnityEngine
             {
                 foreach (GameObject go in AllObjects)
                 {
-                    if (go.transform.parent == null && !go.dontDestroyOnLoad)
+                    if (go.transform.parent == null)
                     {
                         DestroyNow(go);
                     }
                 }
             }
-            LoadedLevel = index;
             List<Component> placed = Build(BuildMode.Scene, () => scene.Build());
             if (suspend == 0)
             {

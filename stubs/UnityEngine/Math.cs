@@ -117,24 +117,6 @@ namespace UnityEngine
         public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
     }
 
-    public struct Vector4
-    {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
-
-        public Vector4(float x, float y, float z, float w)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            this.w = w;
-        }
-
-        public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
-    }
-
     public struct Quaternion
     {
         public float x;
@@ -357,22 +339,6 @@ namespace UnityEngine
         public override string ToString() { return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a); }
     }
 
-    public struct Rect
-    {
-        public float x;
-        public float y;
-        public float width;
-        public float height;
-
-        public Rect(float x, float y, float width, float height)
-        {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-        }
-    }
-
     public struct Bounds
     {
         private Vector3 center_;
@@ -440,11 +406,6 @@ namespace UnityEngine
             s2 = s1 * 1812433253u + 1u;
             s3 = s2 * 1812433253u + 1u;
             seeded = true;
-        }
-
-        public static int seed
-        {
-            set { InitState(value); }
         }
 
         private static uint Next()

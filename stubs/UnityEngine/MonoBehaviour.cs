@@ -31,7 +31,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return Engine.StartCoroutine(this, routine, null);
+            return Engine.StartCoroutine(this, routine);
         }
 
         public Coroutine StartCoroutine(string methodName)
@@ -47,27 +47,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            return Engine.StartCoroutine(this, routine, methodName);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            Engine.StopCoroutines(this, co => co.methodName == methodName);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopCoroutines(this, co => co.routine == routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Engine.StopCoroutines(this, co => co == routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this, co => true);
+            return Engine.StartCoroutine(this, routine);
         }
 
         public void Invoke(string methodName, float time)
@@ -80,19 +60,9 @@ namespace UnityEngine
             Engine.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            Engine.CancelInvoke(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Engine.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
         }
     }
 
@@ -114,7 +84,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingFor;
         internal float resumeTime;

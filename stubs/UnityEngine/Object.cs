@@ -11,7 +11,6 @@ namespace UnityEngine
         private readonly int instanceId = ++nextId;
         private string objName = string.Empty;
         internal bool destroyed;
-        internal bool dontDestroyOnLoad;
 
         public HideFlags hideFlags { get; set; }
 
@@ -29,11 +28,6 @@ namespace UnityEngine
         internal virtual void SetName(string value)
         {
             objName = value;
-        }
-
-        public int GetInstanceID()
-        {
-            return instanceId;
         }
 
         public static void Destroy(Object obj)
@@ -59,19 +53,6 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj)
         {
             Engine.DestroyNow(obj);
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject;
-            if (target is Component c)
-            {
-                go = c.gameObject;
-            }
-            if (go != null)
-            {
-                go.transform.root.gameObject.dontDestroyOnLoad = true;
-            }
         }
 
         // The active game objects of the scene; only GameObject is asked for.
@@ -165,13 +146,8 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
         HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSave = 13,
-        HideAndDontSave = 15
+        DontSave = 13
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -224,10 +200,5 @@ namespace UnityEngine
         public ContextMenu(string name)
         {
         }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute
-    {
     }
 }

@@ -19,11 +19,6 @@ namespace UnityEngine
             return Engine.LoadResource(path, typeof(T)) as T;
         }
 
-        public static Object Load(string path, Type systemTypeInstance)
-        {
-            return Engine.LoadResource(path, systemTypeInstance);
-        }
-
         public static void UnloadAsset(Object assetToUnload)
         {
             Engine.UnloadResource(assetToUnload);
@@ -48,11 +43,6 @@ namespace UnityEngine
         public string text
         {
             get { return Encoding.UTF8.GetString(data); }
-        }
-
-        public byte[] bytes
-        {
-            get { return data; }
         }
     }
 
@@ -136,7 +126,6 @@ namespace UnityEngine
     public class Material : Object
     {
         private Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-        private Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
         private int queue = -1;
 
         public Material() : this(Shader.Find("Diffuse"))
@@ -155,7 +144,6 @@ namespace UnityEngine
             color = source.color;
             queue = source.queue;
             offsets = new Dictionary<string, Vector2>(source.offsets);
-            scales = new Dictionary<string, Vector2>(source.scales);
             name = source.name;
         }
 
@@ -169,18 +157,6 @@ namespace UnityEngine
             set { queue = value; }
         }
 
-        public Vector2 mainTextureOffset
-        {
-            get { return GetTextureOffset("_MainTex"); }
-            set { SetTextureOffset("_MainTex", value); }
-        }
-
-        public Vector2 mainTextureScale
-        {
-            get { return scales.TryGetValue("_MainTex", out Vector2 v) ? v : new Vector2(1f, 1f); }
-            set { SetTextureScale("_MainTex", value); }
-        }
-
         public void SetTextureOffset(string propertyName, Vector2 offset)
         {
             offsets[propertyName] = offset;
@@ -191,9 +167,9 @@ namespace UnityEngine
             return offsets.TryGetValue(propertyName, out Vector2 v) ? v : Vector2.zero;
         }
 
+        // Nothing is drawn, so nothing reads a scale back.
         public void SetTextureScale(string propertyName, Vector2 scale)
         {
-            scales[propertyName] = scale;
         }
     }
 
@@ -246,7 +222,6 @@ namespace UnityEngine
     public enum WrapMode
     {
         Default = 0,
-        Once = 1,
         Clamp = 1,
         Loop = 2,
         PingPong = 4,
