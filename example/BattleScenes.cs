@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using static Scenes;
 
 /// <summary>
 /// What the battle scenes and the prefabs they load hold. A story level is two scenes: the run
@@ -356,25 +357,5 @@ public static class BattleScenes
     static void SetInfo(SceneItemsConfig.ConfigInfo info, string field, object value)
     {
         typeof(SceneItemsConfig.ConfigInfo).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(info, value);
-    }
-
-    // ---- helpers (Set is the UI builders') ----
-
-    static T Make<T>(string name, Transform parent) where T : Component
-    {
-        return Node(name, parent).AddComponent<T>();
-    }
-
-    static GameObject Node(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null)
-        {
-            // A scene file gives local values.
-            go.transform.parent = parent;
-            go.transform.localPosition = Vector3.zero;
-            go.transform.localScale = Vector3.one;
-        }
-        return go;
     }
 }
