@@ -1,5 +1,6 @@
 using System.Text.RegularExpressions;
 using Xunit;
+using static GameRun;
 
 public class BattleTests
 {
@@ -15,7 +16,7 @@ public class BattleTests
     public void StoryRunCollectsCoinsAndReachesTheBoss()
     {
         GameRun game = new GameRun();
-        string shown = game.Play(Concat(toFirstRun, "wait 12", "show", "wait 70", "show"));
+        string shown = game.Play(Concat(toFirstRun, new[] { "wait 12", "show", "wait 70", "show" }));
         int boss = shown.IndexOf("guideRemark");
         Assert.True(boss > 0, shown);
         string run = shown.Substring(0, boss);
@@ -26,13 +27,5 @@ public class BattleTests
         // The end of the run loads the boss part, whose HUD points at the giant's body spots.
         Assert.Contains("distanceValue \"0\"", shown.Substring(boss));
         Assert.DoesNotContain("Exception", game.Errors);
-    }
-
-    static string[] Concat(string[] first, params string[] more)
-    {
-        string[] all = new string[first.Length + more.Length];
-        first.CopyTo(all, 0);
-        more.CopyTo(all, first.Length);
-        return all;
     }
 }

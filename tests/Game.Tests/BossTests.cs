@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using Xunit;
+using static GameRun;
 
 // The boss part of a story level: body spots, skills, the giant's attacks and dodges, death,
 // revives and the results screen.
@@ -38,26 +39,6 @@ public class BossTests
             commands.AddRange(new[] { "tap Ankle/AttackedRegion(Clone)", "wait 0.2", "tap skillButton0", "tap skillButton1", "tap skillButton2", "wait 0.3" });
         }
         return commands.ToArray();
-    }
-
-    static string[] Repeat(int times, params string[] commands)
-    {
-        List<string> all = new List<string>();
-        for (int i = 0; i < times; i++)
-        {
-            all.AddRange(commands);
-        }
-        return all.ToArray();
-    }
-
-    static string[] Concat(params string[][] parts)
-    {
-        List<string> all = new List<string>();
-        foreach (string[] part in parts)
-        {
-            all.AddRange(part);
-        }
-        return all.ToArray();
     }
 
     [Fact]

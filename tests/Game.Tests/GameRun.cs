@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 
 /// <summary>
 /// Runs the start (example/) as a player would: a fresh process in its own working folder
@@ -46,5 +49,28 @@ public class GameRun
             Errors = errors.Result;
         }
         return Output;
+    }
+
+    // The commands of the parts, one after another.
+    public static string[] Concat(params string[][] parts)
+    {
+        return parts.SelectMany(part => part).ToArray();
+    }
+
+    public static string[] Repeat(int times, params string[] commands)
+    {
+        return Enumerable.Repeat(commands, times).SelectMany(part => part).ToArray();
+    }
+
+    // The show blocks of the Fight screen, one a show.
+    public static string[] Shows(string shown)
+    {
+        return Regex.Split(shown, @"(?=\[Fight\] )").Where(s => s.StartsWith("[Fight]")).ToArray();
+    }
+
+    // The player's x in a show block.
+    public static float X(string show)
+    {
+        return float.Parse(Regex.Match(show, @"\[Player\] (-?[\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
     }
 }

@@ -1,5 +1,6 @@
 using System.IO;
 using Xunit;
+using static GameRun;
 
 /// <summary>
 /// The world map, the level map, the pre-battle panel with its item shop, the plot and the
@@ -21,11 +22,7 @@ public class MapTests
     // From the title screen through the world map's first region to the level map, then on.
     static string FromSmallMap(GameRun game, params string[] commands)
     {
-        string[] start = { "wait 5", "tap startGame", "wait 1", "tap BigMap/backGround", "wait 3" };
-        string[] all = new string[start.Length + commands.Length];
-        start.CopyTo(all, 0);
-        commands.CopyTo(all, start.Length);
-        return game.Play(all);
+        return game.Play(Concat(new[] { "wait 5", "tap startGame", "wait 1", "tap BigMap/backGround", "wait 3" }, commands));
     }
 
     static void AssertAll(string text, params string[] parts)

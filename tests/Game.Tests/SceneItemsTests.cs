@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // Scene items and effects. The runs of story levels 1, 2 and 5 are played from the start (their
 // scenes in example/ItemScenes.cs and BattleScenes.cs; `show` lists each screen's items with
@@ -25,17 +25,12 @@ public class SceneItemsTests
         game.Saved = "i\tCurrentProgressMap2\t10\n";
         string shown = game.Play(commands);
         Assert.DoesNotContain("Exception", game.Errors);
-        return Regex.Split(shown, @"(?=\[Fight\] )").Where(s => s.StartsWith("[Fight]")).ToArray();
+        return Shows(shown);
     }
 
     static string Line(string show, string start)
     {
         return show.Split('\n').First(l => l.StartsWith(start));
-    }
-
-    static float X(string show)
-    {
-        return float.Parse(Regex.Match(show, @"\[Player\] (-?[\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     [Fact]

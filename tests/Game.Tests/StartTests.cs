@@ -17,7 +17,7 @@ public class StartTests
     {
         GameRun game = new GameRun();
         // The first session wins level 1 and quits; the second starts on the same saved data.
-        game.Play(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(BossTests.ToLevel1Boss, BossTests.Fight(120))));
+        game.Play(GameRun.Concat(BossTests.ToLevel1Boss, BossTests.Fight(120)));
         Assert.Contains("i\tCurrentProgressMap2\t0", game.Saved);
         string shown = game.Play("wait 5", "tap startGame", "wait 2", "show");
         Assert.Contains("[Main]", shown);

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
+using static GameRun;
 
 /// <summary>
 /// The title screen and the hub, played through the start: Login, the opening story, Main and its
@@ -13,10 +14,7 @@ public class TitleTests
 
     static string PlayFromMain(GameRun game, params string[] commands)
     {
-        string[] all = new string[ToMain.Length + commands.Length];
-        ToMain.CopyTo(all, 0);
-        commands.CopyTo(all, ToMain.Length);
-        return game.Play(all);
+        return game.Play(Concat(ToMain, commands));
     }
 
     // Each part must be found after the one before it.
