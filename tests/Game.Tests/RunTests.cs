@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static GameRun;
 
 // The rules of a story run (level 5, whose Fight HUD has the boost and Attack buttons), played
 // from the level's Start button. The run's lists are built in example/BattleScenes.cs: coins,
@@ -19,22 +20,7 @@ public class RunTests
 
     static string[] Level5(params string[] more)
     {
-        string[] start =
-        {
-            "wait 5", "tap startGame", "wait 2", "tap BigMap/backGround", "wait 1",
-            "press Level5/levelPrefab(Clone)/button", "release Level5/levelPrefab(Clone)/button", "wait 1",
-            "tap startFight", "wait 1", "tap skip",
-        };
-        string[] all = new string[start.Length + more.Length];
-        start.CopyTo(all, 0);
-        more.CopyTo(all, start.Length);
-        return all;
-    }
-
-    // The show blocks of the Fight screen, one a show.
-    public static string[] Shows(string shown)
-    {
-        return Regex.Split(shown, @"(?=\[Fight\] )").Where(s => s.StartsWith("[Fight]")).ToArray();
+        return SceneItemsTests.Level(5, more);
     }
 
     [Fact]
@@ -53,25 +39,6 @@ public class RunTests
         gas = Regex.Match(shows[4], "gasValue \"(\\d+)/(\\d+)\"");
         Assert.Equal(gas.Groups[2].Value, gas.Groups[1].Value);
         Assert.Contains("-4.9 Run", shows[4]);
-        Assert.DoesNotContain("Exception", game.Errors);
-    }
-
-    [Fact]
-    public void PickupsCountSoulsSymbolAndHinder()
-    {
-        GameRun game = Game();
-        string[] shows = Shows(game.Play(Level5("wait 9", "show", "wait 4.2", "show", "wait 0.2", "show",
-            "wait 0.2", "show", "wait 0.2", "show", "wait 1", "show")));
-        // The first screen's ten coins; its red and blue souls raised the HP and MP levels.
-        Assert.Contains("coinNum \"10\"", shows[0]);
-        Assert.Contains("gasValue \"120/120\"", shows[0]);
-        // The symbol (rune 5) counts the next five coins double; then the hinder takes 1 HP.
-        Assert.Contains("coinNum \"20\"", shows[1]);
-        Assert.Contains(shows.Skip(1).Take(4), show => show.Contains("hpInfo \"-1\""));
-        Assert.DoesNotContain("hpInfo", shows[5]);
-        string saved = game.Saved;
-        Assert.Contains("i\tHpLevel\t", saved);
-        Assert.Contains("i\tMpLevel\t", saved);
         Assert.DoesNotContain("Exception", game.Errors);
     }
 
@@ -129,33 +96,25 @@ public class RunTests
     }
 
     [Fact]
-    public void TapOnAJetPointJetsThePlayerThereAndATapElsewhereJumps()
+    public void TapOnAJetPointJetsThePlayerToItsSpeedSymbolWhoseCountdownShowsAndATapElsewhereJumps()
     {
         // The first list's jet point floats at (11.25, 4), screen pixel (627, 576) just after
         // the start.
         GameRun game = Game();
-        string[] shows = Shows(game.Play(Level5("click 627 576", "show", "wait 0.6", "show", "wait 4", "click 627 576", "show")));
-        Assert.Contains(" Jet", shows[0]);
-        Assert.DoesNotContain("ChuFaDian", shows[0]);
-        Assert.Matches(@"\[Player\] 11\.\d 3\.\d Jet", shows[1]);
-        // The point is used up: the same tap now only jumps.
-        Assert.Contains(" JumpUp", shows[2]);
-        Assert.DoesNotContain("Exception", game.Errors);
-    }
-
-    [Fact]
-    public void SpeedSymbolAtTheJetPointShowsItsCountdown()
-    {
-        GameRun game = Game();
-        string[] shows = Shows(game.Play(Level5("show", "click 627 576", "wait 1", "show", "wait 4", "show", "wait 6", "show")));
-        // Rune 6's buff 301 (10 s): one stack, a draining bar.
+        string[] shows = Shows(game.Play(Level5("show", "click 627 576", "show", "wait 0.6", "show", "wait 0.4", "show",
+            "wait 4", "show", "click 627 576", "show", "wait 6", "show")));
         Assert.DoesNotContain("buffCountDown", shows[0]);
-        Assert.Contains("buffValue \"1\"", shows[1]);
-        float first = Slider(shows[1], "buffCountDown");
-        float later = Slider(shows[2], "buffCountDown");
-        Assert.InRange(first, 0.85f, 0.99f);
-        Assert.InRange(later, 0.4f, 0.6f);
-        Assert.DoesNotContain("buffCountDown", shows[3]);
+        Assert.Contains(" Jet", shows[1]);
+        Assert.DoesNotContain("ChuFaDian", shows[1]);
+        Assert.Matches(@"\[Player\] 11\.\d 3\.\d Jet", shows[2]);
+        // Rune 6's buff 301 (10 s): one stack, a draining bar.
+        Assert.Contains("buffValue \"1\"", shows[3]);
+        Assert.InRange(Slider(shows[3], "buffCountDown"), 0.85f, 0.99f);
+        Assert.InRange(Slider(shows[4], "buffCountDown"), 0.4f, 0.6f);
+        // The point is used up: the same tap now only jumps.
+        Assert.Contains(" JumpUp", shows[5]);
+        Assert.DoesNotContain("buffCountDown", shows[6]);
+        Assert.DoesNotContain("Exception", game.Errors);
     }
 
     [Fact]
@@ -182,10 +141,5 @@ public class RunTests
     static int Label(string show, string name)
     {
         return int.Parse(Regex.Match(show, name + " \"(\\d+)\"").Groups[1].Value);
-    }
-
-    static float X(string show)
-    {
-        return float.Parse(Regex.Match(show, @"\[Player\] (-?[\d.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
     }
 }
