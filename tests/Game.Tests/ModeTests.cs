@@ -2,11 +2,11 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static GameRun;
 
 public class ModeTests
 {
-    // BigMap's mode buttons open at 10-40 stars. Stars come from story levels, whose boss part
-    // cannot yet be won from the start, so no play path reaches them: the device save holds 40.
+    // BigMap's mode buttons open at 10-40 stars: the device save holds 40.
     static GameRun WithStars()
     {
         GameRun game = new GameRun();
@@ -17,13 +17,8 @@ public class ModeTests
     // Through the opening story to BigMap, then a mode button and FightBefore's start.
     static string[] Mode(string button, params string[] more)
     {
-        string[] start = { "wait 5", "tap startGame", "wait 28", "tap forward", "wait 1", "press " + button, "release " + button, "wait 1" };
-        string[] all = new string[start.Length + 2 + more.Length];
-        start.CopyTo(all, 0);
-        all[start.Length] = "tap startFight";
-        all[start.Length + 1] = "wait 2";
-        more.CopyTo(all, start.Length + 2);
-        return all;
+        return Concat(new[] { "wait 5", "tap startGame", "wait 28", "tap forward", "wait 1", "press " + button, "release " + button, "wait 1",
+            "tap startFight", "wait 2" }, more);
     }
 
     // Plays a mode for some seconds, shows its end and leaves it.
@@ -50,14 +45,19 @@ public class ModeTests
     }
 
     [Fact]
-    public void EscapeModeEndsWhenTheGiantCatchesThePlayerAfterTwoHits()
+    public void EscapeModeEndsWhenTheGiantCatchesThePlayerAfterTwoHitsAndAWorseRunKeepsTheBestRecord()
     {
         GameRun game = WithStars();
         string shown = PlayMode(game, "escapeMode", 20);
         Assert.Contains("recordName [Icon_tiaozhanshibai]", shown);
         Assert.Matches("levelInfo0 \"[1-9]\\d*米\"", shown);
         // The record is coins, distance, red and blue souls.
-        Assert.Matches("gameRecordVO\\w+\t0,[1-9][\\d.]*,0,0", game.Saved);
+        string best = Regex.Match(game.Saved, "gameRecordVO\\w+\t[^\n]*").Value;
+        Assert.Matches("gameRecordVO\\w+\t0,[1-9][\\d.]*,0,0", best);
+        // Quit from the pause box three seconds in: a shorter run.
+        shown = game.Play(Mode("escapeMode", "wait 3", "tap pauseGame", "wait 1", "tap cancel", "wait 1", "show"));
+        Assert.Contains("[BigMap]", shown);
+        Assert.Contains(best + "\n", game.Saved);
     }
 
     [Fact]
@@ -95,18 +95,5 @@ public class ModeTests
         // The kill-mode level goes up, and is kept.
         Assert.Contains("levelInfo4 \"2\"", over);
         Assert.Contains("i\tMassacreModelLevel\t2", game.Saved);
-    }
-
-    [Fact]
-    public void AWorseRunKeepsTheBestRecord()
-    {
-        GameRun game = WithStars();
-        PlayMode(game, "escapeMode", 20);
-        string best = Regex.Match(game.Saved, "gameRecordVO\\w+\t[^\n]*").Value;
-        Assert.NotEqual("", best);
-        // Quit from the pause box three seconds in: a shorter run.
-        string shown = game.Play(Mode("escapeMode", "wait 3", "tap pauseGame", "wait 1", "tap cancel", "wait 1", "show"));
-        Assert.Contains("[BigMap]", shown);
-        Assert.Contains(best + "\n", game.Saved);
     }
 }
