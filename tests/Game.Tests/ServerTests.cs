@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
+using static GameRun;
 
 /// <summary>
 /// The game server stand-in on the game's address (Config/Server) for the tests of this class.
@@ -43,76 +44,54 @@ public class ServerTests : IClassFixture<ServerFixture>
     static readonly string[] ToMain = { "wait 5", "tap startGame", "wait 30" };
 
     // Level 1 the first time: the guide has a rune bought with coins, then the start asks for the sign-in.
-    static readonly string[] FirstFight = ToMain.Concat(new[] { "tap Level1/levelPrefab(Clone)/button", "wait 1",
-        "tap itemPrefab(Clone)", "tap BuyRune/coin", "tap startFight", "wait 2" }).ToArray();
-
-    static string[] Then(string[] start, params string[] more)
-    {
-        return start.Concat(more).ToArray();
-    }
+    static readonly string[] FirstFight = Concat(ToMain, new[] { "tap Level1/levelPrefab(Clone)/button", "wait 1",
+        "tap itemPrefab(Clone)", "tap BuyRune/coin", "tap startFight", "wait 2" });
 
     static string DeviceAccount(GameRun game)
     {
         return File.ReadAllText(Path.Combine(game.Folder, "DeviceId.txt")).Trim().Substring(0, 5);
     }
 
+    // The game logs in at start and sends its scores: the fight score a skill upgrade raises, and a
+    // won level's level and stars. The ranking shows each tab's ranks from the server, the panel's
+    // account among them, and goes back to Main.
     [Fact]
-    public void RankingListsTheServersRanksPerTabAndGoesBackToMain()
+    public void ScoresReachTheServerAndTheRankingShowsEachTabsRanksThenGoesBackToMain()
     {
         new GameRun { Arguments = "NetTest" }.Play("tap Connect", "tap Reg", "wait 2", "tap Login", "wait 2", "tap Score", "wait 2");
         GameRun game = new GameRun();
-        // The level tab may have no scores yet (its list empties), the star tab has the panel's.
-        string shown = game.Play(Then(ToMain, "tap Main/ranking", "wait 2", "tap byLevel", "wait 2", "tap byStar", "wait 2",
-            "show", "tap closeUI", "show"));
-        Assert.Contains("byStar [But_yeqian_active]", shown);
-        Assert.Contains("itemOwn1 \"" + DeviceAccount(game) + "\"", shown);
-        Assert.Contains("0: playerRank \"1\", playerName \"hhhhh\", playerValue \"11123\"", shown);
+        string shown = game.Play(Concat(BossTests.ToLevel1Boss, BossTests.Fight(120), new[] { "wait 2",
+            "tap PassLevel/forward", "wait 1", "tap Main/skill", "tap upgrade0", "tap BuyTip/coin", "wait 2",
+            "tap Main/ranking", "wait 2", "show", "tap byLevel", "wait 2", "show", "tap byStar", "wait 2", "show",
+            "tap closeUI", "show" }));
+        string saved = game.Saved;
+        Assert.Contains("i\tCurrentProgressMap2\t0", saved);
+        string account = DeviceAccount(game);
+        string[] tabs = shown.Split("[UIRanking]");
+        Assert.Equal(4, tabs.Length);
+        Assert.Contains("itemOwn2 \"100\"", tabs[1]);
+        Assert.Contains("playerName \"" + account + "\", playerValue \"100\"", tabs[1]);
+        Assert.Contains("byLevel [But_yeqian_active]", tabs[2]);
+        Assert.Contains("playerName \"" + account + "\", playerValue \"1\"", tabs[2]);
+        Assert.Contains("itemOwn2 \"1\"", tabs[2]);
+        // The star tab shows the stars saved for the level, and the panel's account on top.
+        int stars = Regex.Matches(Regex.Match(saved, "StarC\t(.*)").Groups[1].Value, "True").Count;
+        Assert.True(stars > 0, saved);
+        Assert.Contains("byStar [But_yeqian_active]", tabs[3]);
+        Assert.Contains("itemOwn1 \"" + account + "\"", tabs[3]);
+        Assert.Contains("playerName \"" + account + "\", playerValue \"" + stars + "\"", tabs[3]);
+        Assert.Contains("itemOwn2 \"" + stars + "\"", tabs[3]);
+        Assert.Contains("0: playerRank \"1\", playerName \"hhhhh\", playerValue \"11123\"", tabs[3]);
         string back = shown.Substring(shown.LastIndexOf("[UIGuide]"));
         Assert.True(back.Contains("[Main]") && back.Contains("[SmallMap]") && !back.Contains("[UIRanking]"), shown);
         Assert.DoesNotContain("Exception", game.Errors);
     }
 
     [Fact]
-    public void GameLogsInAtStartAndItsScoreComesBackRanked()
-    {
-        GameRun game = new GameRun();
-        // A skill upgrade raises the fight score, which the game sends to the server.
-        string shown = game.Play(Then(ToMain, "tap Main/skill", "tap upgrade0", "tap BuyTip/coin", "wait 2",
-            "tap Main/ranking", "wait 2", "show"));
-        Assert.Contains("itemOwn2 \"100\"", shown);
-        Assert.Contains("playerName \"" + DeviceAccount(game) + "\", playerValue \"100\"", shown);
-    }
-
-    [Fact]
-    public void WonLevelsScoresReachTheServerAndComeBackRanked()
-    {
-        GameRun game = new GameRun();
-        // Level 1 won, back to the map, then the level and star tabs of the ranking.
-        string shown = game.Play(BossTests.ToLevel1Boss.Concat(BossTests.Fight(120)).Concat(new[] { "wait 2",
-            "tap PassLevel/forward", "wait 1", "tap Main/ranking", "wait 2", "tap byLevel", "wait 2", "show",
-            "tap byStar", "wait 2", "show" }).ToArray());
-        string saved = game.Saved;
-        Assert.Contains("i\tCurrentProgressMap2\t0", saved);
-        string account = DeviceAccount(game);
-        int second = shown.LastIndexOf("[UIRanking]");
-        string level = shown.Substring(0, second);
-        Assert.Contains("byLevel [But_yeqian_active]", level);
-        Assert.Contains("playerName \"" + account + "\", playerValue \"1\"", level);
-        Assert.Contains("itemOwn2 \"1\"", level);
-        // The star tab shows the stars saved for the level.
-        int stars = Regex.Matches(Regex.Match(saved, "StarC\t(.*)").Groups[1].Value, "True").Count;
-        Assert.True(stars > 0, saved);
-        string star = shown.Substring(second);
-        Assert.Contains("byStar [But_yeqian_active]", star);
-        Assert.Contains("playerName \"" + account + "\", playerValue \"" + stars + "\"", star);
-        Assert.Contains("itemOwn2 \"" + stars + "\"", star);
-    }
-
-    [Fact]
     public void DailyAwardGrantsTodaysGiftOnceAndTheServerRefusesASecondClaim()
     {
         GameRun game = new GameRun();
-        string shown = game.Play(Then(FirstFight, "show", "tap awardReceive0", "show", "wait 2", "show"));
+        string shown = game.Play(Concat(FirstFight, new[] { "show", "tap awardReceive0", "show", "wait 2", "show" }));
         Assert.Contains("awardReceive0 (enabled)", shown);
         Assert.Contains("awardReceive1 (disabled)", shown);
         Assert.Contains("awardNum0 \"5555\"", shown);
@@ -124,7 +103,7 @@ public class ServerTests : IClassFixture<ServerFixture>
         // The same device reinstalled: signed in today, so no award is offered.
         GameRun again = new GameRun();
         File.Copy(Path.Combine(game.Folder, "DeviceId.txt"), Path.Combine(again.Folder, "DeviceId.txt"));
-        string second = again.Play(Then(FirstFight, "show"));
+        string second = again.Play(Concat(FirstFight, new[] { "show" }));
         Assert.Contains("[Plot]", second);
         Assert.DoesNotContain("[DailyAward]", second);
     }
