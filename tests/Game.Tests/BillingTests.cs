@@ -16,14 +16,21 @@ public class BillingTests
         return game;
     }
 
+    // Main's coin button opens the mall on its coins tab; its card asks, then nothing is granted.
     [Fact]
-    public void UnpaidMallCardGrantsNothing()
+    public void UnpaidMallCardAsksThenGrantsNothing()
     {
         GameRun game = new GameRun();
-        string shown = game.Play("wait 5", "tap startGame", "wait 30", "tap gem", "tap Buy", "show",
+        string shown = game.Play("wait 5", "tap startGame", "wait 28", "tap addCoin", "show", "tap Buy", "show",
             "tap GameMessage/confirm", "wait 1", "show");
+        Assert.Contains("iconTag1 [Icon_1_active]", shown);
+        Assert.Contains("itemCount \"x5000\"", shown);
         Assert.Contains("textTip \"确定要购买吗?\"", shown);
-        Assert.Contains("gemNum \"0\"", shown.Substring(shown.LastIndexOf("[Main]")));
+        string after = shown.Substring(shown.LastIndexOf("[Main]"));
+        Assert.DoesNotContain("[GameMessage]", after);
+        Assert.Contains("coinNum \"4000\"", after);
+        Assert.Contains("gemNum \"0\"", after);
+        Assert.DoesNotContain("Coin\t", game.Saved);
         Assert.DoesNotContain("Crystal", game.Saved);
         Assert.DoesNotContain("Exception", game.Errors);
         Assert.DoesNotContain("Payment answer", game.Errors);

@@ -124,20 +124,6 @@ public class ShopTests
         Assert.Contains("BagsCount\t3", game.Saved);
     }
 
-    // The payment side answers unpaid: the card asks, then nothing is granted.
-    [Fact]
-    public void MallCardAsksThenUnpaidGrantsNothing()
-    {
-        GameRun game = new GameRun();
-        string shown = Play(game, "tap addCoin", "show", "tap Buy", "show", "tap GameMessage/confirm2", "wait 1", "show");
-        Assert.Contains("iconTag1 [Icon_1_active]", shown);
-        Assert.Contains("itemCount \"x5000\"", shown);
-        Assert.Contains("textTip \"确定要购买吗?\"", shown);
-        Assert.DoesNotContain("[GameMessage]", Last(shown));
-        Assert.Contains("coinNum \"4000\"", Last(shown));
-        Assert.DoesNotContain("Coin\t", game.Saved);
-    }
-
     // A saved purse of 20000 coins: four strengthenings take a rune to its top level (1000 + 2000 + 3500 + 5000 coins), where the
     // button is disabled.
     [Fact]
