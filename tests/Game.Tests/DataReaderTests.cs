@@ -11,7 +11,7 @@ public class DataReaderTests
         DataReader.Read(text, datas);
         Assert.Equal(2, datas.RowCount);
         Assert.Equal("Axe", datas.GetRow(1)["Name"].DataValue);
-        Assert.Equal("int", datas.GetRow(0)["ID"].DataType);
+        Assert.Equal("0", datas.GetRow(0)["ID"].DataValue);
         Assert.Null(datas.GetRow(2));
     }
 }
