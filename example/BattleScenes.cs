@@ -170,7 +170,6 @@ public static class BattleScenes
             configs.Add(List(Coins(root, 900f, -270f, 10)));
         }
         Scenes.Set(items, "configs", configs);
-        items.Sequence = true;
     }
 
     /// <summary>

@@ -6,20 +6,17 @@ using XUtility;
 
 /// <summary>
 /// Story levels 1 and 2, the levels of the run's newbie guide: trigger boxes on the way pause the
-/// run and Fight shows its hint. Level 1 has the story lists of every level; level 2's Scene row
-/// has no SceneInfos, so its lists switch by themselves (screen 0 one after another, screen 1 at
-/// random): a coin grid (CustomerShape), coins on a quadratic curve, a platform that re-instances
-/// its parts (CustomerPrefab) on a mesh collider (CustomCollider), ledges capped by WalkNumber, a
-/// roadside monster, a symbol and an item that never comes (chance 0). Both have scenery that
-/// scrolls its texture (UVAnimation) and an editor-only marker that removes itself (DontSave).
+/// run and Fight shows its hint. Level 1 has the story lists of every level; level 2 has four lists
+/// of its own, which its Scene row's SceneInfos (0-3) take in turn on each screen: a coin grid
+/// (CustomerShape), coins on a quadratic curve, a platform that re-instances its parts
+/// (CustomerPrefab) on a mesh collider (CustomCollider), ledges capped by WalkNumber, a roadside
+/// monster, a symbol and an item that never comes (chance 0). Both have scenery that scrolls its
+/// texture (UVAnimation) and an editor-only marker that removes itself (DontSave).
 /// </summary>
 public static class ItemScenes
 {
     // BattleScenes' index of the run scenes.
     const int RunIndex = 1000;
-
-    // A run is this many screens long (six item lists of 3.75 screens, as SceneInfos would give).
-    const float RunLength = 22.5f;
 
     public static void Register()
     {
@@ -46,8 +43,7 @@ public static class ItemScenes
         PlayerMoveCtrl player = BattleScenes.Player(false);
         BattleScenes.Camera(player);
         new GameObject("CustomerCoroutine").AddComponent<CustomerCoroutine>();
-        SceneManager manager = BattleScenes.Manager(player.transform, Lists);
-        Scenes.Set(manager, "size", new Vector2(RunLength, 2f));
+        BattleScenes.Manager(player.transform, Lists);
         Guide(NewbieGuide.GuideType.BattleSkillOk, 20f);
         Guide(NewbieGuide.GuideType.Speed_up, 40f);
         Scenery();
@@ -117,7 +113,6 @@ public static class ItemScenes
             BattleScenes.List(BattleScenes.Coins(root, 600f, -270f, 20), symbol),
         };
         Scenes.Set(items, "configs", configs);
-        items.Sequence = screen.name == "Screen0";
     }
 
     // A grid of coins with a red and a blue soul in its middle row, a coin apart.

@@ -363,12 +363,7 @@ public class SceneManager : MonoBehaviour
 												}
 										} else {
 												itemsConfig [i] = sceneVO.SceneInfos;
-												// A scene without SceneInfos lets its lists switch by themselves, as SpawnItem does.
-												if (itemsConfig [i] != null) {
-													items [i].Next (itemsConfig [i] [0]);
-												} else {
-													items [i].Next ();
-												}
+												items [i].Next (itemsConfig [i] [0]);
 										}
 								} else {
 										items [i].Next ();

@@ -47,14 +47,15 @@ public class SceneItemsTests
     }
 
     [Fact]
-    public void ListsSwitchInTurnAndAtRandomAndSpawnTheirItems()
+    public void ListsSwitchInTheTurnTheSceneInfosGiveAndSpawnTheirItems()
     {
-        // Level 2's lists: screen 0 in turn, screen 1 at random; its guide boxes enable Attack
-        // and show the soul hint.
+        // Level 2's lists: each screen takes SceneInfos 0, 1, ... in turn as it moves ahead; its
+        // guide boxes enable Attack and show the soul hint.
         string[] shows = Play(Level(3, "wait 0.3", "show", "wait 3", "show", "tap Fight/backGround", "wait 4", "show",
             "tap Fight/backGround", "wait 5", "show", "wait 11", "show"));
         // A grid of 13 coins and 2 souls and 7 coins on a curve; the hinder of chance 0 never comes.
         Assert.Equal("[Items] Screen0: CoinGrid(Clone) 15, CoinAnchor(Clone) 7", Line(shows[0], "[Items] Screen0"));
+        Assert.Equal("[Items] Screen1: CoinGrid(Clone) 15, CoinAnchor(Clone) 7", Line(shows[0], "[Items] Screen1"));
         Assert.Contains("Attack (disabled)", shows[0]);
         // The top row of the grid is out of reach, so are the coins on the curve's hump.
         Assert.Contains("Screen0: CoinGrid(Clone) 5,", shows[1]);
@@ -64,8 +65,8 @@ public class SceneItemsTests
         // Screen 0 moved on to its next list: a monster and a platform that made its three coins.
         Assert.Equal("[Items] Screen0: MonsterAnchor(Clone) 1, ForegroundPlatform(Clone) 3", Line(shows[3], "[Items] Screen0"));
         Assert.Contains("[Monster]", shows[3]);
-        // Screen 1 was moved ahead and took another of its lists.
-        Assert.NotEqual(Line(shows[0], "[Items] Screen1"), Line(shows[4], "[Items] Screen1"));
+        // Screen 1 was moved ahead and took its next list too.
+        Assert.Equal("[Items] Screen1: MonsterAnchor(Clone) 1, ForegroundPlatform(Clone) 3", Line(shows[4], "[Items] Screen1"));
         Assert.DoesNotContain("Hinder", string.Join("", shows));
     }
 
