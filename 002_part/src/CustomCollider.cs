@@ -115,6 +115,9 @@ public class CustomCollider : MonoBehaviour {
 				new Vector3(0.5f,0,-0.5f)};
 			mTriangles = new int[]{0,1,2,0,2,3};
 		}
+		// The mesh made by the last build is released before a new one replaces it.
+		if(colliderMesh != null)
+			DestroyImmediate(colliderMesh);
 		colliderMesh = new Mesh();
 		colliderMesh.hideFlags = HideFlags.DontSave;
 		colliderMesh.vertices = mVeritices;
@@ -148,13 +151,15 @@ public class CustomCollider : MonoBehaviour {
 
 
 	void Awake() { 
+		mCenter = center;
+		mScale = scale;
 		BuildMesh(false);
 	}
 
 	void OnDrawGizmosSelected() {
 
-		// center and scale are copied only here, so inspector changes take effect while the object
-		// is selected in the editor.
+		// center and scale are copied at Awake and here, so inspector changes take effect while the
+		// object is selected in the editor.
 		if(mCenter != center || mScale != scale) {
 			mCenter = center;
 			mScale = scale;

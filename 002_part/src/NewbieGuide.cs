@@ -100,10 +100,9 @@ public class NewbieGuide : MonoBehaviour
     void OnDrawGizmosSelected()
     {
         pos = transform.position;
-        // center already includes transform.position, so the gizmo adds the object's position
-        // twice unless it is at the origin.
-        pos.x += center.x;
-        pos.y += center.y;
+        // The local offset, as center already includes transform.position.
+        pos.x += mCenter.x;
+        pos.y += mCenter.y;
         pos2 = pos;
 
         // size is used as a half-extent: the box spans center ± size.

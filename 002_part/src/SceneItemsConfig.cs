@@ -176,13 +176,12 @@ public class SceneItemsConfig
         }
         public void SetActive(bool val)
         {
-            // Hiding an item that was never spawned must not spawn it just to hide it.
-            if (resource == null && !val)
+            // An item that was never spawned (skipped by WalkNumber or its chance) stays so:
+            // neither hiding nor showing spawns it.
+            if (resource == null)
             {
                 return;
             }
-            // Reading Resource here spawns the item if it is missing, so showing an item can
-            // create it.
             if (Resource != null)
             {
                 resource.SetActive(val);
@@ -453,12 +452,13 @@ public class SceneItemsConfig
         }
         ConfigInfo info = new ConfigInfo();
         info.Position = position;
-        info.ResourcePath = resourcePath;
-
+        // The parent is set before the path, whose setter spawns the item under it.
         if (parent != null)
         {
             info.FixedTo = parent;
         }
+        info.ResourcePath = resourcePath;
+
         return Add(info);
     }
     /// <summary>

@@ -54,9 +54,9 @@ public class SceneItemsConfigSerialize
         {
             return;
         }
-        // Appends to configs without clearing it first, so serializing twice stores the lists
-        // twice.
+        // Replaces any lists held before, so serializing twice stores the lists once.
         sequence = m.Sequence;
+        Clear();
         for (int i = 0,max = m.Length; i < max; i++)
         {
             configs.Add(m[i].GetCopy());
@@ -92,6 +92,7 @@ public class SceneItemsConfigSerialize
             return;
         }
         dest.Clear();
+        dest.sequence = sequence;
         for (int i = 0, max = Length; i < max; i++)
         {
             dest.Add(this[i].GetCopy());

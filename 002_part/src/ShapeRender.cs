@@ -36,8 +36,8 @@ public class ShapeRender : MonoBehaviour
     {
 
         // Marker children are made only once, from Points; later moves of those markers change the
-        // drawn path.
-        if (PointTransforms == null)
+        // drawn path. The editor's serializer gives the list as empty rather than null.
+        if (PointTransforms == null || PointTransforms.Count == 0)
         {
             if (points != null)
             {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static GameRun;
@@ -96,6 +97,50 @@ public class SceneItemsTests
         box.BothSide = false;
         Assert.Equal(new[] { 0, 1, 2 }, collider.sharedMesh.triangles);
         Object.Destroy(go);
+        // Center and scale set in the scene apply from Awake: the unit quad doubled, moved 1 on x.
+        GameObject moved = new GameObject("TestMovedMesh");
+        moved.SetActive(false);
+        CustomCollider offset = moved.AddComponent<CustomCollider>();
+        BindingFlags field = BindingFlags.Instance | BindingFlags.NonPublic;
+        typeof(CustomCollider).GetField("center", field).SetValue(offset, new Vector3(1f, 0f, 0f));
+        typeof(CustomCollider).GetField("scale", field).SetValue(offset, new Vector3(2f, 1f, 2f));
+        moved.SetActive(true);
+        Assert.Equal(new Vector3(2f, 0f, 1f), moved.GetComponent<MeshCollider>().sharedMesh.bounds.max);
+        Object.Destroy(moved);
+    }
+
+    [Fact]
+    public void ShapeRenderMakesItsMarkersWhenTheListComesEmpty()
+    {
+        GameObject go = new GameObject("TestCoinPath");
+        ShapeRender shape = go.AddComponent<ShapeRender>();
+        // The editor's serializer gives the public list as empty, not null.
+        shape.PointTransforms = new List<Transform>();
+        shape.Points = new[] { Vector3.zero, new Vector3(400f, 0f, 0f) };
+        go.SendMessage("OnDrawGizmos", null);
+        Assert.Equal(2, shape.PointTransforms.Count);
+        Assert.Equal(new Vector3(400f, 0f, 0f), shape.PointTransforms[1].localPosition);
+        Object.Destroy(go);
+    }
+
+    [Fact]
+    public void ShowingAListSpawnsNoLedgePastWalkNumber()
+    {
+        Transform parent = new GameObject("TestLedges").transform;
+        SceneItemsConfig ledges = new SceneItemsConfig();
+        ledges.WalkNumber = 1;
+        for (int i = 0; i < 2; i++)
+        {
+            SceneItemsConfig.ConfigInfo ledge = ledges.Add(SceneItemType.Walk, parent);
+            ledge.ResourcePath = "Items/Ledge";
+            ledge.Chance = 1f;
+        }
+        ledges.Instantiate();
+        Assert.Equal(1, parent.childCount);
+        ledges.SetActive(false);
+        ledges.SetActive(true);
+        Assert.Equal(1, parent.childCount);
+        Object.Destroy(parent.gameObject);
     }
 
     [Fact]
@@ -131,6 +176,8 @@ public class SceneItemsTests
 
         SceneItemsConfigSerialize snapshot = new SceneItemsConfigSerialize();
         snapshot.Serialize(source);
+        // Serializing again replaces the lists rather than adding them a second time.
+        snapshot.Serialize(source);
         SceneItemsManager target = new GameObject("SnapshotTarget").AddComponent<SceneItemsManager>();
         target.Add(new SceneItemsConfig());
         snapshot.DeSerialize(target);
@@ -145,5 +192,9 @@ public class SceneItemsTests
         Assert.Equal(new Vector3(400f, 0f, 0f), copy.Vector3s[1]);
         Assert.Equal(source.transform, copy.FixedTo);
         Assert.Equal(0, target[1].Length);
+        // A copy of the snapshot keeps its Sequence flag.
+        target.Sequence = false;
+        snapshot.GetCopy().DeSerialize(target);
+        Assert.True(target.Sequence);
     }
 }
