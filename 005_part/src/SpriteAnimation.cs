@@ -31,7 +31,7 @@ public class SpriteAnimation : MonoBehaviour
 		get { return mMaterial; }
 		set {
 			mMaterial = value;
-			if (!value) { SetMaterial(); }
+			SetMaterial();
 		}
 	}
 

@@ -126,6 +126,7 @@ namespace UnityEngine
     public class Material : Object
     {
         private Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
+        private Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
         private int queue = -1;
 
         public Material() : this(Shader.Find("Diffuse"))
@@ -144,6 +145,7 @@ namespace UnityEngine
             color = source.color;
             queue = source.queue;
             offsets = new Dictionary<string, Vector2>(source.offsets);
+            scales = new Dictionary<string, Vector2>(source.scales);
             name = source.name;
         }
 
@@ -167,9 +169,14 @@ namespace UnityEngine
             return offsets.TryGetValue(propertyName, out Vector2 v) ? v : Vector2.zero;
         }
 
-        // Nothing is drawn, so nothing reads a scale back.
         public void SetTextureScale(string propertyName, Vector2 scale)
         {
+            scales[propertyName] = scale;
+        }
+
+        public Vector2 GetTextureScale(string propertyName)
+        {
+            return scales.TryGetValue(propertyName, out Vector2 v) ? v : new Vector2(1f, 1f);
         }
     }
 

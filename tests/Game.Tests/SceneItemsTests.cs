@@ -144,6 +144,23 @@ public class SceneItemsTests
     }
 
     [Fact]
+    public void SpriteSheetShowsOneCellOfANewMaterial()
+    {
+        GameObject go = new GameObject("TestSheet");
+        go.AddComponent<MeshRenderer>();
+        SpriteAnimation sheet = go.AddComponent<SpriteAnimation>();
+        sheet.Row = 2;
+        sheet.Col = 4;
+        sheet.Speed = 0.1f;
+        sheet.Loop = true;
+        Engine.Step(0.05f);
+        Material other = new Material();
+        sheet.material = other;
+        Assert.Equal(new Vector2(0.25f, 0.5f), other.GetTextureScale("_MainTex"));
+        Object.Destroy(go);
+    }
+
+    [Fact]
     public void UVAnimationScrollsItsTextureAndWrapsPastOne()
     {
         GameObject go = new GameObject("TestWaterfall");
