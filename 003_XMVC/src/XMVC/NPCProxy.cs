@@ -232,6 +232,12 @@ namespace XMVC
 							if ( buffs[indexFor].Timer >= buffs[indexFor].Buffs[i].Temp )
 							{
 								HandleBuff( buffs[indexFor].Buffs[i], true );
+								// A lethal tick makes Injure clear the list: the scan ends here.
+								if ( buffs.Count == 0 )
+								{
+									unuseBuff.Clear();
+									return;
+								}
 								buffs[indexFor].Buffs[i].Temp = buffs[indexFor].Timer + buffs[indexFor].Buffs[i].Param4;
 							}
 							// Only the first damage-over-time entry of a behaviour is ticked.
@@ -280,7 +286,8 @@ namespace XMVC
 			}
 			npcVo.Hp = monster.Hp;
 			npcVo.MaxHp = monster.Hp;
-			npcVo.AI = XDB.DBFacade.Instance.MonsterAIDB.Get( monster.MonsterTypeId );
+			// The AI record is keyed by the type's MonsterAi, not by the type ID.
+			npcVo.AI = XDB.DBFacade.Instance.MonsterAIDB.Get( XDB.DBFacade.Instance.MonsterTypeDB.Get( monster.MonsterTypeId ).MonsterAi );
 			npcVo.Sp = monster.InitSp;
 			npcVo.MonsterDB = monster;
 			//读取权值数据
@@ -443,10 +450,14 @@ namespace XMVC
 				sceneProxy.BattleOk( Time.time );//结算
 
 				// Buffs are reverted before the list is cleared so speed and chance changes are
-				// undone, and the per-frame update is dropped.
+				// undone (those a running UpdateBuff scan expired were reverted there), and the
+				// per-frame update is dropped.
 				for ( int i = 0; i < buffs.Count; i++ )
 				{
-					RemoveBuff( buffs[i] );
+					if ( !unuseBuff.Contains( i ) )
+					{
+						RemoveBuff( buffs[i] );
+					}
 				}
 				buffs.Clear();
 				CustomerUpdate.Instance.RemoveUpdate( UpdateBuff );
