@@ -529,7 +529,8 @@ namespace XMVC
         }
 
         /// <summary>
-        /// ChangePlayer sets base maxima first; Read then adds the saved level bonuses on top.
+        /// ChangePlayer sets base maxima first; Read then sets them to the base plus the saved level
+        /// bonuses.
         /// </summary>
         public void SetPlayer(int id)
         {
@@ -570,6 +571,7 @@ namespace XMVC
                 Pet = id;
                 XApplication.GetInstance().SendNotification("EventPlayerChangePet");
                 XPlayerPrefs.SetInt("defaultPet", Pet);
+                return true;
             }
             return false;
         }
@@ -667,10 +669,11 @@ namespace XMVC
             PlayerInfo.Crystal = XPlayerPrefs.GetInt("Crystal", 0);
             PlayerInfo.MpLevel = XPlayerPrefs.GetInt("MpLevel", 0);
             PlayerInfo.HpLevel = XPlayerPrefs.GetInt("HpLevel", 0);
-            // Adds level bonuses on top of the base set by ChangePlayer and refills to the new
-            // maximum.
+            // Sets each maximum to the role's base plus the level bonuses (ChangePlayer may have
+            // added them already) and refills to the new maximum.
             if (PlayerInfo.MpLevel > 0)
             {
+                PlayerInfo.MaxMp = PlayerInfo.BasicInfo.InitMp;
                 for (int i = 0; i < PlayerInfo.MpLevel; i++)
                 {
                     PlayerInfo.MaxMp += mpUP.NeedSoulMaxs[i];
@@ -679,6 +682,7 @@ namespace XMVC
             }
             if (PlayerInfo.HpLevel > 0)
             {
+                PlayerInfo.MaxHp = PlayerInfo.BasicInfo.InitHp;
                 for (int i = 0; i < PlayerInfo.HpLevel; i++)
                 {
                     PlayerInfo.MaxHp += hpUP.NeedSoulMaxs[i];
