@@ -123,8 +123,8 @@ namespace XMVC
                     {
                         InfiniteSceneRewardVO.MassacreModelReward = null;
                     }
+                    XPlayerPrefs.SetInt("MassacreModel", npcProxy.NpcVO.MonsterDB.ID+1);
                 }
-                XPlayerPrefs.SetInt("MassacreModel", npcProxy.NpcVO.MonsterDB.ID+1);
 
                 PlayerInfoProxy playerInfoProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
                 playerInfoProxy.RecordVO[SceneMode.Massacre].CurrentLevel += 1;
@@ -259,7 +259,7 @@ namespace XMVC
                 count = award.RandomDropIds.Length;
                 for (; i < count; i++)
                 {
-                    if (award.RandomDropIds[i] != -1 && Random.Range(0, 10000) <= award.DropChances[i])
+                    if (award.RandomDropIds[i] != -1 && Random.Range(0, 10000) < award.DropChances[i])
                     {
                         if (temp.ContainsKey(award.RandomDropIds[i]))
                         {
