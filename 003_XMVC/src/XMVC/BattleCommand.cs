@@ -58,9 +58,9 @@ namespace XMVC
 							{
 								// Coes is indexed by level - 1, so weapon levels start at 1.
 								h *= weaponInfo.Coes[weaponItem.Level-1];
-								// AICoes is indexed by MonsterTypeId - 1, after a length check
-								// against MonsterTypeId itself.
-								if (weaponInfo.AICoes.Length > npcProxy.NpcVO.MonsterDB.MonsterTypeId)
+								// AICoes is indexed by MonsterTypeId - 1, so type ID n needs n
+								// entries.
+								if (weaponInfo.AICoes.Length >= npcProxy.NpcVO.MonsterDB.MonsterTypeId)
 								{
 									h *= weaponInfo.AICoes[npcProxy.NpcVO.MonsterDB.MonsterTypeId-1];
 								}
