@@ -63,7 +63,7 @@ namespace XMVC
                     {
                         GlobalLog.LogError("Err_MT_Login_Pass_Wrong");
                     }
-                    else
+                    else if (l.ReturnCode == XSocketClient.ReturnCodes.CodeReturnSucceed)
                     {
                         GlobalLog.Log("log ok" + l.ReturnCode);
                         PlayerId = "" + XSocketClient.TCPWraper.Uid;
