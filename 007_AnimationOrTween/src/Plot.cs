@@ -379,14 +379,23 @@ public class Plot : UIBase
 
             if (0 == count % 2)
             {
-                // The first click indexes all three maps at 1 with no bounds check. The plot
-                // therefore needs at least two lines, names and heads.
+                // The first click fills the next panel from index 1 of each map that has one, so a
+                // plot of a single line, name or head still reaches its end.
                 if (isStart)
                 {
                     nextPanel.alpha = 1;
-                    nextTalk.text = dictTalk[++iter];
-                    nextName.spriteName = dictName[++iterName];
-                    nextHead.mainTexture = ResourceWraper.Load<Texture>("HeadImage/" + dictHead[++iterHead]);
+                    if (++iter < dictTalk.Count)
+                    {
+                        nextTalk.text = dictTalk[iter];
+                    }
+                    if (++iterName < dictName.Count)
+                    {
+                        nextName.spriteName = dictName[iterName];
+                    }
+                    if (++iterHead < dictHead.Count)
+                    {
+                        nextHead.mainTexture = ResourceWraper.Load<Texture>("HeadImage/" + dictHead[iterHead]);
+                    }
                     isStart = false;
                     isNexgtTalkOver = true;
                 }

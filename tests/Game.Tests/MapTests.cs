@@ -25,6 +25,25 @@ public class MapTests
         return game.Play(Concat(new[] { "wait 5", "tap startGame", "wait 1", "tap BigMap/backGround", "wait 3" }, commands));
     }
 
+    // The device's copy of the config tables (in the run's folder, where the start looks first),
+    // with one cell of a table changed.
+    static void Table(GameRun game, string table, string from, string to)
+    {
+        string config = Path.Combine(game.Folder, "Resources", "Config");
+        if (!Directory.Exists(config))
+        {
+            Directory.CreateDirectory(config);
+            foreach (string file in Directory.GetFiles(Path.Combine(Program.FindResources(), "Config")))
+            {
+                File.Copy(file, Path.Combine(config, Path.GetFileName(file)));
+            }
+        }
+        string path = Path.Combine(config, table + ".txt");
+        string text = File.ReadAllText(path);
+        Assert.Contains(from, text);
+        File.WriteAllText(path, text.Replace(from, to));
+    }
+
     static void AssertAll(string text, params string[] parts)
     {
         foreach (string part in parts)
@@ -63,6 +82,8 @@ public class MapTests
     public void SmallMapShowsLevelsAndItsStarRewardGivesCrystalsThatAreKept()
     {
         GameRun game = Saved("i CurrentProgressMap2 11", "s StarNum 12,0,0,0,0", "i starsL 1", "s StarC 0,True,False,True/");
+        // The next milestone gives coins: the claim still names the crystals it gave.
+        Table(game, "BigPass", "0,10,20,30,40,3;3;", "0,10,20,30,40,3;0;");
         string shown = FromSmallMap(game, "show", "tap SmallMap/reward", "show");
         AssertAll(shown,
             "Level1/levelPrefab(Clone): stars0 [Icon_star1], stars1 [Icon_star2], stars2 [Icon_star1], button [Level_Forest_normal] (enabled)",
@@ -118,6 +139,17 @@ public class MapTests
         shown = FromSmallMap(game, "press " + Level1, "release " + Level1, "wait 1", "tap startFight", "tap Plot/skip", "show");
         Assert.Contains("[Loading]", shown);
         Assert.DoesNotContain("[Plot]", shown);
+
+        // A plot of a single line, speaker and head ends on the first tap.
+        Table(game, "Plot", "Then we run. Fast.;And strike where they are weak: the ankle and the neck and the waist and the chest.", ";");
+        Table(game, "Plot", ",Blade;Ranger;Blade;", ",Blade;;;");
+        Table(game, "Plot", ",0;1;0;", ",0;-1;-1;");
+        shown = FromSmallMap(game, "press " + Level1, "release " + Level1, "wait 1", "tap startFight", "show", "tap Plot/background", "show");
+        Assert.Contains("beginTalk \"The giants have come down from the mountains.\"", shown);
+        last = shown.Substring(shown.LastIndexOf("beginTalk"));
+        Assert.Contains("[Loading]", last);
+        Assert.DoesNotContain("[Plot]", last);
+        Assert.DoesNotContain("Exception", game.Errors);
     }
 
     [Fact]
