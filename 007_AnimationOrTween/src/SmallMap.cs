@@ -748,10 +748,11 @@ public class SmallMap : UIBase, IXMediator {
         tempAwardID = dta.AwardIDs[exceptionLevel];
         tempAwardNum = dta.AwardNums[exceptionLevel];
         // tempAwardFly is the count of the milestone before the current one. After a claim
-        // advances the record, this is the count of the reward just taken, and it is used in the
-        // reward name.
+        // advances the record, this is the count of the reward just taken, and it is used with
+        // that reward's icon in the reward name.
         if (exceptionLevel != 0) {
             tempAwardFly = dta.AwardNums[exceptionLevel - 1];
+            tempRewardName = DBFacade.Instance.IconDB.Get(DBFacade.Instance.StuffDB.Get(dta.AwardIDs[exceptionLevel - 1]).Icon).Name + "*" + tempAwardFly;
         }
 
         if (haveStar != null) {
@@ -767,7 +768,6 @@ public class SmallMap : UIBase, IXMediator {
                 imgStr = imgStr.Substring(imgStr.IndexOf('/') + 1);
                 awardItem.spriteName = imgStr;
             }
-            tempRewardName = icon.Name + "*" + tempAwardFly;
         }
 
         // A count of 0 hides the number label.
