@@ -149,8 +149,8 @@ public static class Program
         return path;
     }
 
-    // The open screens, each with its shown texts, sprites, textures, slider values, panel (and
-    // list scroll) positions and button states.
+    // The open screens, each with its shown texts, sprites (and a gray tint), textures, slider
+    // values, panel (and list scroll) positions and button states.
     static void Show()
     {
         if (Engine.GUIControls.Count > 0)
@@ -263,7 +263,7 @@ public static class Program
         UISprite sprite = go.GetComponent<UISprite>();
         if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
         {
-            state.Append(" [" + sprite.spriteName + "]");
+            state.Append(" [" + sprite.spriteName + "]" + (sprite.color == Color.gray ? " (gray)" : ""));
         }
         UITexture texture = go.GetComponent<UITexture>();
         if (texture != null && texture.mainTexture != null && !string.IsNullOrEmpty(texture.mainTexture.name))

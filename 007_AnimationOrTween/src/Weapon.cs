@@ -351,6 +351,8 @@ public class Weapon : UIBase ,IXMediator
         int j = 0;
         for (int i = 0; i < 6; i++)
         {
+           // Gray is set again below only while a fragment is missing.
+           weaponIcon[i].color = Color.white;
            if(playerVO.Weapons.ContainsKey(i))
             {
 
@@ -419,9 +421,12 @@ public class Weapon : UIBase ,IXMediator
         {
             XApplication.GetInstance().SendNotification("CommandUpgradePassiveSkill", new ConsumeVO { ID = currentGunState, Money = MoneyType.E_Coin });
         }
-        // Runs before any result arrives, so it draws the old level; the success path redraws
-        // after incrementing.
-        RefreshGunState();
+        // The result has already arrived here and a success has redrawn the row; a skill still
+        // unlearned keeps its study look.
+        if (gunLevel[currentGunState] != 0)
+        {
+            RefreshGunState();
+        }
     }
     //2.铸造武器
     void ForgeWeapon(bool yes)

@@ -77,6 +77,10 @@ public class ShopTests
         Assert.Contains("forgebut (enabled)", shown);
         Assert.Contains("weaponState1 [Icon_yizhuangbei]", Last(shown));
         Assert.Contains("weaponState0 [Icon_weizhuangbei]", Last(shown));
+        // The weapon that was short of fragments is no longer gray once forged; the next still is.
+        Assert.Contains("weaponIcon1 [Weapon_1]", Last(shown));
+        Assert.DoesNotContain("weaponIcon1 [Weapon_1] (gray)", Last(shown));
+        Assert.Contains("weaponIcon2 [Weapon_2] (gray)", Last(shown));
         Assert.Contains("textBuff \"武器伤害提升10%\"", Last(shown));
         Assert.Contains("WeaponsID\t0,1", game.Saved);
         Assert.Contains("Coin\t400", game.Saved);
