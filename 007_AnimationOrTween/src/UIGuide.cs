@@ -31,9 +31,9 @@ public class UIGuide : UIBase {
             }
             else
             {
-                // This rotation adds to the current one instead of setting it, so two showings in
-                // a row with GuideParam cancel each other out.
-                imgHand.transform.Rotate(new Vector3(0f, -180f, 0f));
+                // The hand is set turned half round, so every showing with GuideParam points the
+                // same way.
+                imgHand.transform.localEulerAngles = new Vector3(0f, -180f, 0f);
             }
         }
     }
