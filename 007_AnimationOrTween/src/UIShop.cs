@@ -137,6 +137,7 @@ public class UIShop : UIBase, IXMediator
             tempBottomClone.transform.localScale = Vector3.one;
             tempBottomClone.transform.name = i < 10 ? "Item0" + i : "Item" + i;
             tempIcon = DBFacade.Instance.IconDB.Get(tempWeapon.Icon);
+            path = string.Empty;
             if (tempIcon != null)
             {
                 path = tempIcon.IconPath;
@@ -146,8 +147,7 @@ public class UIShop : UIBase, IXMediator
                 // kept.
                 path = path.Substring(temp + 1);
             }
-            // When the icon is missing, path still holds the value from the previous iteration, or
-            // the empty string on the first pass.
+            // When the icon is missing, path is empty, not the previous weapon's fragment icon.
             tempBottomClone.SetAttribute(path, tempWeapon.ImgName);
             dictBottom.Add(i, tempBottomClone);
             dictFragID.Add(i, DBFacade.Instance.WeaponDB.Get(i).WeaponFragIds);
@@ -186,6 +186,8 @@ public class UIShop : UIBase, IXMediator
                 // The number is zero-padded to two digits, so "Item03" sorts before "Item12" when
                 // the grid orders its children by name.
                 tempTopClone.transform.name= i < 10 ? "Item0" + i : "Item" + i;
+                // A missing icon leaves the path empty, so the slot takes no earlier item's icon.
+                path = string.Empty;
                 if (tempIcon != null)
                 {
                     path = tempIcon.IconPath;
@@ -213,9 +215,9 @@ public class UIShop : UIBase, IXMediator
 
         Helper.SetActiveSelf(topClone.gameObject, false);
         Helper.SetActiveSelf(bottomClone.gameObject, false);
-        // Calls the grid through the last clone made. If no stuff entry passed the filter,
-        // tempTopClone is null on the first opening.
-        tempTopClone.SetGrid();
+        // The top row's grid is called through its template, which is there even when no stuff
+        // entry passed the filter.
+        topClone.SetGrid();
         tempBottomClone.SetGrid();   
     }
 
