@@ -248,6 +248,8 @@ public class UIStory : UIBase
             // ends, so the page cannot be skipped by a click.
             if (secondPhase)
             { 
+                // The first page's slot stops, so only slot 1 fades the shared alpha.
+                arrayVis[0] = false;
                 arrayVis[1] = true;
                 Helper.SetActive(background.gameObject, false);
                 Helper.SetActive(background2.gameObject, true);
@@ -346,7 +348,12 @@ public class UIStory : UIBase
                 }
                 else if (property.ID == 4)
                 {
+                    // Switches to slot 5 as the end of slot 4's fade does, with its timing reset.
                     arrayVis[5] = true;
+                    arrayVis[4] = false;
+                    hideTime = Time.time;
+                    effectAlpha = 0f;
+                    isVis = true;
                     Helper.SetActive(background.gameObject, false);
                     Helper.SetActive(background3.gameObject, true);
                 }
