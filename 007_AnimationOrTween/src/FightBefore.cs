@@ -1050,9 +1050,8 @@ public class FightBefore : UIBase, IXMediator
             if (itemCount > 3)
             {
                 Vector3 pos = uiDragablePanel.transform.localPosition;
-                // Left scrolling stops once the panel is at -148 or further right. Each step moves
-                // 76 units.
-                if (pos.x <= -148)
+                // Left scrolling stops once the panel is back at 0. Each step moves 76 units.
+                if (pos.x <= -76)
                 {
                     uiDragablePanel.MoveRelative(dragLeftOffset);
                 }
