@@ -63,11 +63,14 @@ public class ShopTests
         Assert.Contains("Coin\t2500", game.Saved);
     }
 
-    // Six fragments from the shop, forged in the Forge, equipped, and still so after a restart.
+    // Six fragments from the shop (with no item on sale), forged in the Forge, equipped, and still
+    // so after a restart.
     [Fact]
     public void WeaponForgedFromShopFragmentsAndEquipped()
     {
         GameRun game = new GameRun();
+        // No item is on sale in the shop's top row; the fragments below still are.
+        MapTests.Table(game, "Stuff", ",1,100", ",0,100");
         string[] buy = Enumerable.Range(0, 6)
             .SelectMany(i => new[] { "tap Item01/fragment" + i + "/execute" + i, "tap BuyRune/coin" }).ToArray();
         string shown = Play(game, new[] { "tap btnShop" }.Concat(buy).Concat(new[] {
