@@ -66,11 +66,14 @@ public class ShopTests
         Assert.Contains("Coin\t2500", game.Saved);
     }
 
-    // Six fragments from the shop, forged in the Forge, equipped, and still so after a restart.
+    // Six fragments from the shop (with no item on sale), forged in the Forge, equipped, and still
+    // so after a restart.
     [Fact]
     public void WeaponForgedFromShopFragmentsAndEquipped()
     {
         GameRun game = new GameRun();
+        // No item is on sale in the shop's top row; the fragments below still are.
+        MapTests.Table(game, "Stuff", ",1,100", ",0,100");
         string[] buy = Enumerable.Range(0, 6)
             .SelectMany(i => new[] { "tap Item01/fragment" + i + "/execute" + i, "tap BuyRune/coin" }).ToArray();
         string shown = Play(game, new[] { "tap btnShop" }.Concat(buy).Concat(new[] {
@@ -80,6 +83,10 @@ public class ShopTests
         Assert.Contains("forgebut (enabled)", shown);
         Assert.Contains("weaponState1 [Icon_yizhuangbei]", Last(shown));
         Assert.Contains("weaponState0 [Icon_weizhuangbei]", Last(shown));
+        // The weapon that was short of fragments is no longer gray once forged; the next still is.
+        Assert.Contains("weaponIcon1 [Weapon_1]", Last(shown));
+        Assert.DoesNotContain("weaponIcon1 [Weapon_1] (gray)", Last(shown));
+        Assert.Contains("weaponIcon2 [Weapon_2] (gray)", Last(shown));
         Assert.Contains("textBuff \"武器伤害提升10%\"", Last(shown));
         Assert.Contains("WeaponsID\t0,1", game.Saved);
         Assert.Contains("Coin\t400", game.Saved);
