@@ -15,7 +15,7 @@ public class BeginAnimation : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        if (texutre == null)
+        if (texutre == null || texutre.Length == 0)
         {
             // Disabled so Update, which indexes the array, never runs.
             enabled = false;

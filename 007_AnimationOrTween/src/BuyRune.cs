@@ -52,8 +52,7 @@ public class BuyRune : UIBase
     private int gemPrice;
     private int coinPrice;
     /// <summary>
-    /// The count is kept between 1 and 99 by the plus and minus buttons. Typed input is not held to
-    /// that range.
+    /// The count is kept between 1 and 99 by the plus and minus buttons and by typed input.
     /// </summary>
     private int currentNum = 1;
     private PlayerInfoVO playVO;
@@ -332,9 +331,14 @@ public class BuyRune : UIBase
         {
             return;
         }
-        // int.Parse throws on non-numeric or too-large text. An empty string returns early without
-        // changing the count.
-        currentNum = int.Parse(text);
+        // Text that is not a count from 1 to 99, like the buttons give, leaves the count as it
+        // was; so does an empty string.
+        int num;
+        if (!int.TryParse(text, out num) || num < 1 || num > 99)
+        {
+            return;
+        }
+        currentNum = num;
         if (buyNum != null)
         {
             buyNum.text = currentNum + "";

@@ -168,11 +168,16 @@ public class Loading : UIBase
 		else if(rate != null)
 		{
 			// Turns the value into a whole percent. 0.07 becomes "0.07", then "007"; it starts
-			// with "00", so the label shows "7%". 0.45 becomes "045", which gives "45%".
+			// with "00", so the label shows "7%". 0.45 becomes "045", which gives "45%". From
+			// 0.995 it rounds to "100", which gives "100%".
 			temp = loading.sliderValue.ToString("0.00").Replace(".", string.Empty);
 			if(temp.Substring(0,2) == "00")
 			{
 				rate.text = temp.Substring(2, 1) + "%";
+			}
+			else if(temp == "100")
+			{
+				rate.text = "100%";
 			}
 			else
 			{

@@ -648,8 +648,8 @@ enum RoleState
         PropertyUpgrade propertyUpgrade = null;
         if (go == redSoul.gameObject || go == blueSoul.gameObject || go == heroBox.gameObject)
         {
-            // Both tip columns read NeedSouls from propertyUpgrades[0], the red table, even for
-            // the blue values.
+            // The red column reads NeedSouls from propertyUpgrades[0], the blue one from
+            // propertyUpgrades[1].
             propertyUpgrade = propertyUpgrades[0];
             if (state)
             {
@@ -677,12 +677,12 @@ enum RoleState
 
                     if (playVO.MpLevel < 8)
                     {
-                        tipBlue[1].text = string.Empty + propertyUpgrade.NeedSouls[playVO.MpLevel];
+                        tipBlue[1].text = string.Empty + propertyUpgrades[1].NeedSouls[playVO.MpLevel];
                         tipBlue[2].text = playVO.MpLevel + "/8";
                     }
                     else
                     {
-                        tipBlue[1].text = string.Empty + propertyUpgrade.NeedSouls[7];
+                        tipBlue[1].text = string.Empty + propertyUpgrades[1].NeedSouls[7];
                         tipBlue[2].text = "8/8";
                     }
                 }

@@ -98,8 +98,8 @@ public class Mall : UIBase, IXMediator
 
 
     /// <summary>
-    /// Registers click handlers once per window; rightMove is hooked only when more than four cards
-    /// exist, but itemCount is still zero here until the first OnShow fills it.
+    /// Registers click handlers once per window; rightMove is hooked in the first OnShow, once
+    /// itemCount is known.
     /// </summary>
     protected override void Init()
     {
@@ -107,11 +107,6 @@ public class Mall : UIBase, IXMediator
 
         UIEventListener listener = UIEventListener.Get(closeUI);
         listener.RegisterClick(OnClick);
-        if (itemCount > 4)
-        {
-            listener = UIEventListener.Get(rightMove.gameObject);
-            listener.RegisterClick(OnClick);
-        }
 
 
         // Assumes iconTag holds at least four sprites, one per category tab 0..3.
@@ -131,9 +126,10 @@ public class Mall : UIBase, IXMediator
         if (itemCount == 0)
         {
 
-            // Counts leading MallDB rows 0..9 whose Type is 0, stopping at the first missing row
-            // or other type; e.g. rows 0-2 of type 0 then row 3 of type 1 gives itemCount 3.
-            for (int i = 0; i < 10; i++)
+            // Counts leading MallDB rows 0..4 whose Type is 0, stopping at the first missing row
+            // or other type; e.g. rows 0-2 of type 0 then row 3 of type 1 gives itemCount 3. At
+            // most five, the slots GetMall gives a tab.
+            for (int i = 0; i < 5; i++)
             {
                 XDB.Mall xdb = XDB.DBFacade.Instance.MallDB.Get(i);
                 if (xdb == null)
@@ -168,6 +164,11 @@ public class Mall : UIBase, IXMediator
             {
                 UIEventListener listener = UIEventListener.Get(dictMallPrefab[i].MallObject);
                 listener.RegisterClick(OnClick);
+            }
+            // The move button scrolls only when more than four cards exist.
+            if (itemCount > 4)
+            {
+                UIEventListener.Get(rightMove.gameObject).RegisterClick(OnClick);
             }
         }
         // Registered on every show and removed in OnClose, so the buy result only reaches an open
@@ -247,8 +248,7 @@ public class Mall : UIBase, IXMediator
             baseInfo.valueTag = new string[itemCount];
             for (int n = 0; n < itemCount; n++)
             {
-                // GetMall returns five slots, so this index is only valid while itemCount is at
-                // most 5; unused slots hold ID 0.
+                // GetMall returns five slots and itemCount is at most 5; unused slots hold ID 0.
                 malls = XDB.DBFacade.Instance.MallDB.Get(GetMall(i)[n]);
                 if (malls != null)
                 {

@@ -42,9 +42,8 @@ public class RankPrefab : MonoBehaviour {
                         string name, Color32 nameColor,
                         string value, Color32 valueColor)
     {
-        // The rank is gated on the value being non-empty rather than on the rank itself, so a row
-        // without a value also keeps its old rank.
-        if (null != playerRank && value != string.Empty)
+        // Each label is updated only when its own text is non-empty.
+        if (null != playerRank && level != string.Empty)
         {
             playerRank.font = fontname;
             playerRank.text = level;

@@ -298,8 +298,12 @@ public class Rune : UIBase, IXMediator
                 XDB.Rune rune = DBFacade.Instance.RuneDB.Get(key);
                 if (null == rune)
                 {
-                    // A missing rune row stops loading midway. The icon loop below then throws on
-                    // the missing keys.
+                    // A missing rune row stops loading midway; the tables are emptied so the next
+                    // show builds them again instead of adding keys that are already there.
+                    dictRuenName.Clear();
+                    dictRuneIcon.Clear();
+                    dictRuneRemark.Clear();
+                    dictRuneNextRemark.Clear();
                     return;
                 }
 

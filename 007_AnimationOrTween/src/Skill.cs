@@ -108,10 +108,9 @@ public class Skill : UIBase,IXMediator
 			InitData();
 		doCount++;
 
-		for (int i = 0; i < 3; i++)
+		// The upgrade buttons are registered on the first show only; every area shares them.
+		for (int i = 0; i < 3 && doCount == 1; i++)
 		{
-			// The upgrade buttons are registered again on every show, so each open adds another
-			// click handler to them.
 			uiLister = UIEventListener.Get(dictSkillInfo[currentArea].but[i].gameObject);
 			uiLister.RegisterClick(OnClick);
 		}
@@ -249,6 +248,8 @@ public class Skill : UIBase,IXMediator
 			for (int j = 0; j < 3; j++)
 			{
 				tempSkill = XDB.DBFacade.Instance.SkillDB.Get(playerVO.GetSkill(i)[j]);
+				// Reset per skill, so a skill without a row or icon gets no icon of its own.
+				tempIcon = null;
 				if (tempSkill != null)
 				{
 					baseInfo.name[j] = tempSkill.Name;
@@ -257,8 +258,6 @@ public class Skill : UIBase,IXMediator
 
 					tempIcon = XDB.DBFacade.Instance.IconDB.Get(tempSkill.Icon);
 				}
-				// tempIcon is not reset per skill, so when a skill lookup returns null the
-				// previous skill's icon is reused.
 				if (tempIcon != null)
 				{
 					strIconName = tempIcon.IconPath;
@@ -268,9 +267,9 @@ public class Skill : UIBase,IXMediator
 						// Keeps the text after the first "/"; with no "/" IndexOf gives -1, the
 						// increment makes it 0 and the whole path is kept.
 						strIconName = strIconName.Substring(++index);
-						// Icon names are packed by count, not by j, so a skill with no icon shifts
-						// later icons down one slot and leaves the last slot null.
-						baseInfo.iconName[count] = strIconName;
+						// Each icon goes to its own skill's slot; a skill with no icon leaves its
+						// slot null.
+						baseInfo.iconName[j] = strIconName;
 						count++;
 						strIconName = string.Empty;
 					}

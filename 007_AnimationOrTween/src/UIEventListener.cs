@@ -366,6 +366,12 @@ public class UIEventListener : MonoBehaviour
         listeners.Add(gameObject, this);
     }
 
+    void OnDestroy()
+    {
+        // A destroyed object's entry goes, so the map does not keep it and its handlers alive.
+        listeners.Remove(gameObject);
+    }
+
     /// <summary>
     /// Get or add an event listener to the specified game object.
     /// </summary>

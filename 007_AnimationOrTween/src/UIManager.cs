@@ -131,8 +131,10 @@ public class UIManager : MonoBehaviour
             }
             Destroy(uiInstance[uiName]);
             uiInstance.Remove(uiName);
-            Resources.UnloadAsset(uiPrefab[uiName]);
+            // A prefab is a GameObject, which UnloadAsset refuses; once its entry is gone the
+            // engine frees it with the other unused assets.
             uiPrefab.Remove(uiName);
+            Resources.UnloadUnusedAssets();
         }
     }
 

@@ -172,12 +172,14 @@ public class UIRanking : UIBase, IXMediator
         if (rankVO != null)
         {
             CreateInstantiate(rankVO.Ranks.Length);
-            // Substring(0, 5) throws when an account name is shorter than five characters, and it
-            // also throws on a null name.
-            SetOwn(rankVO.MyRank.Rank, rankVO.MyRank.Account.Substring(0, 5), rankVO.MyRank.ScoreNum);
+            // Account names are cut to their first five characters; shorter ones are shown whole.
+            // A null name still throws.
+            temp = rankVO.MyRank.Account;
+            SetOwn(rankVO.MyRank.Rank, temp.Length > 5 ? temp.Substring(0, 5) : temp, rankVO.MyRank.ScoreNum);
             for (int i = 0; i < rankVO.Ranks.Length; i++)
             {
-                temp = rankVO.Ranks[i].Account.Substring(0, 5);
+                temp = rankVO.Ranks[i].Account;
+                temp = temp.Length > 5 ? temp.Substring(0, 5) : temp;
                 // Ranks 1 to 3 use the decorative rank font. Ranks from 4 on use the plain font.
                 // Only the rank font and rank colour differ between the two branches.
                 if (rankVO.Ranks[i].Rank < 4)

@@ -21,7 +21,19 @@ namespace UnityEngine
 
         public static void UnloadAsset(Object assetToUnload)
         {
+            // As in Unity: only single assets, never a GameObject (a prefab) or a component.
+            if (assetToUnload is GameObject || assetToUnload is Component)
+            {
+                Debug.LogError("UnloadAsset may only be used on individual assets and can not be used on GameObject's / Components or AssetBundles");
+                return;
+            }
             Engine.UnloadResource(assetToUnload);
+        }
+
+        // Nothing here holds memory worth freeing: the unload is done at once.
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            return new AsyncOperation { done = true };
         }
     }
 

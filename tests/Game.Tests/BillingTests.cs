@@ -85,12 +85,29 @@ public class InProcessGameTests
         Engine.LoadScene(0);
         AndroidPayment.AnswerPaid = true;
 
+        // The skill panel opened twice keeps one click handler on its upgrade buttons.
+        Play("wait 5", "tap startGame", "wait 2", "tap Main/skill", "tap Skill/closeUI", "tap Main/skill", "tap Skill/closeUI");
+        Skill skill = Engine.AllObjects.Select(go => go.GetComponent<Skill>()).First(s => s != null);
+        UIImageButton upgrade = skill.gameObject.GetComponentsInChildren<UIImageButton>(true).First(b => b.name == "upgrade0");
+        Assert.Single(upgrade.GetComponent<UIEventListener>().onClick.GetInvocationList());
+
         // Card 0 of the gems tab (60 crystals), then card 0 of the coins tab (mall id 5: 5000 coins).
-        string shown = Play("wait 5", "tap startGame", "wait 2", "tap gem", "tap Buy", "tap GameMessage/confirm", "wait 1",
+        string shown = Play("tap gem", "tap Buy", "tap GameMessage/confirm", "wait 1",
             "tap iconTag1", "tap Buy", "tap GameMessage/confirm", "wait 1", "show");
         Assert.Contains("gemNum \"60\"", shown);
         Assert.Contains("coinNum \"9000\"", shown);
         Assert.Contains("i\tCrystal\t60", File.ReadAllText(Engine.PlayerPrefsPath));
+
+        // A ranking reply whose account names are shorter than five characters shows them whole.
+        UIRanking ranking = Engine.AllObjects.Select(go => go.GetComponent<UIRanking>()).First(r => r != null);
+        ranking.RefreshMediator("EvnetGetRank", new XMVC.RankVO
+        {
+            MyRank = new XSocketClient.Charts.RankInfo { Rank = 2, Account = "abc", ScoreNum = 7 },
+            Ranks = new[] { new XSocketClient.Charts.RankInfo { Rank = 1, Account = "bob", ScoreNum = 9 } },
+        });
+        string[] texts = ranking.gameObject.GetComponentsInChildren<UILabel>(true).Select(label => label.text).ToArray();
+        Assert.Contains("abc", texts);
+        Assert.Contains("bob", texts);
 
         // Level 12 bought: saved, two of each rune, and its button now opens FightBefore.
         shown = Play("tap Mall/closeUI", "tap BigMap/backGround", "wait 1",
@@ -101,6 +118,18 @@ public class InProcessGameTests
         string saved = File.ReadAllText(Engine.PlayerPrefsPath);
         Assert.Contains("i\tIsBuyScene\t1", saved);
         Assert.Contains("BagsCount\t2,2,2,2,2,2", saved);
+
+        // A typed count of zero, letters or one too large for an int leaves the count and price.
+        string price = Regex.Match(Play("tap itemPrefab(Clone)", "show"), "coinValue \"[0-9]+\"").Value;
+        Assert.NotEmpty(price);
+        UIInput input = Engine.AllObjects.Select(go => go.GetComponent<BuyRune>()).First(b => b != null).gameObject.GetComponentsInChildren<UIInput>(true).First();
+        input.onSubmit("0");
+        input.onSubmit("abc");
+        input.onSubmit("99999999999");
+        shown = Play("show");
+        Assert.Contains("buyNum \"1\"", shown);
+        Assert.Contains(price, shown);
+        Play("tap BuyRune/exitUI");
 
         // Level 12 played until the giant kills the player twice: the first revive costs 40 of
         // the 60 crystals, the second is offered by SMS and, paid, gives what the paid revive grants.

@@ -27,7 +27,7 @@ public class ShopTests
     {
         GameRun game = new GameRun();
         string shown = Play(game, "tap rune", "tap runeEvent3", "tap strengThen", "tap BuyTip/coin", "show",
-            "tap strengThen", "tap BuyTip/gem", "show", "tap goMall", "show");
+            "tap strengThen", "tap BuyTip/gem", "show", "tap goMall", "show", "tap Mall/rightMove", "show");
         int gemTip = shown.IndexOf("tipText \"宝石不足,去商城吧\"");
         Assert.True(gemTip > 0, shown);
         string upgraded = shown.Substring(0, gemTip);
@@ -35,6 +35,8 @@ public class ShopTests
         Assert.Contains("showLevel \"Lv2\"", upgraded);
         Assert.Contains("coinNum \"3000\"", upgraded);
         Assert.Contains("iconTag0 [Icon_0_active]", Last(shown));
+        // Five cards: the move button scrolls the list one card to the left.
+        Assert.Contains("uiDragablePanel x=-196", Last(shown));
         Assert.Contains("Runes\t1,1,1,2,1,1", game.Saved);
         Assert.Contains("Coin\t3000", game.Saved);
     }

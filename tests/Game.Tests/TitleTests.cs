@@ -130,13 +130,16 @@ public class TitleTests
     [Fact]
     public void TeamAndHelpReturnWhereTheyCameFromAndTheOpeningReplays()
     {
-        string shown = new GameRun().Play("wait 5", "tap about", "show", "tap Team(Clone)/forward", "show",
+        GameRun game = new GameRun();
+        string shown = game.Play("wait 5", "tap about", "show", "tap Team(Clone)/forward", "show",
             "tap playbackAnimation", "wait 1", "show", "wait 27", "tap Main/help", "show",
             "tap Help(Clone)/reward", "show", "tap Main/set", "tap SystemSet/aboutUS", "show", "key Escape", "show");
         InOrder(shown, "[Team] UI Root/Team(Clone)", "[Login]", "[UIStory]", "[UIHelp] UI Root/Help(Clone)",
             "[Main]", "[SmallMap]", "[Team] UI Root/Team(Clone)", "[Main]", "[SmallMap]");
         Assert.DoesNotContain("[Team]", Last(shown, "[Main]"));
         Assert.DoesNotContain("[UIHelp]", Last(shown, "[Main]"));
+        // Closing a panel made from a prefab frees the prefab the way the engine allows.
+        Assert.DoesNotContain("UnloadAsset", game.Errors);
     }
 
     [Fact]
