@@ -27,8 +27,8 @@ public class AudioGameObjecBuff : MonoBehaviour
 		}
 
 		/// <summary>
-		/// Takes from the end of the list; on an empty list a new object is made, but it is also
-		/// added to the list, so it stays pooled while in use.
+		/// Takes from the end of the list; on an empty list a new object is made. An object comes
+		/// back to the list through AddAudioBuff once its user is done with it.
 		/// </summary>
 		public GameObject Get ()
 		{
@@ -38,7 +38,6 @@ public class AudioGameObjecBuff : MonoBehaviour
 						audioGameObjectBuff.RemoveAt (audioGameObjectBuff.Count - 1);
 				} else {
 						go = new GameObject ();
-						audioGameObjectBuff.Add (go);
 				}
 				return go;
 		}

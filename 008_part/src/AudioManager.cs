@@ -94,6 +94,8 @@ public class AudioManager : MonoBehaviour
 		public void Stop ()
 		{
 				audioSource.Stop ();
+				// The stopped clip no longer holds off other requests.
+				this.isPlaying = false;
 				this.loopQueue = "";
 		}
 

@@ -43,9 +43,9 @@ public class AudioPlay : MonoBehaviour
 			{
 				audio.Play();
 				
-				if( !PlayOnAwak )
+				// Disabled only when Update has no Duration cutoff to run.
+				if( !PlayOnAwak && Duration <= audio.clip.length )
 				{
-					// Once disabled, Update no longer runs the Duration cutoff.
 					enabled = false;
 				}
 			}

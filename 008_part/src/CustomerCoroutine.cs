@@ -104,16 +104,11 @@ public class CustomerCoroutine : MonoBehaviour
             coroutines[index].Delay -= Time.deltaTime;
             if (coroutines[index].Delay <= 0)
             {
-                try
+                // Freed before the call, so a callback may schedule a new one into this slot.
+                coroutines[index].Obsolete = true;
+                if (coroutines[index].Function != null)
                 {
-                    if (coroutines[index].Function != null)
-                    {
-                        coroutines[index].Function(coroutines[index].Param);
-                    }
-                }
-                finally
-                {
-                    coroutines[index].Obsolete = true;
+                    coroutines[index].Function(coroutines[index].Param);
                 }
             }
         }

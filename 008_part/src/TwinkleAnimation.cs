@@ -10,11 +10,13 @@ public class TwinkleAnimation : MonoBehaviour {
 	public void Play()
 	{
 		// A call while already running does not restart the timer, so the blink is not extended.
-		if( !enabled )
+		// Before Start the component is still enabled; the call is kept for Start.
+		if( !enabled || !played )
 		{
 			tick = 0;
 			
 			enabled = true;
+			played = true;
 		}
 	}
 	
@@ -57,6 +59,8 @@ public class TwinkleAnimation : MonoBehaviour {
 	
 	private int max;
 	
+	private bool played;
+	
 	private void Start()
 	{
 		skinned = transform.GetComponentsInChildren<SkinnedMeshRenderer>();
@@ -66,8 +70,8 @@ public class TwinkleAnimation : MonoBehaviour {
 			enabled = false;
 		}
 		
-		// Always disabled at start; only Play runs it. FPS 20 toggles every 0.05 s.
-		enabled = false;
+		// Disabled at start unless Play came first; only Play runs it. FPS 20 toggles every 0.05 s.
+		enabled = enabled && played;
 		frequence = 1.0f/FPS;
 	}
 	

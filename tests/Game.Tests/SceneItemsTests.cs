@@ -7,8 +7,9 @@ using static GameRun;
 
 // Scene items and effects. The runs of story levels 1, 2 and 5 are played from the start (their
 // scenes in example/ItemScenes.cs and BattleScenes.cs; `show` lists each screen's items with
-// their pieces). Components with nothing to show, and the snapshot whose caller is Unity's editor
-// tool, are tried through their public calls on objects made in this process.
+// their pieces). Components with nothing to show (timers, audio, the hurt blink), and the snapshot
+// whose caller is Unity's editor tool, are tried through their public calls on objects made in
+// this process.
 public class SceneItemsTests
 {
     // Story level n (1-based button) from the map, on a device past level 10.
@@ -145,5 +146,96 @@ public class SceneItemsTests
         Assert.Equal(new Vector3(400f, 0f, 0f), copy.Vector3s[1]);
         Assert.Equal(source.transform, copy.FixedTo);
         Assert.Equal(0, target[1].Length);
+    }
+
+    [Fact]
+    public void TimerThatEndsItselfCanScheduleTheNextOne()
+    {
+        GameObject go = new GameObject("TestTimers");
+        go.AddComponent<CustomerCoroutine>();
+        int fired = 0;
+        System.Action<object> next = param => fired++;
+        System.Action<object> first = null;
+        first = param =>
+        {
+            CustomerCoroutine.RemoveCoroutine(first);
+            CustomerCoroutine.AddCoroutine(next, 0.1f);
+        };
+        CustomerCoroutine.AddCoroutine(first, 0.1f);
+        Engine.Step(0.2f);
+        Engine.Step(0.2f);
+        Assert.Equal(1, fired);
+        Object.Destroy(go);
+    }
+
+    [Fact]
+    public void AudioPoolHandsEachUserItsOwnObject()
+    {
+        GameObject a = AudioGameObjecBuff.Instance.Get();
+        GameObject b = AudioGameObjecBuff.Instance.Get();
+        GameObject c = AudioGameObjecBuff.Instance.Get();
+        Assert.Equal(3, new HashSet<GameObject> { a, b, c }.Count);
+        AudioGameObjecBuff.Instance.AddAudioBuff(a);
+        Assert.Same(a, AudioGameObjecBuff.Instance.Get());
+    }
+
+    [Fact]
+    public void AudioPlayStopsItsLoopingClipAfterDuration()
+    {
+        GameObject go = new GameObject("TestAudioPlay");
+        AudioSource source = go.AddComponent<AudioSource>();
+        source.clip = new AudioClip();
+        go.AddComponent<AudioPlay>().Duration = 3f;
+        Engine.Step(0.1f);
+        Assert.True(source.isPlaying);
+        for (int i = 0; i < 40; i++)
+        {
+            Engine.Step(0.1f);
+        }
+        Assert.False(source.isPlaying);
+        Object.Destroy(go);
+    }
+
+    [Fact]
+    public void AudioManagerPlaysANewClipAfterStop()
+    {
+        GameObject go = new GameObject("TestAudioManager");
+        AudioSource source = go.AddComponent<AudioSource>();
+        AudioManager manager = go.AddComponent<AudioManager>();
+        Engine.Step(0.1f);
+        manager.AddAudio("Jet");
+        manager.AddAudio("Step");
+        manager.Play("Jet", 0.9f, true);
+        manager.Stop();
+        manager.Play("Step");
+        Assert.Equal("Step", source.clip.name);
+        Assert.True(source.isPlaying);
+        Object.Destroy(go);
+    }
+
+    [Fact]
+    public void HurtBlinkPlayedRightAfterItIsAddedRuns()
+    {
+        GameObject model = new GameObject("TestTwinkle");
+        GameObject body = new GameObject("Body");
+        body.transform.parent = model.transform;
+        SkinnedMeshRenderer skin = body.AddComponent<SkinnedMeshRenderer>();
+        TwinkleAnimation twinkle = model.AddComponent<TwinkleAnimation>();
+        twinkle.Play();
+        bool hidden = false;
+        for (int i = 0; i < 10; i++)
+        {
+            Engine.Step(0.03f);
+            hidden |= !skin.enabled;
+        }
+        Assert.True(hidden);
+        // After its second the blink ends with the model shown.
+        for (int i = 0; i < 40; i++)
+        {
+            Engine.Step(0.03f);
+        }
+        Assert.False(twinkle.enabled);
+        Assert.True(skin.enabled);
+        Object.Destroy(model);
     }
 }
