@@ -100,7 +100,8 @@ public class AIAttackedFsm : FSMState
 		// ends the sequence.
 		attackedLength = times.Length - 1;
 		
-		// The source is created only once and only while sound is on. Later hits replay it.
+		// The source is created only once and only while sound is on. Later attacks replay it on
+		// entry too.
 		if( audioSource == null && GameSettings.SoundOpen )
 		{
 			 AudioClip clip = ResourceWraper.Load<AudioClip>( "Audio/" + audioRes );
@@ -111,6 +112,10 @@ public class AIAttackedFsm : FSMState
 			 	audioSource.clip = clip;
 			 	audioSource.Play();
 			 }
+		}
+		else if( audioSource != null && GameSettings.SoundOpen )
+		{
+			audioSource.Play();
 		}
 		
 		aiBase.AnimationCtrl.SetWrapMode( animationName + "S",WrapMode.Clamp );

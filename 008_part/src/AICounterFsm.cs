@@ -25,6 +25,9 @@ public class AICounterFsm : FSMState
 	
 	private ParticlePlay[][] effects;
 	
+	// True while the dodge prompt is up and its check is still pending.
+	private bool prompting;
+	
 	public AICounterFsm( int id,AIBase aibase ) : base( id )
 	{
 		ai = aibase;
@@ -91,6 +94,15 @@ public class AICounterFsm : FSMState
 	{
 		ai.AttackTarget.IgnoreClick = false;
 		
+		// A counter left early drops its pending prompt and check, and closes a prompt that is up.
+		CustomerCoroutine.RemoveCoroutine( StartCounter );
+		if( prompting )
+		{
+			prompting = false;
+			CustomerCoroutine.RemoveCoroutine( waitSecond );
+			GlobalMessageRouter.Instance.Notify( "ShowAvoidView_G",DirectionEnum.None );
+		}
+		
 		if( effects[ (int)region ] != null )
 		{
 			for( int i = 0,max = effects[(int)region].Length;i < max;i ++ )
@@ -114,6 +126,8 @@ public class AICounterFsm : FSMState
 
 	private void waitSecond( object param )
 	{
+		prompting = false;
+		
 		// Neck counters do not turn toward the target.
 		if( region != NPCAttckedRegion.Neck )
 		{
@@ -161,6 +175,7 @@ public class AICounterFsm : FSMState
 			GlobalMessageRouter.Instance.Notify( "ShowAvoidView_G",UnityEngine.Random.Range( 0,2 ) == 1 ? DirectionEnum.Left : DirectionEnum.Right );
 		}
 		
+		prompting = true;
 		CustomerCoroutine.AddCoroutine( waitSecond,timeScale );
 		CustomerCoroutine.AddCoroutine( slowAnimation,this.delay );
 	}

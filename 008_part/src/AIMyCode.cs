@@ -205,7 +205,11 @@ public class BattleAI : AIBase
         {
             for (int i = 0; i < attackedRegion.Length; i++)
             {
-                Destroy(attackedRegion[i].gameObject);
+                // A slot stays empty when its info or fixed point is missing.
+                if (attackedRegion[i] != null)
+                {
+                    Destroy(attackedRegion[i].gameObject);
+                }
             }
         }
     }

@@ -15,6 +15,11 @@ public class PursueScene : MonoBehaviour
 				XUtility.GlobalMessageRouter.Instance.Subscribe (XUtility.MessageRouterKey.Player_Hp_Change_G, PlayerHpChange);
 		}
 	
+		void OnDestroy ()
+		{
+				XUtility.GlobalMessageRouter.Instance.Unsubscribe (XUtility.MessageRouterKey.Player_Hp_Change_G, PlayerHpChange);
+		}
+	
 		void Update ()
 		{
 				// Up to two speed boosts are applied, 10 seconds apart; the first comes on the
