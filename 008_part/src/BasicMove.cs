@@ -200,7 +200,7 @@ public class BasicMove : MonoBehaviour
 
 
 		moveBounds.LeftPositionX = -ScreenSetting.Instance.ScreenWorldSize.x / 2 + Radius;
-		moveBounds.RightPositionX = SceneManager.Instance.Size.x != -1 ? moveBounds.LeftPositionX + SceneManager.Instance.Size.x * ScreenSetting.Instance.ScreenWorldSize.x - Radius : float.MaxValue;
+		moveBounds.RightPositionX = SceneManager.Instance.Size.x != -1 ? -ScreenSetting.Instance.ScreenWorldSize.x / 2 + SceneManager.Instance.Size.x * ScreenSetting.Instance.ScreenWorldSize.x - Radius : float.MaxValue;
 		
 		// The vertical bounds depend on where the pivot sits on the character; for example, with a
 		// Center pivot and a height of 2 the bottom bound is bounds + 1.
@@ -273,6 +273,8 @@ public class BasicMove : MonoBehaviour
         if (!IgnoreWalkLayer && WalkCollider.Colliders(lastFramePos, transform.position,RealHeight, out nextframePos))
         {
             transform.position = nextframePos;
+            // The clamps below start from the snapped position.
+            currentPosition = nextframePos;
             collision = CollisionFlags.Below;
         }
 

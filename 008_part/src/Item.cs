@@ -364,8 +364,9 @@ public class JetPoint : MonoBehaviour
 {
     void Start()
     {
-        if (collider != null)
-            collider.isTrigger = true;
+        // The required collider is a 2D one, which the 3D collider property does not return.
+        if (GetComponent<BoxCollider2D>() != null)
+            GetComponent<BoxCollider2D>().isTrigger = true;
     }
 
     void OnMouseDown()

@@ -60,15 +60,15 @@ public class PlayerBehaviour : MonoBehaviour
 			}
 			if (speedUpEffectResource != null)
 			{
-				// For player ID 3 the linked effect is cleared on the shared resource before
-				// cloning, so no linked effect is created.
-				if (GameCoreFacade.Instance.PlayerInfo != null && GameCoreFacade.Instance.PlayerInfo.ID == 3)
-					speedUpEffectResource.Relate = null;
+				// For player ID 3 the clone gets no linked effect; the shared resource keeps its own.
+				bool noRelate = GameCoreFacade.Instance.PlayerInfo != null && GameCoreFacade.Instance.PlayerInfo.ID == 3;
 
 				SpeedUpEffect = GameObject.Instantiate(speedUpEffectResource) as ParticlePlay;
 				Helper.Fixto(SpeedUpEffect.transform, Helper.FindChild(parent, speedUpEffectResource.Mounting), true);
+				if (noRelate)
+					SpeedUpEffect.Relate = null;
 
-				if (speedUpEffectResource.Relate != null)
+				if (!noRelate && speedUpEffectResource.Relate != null)
 				{
 					// The linked effect is created separately and stored on the clone.
 					SpeedUpEffect.Relate = GameObject.Instantiate(speedUpEffectResource.Relate) as ParticlePlay;
@@ -710,7 +710,8 @@ public class PlayerBehaviour : MonoBehaviour
 	private void Update()
 	{
 		// 主界面计数
-		if (SceneManager.Instance.IsHidden)
+		// The hidden area stops the clock by moving the deadline; minus one (no limit) stays.
+		if (runTime > 0 && SceneManager.Instance.IsHidden)
 			runTime += Time.deltaTime;
 
 		// 无尽和非无尽模式的游戏结束
