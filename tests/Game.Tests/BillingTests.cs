@@ -146,6 +146,19 @@ public class InProcessGameTests
         string giant = Regex.Match(after, "giantHP \"[0-9]+\"").Value;
         shown = Play(BossTests.Fight(6).Concat(new[] { "show" }).ToArray());
         Assert.NotEqual(giant, Regex.Match(shown.Substring(shown.LastIndexOf("[Fight]")), "giantHP \"[0-9]+\"").Value);
+
+        // No screen sets the hero again after the start, so a proxy is called once the run is over:
+        // a device with two HP and two MP levels, owning heroes 0 and 1, counts the levels once.
+        Engine.PlayerPrefsPath = Path.Combine(folder, "Hero.txt");
+        File.WriteAllText(Engine.PlayerPrefsPath, "i\tHpLevel\t2\ni\tMpLevel\t2\ns\troles\t0,1\n");
+        XMVC.PlayerInfoProxy proxy = new XMVC.PlayerInfoProxy("HeroTest");
+        proxy.SetPlayer();
+        // Hero 0: 9 HP and 100 MP, plus 1 + 1 HP and 10 + 10 MP for the levels.
+        Assert.Equal(new[] { 11f, 120f }, new[] { proxy.PlayerInfo.MaxHp, proxy.PlayerInfo.MaxMp });
+        proxy.SetPlayer(0);
+        Assert.Equal(new[] { 11f, 120f }, new[] { proxy.PlayerInfo.MaxHp, proxy.PlayerInfo.MaxMp });
+        proxy.SetPlayer(1);
+        Assert.Equal(new[] { 10f, 130f }, new[] { proxy.PlayerInfo.MaxHp, proxy.PlayerInfo.MaxMp });
     }
 
     // The HUD's HP pips, e.g. "hpValue0 [Icon_xue01] hpValue1 [Icon_xue01] ...".

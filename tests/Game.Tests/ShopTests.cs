@@ -1,8 +1,5 @@
 using System.IO;
 using System.Linq;
-using UnityEngine;
-using XMVC;
-using XUtility;
 using Xunit;
 
 /// <summary>
@@ -149,28 +146,5 @@ public class ShopTests
         Assert.Contains("strengThen (disabled)", Last(shown));
         Assert.Contains("Runes\t5,1,1,1,1,1", game.Saved);
         Assert.Contains("Coin\t8500", game.Saved);
-    }
-
-    // No screen sets the hero again after the start, so the proxy is called in this process: a
-    // device with two HP and two MP levels, owning heroes 0 and 1.
-    [Fact]
-    public void SavedLevelBonusesCountOnceWhenTheHeroIsSetAgain()
-    {
-        Engine.ResourcesPath = Program.FindResources();
-        XDB.DBFacade.Instance.LoadPlayerInit(ResourceWraper.LoadText("Config/roleInit"));
-        XDB.DBFacade.Instance.LoadPropertyUpgrade(ResourceWraper.LoadText("Config/PropertyUpgrade"));
-        Engine.PlayerPrefsPath = Path.Combine(Directory.CreateTempSubdirectory("game-hero-").FullName, "PlayerPrefs.txt");
-        File.WriteAllText(Engine.PlayerPrefsPath, "i\tHpLevel\t2\ni\tMpLevel\t2\ns\troles\t0,1\n");
-        PlayerInfoProxy proxy = new PlayerInfoProxy("HeroTest");
-        proxy.SetPlayer();
-        // Hero 0: 9 HP and 100 MP, plus 1 + 1 HP and 10 + 10 MP for the levels.
-        Assert.Equal(11f, proxy.PlayerInfo.MaxHp);
-        Assert.Equal(120f, proxy.PlayerInfo.MaxMp);
-        proxy.SetPlayer(0);
-        Assert.Equal(11f, proxy.PlayerInfo.MaxHp);
-        Assert.Equal(120f, proxy.PlayerInfo.MaxMp);
-        proxy.SetPlayer(1);
-        Assert.Equal(10f, proxy.PlayerInfo.MaxHp);
-        Assert.Equal(130f, proxy.PlayerInfo.MaxMp);
     }
 }
