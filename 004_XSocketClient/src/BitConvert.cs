@@ -24,6 +24,7 @@ namespace XSocketClient
         public static byte[] ToBytes(bool value)
         {
             byte[] _b = new byte[1];
+            _b[0] = (byte)(value ? 1 : 0);
             return _b;
         }
 
@@ -166,7 +167,7 @@ namespace XSocketClient
         /// <returns>返回本次写入的数据长度</returns>
         public static int MemoryCopy(UInt64 value, ref CustomerArray<byte> buff, int offset)
         {
-            if (buff == null || offset >= buff.Length-8)
+            if (buff == null || offset > buff.Length-8)
             {
                 return 0;
             }
@@ -195,7 +196,7 @@ namespace XSocketClient
                 return 0;
             }
             char[] val = value.ToCharArray();
-            if (buff == null || offset >= buff.Length - 2 - val.Length || val.Length < 1)
+            if (buff == null || offset > buff.Length - 2 - val.Length || val.Length < 1)
             {
                 return 0;
             }

@@ -70,8 +70,8 @@ namespace XSocketClient
             MsgSeq = BitConvert.GetInt32(val, ref offset);
             SourceType = BitConvert.GetByte(val, ref offset);
             DestType = BitConvert.GetByte(val, ref offset);
-            RoomID = BitConvert.GetInt32(val, ref offset);
             PlayerID = BitConvert.GetInt32(val, ref offset);
+            RoomID = BitConvert.GetInt32(val, ref offset);
 
             // Returns the end offset in val, not the count read: starting at offset 10, a header
             // returns 28.

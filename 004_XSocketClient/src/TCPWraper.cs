@@ -48,7 +48,7 @@ namespace XSocketClient
         public bool Connect(string ip, int port)
         {
             ConnectASyn(ip, port,2000);
-            return true;
+            return connected;
         }
 
         /// <summary>
@@ -283,6 +283,11 @@ namespace XSocketClient
                             HandReceive(sender, e);
                         }
                     }
+                    else
+                    {
+                        // The server closed the connection.
+                        Disconnect();
+                    }
                 }
                 else
                 {
@@ -301,8 +306,8 @@ namespace XSocketClient
         private bool ConnectSyn(string ip, int port)
         {
             IPEndPoint point = new IPEndPoint(IPAddress.Parse(ip),port);
-            //创建socket
-            if (socket == null)
+            //创建socket (a socket closed by Disconnect cannot connect again)
+            if (socket == null || !socket.Connected)
             {
                 socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             }
@@ -316,7 +321,11 @@ namespace XSocketClient
                     SetConnectOk();
                 }
             };
-            socket.ConnectAsync(connnectEventArgs);
+            // false: completed at once, and Completed is not raised
+            if (!socket.ConnectAsync(connnectEventArgs) && connnectEventArgs.SocketError == SocketError.Success)
+            {
+                SetConnectOk();
+            }
             return true;
         }
 
@@ -345,7 +354,11 @@ namespace XSocketClient
                     mClientDone.Set();
                 }
             };
-            socket.ConnectAsync(connnectEventArgs);
+            // false: completed at once, and Completed is not raised
+            if (!socket.ConnectAsync(connnectEventArgs) && connnectEventArgs.SocketError == SocketError.Success)
+            {
+                mClientDone.Set();
+            }
             if (mClientDone.WaitOne(timeOut))
             {
                 SetConnectOk();
@@ -385,7 +398,10 @@ namespace XSocketClient
                     receiveSocketAsynEvnetArgs.SetBuffer(new byte[GlobalConstantNet.BufferMaxSize], 0, GlobalConstantNet.BufferMaxSize);
                     receiveSocketAsynEvnetArgs.Completed += HandReceive;
                 }
-                socket.ReceiveAsync(receiveSocketAsynEvnetArgs);
+                if (!socket.ReceiveAsync(receiveSocketAsynEvnetArgs))
+                {
+                    HandReceive(socket, receiveSocketAsynEvnetArgs);
+                }
 
                 if (sendSocketAsynEvnetArgs == null)
                 {

@@ -264,14 +264,14 @@ namespace GameServer
             body.Int16((short)count).Bytes(list.ToArray());
         }
 
-        // Outer header (length, 1, 2, dialog id, uid, 5, 0), inner header with the player id last, return code, payload.
+        // Outer header (length, 1, 2, dialog id, uid, 5, 0), inner header with the player id before the room id, return code, payload.
         static byte[] Reply(short code, int seq, short ret, Writer body, Account account)
         {
             int playerId = account != null ? account.PlayerId : 0;
             byte[] payload = body.ToArray();
             Writer frame = new Writer();
             frame.Int32(24 + 18 + 2 + payload.Length).Int16(1).Int32(2).Int32(playerId).UInt64(account != null ? account.Uid : 0).Byte(5).Byte(0);
-            frame.Int16(code).Int16(1).Int32(seq).Byte(1).Byte(0).Int32(0).Int32(playerId);
+            frame.Int16(code).Int16(1).Int32(seq).Byte(1).Byte(0).Int32(playerId).Int32(0);
             frame.Int16(ret).Bytes(payload);
             return frame.ToArray();
         }
