@@ -1,10 +1,15 @@
 using System;
+using System.Buffers.Binary;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
+using XSocketClient;
 using static GameRun;
 
 /// <summary>
@@ -122,5 +127,133 @@ public class ServerTests : IClassFixture<ServerFixture>
         Assert.Contains("Err_MT_Signin_Today_Already", panel.Errors);
         // Main leaves the panel's scene.
         Assert.Single(Regex.Matches(shown, @"\[OnGUI\]"));
+    }
+
+    // The client's writes and reads agree: a true, a uint64 or a string that fills the rest of the
+    // buffer, and a message header read back (player id, then room id; a register reply's dialog id).
+    [Fact]
+    public void MessagesReadBackWhatTheyWrite()
+    {
+        Assert.Equal(new byte[] { 1 }, BitConvert.ToBytes(true));
+        CustomerArray<byte> buff = new CustomerArray<byte>();
+        buff.Length = 8 + 2 + 5;
+        int count = BitConvert.MemoryCopy(1234567890123UL, ref buff, 0);
+        count += BitConvert.MemoryCopy("hhhhh", ref buff, count);
+        Assert.Equal(15, count);
+        int offset = 0;
+        Assert.Equal(1234567890123UL, BitConvert.GetUInt64(buff.Data, ref offset));
+        Assert.Equal("hhhhh", BitConvert.GetString(buff.Data, ref offset));
+
+        NetworkVOBase.PlayerID = 7;
+        CustomerArray<byte> reply = new Register { RoomID = 3 }.Serialization();
+        count = reply.Length;
+        reply.Length += 256;
+        count += BitConvert.MemoryCopy((short)0, ref reply, count);
+        count += BitConvert.MemoryCopy(10000001UL, ref reply, count);
+        NetworkVOBase.PlayerID = 0;
+        Register register = NetworkVOBase.GetVO<Register>(reply.Data, 0);
+        Assert.Equal(3, register.RoomID);
+        Assert.Equal(7, NetworkVOBase.PlayerID);
+        Assert.Equal(7, TCPWraper.DialogId);
+        Assert.Equal(10000001UL, TCPWraper.Uid);
+    }
+
+    // A GetRank reply as a server sends it: outer header, inner header (player id 7, room 0), return
+    // code, uid, type, entries of 48 bytes.
+    static byte[] RankReply(short type, int entries)
+    {
+        List<byte> frame = new List<byte>();
+        void Put(long value, int size)
+        {
+            for (int i = size - 1; i >= 0; i--)
+            {
+                frame.Add((byte)(value >> (8 * i)));
+            }
+        }
+        Put(0, 4); Put(1, 2); Put(2, 4); Put(7, 4); Put(10000001, 8); Put(5, 1); Put(0, 1);
+        Put(GlobalConstantNet.CodeGetRank, 2); Put(1, 2); Put(111, 4); Put(1, 1); Put(0, 1); Put(7, 4); Put(0, 4);
+        Put(0, 2); Put(10000001, 8); Put(type, 2); Put(entries, 2);
+        for (int i = 0; i < entries; i++)
+        {
+            string account = "player" + i.ToString("D26");
+            Put(i + 1, 2); Put(10000001 + i, 8); Put(1000 - i, 4); Put(account.Length, 2);
+            frame.AddRange(account.Select(c => (byte)c));
+        }
+        byte[] bytes = frame.ToArray();
+        BinaryPrimitives.WriteInt32BigEndian(bytes, bytes.Length);
+        return bytes;
+    }
+
+    // The client against a plain socket: an unreachable server is a failed connect; two requests sent
+    // at once both go out; two replies in one write (more than the 2048-byte receive buffer) both
+    // arrive; it connects again after a disconnect; and a server closing the connection disconnects it.
+    [Fact]
+    public void ClientConnectsSendsReceivesAndSeesTheServerClose()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        TCPWraper tcp = new TCPWraper();
+        List<bool> statuses = new List<bool>();
+        List<Charts> charts = new List<Charts>();
+        tcp.RegisterConnectStatus(status => { lock (statuses) { statuses.Add(status); } });
+        tcp.RegisterResponse((ret, code, vo) => charts.Add(vo as Charts));
+        Assert.False(tcp.Connect("127.0.0.1", port));
+
+        listener = new TcpListener(IPAddress.Loopback, port);
+        listener.Start();
+        try
+        {
+            Assert.True(tcp.Connect("127.0.0.1", port));
+            using (TcpClient server = listener.AcceptTcpClient())
+            {
+                NetworkStream stream = server.GetStream();
+                stream.ReadTimeout = 5000;
+                Assert.True(tcp.SendRequest(1, new Score { ScoreType = 1, Num = 5 }));
+                Assert.True(tcp.SendRequest(1, new Score { ScoreType = 2, Num = 6 }));
+                for (int i = 0; i < 2; i++)
+                {
+                    byte[] frame = new byte[24 + 18 + 8 + 2 + 4];
+                    stream.ReadExactly(frame);
+                    Assert.Equal(frame.Length, BinaryPrimitives.ReadInt32BigEndian(frame));
+                    Assert.Equal(GlobalConstantNet.CodeUpdateScore, BinaryPrimitives.ReadInt16BigEndian(frame.AsSpan(24)));
+                    Assert.Equal(5 + i, BinaryPrimitives.ReadInt32BigEndian(frame.AsSpan(frame.Length - 4)));
+                }
+                stream.Write(RankReply(1, 30).Concat(RankReply(2, 20)).ToArray());
+                for (int i = 0; i < 100 && charts.Count < 2; i++)
+                {
+                    Thread.Sleep(50);
+                    tcp.Update();
+                }
+                Assert.Equal(2, charts.Count);
+                Assert.Equal(new short[] { 1, 2 }, charts.Select(c => c.ScoreType));
+                Assert.Equal(new[] { 30, 20 }, charts.Select(c => c.Rank.Count));
+                Assert.Equal("player" + 19.ToString("D26"), charts[1].Rank[19].Account);
+                Assert.Equal(981, charts[1].Rank[19].ScoreNum);
+            }
+
+            Assert.True(tcp.Disconnect());
+            Assert.True(tcp.Connect("127.0.0.1", port));
+            Assert.True(tcp.Connected);
+            using (TcpClient server = listener.AcceptTcpClient())
+            {
+                server.Close();
+            }
+            for (int i = 0; i < 100 && tcp.Connected; i++)
+            {
+                Thread.Sleep(50);
+            }
+            Assert.False(tcp.Connected);
+            lock (statuses)
+            {
+                Assert.False(statuses.Last());
+            }
+        }
+        finally
+        {
+            tcp.Disconnect();
+            listener.Stop();
+        }
     }
 }
