@@ -136,8 +136,9 @@ public class ServerTests : IClassFixture<ServerFixture>
     {
         Assert.Equal(new byte[] { 1 }, BitConvert.ToBytes(true));
         CustomerArray<byte> buff = new CustomerArray<byte>();
-        buff.Length = 8 + 2 + 5;
+        buff.Length = 8;
         int count = BitConvert.MemoryCopy(1234567890123UL, ref buff, 0);
+        buff.Length = 8 + 2 + 5;
         count += BitConvert.MemoryCopy("hhhhh", ref buff, count);
         Assert.Equal(15, count);
         int offset = 0;
