@@ -66,6 +66,8 @@ namespace XSocketClient
             try
             {
                 socket.Close();
+                // Its receive may still be finishing: the next connection gets new receive args.
+                receiveSocketAsynEvnetArgs = null;
                 connected = false;
             }
             catch (Exception e)
@@ -283,14 +285,15 @@ namespace XSocketClient
                             HandReceive(sender, e);
                         }
                     }
-                    else
+                    else if (sender == socket)
                     {
                         // The server closed the connection.
                         Disconnect();
                     }
                 }
-                else
+                else if (sender == socket)
                 {
+                    // Not for the receive of a socket Disconnect closed: it must not close a new connection.
                     Disconnect();
                 }
             }
@@ -339,10 +342,14 @@ namespace XSocketClient
         {
             mClientDone.Reset();
             IPEndPoint point = new IPEndPoint(IPAddress.Parse(ip), port);
-            //创建socket (a socket closed by Disconnect cannot connect again)
-            if (socket == null || !socket.Connected)
+            //创建socket (a socket closed by Disconnect cannot connect again; not while a receive of
+            // the old one is deciding whether to disconnect)
+            lock (receiveLock)
             {
-                socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                if (socket == null || !socket.Connected)
+                {
+                    socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                }
             }
 
             SocketAsyncEventArgs connnectEventArgs = new SocketAsyncEventArgs();

@@ -199,6 +199,13 @@ public class ServerTests : IClassFixture<ServerFixture>
         List<bool> statuses = new List<bool>();
         List<Charts> charts = new List<Charts>();
         tcp.RegisterConnectStatus(status => { lock (statuses) { statuses.Add(status); } });
+        bool LastStatus()
+        {
+            lock (statuses)
+            {
+                return statuses.Last();
+            }
+        }
         tcp.RegisterResponse((ret, code, vo) => charts.Add(vo as Charts));
         Assert.False(tcp.Connect("127.0.0.1", port));
 
@@ -241,15 +248,13 @@ public class ServerTests : IClassFixture<ServerFixture>
             {
                 server.Close();
             }
-            for (int i = 0; i < 100 && tcp.Connected; i++)
+            // Disconnect closes the socket before it reports the status.
+            for (int i = 0; i < 100 && (tcp.Connected || LastStatus()); i++)
             {
                 Thread.Sleep(50);
             }
             Assert.False(tcp.Connected);
-            lock (statuses)
-            {
-                Assert.False(statuses.Last());
-            }
+            Assert.False(LastStatus());
         }
         finally
         {
