@@ -185,8 +185,8 @@ public class ServerTests : IClassFixture<ServerFixture>
         return bytes;
     }
 
-    // The client against a plain socket: an unreachable server is a failed connect; two requests sent
-    // at once both go out; two replies in one write (more than the 2048-byte receive buffer) both
+    // The client against a plain socket: an unreachable server is a failed connect; two requests go
+    // out as two frames; two replies in one write (more than the 2048-byte receive buffer) both
     // arrive; it connects again after a disconnect; and a server closing the connection disconnects it.
     [Fact]
     public void ClientConnectsSendsReceivesAndSeesTheServerClose()
