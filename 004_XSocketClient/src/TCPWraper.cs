@@ -130,6 +130,7 @@ namespace XSocketClient
                 catch (Exception e)
                 {
                    log.LogError(e.Message);
+                   return false;
                 }
             }
             return true;
