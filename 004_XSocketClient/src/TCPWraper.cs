@@ -48,7 +48,7 @@ namespace XSocketClient
         public bool Connect(string ip, int port)
         {
             ConnectASyn(ip, port,2000);
-            return true;
+            return connected;
         }
 
         /// <summary>
@@ -66,6 +66,8 @@ namespace XSocketClient
             try
             {
                 socket.Close();
+                // Its receive may still be finishing: the next connection gets new receive args.
+                receiveSocketAsynEvnetArgs = null;
                 connected = false;
             }
             catch (Exception e)
@@ -128,6 +130,7 @@ namespace XSocketClient
                 catch (Exception e)
                 {
                    log.LogError(e.Message);
+                   return false;
                 }
             }
             return true;
@@ -283,9 +286,15 @@ namespace XSocketClient
                             HandReceive(sender, e);
                         }
                     }
+                    else if (sender == socket)
+                    {
+                        // The server closed the connection.
+                        Disconnect();
+                    }
                 }
-                else
+                else if (sender == socket)
                 {
+                    // Not for the receive of a socket Disconnect closed: it must not close a new connection.
                     Disconnect();
                 }
             }
@@ -301,8 +310,8 @@ namespace XSocketClient
         private bool ConnectSyn(string ip, int port)
         {
             IPEndPoint point = new IPEndPoint(IPAddress.Parse(ip),port);
-            //创建socket
-            if (socket == null)
+            //创建socket (a socket closed by Disconnect cannot connect again)
+            if (socket == null || !socket.Connected)
             {
                 socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             }
@@ -316,7 +325,11 @@ namespace XSocketClient
                     SetConnectOk();
                 }
             };
-            socket.ConnectAsync(connnectEventArgs);
+            // false: completed at once, and Completed is not raised
+            if (!socket.ConnectAsync(connnectEventArgs) && connnectEventArgs.SocketError == SocketError.Success)
+            {
+                SetConnectOk();
+            }
             return true;
         }
 
@@ -330,10 +343,14 @@ namespace XSocketClient
         {
             mClientDone.Reset();
             IPEndPoint point = new IPEndPoint(IPAddress.Parse(ip), port);
-            //创建socket (a socket closed by Disconnect cannot connect again)
-            if (socket == null || !socket.Connected)
+            //创建socket (a socket closed by Disconnect cannot connect again; not while a receive of
+            // the old one is deciding whether to disconnect)
+            lock (receiveLock)
             {
-                socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                if (socket == null || !socket.Connected)
+                {
+                    socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                }
             }
 
             SocketAsyncEventArgs connnectEventArgs = new SocketAsyncEventArgs();
@@ -345,7 +362,11 @@ namespace XSocketClient
                     mClientDone.Set();
                 }
             };
-            socket.ConnectAsync(connnectEventArgs);
+            // false: completed at once, and Completed is not raised
+            if (!socket.ConnectAsync(connnectEventArgs) && connnectEventArgs.SocketError == SocketError.Success)
+            {
+                mClientDone.Set();
+            }
             if (mClientDone.WaitOne(timeOut))
             {
                 SetConnectOk();
@@ -385,7 +406,10 @@ namespace XSocketClient
                     receiveSocketAsynEvnetArgs.SetBuffer(new byte[GlobalConstantNet.BufferMaxSize], 0, GlobalConstantNet.BufferMaxSize);
                     receiveSocketAsynEvnetArgs.Completed += HandReceive;
                 }
-                socket.ReceiveAsync(receiveSocketAsynEvnetArgs);
+                if (!socket.ReceiveAsync(receiveSocketAsynEvnetArgs))
+                {
+                    HandReceive(socket, receiveSocketAsynEvnetArgs);
+                }
 
                 if (sendSocketAsynEvnetArgs == null)
                 {
