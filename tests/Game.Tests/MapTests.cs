@@ -27,7 +27,7 @@ public class MapTests
 
     // The device's copy of the config tables (in the run's folder, where the start looks first),
     // with one cell of a table changed (every place it is found).
-    public static void Table(GameRun game, string table, string from, string to)
+    internal static void Table(GameRun game, string table, string from, string to)
     {
         string config = Path.Combine(game.Folder, "Resources", "Config");
         if (!Directory.Exists(config))
