@@ -232,7 +232,6 @@ public class Skill : UIBase,IXMediator
 		XDB.Icon tempIcon = null;
 		string strIconName = string.Empty;
 		int index = -1;
-		int count = 0;
 		for (int i = 0; i < 4; i++)
 		{
 			baseInfo = new BaseInfo();
@@ -241,7 +240,6 @@ public class Skill : UIBase,IXMediator
 			baseInfo.remark = new string[3];
 			baseInfo.iconName = new string[3];
 			baseInfo.but = new UIImageButton[3];
-			count = 0;
 			// Every area's BaseInfo.but references this same upgrade array, so disabling a button
 			// through any area disables the shared button on screen.
 			baseInfo.but = upgrade;
@@ -270,7 +268,6 @@ public class Skill : UIBase,IXMediator
 						// Each icon goes to its own skill's slot; a skill with no icon leaves its
 						// slot null.
 						baseInfo.iconName[j] = strIconName;
-						count++;
 						strIconName = string.Empty;
 					}
 				}

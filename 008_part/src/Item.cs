@@ -365,8 +365,9 @@ public class JetPoint : MonoBehaviour
     void Start()
     {
         // The required collider is a 2D one, which the 3D collider property does not return.
-        if (GetComponent<BoxCollider2D>() != null)
-            GetComponent<BoxCollider2D>().isTrigger = true;
+        BoxCollider2D box = GetComponent<BoxCollider2D>();
+        if (box != null)
+            box.isTrigger = true;
     }
 
     void OnMouseDown()

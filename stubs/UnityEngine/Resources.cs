@@ -24,7 +24,7 @@ namespace UnityEngine
             // As in Unity: only single assets, never a GameObject (a prefab) or a component.
             if (assetToUnload is GameObject || assetToUnload is Component)
             {
-                Debug.LogError("UnloadAsset may only be used on individual assets and can not be used on GameObject's / Components or AssetBundles");
+                Debug.LogError("UnloadAsset: " + assetToUnload.name + " is a GameObject or Component, not a single asset");
                 return;
             }
             Engine.UnloadResource(assetToUnload);
