@@ -10,7 +10,7 @@ namespace GameServer
 {
     public class Program
     {
-        // Message codes and return codes of the client (004_XSocketClient).
+        // Message codes and return codes of the client (src/XSocketClient).
         const short CodeLogin = 160, CodeUpdateScore = 161, CodeGetRank = 162, CodeRegister = 163;
         const short CodeSignIn = 164, CodeShare = 165, CodeGetSignInInfo = 166;
         const short Succeed = 0, AccountExist = 93, PasswordWrong = 95, AccountWrong = 96, SignedToday = 97;
