@@ -1,357 +1,97 @@
-using System;
-using System.Collections.Generic;
-
 namespace XSocketClient
 {
-    public class Login : NetworkVOBase
+    /// <summary>
+    /// 服务器传输对象
+    /// </summary>
+	public class NetworkVOBase : IDataWraper
     {
+        public short MsgID;
+        public short MsgType;
+        public int MsgSeq;
+        public byte SourceType;
+        public byte DestType;
+        public int RoomID;
 
-        public string Name;
-        public string Password;
-        public short ReturnCode;
-
-        public Login()
+        /// <summary>
+        /// 构造消息VO
+        /// </summary>
+        public NetworkVOBase()
         {
-            MsgID = GlobalConstantNet.Codelogin;
-           
-        }
-
-        public Login(string name, string pwd):this()
-        {
-            MsgID = GlobalConstantNet.Codelogin;
-            MsgType = 0;
-            MsgSeq = 111;
-            SourceType = 0;
-            DestType = 1;
-            RoomID = 0;
-            
-            Name = name;
-            Password = pwd;
-        }
-
-        public override CustomerArray<byte> Serialization()
-        {
-            CustomerArray<byte> ret = base.Serialization();
-            if (ret==null)
-            {
-                 return null;
-            }
-            int count = ret.Length;
-            ret.Length += 256;
-
-            count += BitConvert.MemoryCopy(TCPWraper.Uid, ref ret, count);
-            count += BitConvert.MemoryCopy(0, ref ret, count);
-            count += BitConvert.MemoryCopy(0, ref ret, count);
-            count += BitConvert.MemoryCopy(Name, ref ret, count);
-            count += BitConvert.MemoryCopy(Password, ref ret, count);
-            ret.Length = count;
-            return ret;
-        }
-
-        public override int Deserialization(byte[] val, int offset)
-        {
-            int index = base.Deserialization(val, offset);
-            ReturnCode = BitConvert.GetInt16(val,ref index);
-            TCPWraper.Uid = BitConvert.GetUInt64(val,ref  index);
-            PlayerID = BitConvert.GetInt32(val, ref index);
-            TCPWraper.DialogId = PlayerID;
-            return index;
-        }
-    }
-
-    public class Register : NetworkVOBase
-    {
-        public string Name;
-        public string Password;
-        public short ReturnCode;
-
-        public Register()
-        {
-            MsgID =GlobalConstantNet.CodeRegister;
-            MsgType = 0;
-        }
-
-        public Register(string name, string pwd):this()
-        {
-            MsgID = GlobalConstantNet.CodeRegister;
-            MsgType = 0;
-            MsgSeq = 111;
-            SourceType = 0;
-            DestType = 1;
-            RoomID = 0;
-
-            Name = name;
-            Password = pwd;
-        }
-
-        public override CustomerArray<byte> Serialization()
-        {
-            CustomerArray<byte> ret = base.Serialization();
-            if (ret == null)
-            {
-                return null;
-            }
-            int count = ret.Length;
-            ret.Length += 256;
-
-            count += BitConvert.MemoryCopy(Name, ref ret, count);
-            count += BitConvert.MemoryCopy(Password, ref ret, count);
-            ret.Length = count;
-            return ret;
-        }
-
-        public override int Deserialization(byte[] val, int offset)
-        {
-            int index = base.Deserialization(val, offset);
-            ReturnCode = BitConvert.GetInt16(val, ref index);
-            TCPWraper.Uid = BitConvert.GetUInt64(val, ref  index);
-            TCPWraper.DialogId = PlayerID;
-
-            return index;
-        }
-    }
-
-    public class Score : NetworkVOBase
-    {
-        public short ScoreType;
-        public int Num;
-        public short ReturnCode;
-        public Score()
-        {
-            MsgID = GlobalConstantNet.CodeUpdateScore;
             MsgType = 0;
             MsgSeq = 111;
             SourceType = 0;
             DestType = 4;
-            RoomID = 0;
         }
 
-        public override CustomerArray<byte> Serialization()
+        /// <summary>
+        /// Static, so every message sends the same player ID, and each deserialized message
+        /// overwrites it for all instances.
+        /// </summary>
+        public static int PlayerID = 0;
+
+       
+        /// <summary>
+        /// 序列化
+        /// </summary>
+        /// <returns>字节包</returns>
+        public virtual CustomerArray<byte> Serialization()
         {
-            CustomerArray<byte> ret = base.Serialization();
-            if (ret == null)
-            {
-                return null;
-            }
-            int count = ret.Length;
-            ret.Length += 256;
+            CustomerArray<byte> validValues = new CustomerArray<byte>();
+            // Reserve 1024 bytes up front; the header fields only need 2+2+4+1+1+4+4 = 18 of them,
+            // and derived messages may write more.
+            validValues.Length = 1024;
+            int len = 0;
+            len += BitConvert.MemoryCopy(MsgID, ref validValues, len);
+            len += BitConvert.MemoryCopy(MsgType, ref validValues, len);
+            len += BitConvert.MemoryCopy(MsgSeq, ref validValues, len);
+            len += BitConvert.MemoryCopy(SourceType, ref validValues, len);
+            len += BitConvert.MemoryCopy(DestType, ref validValues, len);
+            len += BitConvert.MemoryCopy(PlayerID, ref validValues, len);
+            len += BitConvert.MemoryCopy(RoomID, ref validValues, len);
 
-            count += BitConvert.MemoryCopy(TCPWraper.Uid, ref ret, count);
-            count += BitConvert.MemoryCopy(ScoreType, ref ret, count);
-            count += BitConvert.MemoryCopy(Num, ref ret, count);
-            ret.Length = count;
-            return ret;
+            // Trim to the bytes actually written, so a bare header goes out as 18 bytes.
+            validValues.Length = len;
+            return validValues;
         }
 
-        public override int Deserialization(byte[] val, int offset)
+        /// <summary>
+        /// 反序列化
+        /// </summary>
+        /// <param name="val"></param>
+        /// <returns>读取的字节数</returns>
+        public virtual int Deserialization(byte[] val, int offset)
         {
-            int index = base.Deserialization(val, offset);
-            ReturnCode = BitConvert.GetInt16(val, ref  index);
-            return index;
+            // A null buffer leaves every field untouched and returns 0.
+            if (val == null)
+                return 0;
+
+            MsgID = BitConvert.GetInt16(val, ref offset);
+            MsgType = BitConvert.GetInt16(val, ref offset);
+            MsgSeq = BitConvert.GetInt32(val, ref offset);
+            SourceType = BitConvert.GetByte(val, ref offset);
+            DestType = BitConvert.GetByte(val, ref offset);
+            PlayerID = BitConvert.GetInt32(val, ref offset);
+            RoomID = BitConvert.GetInt32(val, ref offset);
+
+            // Returns the end offset in val, not the count read: starting at offset 10, a header
+            // returns 28.
+            return offset;
         }
-    }
 
-    public class Charts:NetworkVOBase
-    {
-        public short ScoreType ;
-        public List<RankInfo> Rank ;
-        public short ReturnCode;
-
-        public Charts()
+        /// <summary>
+        /// 由反序列化的改进，直接从流中获得指定的消息类
+        /// </summary>
+        /// <returns>The V.</returns>
+        /// <param name="val">Value.</param>
+        /// <param name="offset">Offset.</param>
+        public static T GetVO<T>(byte[] val, int offset)
+                where T : NetworkVOBase, new()
         {
-            MsgID = GlobalConstantNet.CodeGetRank;
-            MsgType = 0;
-            MsgSeq = 111;
-            SourceType = 0;
-            DestType = 4;
-            RoomID = 0;
+            T t = new T();
+            // The end offset is discarded, so callers cannot find where trailing data begins.
+            t.Deserialization(val, offset);
+            return t;
         }
-
-
-        public override CustomerArray<byte> Serialization()
-        {
-            CustomerArray<byte> ret = base.Serialization();
-            if (ret == null)
-            {
-                return null;
-            }
-            int count = ret.Length;
-            ret.Length += 256;
-
-            count += BitConvert.MemoryCopy(TCPWraper.Uid, ref ret, count);
-            count += BitConvert.MemoryCopy(ScoreType, ref ret, count);
-            ret.Length = count;
-            return ret;
-
-        }
-
-        public override int Deserialization(byte[] val, int offset)
-        {
-            int index = base.Deserialization(val, offset);
-            ReturnCode = BitConvert.GetInt16(val,ref index);
-            index = index + 8;
-
-            ScoreType = BitConvert.GetInt16(val, ref  index);
-            Rank = new List<RankInfo>();
-            RankInfo info;
-            int count = BitConvert.GetInt16(val, ref  index);
-
-            for (int i = 0; i <count ; i++)
-            {
-                 info=new RankInfo();
-                info.Rank = BitConvert.GetInt16(val, ref  index);
-                info.Uid = BitConvert.GetUInt64(val, ref  index);
-                info.ScoreNum = BitConvert.GetInt32(val,ref  index);
-                info.Account = BitConvert.GetString(val,ref  index);
-                Rank.Add(info);
-            }
-            return index;
-        }
-
-        public class RankInfo
-        {
-            public short Rank;
-            public UInt64 Uid;
-            public int ScoreNum;
-            public string Account;
-        }
-    }
-
-    public class SignIn:NetworkVOBase
-    {
-        public short ReturnCode;
-
-        public int Count;
-
-        public SignIn()
-        {
-            MsgID = GlobalConstantNet.CodeSignIn;
-            MsgType = 0;
-            MsgSeq = 111;
-            SourceType = 0;
-            DestType = 4;
-            RoomID = 0;
-        }
-
-        public override CustomerArray<byte> Serialization()
-        {
-             CustomerArray<byte> ret = base.Serialization();
-            if (ret == null)
-            {
-                return null;
-            }
-            int count = ret.Length;
-            ret.Length += 256;
-
-            count += BitConvert.MemoryCopy(TCPWraper.Uid, ref ret, count);
-            ret.Length = count;
-            return ret;
-        }
-
-        public override int Deserialization(byte[] val, int offset)
-        {
-            int index = base.Deserialization(val, offset);
-            ReturnCode = BitConvert.GetInt16(val, ref index);
-            index = index + 8;
-            Count = BitConvert.GetInt32(val, ref index);
-
-            return index;
-        }
-    }
-
-    public class Share:NetworkVOBase
-    {
-        public int ShareType;
-        public short ReturnCode;
-
-        public Share()
-        {
-            MsgID = GlobalConstantNet.CodeShare;
-            MsgType = 0;
-            MsgSeq = 111;
-            SourceType = 0;
-            DestType = 4;
-            RoomID = 0;
-        }
-
-        public override CustomerArray<byte> Serialization()
-        {
-            CustomerArray<byte> ret = base.Serialization();
-            if (ret == null)
-            {
-                return null;
-            }
-            int count = ret.Length;
-            ret.Length += 256;
-
-            count += BitConvert.MemoryCopy(TCPWraper.Uid, ref ret, count);
-            count += BitConvert.MemoryCopy(ShareType, ref ret, count);
-            ret.Length = count;
-            return ret;
-        }
-
-        public override int Deserialization(byte[] val, int offset)
-        {
-            int index = base.Deserialization(val, offset);
-            ReturnCode = BitConvert.GetInt16(val, ref index);
-            return index;
-        }
-    }
-
-    public class PingWraper
-    {
 
     }
-
-    public class GetSigninInfo : NetworkVOBase
-    {
-        public short ReturnCode;
-
-        public int Count;
-
-        public UInt64 Uid;
-
-        public bool IsCanSign;
-        public GetSigninInfo()
-        {
-            MsgID = GlobalConstantNet.CodeGetSignInInfo;
-            MsgType = 0;
-            MsgSeq = 111;
-            SourceType = 0;
-            DestType = 4;
-            RoomID = 0;
-        }
-
-        public override CustomerArray<byte> Serialization()
-        {
-            CustomerArray<byte> ret = base.Serialization();
-            if (ret == null)
-            {
-                return null;
-            }
-            int count = ret.Length;
-            ret.Length += 256;
-
-            count += BitConvert.MemoryCopy(TCPWraper.Uid, ref ret, count);
-            ret.Length = count;
-            return ret;
-        }
-
-        public override int Deserialization(byte[] val, int offset)
-        {
-            int index = base.Deserialization(val, offset);
-            ReturnCode = BitConvert.GetInt16(val, ref index);
-            index = index + 8;
-            Count = BitConvert.GetInt32(val, ref index);
-            if (BitConvert.GetInt32(val, ref index) == 0)
-            {
-                IsCanSign = false;
-            }
-            else
-            {
-                IsCanSign = true;
-            }
-            return index;
-        }
-   }
 }
