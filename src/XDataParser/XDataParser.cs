@@ -56,19 +56,19 @@ namespace XDataParser
         /// </summary>
         public Dictionary<string, object> GetRowObject(int rowIndex)
         {
-            Dictionary<string, object> objs = new Dictionary<string, object>();
-            Dictionary<string, DataWraper> datas = GetRow(rowIndex);
-            if (datas == null)
+            Dictionary<string, object> values = new Dictionary<string, object>();
+            Dictionary<string, DataWraper> row = GetRow(rowIndex);
+            if (row == null)
             {
-                return objs;
+                return values;
             }
 
-            foreach (string name in datas.Keys)
+            foreach (string name in row.Keys)
             {
-                objs.Add(name, datas[name].DataValue);
+                values.Add(name, row[name].DataValue);
             }
 
-            return objs;
+            return values;
         }
 
         public void Add(int rowIndex, DataWraper data)
@@ -84,12 +84,12 @@ namespace XDataParser
                 datas.Add(rowIndex, new Dictionary<string, DataWraper>());
             }
 
-            Dictionary<string, DataWraper> dicts = datas[rowIndex];
+            Dictionary<string, DataWraper> row = datas[rowIndex];
             // If a name appears twice in a row, the first value is kept and later ones are
             // silently dropped.
-            if (!dicts.ContainsKey(data.DataName))
+            if (!row.ContainsKey(data.DataName))
             {
-                dicts.Add(data.DataName, data);
+                row.Add(data.DataName, data);
             }
         }
 
@@ -100,9 +100,9 @@ namespace XDataParser
                 return;
             }
 
-            foreach (Dictionary<string, DataWraper> dicts in datas.Values)
+            foreach (Dictionary<string, DataWraper> row in datas.Values)
             {
-                dicts.Clear();
+                row.Clear();
             }
 
             datas.Clear();
