@@ -44,7 +44,7 @@ public class CustomPlane : MonoBehaviour {
 		}
 	}
 
-	private Color[] oldColors = null;
+	private Color[] meshColors = null;
 
 	public Color TextureColor {
 		get {
@@ -55,13 +55,13 @@ public class CustomPlane : MonoBehaviour {
 			// Colour is stored in the vertex colours, not the shared material, so each plane can
 			// tint or fade on its own.
 			if(mColor != value && mesh != null && mesh.vertices != null) {
-				if(oldColors == null) {
-					oldColors = new Color[mesh.vertexCount];
+				if(meshColors == null) {
+					meshColors = new Color[mesh.vertexCount];
 				}
 				for(int i = 0, imax = mesh.vertexCount; i < imax; ++i ) {
-					oldColors[i] = value;
+					meshColors[i] = value;
 				}
-				mesh.colors = oldColors;
+				mesh.colors = meshColors;
 			}
 
 			mColor = value;
@@ -76,13 +76,13 @@ public class CustomPlane : MonoBehaviour {
 			if(mAlpha != value) {
 				mColor.a = value;
 				if(mesh != null && mesh.vertices != null) {
-					if(oldColors == null) {
-						oldColors = new Color[mesh.vertexCount];
+					if(meshColors == null) {
+						meshColors = new Color[mesh.vertexCount];
 					}
 					for(int i = 0, imax = mesh.vertexCount; i < imax; ++i ) {
-						oldColors[i] = mColor;
+						meshColors[i] = mColor;
 					}
-					mesh.colors = oldColors;
+					mesh.colors = meshColors;
 				}
 			}
 			mAlpha = value;
@@ -97,10 +97,10 @@ public class CustomPlane : MonoBehaviour {
 			mesh.triangles = new int[]{0,1,2,2,3,0};
 			mesh.uv = new Vector2[]{new Vector2(0,1),new Vector2(1,1),new Vector2(1,0),new Vector2(0,0)};
 			mesh.normals = new Vector3[]{Vector3.back,Vector3.back,Vector3.back,Vector3.back};
-			mesh.colors = oldColors = new Color[]{mColor,mColor,mColor,mColor};
+			mesh.colors = meshColors = new Color[]{mColor,mColor,mColor,mColor};
 			mAlpha = mColor.a;
-			MeshFilter mFilter = GetComponent<MeshFilter>();
-			mFilter.mesh = mesh;
+			MeshFilter filter = GetComponent<MeshFilter>();
+			filter.mesh = mesh;
 		}
 
 		if(mMaterial == null) {
@@ -122,24 +122,24 @@ public class CustomPlane : MonoBehaviour {
 			mMaterial = null;
 
 		if(mMaterial == null || force) {
-			string spName = "CustomPlaneShared" + transform.name;
+			string materialName = "CustomPlaneShared" + transform.name;
 			// A cached entry whose material was destroyed is dropped, and a new material is then
 			// created below.
-			if(sharedMaterial.ContainsKey(spName)) {
-				Material sp = sharedMaterial[spName];
-				mMaterial = sharedMaterial[spName];
-				mRenderer.sharedMaterial = sp;
+			if(sharedMaterial.ContainsKey(materialName)) {
+				Material cached = sharedMaterial[materialName];
+				mMaterial = sharedMaterial[materialName];
+				mRenderer.sharedMaterial = cached;
 				if(mMaterial == null)
-					sharedMaterial.Remove(spName);
+					sharedMaterial.Remove(materialName);
 			}
 			if(mMaterial == null) {
-				Material sp;
+				Material created;
 				// With no shader assigned, falls back to the shader named
 				// "Custom/Mobile/transparent".
-				mRenderer.sharedMaterial = sp = new Material(mShader == null ? Shader.Find("Custom/Mobile/transparent") : mShader);
-				mMaterial = sp;
-				mMaterial.name = spName;
-				sharedMaterial.Add(spName,mMaterial);
+				mRenderer.sharedMaterial = created = new Material(mShader == null ? Shader.Find("Custom/Mobile/transparent") : mShader);
+				mMaterial = created;
+				mMaterial.name = materialName;
+				sharedMaterial.Add(materialName,mMaterial);
 				mMaterial.mainTexture = mTexture;
                 mMaterial.hideFlags = HideFlags.HideInInspector;
 			}
