@@ -39,14 +39,14 @@ public class CustomerPrefab : MonoBehaviour {
 		childrendObjs.Clear();
 		InstantiateChildren(create);
 	}
-	public void InstantiateChildren(InstantiateFun fun) {
-		if(fun == null || children == null) 
+	public void InstantiateChildren(InstantiateFun create) {
+		if(create == null || children == null) 
 			return;
 		if(childrendObjs == null)
 			childrendObjs = new List<GameObject>();
 		// Starts at the count already created, so a second call adds only the entries added since.
 		for(int i = childrendObjs.Count,imax = children.Count;i < imax; ++i) {
-			GameObject go =  fun(children[i]);
+			GameObject go =  create(children[i]);
 			if(go != null) {
 				go.name = children[i].name;
 				go.transform.parent = transform;

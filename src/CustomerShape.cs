@@ -74,13 +74,13 @@ public class CustomerShape : MonoBehaviour {
 	void Start() {
 		if(Data == null) 
 			return;
-		GameObject [] ps = new GameObject[] { ResourceWraper.Load<GameObject>("coin"), ResourceWraper.Load<GameObject>("HongHun"), ResourceWraper.Load<GameObject>("LanHun")};
+		GameObject [] prefabs = new GameObject[] { ResourceWraper.Load<GameObject>("coin"), ResourceWraper.Load<GameObject>("HongHun"), ResourceWraper.Load<GameObject>("LanHun")};
 		for(int row = 0; row < Data.RowCount; ++row) {
 			for(int col = 0; col < Data.ColCount; ++col) {
 				if(Data.Get(row,col) != 0) {
-					GameObject go,p;
-					if((p = ps[Data.Get(row,col) - 1]) != null) {
-						go = Instantiate(p) as GameObject;
+					GameObject go,prefab;
+					if((prefab = prefabs[Data.Get(row,col) - 1]) != null) {
+						go = Instantiate(prefab);
 						go.transform.parent = transform;
 						go.transform.position = transform.position + new Vector3(col * coinWidth,- row * coinHight);
 					}
