@@ -126,16 +126,16 @@ public class NewbieGuide : MonoBehaviour
 /// </summary>
 public class NewbieGuideMgr
 {
-    static uint Guid = 0;
+    static uint lastId = 0;
     private static Dictionary<uint, NewbieGuide> guides = new Dictionary<uint, NewbieGuide>();
     /// <summary>
     /// 检测是否进入探测区域
     /// </summary>
     /// <param name="pos"></param>
     /// <param name="nextPos"></param>
-    /// <param name="heigth"></param>
+    /// <param name="height"></param>
     /// <returns></returns>
-    public static NewbieGuide Enter(Vector3 pos, Vector3 nextPos,float heigth)
+    public static NewbieGuide Enter(Vector3 pos, Vector3 nextPos,float height)
     {
         if (guides.Count == 0)
         {
@@ -143,7 +143,7 @@ public class NewbieGuideMgr
         }
         foreach (var v in guides.Values)
         {
-            if (Helper.EnterRegion(pos, nextPos, heigth,v.center,v.size))
+            if (Helper.EnterRegion(pos, nextPos, height,v.center,v.size))
             {
                 // Removing then returning at once keeps the foreach from running again on the
                 // changed dictionary; each guide fires only once.
@@ -165,15 +165,15 @@ public class NewbieGuideMgr
             // 0 is never handed out as an id, so it means "not registered".
             return 0;
         }
-        Guid++;
+        lastId++;
         // Wraps before reaching uint.MaxValue; after the wrap, Add can reuse an id that is still
         // in use and throw.
-        if (Guid == uint.MaxValue)
+        if (lastId == uint.MaxValue)
         {
-            Guid = 0;
+            lastId = 0;
         }
-        guides.Add(Guid, guide);
-        return Guid;
+        guides.Add(lastId, guide);
+        return lastId;
     }
     public static void Remove(uint id)
     {
