@@ -227,8 +227,8 @@ public class SceneItemsConfig
                 }
             }
 
-            GameObject temp = ResourceWraper.Load<GameObject>(ResourcePath);
-            if (temp == null)
+            GameObject prefab = ResourceWraper.Load<GameObject>(ResourcePath);
+            if (prefab == null)
             {
                 // An empty placeholder stands in for a missing prefab, so parenting and child
                 // setup still have a root.
@@ -236,7 +236,7 @@ public class SceneItemsConfig
             }
             else
             {
-                resource = Object.Instantiate(temp, Position, Quaternion.identity) as GameObject;
+                resource = Object.Instantiate(prefab, Position, Quaternion.identity) as GameObject;
             }
 
             if (resource != null)
@@ -245,10 +245,10 @@ public class SceneItemsConfig
                 // Transform when a match is found.
                 if (!string.IsNullOrEmpty(fiexdToName))
                 {
-                    GameObject temp2 = GameObject.Find(fiexdToName);
-                    if (temp2 != null)
+                    GameObject parent = GameObject.Find(fiexdToName);
+                    if (parent != null)
                     {
-                        fixedTo = temp2.transform;
+                        fixedTo = parent.transform;
                     }
                 }
                 resource.transform.parent = fixedTo;
@@ -311,25 +311,25 @@ public class SceneItemsConfig
                 }
                 else if (itemType == SceneItemType.Symbol)
                 {
-                    GameObject temp3 = ResourceWraper.LoadSysbol(id == -1 ? symbolId[Random.Range(0,symbolId.Length)] : id, count);
-                    if (temp3 != null)
+                    GameObject symbol = ResourceWraper.LoadSysbol(id == -1 ? symbolId[Random.Range(0,symbolId.Length)] : id, count);
+                    if (symbol != null)
                     {
-                        temp3 = Object.Instantiate(temp3) as GameObject;
-                        tempVector3 = temp3.transform.localScale;
+                        symbol = Object.Instantiate(symbol);
+                        tempVector3 = symbol.transform.localScale;
                         // Fixto can change local scale, so the prefab's own scale is saved first
                         // and put back after.
-                        Helper.Fixto(temp3.transform, resource.transform, true);
-                        temp3.transform.localScale = tempVector3;
+                        Helper.Fixto(symbol.transform, resource.transform, true);
+                        symbol.transform.localScale = tempVector3;
                     }
                 }
                 else if (itemType == SceneItemType.Monster)
                 {
-                    GameObject temp3 = ResourceWraper.LoadNPC(id);
-                    if (temp3 != null)
+                    GameObject npc = ResourceWraper.LoadNPC(id);
+                    if (npc != null)
                     {
-                        tempVector3 = temp3.transform.localScale;
-                        Helper.Fixto(temp3.transform, resource.transform, true);
-                        temp3.transform.localScale = tempVector3;
+                        tempVector3 = npc.transform.localScale;
+                        Helper.Fixto(npc.transform, resource.transform, true);
+                        npc.transform.localScale = tempVector3;
                     }
                     else
                     {

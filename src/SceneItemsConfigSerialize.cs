@@ -48,34 +48,34 @@ public class SceneItemsConfigSerialize
             return configs[index];
         }
     }
-    public void Serialize(SceneItemsManager m)
+    public void Serialize(SceneItemsManager manager)
     {
-        if (m == null)
+        if (manager == null)
         {
             return;
         }
         // Replaces any lists held before, so serializing twice stores the lists once.
-        sequence = m.Sequence;
+        sequence = manager.Sequence;
         Clear();
-        for (int i = 0,max = m.Length; i < max; i++)
+        for (int i = 0,max = manager.Length; i < max; i++)
         {
-            configs.Add(m[i].GetCopy());
+            configs.Add(manager[i].GetCopy());
         }
     }
-    public void DeSerialize(SceneItemsManager m)
+    public void DeSerialize(SceneItemsManager manager)
     {
-        if (m == null)
+        if (manager == null)
         {
             return;
         }
         // Replaces the manager's lists with copies, so edits to the manager don't change this
         // snapshot.
-        m.Clear();
-        m.Sequence = sequence;
+        manager.Clear();
+        manager.Sequence = sequence;
         for (int i = 0, max = Length; i < max; i++)
         {
             
-            m.Add(this[i].GetCopy());
+            manager.Add(this[i].GetCopy());
         }
     }
 

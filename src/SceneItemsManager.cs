@@ -122,8 +122,8 @@ public class SceneItemsManager : MonoBehaviour
             // never end, so that case goes to index 0.
             if (Length > 1)
             {
-                int old = currentIndex;
-                while (old == currentIndex)
+                int previousIndex = currentIndex;
+                while (previousIndex == currentIndex)
                 {
                     currentIndex = Random.Range(0, Length);
                 }
@@ -176,34 +176,34 @@ public class SceneItemsManager : MonoBehaviour
     private void SetConfig()
     {
         itemParent = new Transform[(int)SceneItemType.Max];
-        Transform t;
+        Transform typeParent;
         for (int i = 0, max = itemParent.Length; i < max; i++)
         {
-            t = transform.Find(((SceneItemType)i).ToString());
-            if (t == null)
+            typeParent = transform.Find(((SceneItemType)i).ToString());
+            if (typeParent == null)
             {
-                t = new GameObject(((SceneItemType)i).ToString()).transform;
-                t.parent = transform;
-                t.localScale = Vector3.one;
+                typeParent = new GameObject(((SceneItemType)i).ToString()).transform;
+                typeParent.parent = transform;
+                typeParent.localScale = Vector3.one;
                 // Symbols sit 2 units toward the camera and other types 1 unit, so symbols draw in
                 // front.
                 if (i == (int)SceneItemType.Symbol)
                 {
-                    t.localPosition = Vector3.back * 2f;
+                    typeParent.localPosition = Vector3.back * 2f;
                 }
                 else
                 {
-                    t.localPosition = Vector3.back;
+                    typeParent.localPosition = Vector3.back;
                 }
                 
-                t.localRotation = Quaternion.identity;
+                typeParent.localRotation = Quaternion.identity;
             }
-            itemParent[i] = t;
-            for (int j = 0, maxj = t.childCount; j < maxj; j++)
+            itemParent[i] = typeParent;
+            for (int j = 0, maxj = typeParent.childCount; j < maxj; j++)
             {
                 // Clears leftover children so an earlier spawn doesn't remain under the type
                 // parents.
-                DestroyObject(t.GetChild(j).gameObject);
+                DestroyObject(typeParent.GetChild(j).gameObject);
             }
         }
     }
