@@ -23,41 +23,41 @@ namespace XSocketClient
 
         public static byte[] ToBytes(bool value)
         {
-            byte[] _b = new byte[1];
-            _b[0] = (byte)(value ? 1 : 0);
-            return _b;
+            byte[] bytes = new byte[1];
+            bytes[0] = (byte)(value ? 1 : 0);
+            return bytes;
         }
 
         public static byte[] ToBytes(short value)
         {
-            byte[] _b = new byte[2];
-            _b[1] = (byte)(value & 0xff);
-            _b[0] = (byte)((value & 0xff00) >> 8);
-            return _b;
+            byte[] bytes = new byte[2];
+            bytes[1] = (byte)(value & 0xff);
+            bytes[0] = (byte)((value & 0xff00) >> 8);
+            return bytes;
         }
 
         public static byte[] ToBytes(int value)
         {
-            byte[] _b = new byte[4];
-            _b[3] = (byte)(value & 0xff);
-            _b[2] = (byte)((value & 0xff00) >> 8);
-            _b[1] = (byte)((value & 0xff0000) >> 16);
-            _b[0] = (byte)((value & 0xff000000L) >> 24);
-            return _b;
+            byte[] bytes = new byte[4];
+            bytes[3] = (byte)(value & 0xff);
+            bytes[2] = (byte)((value & 0xff00) >> 8);
+            bytes[1] = (byte)((value & 0xff0000) >> 16);
+            bytes[0] = (byte)((value & 0xff000000L) >> 24);
+            return bytes;
         }
 
         public static byte[] ToBytes(UInt64 value)
         {
-            byte[] _b = new byte[8];
-            _b[7] = (byte)(value & 0xffUL);
-            _b[6] = (byte)((value & 0xff00UL) >> 8);
-            _b[5] = (byte)((value & 0xff0000UL) >> 16);
-            _b[4] = (byte)((value & 0xff000000UL) >> 24);
-            _b[3] = (byte)((value & 0xff00000000UL) >> 32);
-            _b[2] = (byte)((value & 0xff0000000000UL) >> 40);
-            _b[1] = (byte)((value & 0xff000000000000UL) >> 48);
-            _b[0] = (byte)((value & 0xff00000000000000UL) >> 56);
-            return _b;
+            byte[] bytes = new byte[8];
+            bytes[7] = (byte)(value & 0xffUL);
+            bytes[6] = (byte)((value & 0xff00UL) >> 8);
+            bytes[5] = (byte)((value & 0xff0000UL) >> 16);
+            bytes[4] = (byte)((value & 0xff000000UL) >> 24);
+            bytes[3] = (byte)((value & 0xff00000000UL) >> 32);
+            bytes[2] = (byte)((value & 0xff0000000000UL) >> 40);
+            bytes[1] = (byte)((value & 0xff000000000000UL) >> 48);
+            bytes[0] = (byte)((value & 0xff00000000000000UL) >> 56);
+            return bytes;
         }
 
         /// <summary>
@@ -195,17 +195,17 @@ namespace XSocketClient
             {
                 return 0;
             }
-            char[] val = value.ToCharArray();
-            if (buff == null || offset > buff.Length - 2 - val.Length || val.Length < 1)
+            char[] chars = value.ToCharArray();
+            if (buff == null || offset > buff.Length - 2 - chars.Length || chars.Length < 1)
             {
                 return 0;
             }
-            offset += MemoryCopy((short)val.Length,ref buff,offset);
-            for (int i = 0, max = val.Length; i < max; i++)
+            offset += MemoryCopy((short)chars.Length,ref buff,offset);
+            for (int i = 0, max = chars.Length; i < max; i++)
             {
-                buff[offset + i] = (byte)val[i];
+                buff[offset + i] = (byte)chars[i];
             }
-            return 2 + val.Length;
+            return 2 + chars.Length;
         }
 
         /// <summary>
@@ -305,18 +305,18 @@ namespace XSocketClient
             {
                 return null;
             }
-           short num   = GetInt16(buff,ref offset);
-           if (num < 0 || num > buff.Length - offset)
+           short length   = GetInt16(buff,ref offset);
+           if (length < 0 || length > buff.Length - offset)
            {
                return null;
            }
-           char[] ret=new char[num];
-           for (int i = 0, max = num; i < max; i++)
+           char[] chars=new char[length];
+           for (int i = 0, max = length; i < max; i++)
            {
-               ret[i]= (char) buff[offset +i];
+               chars[i]= (char) buff[offset +i];
            }
-            offset = offset + num;
-            return new string(ret);
+            offset = offset + length;
+            return new string(chars);
         }
     }
 }

@@ -23,19 +23,19 @@ namespace XSocketClient
             {
                 return 0;
             }
-            CustomerArray<byte> temp = data.Serialization();
-            if (temp == null || temp.Length < 1)
+            CustomerArray<byte> bytes = data.Serialization();
+            if (bytes == null || bytes.Length < 1)
             {
                 return 0;
             }
             int count = 0;
-            for (int i = 0, max = temp.Length; i < max; i++)
+            for (int i = 0, max = bytes.Length; i < max; i++)
             {
-                if (temp[i].GetType() == typeof (byte))
+                if (bytes[i].GetType() == typeof (byte))
                 {//byte 类型数据
                     buf[count] = 3;
                     buf[count + 1] = 1;
-                    buf[count + 2] = Convert.ToByte(temp[i]);
+                    buf[count + 2] = Convert.ToByte(bytes[i]);
                     count += 3;
                 }
             }

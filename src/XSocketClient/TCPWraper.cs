@@ -94,8 +94,8 @@ namespace XSocketClient
             {
                 return false;
             }
-            CustomerArray<byte> val = data.Serialization();
-            if ( val==null)
+            CustomerArray<byte> body = data.Serialization();
+            if ( body==null)
             {
                 return false;
             }
@@ -103,7 +103,7 @@ namespace XSocketClient
             buf.Length =GlobalConstantNet.BufferMaxSize;
 
             int count = 0;
-            count += BitConvert.MemoryCopy(24+ val.Length, ref buf, count);
+            count += BitConvert.MemoryCopy(24+ body.Length, ref buf, count);
             count += BitConvert.MemoryCopy((short)1, ref buf, count);
             count += BitConvert.MemoryCopy(2, ref buf, count);
             count += BitConvert.MemoryCopy(DialogId, ref buf, count);
@@ -111,11 +111,11 @@ namespace XSocketClient
             count += BitConvert.MemoryCopy((char)5, ref buf, count);
             count += BitConvert.MemoryCopy((char)0,  ref buf, count);
 
-            for (int i = 0; i < val.Length; i++)
+            for (int i = 0; i < body.Length; i++)
             {
-                buf[count + i] = val[i];
+                buf[count + i] = body[i];
             }
-            count += val.Length;
+            count += body.Length;
            
             if (connected)
             {
@@ -316,9 +316,9 @@ namespace XSocketClient
                 socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             }
 
-            SocketAsyncEventArgs connnectEventArgs = new SocketAsyncEventArgs();
-            connnectEventArgs.RemoteEndPoint = point;
-            connnectEventArgs.Completed+=(sender, e) =>
+            SocketAsyncEventArgs connectEventArgs = new SocketAsyncEventArgs();
+            connectEventArgs.RemoteEndPoint = point;
+            connectEventArgs.Completed+=(sender, e) =>
             {
                 if (e.SocketError == SocketError.Success)
                 {
@@ -326,7 +326,7 @@ namespace XSocketClient
                 }
             };
             // false: completed at once, and Completed is not raised
-            if (!socket.ConnectAsync(connnectEventArgs) && connnectEventArgs.SocketError == SocketError.Success)
+            if (!socket.ConnectAsync(connectEventArgs) && connectEventArgs.SocketError == SocketError.Success)
             {
                 SetConnectOk();
             }
@@ -353,9 +353,9 @@ namespace XSocketClient
                 }
             }
 
-            SocketAsyncEventArgs connnectEventArgs = new SocketAsyncEventArgs();
-            connnectEventArgs.RemoteEndPoint = point;
-            connnectEventArgs.Completed += (sender, e) =>
+            SocketAsyncEventArgs connectEventArgs = new SocketAsyncEventArgs();
+            connectEventArgs.RemoteEndPoint = point;
+            connectEventArgs.Completed += (sender, e) =>
             {
                 if (e.SocketError == SocketError.Success)
                 {
@@ -363,7 +363,7 @@ namespace XSocketClient
                 }
             };
             // false: completed at once, and Completed is not raised
-            if (!socket.ConnectAsync(connnectEventArgs) && connnectEventArgs.SocketError == SocketError.Success)
+            if (!socket.ConnectAsync(connectEventArgs) && connectEventArgs.SocketError == SocketError.Success)
             {
                 mClientDone.Set();
             }
@@ -499,18 +499,18 @@ namespace XSocketClient
                 }
                 else if(data.Count+count>=dataLength)
                 {
-                    int offset1=0;
+                    int copied=0;
                     index = dataLength-data.Count;
-                    for (; offset1 < index; offset1++)
+                    for (; copied < index; copied++)
                     {
-                         data.Add(Buff[offset + offset1]);
+                         data.Add(Buff[offset + copied]);
                     }
                     HandData(data,dataLength);
                     index = 0;
                     data = null;
-                    if (count - offset1 > 0)
+                    if (count - copied > 0)
                     {
-                        ReceiveData(count - offset1, offset + offset1);
+                        ReceiveData(count - copied, offset + copied);
                     }
                 }
                 else
