@@ -19,7 +19,7 @@ namespace XSocketClient
         public Login(string name, string pwd):this()
         {
             MsgID = GlobalConstantNet.Codelogin;
-            MsgType = 0;
+            MsgType = GlobalConstantNet.MsgRequest;
             MsgSeq = 111;
             SourceType = 0;
             DestType = 1;
@@ -68,13 +68,13 @@ namespace XSocketClient
         public Register()
         {
             MsgID =GlobalConstantNet.CodeRegister;
-            MsgType = 0;
+            MsgType = GlobalConstantNet.MsgRequest;
         }
 
         public Register(string name, string pwd):this()
         {
             MsgID = GlobalConstantNet.CodeRegister;
-            MsgType = 0;
+            MsgType = GlobalConstantNet.MsgRequest;
             MsgSeq = 111;
             SourceType = 0;
             DestType = 1;
@@ -119,7 +119,7 @@ namespace XSocketClient
         public Score()
         {
             MsgID = GlobalConstantNet.CodeUpdateScore;
-            MsgType = 0;
+            MsgType = GlobalConstantNet.MsgRequest;
             MsgSeq = 111;
             SourceType = 0;
             DestType = 4;
@@ -160,7 +160,7 @@ namespace XSocketClient
         public Charts()
         {
             MsgID = GlobalConstantNet.CodeGetRank;
-            MsgType = 0;
+            MsgType = GlobalConstantNet.MsgRequest;
             MsgSeq = 111;
             SourceType = 0;
             DestType = 4;
@@ -226,7 +226,7 @@ namespace XSocketClient
         public SignIn()
         {
             MsgID = GlobalConstantNet.CodeSignIn;
-            MsgType = 0;
+            MsgType = GlobalConstantNet.MsgRequest;
             MsgSeq = 111;
             SourceType = 0;
             DestType = 4;
@@ -267,7 +267,7 @@ namespace XSocketClient
         public Share()
         {
             MsgID = GlobalConstantNet.CodeShare;
-            MsgType = 0;
+            MsgType = GlobalConstantNet.MsgRequest;
             MsgSeq = 111;
             SourceType = 0;
             DestType = 4;
@@ -315,7 +315,7 @@ namespace XSocketClient
         public GetSigninInfo()
         {
             MsgID = GlobalConstantNet.CodeGetSignInInfo;
-            MsgType = 0;
+            MsgType = GlobalConstantNet.MsgRequest;
             MsgSeq = 111;
             SourceType = 0;
             DestType = 4;

@@ -17,7 +17,7 @@ namespace XSocketClient
         /// </summary>
         public NetworkVOBase()
         {
-            MsgType = 0;
+            MsgType = GlobalConstantNet.MsgRequest;
             MsgSeq = 111;
             SourceType = 0;
             DestType = 4;
