@@ -139,7 +139,7 @@ public class AIBase : MonoBehaviour
                             GameObject prefab = ResourceWraper.Load<GameObject>("Model/" + model.Resource);
                             if (prefab != null)
                             {
-                                prefab = Instantiate(prefab) as GameObject;
+                                prefab = Instantiate(prefab);
                                 Helper.Fixto(prefab.transform, modelFixedPoint, true);
                             }
                             // ScaleCoe of -1 means no coefficient; otherwise the scale is
@@ -288,8 +288,8 @@ public class AIBase : MonoBehaviour
     {
         // Facing is read from the y rotation: 0 means facing +x, anything else is treated as
         // facing -x.
-        Vector3 v3 = transform.eulerAngles;
-        if (v3.y == 0)
+        Vector3 euler = transform.eulerAngles;
+        if (euler.y == 0)
         {
             return attackTarget.position.x >= transform.position.x;
         }
@@ -379,10 +379,10 @@ public class AIBase : MonoBehaviour
     /// </summary>
     protected virtual void Init()
     {
-        GameObject attackObj = GameObject.FindGameObjectWithTag("Player");
-        if (attackObj != null)
+        GameObject targetObject = GameObject.FindGameObjectWithTag("Player");
+        if (targetObject != null)
         {
-            attackTarget = attackObj.transform.GetComponent<PlayerBehaviour>();
+            attackTarget = targetObject.transform.GetComponent<PlayerBehaviour>();
         }
         motion = transform.GetComponent<BasicMove>();
         motion.IgnoreWalkLayer = true;
