@@ -99,7 +99,7 @@ public class AICounterFsm : FSMState
 		if( prompting )
 		{
 			prompting = false;
-			CustomerCoroutine.RemoveCoroutine( waitSecond );
+			CustomerCoroutine.RemoveCoroutine( CheckAvoid );
 			GlobalMessageRouter.Instance.Notify( "ShowAvoidView_G",DirectionEnum.None );
 		}
 		
@@ -124,7 +124,7 @@ public class AICounterFsm : FSMState
 		}
 	}
 
-	private void waitSecond( object param )
+	private void CheckAvoid( object param )
 	{
 		prompting = false;
 		
@@ -138,7 +138,7 @@ public class AICounterFsm : FSMState
 		{
 			// On a failed dodge normal speed comes back at once. The pending restore is dropped so
 			// it cannot fire later.
-			CustomerCoroutine.RemoveCoroutine( slowAnimation );
+			CustomerCoroutine.RemoveCoroutine( RestoreTimeScale );
 
 			Time.timeScale = 1.0f;
 			GlobalMessageRouter.Instance.Notify( "Player_Hp_Change_G",-1*ai.MonsterTypeDB.AttackConsume );
@@ -152,7 +152,7 @@ public class AICounterFsm : FSMState
 		GlobalMessageRouter.Instance.Notify( "ShowAvoidView_G",DirectionEnum.None );
 	}
 
-	private void slowAnimation( object param )
+	private void RestoreTimeScale( object param )
 	{
 		Time.timeScale = 1.0f;
 	}
@@ -176,8 +176,8 @@ public class AICounterFsm : FSMState
 		}
 		
 		prompting = true;
-		CustomerCoroutine.AddCoroutine( waitSecond,timeScale );
-		CustomerCoroutine.AddCoroutine( slowAnimation,this.delay );
+		CustomerCoroutine.AddCoroutine( CheckAvoid,timeScale );
+		CustomerCoroutine.AddCoroutine( RestoreTimeScale,this.delay );
 	}
 	
 	/// <summary>
@@ -189,23 +189,23 @@ public class AICounterFsm : FSMState
 		if( ai.MonsterAIDB != null && ai.MonsterAIDB.CounterattackEffectIds[index] != -1 )
 		{
 			ParticlePlay play;
-			GameObject g;
+			GameObject effectObject;
 			Effect effect = DBFacade.Instance.EffectDB.Get( ai.MonsterAIDB.CounterattackEffectIds[index] );
 			
-			g = ResourceWraper.LoadEffect( "Effects/" + effect.Path1,ai.transform,effect.Mounting1 );
+			effectObject = ResourceWraper.LoadEffect( "Effects/" + effect.Path1,ai.transform,effect.Mounting1 );
 			
-			if( g == null )
+			if( effectObject == null )
 			{
 				return;
 			}
 			
 			if( string.IsNullOrEmpty( effect.Mounting2 ) )
 			{
-				play = g.GetComponent<ParticlePlay>();
+				play = effectObject.GetComponent<ParticlePlay>();
 				
 				if( play == null )
 				{
-					play = g.AddComponent<ParticlePlay>();
+					play = effectObject.AddComponent<ParticlePlay>();
 				}
 				
 				play.PlayOnStart = false;
@@ -213,19 +213,19 @@ public class AICounterFsm : FSMState
 			}
 			else
 			{
-				play = g.GetComponent<ParticlePlay>();
+				play = effectObject.GetComponent<ParticlePlay>();
 				
 				if( play == null )
 				{
-					play = g.AddComponent<ParticlePlay>();
+					play = effectObject.AddComponent<ParticlePlay>();
 				}
 				
 				play.PlayOnStart = false;
 				effects[index] = new ParticlePlay[2]{ play,null };
 				
-				g = ResourceWraper.LoadEffect( "Effects/" + ( !string.IsNullOrEmpty( effect.Path2 )?effect.Path2:effect.Path1 ),ai.transform,effect.Mounting2 );
+				effectObject = ResourceWraper.LoadEffect( "Effects/" + ( !string.IsNullOrEmpty( effect.Path2 )?effect.Path2:effect.Path1 ),ai.transform,effect.Mounting2 );
 				
-				if( g == null )
+				if( effectObject == null )
 				{
 					effects[index] = new ParticlePlay[1]{ play };
 					return;
@@ -233,11 +233,11 @@ public class AICounterFsm : FSMState
 				
 				
 				
-				play = g.GetComponent<ParticlePlay>();
+				play = effectObject.GetComponent<ParticlePlay>();
 				
 				if( play == null )
 				{
-					play = g.AddComponent<ParticlePlay>();
+					play = effectObject.AddComponent<ParticlePlay>();
 				}
 					
 				play.PlayOnStart = false;

@@ -119,18 +119,18 @@ public class BattleAI : AIBase
             {
                 return null;
             }
-            GameObject obj = Instantiate(Region.gameObject) as GameObject;
-            if (obj != null)
+            GameObject clone = Instantiate(Region.gameObject);
+            if (clone != null)
             {
                 // The clone is discarded if the fixed point child is not found, so no orphan
                 // object is left.
-                Transform findTrans = Helper.FindChild(parent, FixedPoint, true);
-                if (findTrans != null)
+                Transform fixedPoint = Helper.FindChild(parent, FixedPoint, true);
+                if (fixedPoint != null)
                 {
-                    Helper.Fixto(obj.transform, findTrans, true);
-                    return obj.GetComponent<AttackedRegion>();
+                    Helper.Fixto(clone.transform, fixedPoint, true);
+                    return clone.GetComponent<AttackedRegion>();
                 }
-                Destroy(obj);
+                Destroy(clone);
             }
             return null;
         }
@@ -140,11 +140,11 @@ public class BattleAI : AIBase
     public AttackedRegionInfo Neck;
     public AttackedRegionInfo Waist;
     public AttackedRegionInfo Chest;
-    Vector3 pos, temp;
+    Vector3 startPosition, currentPosition;
 
     protected override void Init()
     {
-        pos = transform.position;
+        startPosition = transform.position;
         Id = SceneManager.Instance.MonsterId;
         // The battle monster is the core's current NPC; AddNPC_G fills NPCProxy with its data.
         GameCoreFacade.Instance.CurrentNPC = this;
@@ -192,9 +192,9 @@ public class BattleAI : AIBase
     {
         base.Drive();
         // Pins the enemy to its starting height after each frame's movement.
-        temp = transform.position;
-        temp.y = pos.y;
-        transform.position = temp;
+        currentPosition = transform.position;
+        currentPosition.y = startPosition.y;
+        transform.position = currentPosition;
     }
 
     public override void Die()
@@ -221,7 +221,7 @@ public class IdleAI : AIBase
     uint guid;
     AudioSource audio;
     float dis = 3f;
-    bool noti = false;
+    bool notified = false;
     string audioRes = "NPCDie";
 
     public override void Die()
@@ -239,8 +239,8 @@ public class IdleAI : AIBase
         }
         if (monster != null && monster.AwardId != -1)
         {
-            Award tmp = XDB.DBFacade.Instance.AwardDB.Get(monster.AwardId);
-            if (tmp != null)
+            Award award = XDB.DBFacade.Instance.AwardDB.Get(monster.AwardId);
+            if (award != null)
             {
                 GlobalMessageRouter.Instance.Notify("KillNPCAward_G", monster.AwardId);
             }
@@ -269,7 +269,7 @@ public class IdleAI : AIBase
     /// </summary>
     protected override void Drive()
     {
-        if (!noti)
+        if (!notified)
         {
             if (AttackTarget != null)
             {
@@ -277,7 +277,7 @@ public class IdleAI : AIBase
                 // (or anywhere to its left).
                 if (transform.position.x - AttackTarget.position.x <= dis)
                 {
-                    noti = true;
+                    notified = true;
                     GlobalMessageRouter.Instance.Notify("AddRunNPC_G", true);
                 }
             }
@@ -364,19 +364,18 @@ public class AIAttackFsm : FSMState
         timer += Time.deltaTime;
         if (timer >= animationLength)
         {
-            // The literal 5 is the Idle key value in AIStateKey.
-            Machine.SetState(5);
+            Machine.SetState((int)AIBase.AIStateKey.Idle);
         }
     }
 
-    void waitSecond(object param)
+    void CheckAvoid(object param)
     {
         ai.LookTarget();
         if (!ai.AttackTarget.IsAvoid)
         {
             // On a failed dodge the pending restore is cancelled and normal speed is restored at
             // once.
-            CustomerCoroutine.RemoveCoroutine(slowAnimation);
+            CustomerCoroutine.RemoveCoroutine(RestoreTimeScale);
             Time.timeScale = 1.0f;
             GlobalMessageRouter.Instance.Notify("Player_Hp_Change_G", -ai.MonsterTypeDB.AttackConsume);
             GlobalMessageRouter.Instance.Notify("AvoidFail_G", animationLengthHalf);
@@ -388,7 +387,7 @@ public class AIAttackFsm : FSMState
         GlobalMessageRouter.Instance.Notify("ShowAvoidView_G", DirectionEnum.None);
     }
 
-    void slowAnimation(object param)
+    void RestoreTimeScale(object param)
     {
         Time.timeScale = 1.0f;
     }
@@ -411,8 +410,8 @@ public class AIAttackFsm : FSMState
         }
         // Time.timeScale here is 0.3, so 0.45 scaled seconds; the check happens at the earlier of
         // that and delay, and normal speed returns at the later one.
-        CustomerCoroutine.AddCoroutine(waitSecond, Mathf.Min(Time.timeScale * 1.5f, delay));
-        CustomerCoroutine.AddCoroutine(slowAnimation, Mathf.Max(Time.timeScale * 1.5f, delay));
+        CustomerCoroutine.AddCoroutine(CheckAvoid, Mathf.Min(Time.timeScale * 1.5f, delay));
+        CustomerCoroutine.AddCoroutine(RestoreTimeScale, Mathf.Max(Time.timeScale * 1.5f, delay));
     }
 
     /// <summary>
