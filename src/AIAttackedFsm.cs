@@ -15,7 +15,7 @@ public class AIAttackedFsm : FSMState
 	
 	private int currentIndex;
 	
-	private int attackedLength;
+	private int lastHitIndex;
 	
 	private AIBase aiBase;
 	
@@ -98,7 +98,7 @@ public class AIAttackedFsm : FSMState
 		
 		// Index of the last hit. For {0.1, 0.4, 0.8} it is 2: hit 1 plays S, hit 2 plays E and
 		// ends the sequence.
-		attackedLength = times.Length - 1;
+		lastHitIndex = times.Length - 1;
 		
 		// The source is created only once and only while sound is on. Later attacks replay it on
 		// entry too.
@@ -155,7 +155,7 @@ public class AIAttackedFsm : FSMState
 			{
 					aiBase.AnimationCtrl.CrossFade( animationName + "S",10 );
 				// With exactly two entries there is no middle hit, so M is queued behind S.
-				if( attackedLength == 1 )
+				if( lastHitIndex == 1 )
 				{
 	
 					if( audioSource != null && GameSettings.SoundOpen )
@@ -166,7 +166,7 @@ public class AIAttackedFsm : FSMState
 					aiBase.AnimationCtrl.CrossFadeQueued( animationName + "M",10 );
 				}
 			}
-			else if( currentIndex == attackedLength )
+			else if( currentIndex == lastHitIndex )
 			{
 					aiBase.AnimationCtrl.CrossFade( animationName + "E",10 );
 			}
@@ -180,7 +180,7 @@ public class AIAttackedFsm : FSMState
 				aiBase.AnimationCtrl.CrossFade( animationName + "M",10 );
 			}
 			
-			if( currentIndex >= attackedLength )
+			if( currentIndex >= lastHitIndex )
 			{
 				attackedOver = true;
 				
@@ -209,7 +209,7 @@ public class AIAttackedFsm : FSMState
 					{
 						// Clicks on the target stay blocked until the counter state's Quit clears
 						// IgnoreClick.
-						timeAnimation = times[ attackedLength ];
+						timeAnimation = times[ lastHitIndex ];
 						aiBase.AttackTarget.IgnoreClick = true;	
 				}
 				

@@ -40,16 +40,16 @@ public class AIMgr
 		/// <param name="dis">Dis.</param>
 		public static AIBase Hit (Vector3 pos, float dis)
 		{
-				Vector3 tempV;
+				Vector3 offset;
 				foreach (AIBase ai in instance.ais.Values) {
 						if (ai.Motion == null) {
 								continue;
 						}
-						tempV = ai.transform.position - pos;
+						offset = ai.transform.position - pos;
 						// Hits only enemies from 0 to dis ahead on x and at most RealHeight above
 						// pos; the first match in dictionary order is returned.
-						if (tempV.x <= dis && tempV.x >= 0 
-			    && tempV.y <= ai.Motion.RealHeight) {
+						if (offset.x <= dis && offset.x >= 0 
+			    && offset.y <= ai.Motion.RealHeight) {
 								return ai;
 						}
 				}
