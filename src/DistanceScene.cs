@@ -9,21 +9,21 @@ public class DistanceScene : InfiniteScene
 		GameObject jetRes;
 		string jetName = "Effects/Effect_Scene_ChuFaDian";
 
-		public override void Spawn (Transform fixedTo, ref Vector3 startPos, float length, float Offset)
+		public override void Spawn (Transform fixedTo, ref Vector3 startPos, float length, float offset)
 		{		
-				base.Spawn (fixedTo, ref startPos, length, Offset);
-				// Half the time, when Offset exceeds 1.5, places four jets spread back from
+				base.Spawn (fixedTo, ref startPos, length, offset);
+				// Half the time, when offset exceeds 1.5, places four jets spread back from
 				// startPos at 1, 3/4, 1/2 and 1/4 of length.
-				if (Offset > 1.5f) {
-						int per = Random.Range (0, 2);
-						if (per == 0) {
+				if (offset > 1.5f) {
+						int roll = Random.Range (0, 2);
+						if (roll == 0) {
 								if (jetRes == null) {
 										jetRes = XUtility.ResourceWraper.Load<GameObject> (jetName);
 								}
 								jetCount = 4;
 								while (jetCount > 0) {
 
-										jet = Instantiate (jetRes) as GameObject;
+										jet = Instantiate (jetRes);
 										jet.transform.parent = fixedTo;
 										jet.transform.localScale = Vector3.one;
 										jet.transform.position = startPos + new Vector3 (-length * jetCount / 4, Random.Range (-0.25f, 0.5f), 0);

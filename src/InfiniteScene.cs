@@ -51,7 +51,7 @@ public class InfiniteScene : MonoBehaviour
         {
             for (int i = 0; i < count; i++)
             {
-                GameObject go = Instantiate(Blocks[Random.Range(0, Blocks.Length)]) as GameObject;
+                GameObject go = Instantiate(Blocks[Random.Range(0, Blocks.Length)]);
                 go.transform.position = startPos + new Vector3(length * (i + 1) / (count + 1), 0, 0);
                 go.transform.parent = fixedTo;
             }
@@ -65,8 +65,8 @@ public class InfiniteScene : MonoBehaviour
     /// </summary>
     public void SpawnCoin(Transform fixedTo, Vector3 pos, int count, int[] kinds)
     {
-        int num = 15;
-        float deltaX = ScreenSetting.Instance.TextureSize.x / num;
+        int coinsPerRow = 15;
+        float deltaX = ScreenSetting.Instance.TextureSize.x / coinsPerRow;
         for (int row = 0; row < count; row++)
         {
             GameObject prefab = ResourceWraper.Load<GameObject>(coinPaths[kinds[Random.Range(0, kinds.Length)]]);
@@ -74,7 +74,7 @@ public class InfiniteScene : MonoBehaviour
             {
                 continue;
             }
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < coinsPerRow; i++)
             {
                 GameObject go = Instantiate(prefab, pos + new Vector3(deltaX * i, 0.2f * row, 0), Quaternion.identity) as GameObject;
                 go.transform.parent = fixedTo;

@@ -13,7 +13,7 @@ public class SceneManager : MonoBehaviour
 	
 		private static SceneManager instance;
 	
-		private Vector2 maxSize;
+		private Vector2 textureSize;
 	
 		private List<DynamicBlockRandom> dynamicBlock;
 	
@@ -108,11 +108,11 @@ public class SceneManager : MonoBehaviour
 				// The second screen's row is raised by 0.5 so the two groups do not sit at the
 				// same height.
 				beginPos.y += index * 0.5f;
-				int num = 15;
+				int coinsPerRow = 15;
 				GameObject prefab = coinPrefab [Random.Range (0, 3)];
 				GameObject go;
-				float deltaX = ScreenSetting.Instance.TextureSize.x / num;
-				for (int i = 0; i < num; i++) {
+				float deltaX = ScreenSetting.Instance.TextureSize.x / coinsPerRow;
+				for (int i = 0; i < coinsPerRow; i++) {
 						go = Instantiate (prefab, beginPos + new Vector3 (deltaX * i, 0, 0), Quaternion.identity) as GameObject;
 						go.transform.parent = coinRoot.transform;
 						
@@ -133,17 +133,17 @@ public class SceneManager : MonoBehaviour
 						InfiniteScene.Instance.SpawnCoin (anchor [extendSceneGroup], anchor [extendSceneGroup].transform.position, 3, new int[]{Random.Range (0, 2)});
 				} else {
 						itemsConfigIndex [extendSceneGroup]++;
-						float per = 0;
+						float roll = 0;
 						DynamicItem dynamicBlockItem = null;
 						GameObject blockGo;
 						bool canSpawnNext = true;
 						for (int i = 0; i < dynamicBlock.Count; i++) {
 								// Chances are on a 0 to 9999 scale, so a SceneChaces value of
 								// 10000 always spawns and 0 never does.
-								per = Random.Range (0, 10000);
-								if (per < dynamicBlock [i].SceneChaces [itemsConfigIndex [extendSceneGroup]]) {
+								roll = Random.Range (0, 10000);
+								if (roll < dynamicBlock [i].SceneChaces [itemsConfigIndex [extendSceneGroup]]) {
 										
-										blockGo = Instantiate (XUtility.ResourceWraper.Load<GameObject> ("DynamicBlock/" + dynamicBlock [i].BlockType)) as GameObject;
+										blockGo = Instantiate (XUtility.ResourceWraper.Load<GameObject> ("DynamicBlock/" + dynamicBlock [i].BlockType));
 										dynamicBlockItem = blockGo.GetComponent<DynamicItem> ();
 										dynamicBlockItem.Pos = items [extendSceneGroup].transform.position;
 										// A vertical dynamic block suppresses the next configured
@@ -314,7 +314,7 @@ public class SceneManager : MonoBehaviour
 										
 										int[] dynamicBlockIds = sceneVO.DynamicBlockIds;
 										if (dynamicBlockIds != null) {
-												DynamicBlockRandom dynamicBlock2;
+												DynamicBlockRandom blockConfig;
 												// Reading stops at the first -1 id or at the first
 												// id with no database entry.
 												for (int i2 = 0; i2 < dynamicBlockIds.Length; i2++) {
@@ -322,11 +322,11 @@ public class SceneManager : MonoBehaviour
 																break;
 														}
 														
-														dynamicBlock2 = DBFacade.Instance.DynamicBlockRandomDB.Get (dynamicBlockIds [i2]);
-														if (dynamicBlock2 == null) {
+														blockConfig = DBFacade.Instance.DynamicBlockRandomDB.Get (dynamicBlockIds [i2]);
+														if (blockConfig == null) {
 																break;
 														}
-														this.dynamicBlock.Add (dynamicBlock2);
+														this.dynamicBlock.Add (blockConfig);
 												}
 										}
 								}
@@ -340,7 +340,7 @@ public class SceneManager : MonoBehaviour
 		void Start ()
 		{		
 				runTime = 0;
-				maxSize = ScreenSetting.Instance.TextureSize;
+				textureSize = ScreenSetting.Instance.TextureSize;
 				if (Screens != null && sceneVO != null) {
 						items = new SceneItemsManager[Screens.Length];
 						this.itemsConfigIndex = new int[items.Length];
@@ -384,7 +384,7 @@ public class SceneManager : MonoBehaviour
 						// Extends only on the frame the player first crosses the current texture's
 						// end plus 1; overTextureSize holds the last result so one crossing
 						// extends once. With a texture width of 4 at index 1, the limit is 5.
-						bool over = Player.position.x >= maxSize.x * currentTextureIndex + 1;
+						bool over = Player.position.x >= textureSize.x * currentTextureIndex + 1;
 						if (!overTextureSize) {
 								if (over) {
 										extendScene ();
