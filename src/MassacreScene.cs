@@ -3,12 +3,12 @@ using UnityEngine;
 [AddComponentMenu("X/Scene/MassacreScene")]
 public class MassacreScene : MonoBehaviour
 {
-    static MassacreScene intance;
+    static MassacreScene instance;
     public static MassacreScene Instance
     {
         get
         {
-            return intance;
+            return instance;
         }
     }
     [HideInInspector]
@@ -24,7 +24,7 @@ public class MassacreScene : MonoBehaviour
     {
         // Start reads TotalTime, so a value set after Awake but before Start still counts; the
         // instance set here is the last one woken.
-        intance = this;
+        instance = this;
     }
 
     void Start()
