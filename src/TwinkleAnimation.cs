@@ -47,7 +47,7 @@ public class TwinkleAnimation : MonoBehaviour {
 	
 	private float nextTime;
 	
-	private float frequence;
+	private float interval;
 	
 	private float tick;
 	
@@ -72,7 +72,7 @@ public class TwinkleAnimation : MonoBehaviour {
 		
 		// Disabled at start unless Play came first; only Play runs it. FPS 20 toggles every 0.05 s.
 		enabled = enabled && played;
-		frequence = 1.0f/FPS;
+		interval = 1.0f/FPS;
 	}
 	
 	private void Update()
@@ -92,7 +92,7 @@ public class TwinkleAnimation : MonoBehaviour {
 		
 		if( Time.time > nextTime )
 		{
-			nextTime = Time.time + frequence;
+			nextTime = Time.time + interval;
 			
 			index = 0;
 			max = skinned.Length;
