@@ -284,7 +284,7 @@ enum RoleState
         }
        
     } 
-    public void RefreshMediator(string key, object go)
+    public void RefreshMediator(string key, object param)
     {
         // Events that arrive while the screen is hidden are dropped; OnShow repeats the money
         // refresh so the labels catch up.
@@ -319,9 +319,9 @@ enum RoleState
             switch (key)
             {
                 case "EventPlayerMoneyChange":
-                    // go is a flag set, so one event can refresh several labels; OnShow passes
+                    // param is a flag set, so one event can refresh several labels; OnShow passes
                     // MT_All to refresh them all.
-                    moneyType = (MoneyType)go;
+                    moneyType = (MoneyType)param;
                     if ((moneyType & MoneyType.MT_Coin) == MoneyType.MT_Coin)
                     {
                         if (coinNum != null)
@@ -405,7 +405,7 @@ enum RoleState
                 case "EventChangePlayerResult":
                     break;
                 case "EventBuyPlayerResult":
-                    CommandResultVo buyPlayerResult = (CommandResultVo)go;
+                    CommandResultVo buyPlayerResult = (CommandResultVo)param;
                     // NO_MONEY opens the message with GoValue 1, while NO_PRODUCT leaves GoValue
                     // out; other result codes show nothing.
                     if (buyPlayerResult.Result == CommandResoultCode.NO_MONEY)
@@ -431,7 +431,7 @@ enum RoleState
                 case "EventChangePetResult":
                     break;
                 case "EventBuyPetResult":
-                    CommandResultVo buyPetResult = (CommandResultVo)go;
+                    CommandResultVo buyPetResult = (CommandResultVo)param;
                     if (buyPetResult.Result == CommandResoultCode.NO_MONEY)
                     {
                         UIManager.Instance.MutexSecondUI<GameMessage>(new GameMessage.OneOrTwo
@@ -521,7 +521,7 @@ enum RoleState
 	/// </summary>
     void SetRole()
     {
-        string name = string.Empty;
+        string picName = string.Empty;
         Icon icon = null;
         int index = -1;
         for (int i = 0; i < DBFacade.Instance.RoleInitDB.Count; i++)
@@ -531,17 +531,17 @@ enum RoleState
                 icon = DBFacade.Instance.IconDB.Get(DBFacade.Instance.RoleInitDB.Get(i).HeadId);
                 if (icon != null)
                 {
-                    name = icon.IconPath;
-                    if (name != string.Empty)
+                    picName = icon.IconPath;
+                    if (picName != string.Empty)
                     {
-                        index = name.IndexOf("/");
-                        name = name.Substring(index += 1);
+                        index = picName.IndexOf("/");
+                        picName = picName.Substring(index += 1);
                         // The slot index is the RoleInitDB row index itself, so this assumes hero
                         // rows occupy the first rows and fit inside itemPlayerIcon.
-                        itemPlayerIcon[i].mainTexture = ResourceWraper.Load<Texture>("HeadImage/" + name);
+                        itemPlayerIcon[i].mainTexture = ResourceWraper.Load<Texture>("HeadImage/" + picName);
 						
 						Helper.SetActiveSelf(itemPlayerIcon[i].transform.parent.gameObject,true);
-                        name = string.Empty;
+                        picName = string.Empty;
                     }
                 }
             }
@@ -563,7 +563,7 @@ enum RoleState
 	/// </summary>
     void SetPet()
     {
-        string name = string.Empty;
+        string picName = string.Empty;
         Icon icon = null;
         int index = -1;
         for (int i = 0; i < DBFacade.Instance.RoleInitDB.Count; i++)
@@ -573,16 +573,16 @@ enum RoleState
                 icon = DBFacade.Instance.IconDB.Get(DBFacade.Instance.RoleInitDB.Get(i).HeadId);
                 if (icon != null)
                 {
-                    name = icon.IconPath;
-                    if (name != string.Empty)
+                    picName = icon.IconPath;
+                    if (picName != string.Empty)
                     {
-                        index = name.IndexOf("/");
-                        name = name.Substring(index += 1);
-                        // Pets sit after the heroes in RoleInitDB, so row i uses slot i - 5; a pet
-                        // row at index below 5 would give a negative slot and throw.
-                        itemPlayerIcon[i - 5].mainTexture = ResourceWraper.Load<Texture>("HeadImage/" + name);
-						Helper.SetActiveSelf(itemPlayerIcon[i - 5].transform.parent.gameObject,true);
-                        name = string.Empty;
+                        index = picName.IndexOf("/");
+                        picName = picName.Substring(index += 1);
+                        // Pets sit after the heroes in RoleInitDB, so row i uses slot i - heroNum; a pet
+                        // row at index below heroNum would give a negative slot and throw.
+                        itemPlayerIcon[i - heroNum].mainTexture = ResourceWraper.Load<Texture>("HeadImage/" + picName);
+						Helper.SetActiveSelf(itemPlayerIcon[i - heroNum].transform.parent.gameObject,true);
+                        picName = string.Empty;
                     }
                 }
             }
@@ -607,7 +607,7 @@ enum RoleState
 		
 		int[] roles;
 		
-		int num=0;
+		int idOffset=0;
 		
 		if(roleState==RoleState.RS_Hero)
 		{
@@ -617,14 +617,14 @@ enum RoleState
 		{
 			roles=playerInfo.Pets();
 			
-			num=heroNum;//宠物	
+			idOffset=heroNum;//宠物	
 		}
 		
 		for(int i=0;i<roles.Length;i++)
 		{
 			// Pet ids count on from the heroes, so subtracting heroNum maps pet id 5 to lock mark
-			// 0 and pet id 7 to mark 2; an id below num or past the lock mark array throws.
-			Helper.SetActive(lockmark[roles[i]-num].gameObject,false);
+			// 0 and pet id 7 to mark 2; an id below idOffset or past the lock mark array throws.
+			Helper.SetActive(lockmark[roles[i]-idOffset].gameObject,false);
 		}
 	}
 
@@ -757,18 +757,18 @@ enum RoleState
         }
         else if (go == leftMove.gameObject)
         {
-            Vector3 value = uiDragablePanel.transform.localPosition;
+            Vector3 panelPosition = uiDragablePanel.transform.localPosition;
             // Each click moves the panel by a fixed 100 units, and only while x is past 382; the
             // right button allows it only at 382 or below.
-            if( value.x > 382)
+            if( panelPosition.x > 382)
             {
                 uiDragablePanel.MoveRelative(dragLeftOffset);
             }
         }
         else if (go == rightMove.gameObject)
         {
-            Vector3 v1 = uiDragablePanel.transform.localPosition;
-            if (v1.x <= 382)
+            Vector3 panelPosition = uiDragablePanel.transform.localPosition;
+            if (panelPosition.x <= 382)
             {
                 uiDragablePanel.MoveRelative(dragRightOffset);
             }
