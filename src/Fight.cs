@@ -292,7 +292,7 @@ public class Fight : UIBase, IXMediator
 
     Vector3 touchEffectPos;
 
-    float toucEffectZ;
+    float touchEffectZ;
 
     private XMVC.PlayerInfoProxy playerProxy;
 
@@ -334,7 +334,7 @@ public class Fight : UIBase, IXMediator
     private Vector3 redCursorPos = new Vector3(0, -1, 0);
     private Vector3 blueCursorPos = new Vector3(0, 0, 0);
     private Vector3 giantHpPos = new Vector3(0, 0, 0);
-    private float tempGaintHp = 1;
+    private float giantHpTarget = 1;
     private float lifeLowAlpha = 1;
     private float gasLowAlpha = 1;
     private bool isShowLife = true;
@@ -348,7 +348,7 @@ public class Fight : UIBase, IXMediator
     private Vector3 coinScale = new Vector3(32, 32, 1);
     private MoneyType moneyType;
     private int preMpLevel = 0;
-    private int gasSpeed = 130;
+    private int gasBarWidth = 130;
     private bool isShowWrong = false;
     private float showWrongTime = 0;
     private bool isUpdateBluePos = false;
@@ -362,7 +362,7 @@ public class Fight : UIBase, IXMediator
     private bool isPlayBlue = false;
     private bool isShowWarning;
     private float showWarnTime;
-    private bool isJujde;
+    private bool isJudgeWarnTime;
     private float[] buffTick = new float[6];
     private Vector3 buffCursorPos = new Vector3(0, 0, 0);
     private bool isChangeBuffAlpha = true;
@@ -379,10 +379,10 @@ public class Fight : UIBase, IXMediator
     private bool isIntoGuide = false;
     private bool[] isOnce = new bool[] { true, true, true };
     private bool isGuideOverSkill;
-    private int tempCount;
+    private int skillGuideCount;
     private SceneProxy sceneProxy;
-    private int tempClickCount;
-    private int tempOnce;
+    private int guideDismissCount;
+    private int avoidGuideCount;
     int indexFor;
 
     [SerializeField]
@@ -400,36 +400,36 @@ public class Fight : UIBase, IXMediator
     protected override void Init()
     {
         base.Init();
-        UIEventListener gasListenr = UIEventListener.Get(addCoin);
-        gasListenr.RegisterClick(OnClick);
-        gasListenr = UIEventListener.Get(addRange);
-        gasListenr.RegisterClick(OnClick);
-        gasListenr = UIEventListener.Get(suctionGold);
-        gasListenr.RegisterClick(OnClick);
-        gasListenr = UIEventListener.Get(invincible);
-        gasListenr.RegisterClick(OnClick);
-        gasListenr = UIEventListener.Get(addAttack);
-        gasListenr.RegisterClick(OnClick);
-        gasListenr = UIEventListener.Get(addSpeed);
-        gasListenr.RegisterClick(OnClick);
-        gasListenr = UIEventListener.Get(pauseGame);
-        gasListenr.RegisterClick(OnClick);
-        gasListenr = UIEventListener.Get(backGround);
-        gasListenr.RegisterClick(OnClick);
+        UIEventListener listener = UIEventListener.Get(addCoin);
+        listener.RegisterClick(OnClick);
+        listener = UIEventListener.Get(addRange);
+        listener.RegisterClick(OnClick);
+        listener = UIEventListener.Get(suctionGold);
+        listener.RegisterClick(OnClick);
+        listener = UIEventListener.Get(invincible);
+        listener.RegisterClick(OnClick);
+        listener = UIEventListener.Get(addAttack);
+        listener.RegisterClick(OnClick);
+        listener = UIEventListener.Get(addSpeed);
+        listener.RegisterClick(OnClick);
+        listener = UIEventListener.Get(pauseGame);
+        listener.RegisterClick(OnClick);
+        listener = UIEventListener.Get(backGround);
+        listener.RegisterClick(OnClick);
         for (int i = 0; i < 3; i++)
         {
-            gasListenr = UIEventListener.Get(skillButton[i].gameObject);
-            gasListenr.RegisterClick(OnClick);
+            listener = UIEventListener.Get(skillButton[i].gameObject);
+            listener.RegisterClick(OnClick);
         }
-        gasListenr = UIEventListener.Get(whiff.gameObject);
-        gasListenr.RegisterPress(OnPress);
-        gasListenr.RegisterDrag(OnDrag);
+        listener = UIEventListener.Get(whiff.gameObject);
+        listener.RegisterPress(OnPress);
+        listener.RegisterDrag(OnDrag);
         if (Attack != null)
         {
             attackFilled = Attack.transform.FindChild("Icon").GetComponentInChildren<UISprite>();
             attackFilled.fillAmount = 1.0f;
-            gasListenr = UIEventListener.Get(Attack.gameObject);
-            gasListenr.RegisterClick(OnClick);
+            listener = UIEventListener.Get(Attack.gameObject);
+            listener.RegisterClick(OnClick);
         }
         XUtility.GlobalMessageRouter.Instance.Subscribe("Show_ChooseSill_Viem_G", HandleEventGlobal);
         XUtility.GlobalMessageRouter.Instance.Subscribe("EnterBattleScene_G", HandleEventGlobal);
@@ -455,7 +455,7 @@ public class Fight : UIBase, IXMediator
         XApplication.GetInstance().RegisterMediator(this, "EventEnterHiddenScene");
         touchEffectPos = touchEffect.transform.position;
         // The touch effect keeps its authored depth. Only x and y follow the finger.
-        toucEffectZ = touchEffectPos.z;
+        touchEffectZ = touchEffectPos.z;
         // The panel starts closed after wiring its listeners. OnShow is what prepares it for a
         // run.
         Close();
@@ -477,7 +477,7 @@ public class Fight : UIBase, IXMediator
         {
             sceneProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyScene) as SceneProxy;
         }
-        tempOnce = 0;
+        avoidGuideCount = 0;
         if (attackSkillVO == null && skillProxy != null)
         {
             attackSkillVO = skillProxy.Get(96);
@@ -515,7 +515,7 @@ public class Fight : UIBase, IXMediator
         {
             XUtility.Helper.SetActive(tutorialEffect.gameObject, true);
         }
-        tempClickCount = 0;
+        guideDismissCount = 0;
         if (UITool.Instance.SmallMapLevel == 2)
         {
             Attack.isEnabled = false;
@@ -615,7 +615,7 @@ public class Fight : UIBase, IXMediator
         XUtility.Helper.SetActiveSelf(addBlueText.gameObject, false);
         gas.sliderValue = 1;
         giantHp.sliderValue = 1;
-        tempGaintHp = 1;
+        giantHpTarget = 1;
         // This must run before coinNumWhenEnter is read, because it is what loads playVO and
         // propertyUpgrades. It works here only because base.OnShow has already made IsShowing
         // true.
@@ -751,7 +751,7 @@ public class Fight : UIBase, IXMediator
         if (XUtility.XInput.UseTouchDelta)
         {
             touchEffectPos = UICamera.currentCamera.ScreenToWorldPoint(XUtility.XInput.TouchPosition);
-            touchEffectPos.z = toucEffectZ;
+            touchEffectPos.z = touchEffectZ;
             touchEffect.transform.position = touchEffectPos;
         }
         if (arrowGameObject != null && XUtility.XInput.UseTouchDelta)
@@ -780,14 +780,14 @@ public class Fight : UIBase, IXMediator
                 isShowWarning = true;
             }
             npcWarning.alpha = warnAlpha;
-            isJujde = true;
+            isJudgeWarnTime = true;
         }
-        if (isJujde)
+        if (isJudgeWarnTime)
         {
             if (Time.time - showWarnTime > 2.0f)
             {
                 XUtility.Helper.SetActiveSelf(npcWarning.gameObject, false);
-                isJujde = false;
+                isJudgeWarnTime = false;
             }
         }
         if (isShowWrong)
@@ -860,12 +860,12 @@ public class Fight : UIBase, IXMediator
 
         // The giant's bar slides down at 1 full bar per second until it reaches the target. If the
         // target is above the current value, it snaps straight to it.
-        if (giantHp.sliderValue != tempGaintHp)
+        if (giantHp.sliderValue != giantHpTarget)
         {
             giantHp.sliderValue -= Time.deltaTime;
-            if (tempGaintHp > giantHp.sliderValue)
+            if (giantHpTarget > giantHp.sliderValue)
             {
-                giantHp.sliderValue = tempGaintHp;
+                giantHp.sliderValue = giantHpTarget;
             }
         }
         if (isUpdateGiant)
@@ -972,9 +972,9 @@ public class Fight : UIBase, IXMediator
         }
         else
         {
-            // The gas cursor rides the end of the bar. gasSpeed starts at 130 and grows by 12 per
+            // The gas cursor rides the end of the bar. gasBarWidth starts at 130 and grows by 12 per
             // MP level, matching the widened bar.
-            gasCursorPos.x = gas.sliderValue * gasSpeed;
+            gasCursorPos.x = gas.sliderValue * gasBarWidth;
             gasEffect.transform.localPosition = gasCursorPos;
             XUtility.Helper.SetActive(gasEffect, true);
             gasCursor.transform.localPosition = gasCursorPos;
@@ -1173,7 +1173,7 @@ public class Fight : UIBase, IXMediator
     /// Notifications are ignored while hidden. The player proxy and both upgrade tables are fetched
     /// lazily here on the first call.
     /// </summary>
-    public void RefreshMediator(string key, object go)
+    public void RefreshMediator(string key, object param)
     {
         if (IsShowing)
         {
@@ -1194,7 +1194,7 @@ public class Fight : UIBase, IXMediator
                 case "EventPlayerMoneyChange":
                     // The payload is a flag set, so a single event may update coins and both soul
                     // bars.
-                    moneyType = (MoneyType)go;
+                    moneyType = (MoneyType)param;
                     if ((moneyType & MoneyType.Coin) == MoneyType.Coin)
                     {
                         if (coinNum != null)
@@ -1277,10 +1277,10 @@ public class Fight : UIBase, IXMediator
                     }
                     break;
                 case "EventNPCHPChange":
-                    npcVO = go as NPCVO;
+                    npcVO = param as NPCVO;
                     if (npcVO != null)
                     {
-                        tempGaintHp = (float)npcVO.Hp / (float)npcVO.MaxHp;
+                        giantHpTarget = npcVO.Hp / npcVO.MaxHp;
                     }
                     // Before AddNPC_G the boss part has no NPC yet.
                     if (npcVO == null)
@@ -1322,7 +1322,7 @@ public class Fight : UIBase, IXMediator
                 case "EventEnterHiddenScene":
                     // Entering the hidden scene stops the level timer. Leaving it restarts the
                     // timer after 1 second, and the scene progress bar restarts from 0 either way.
-                    bool isEnterHiddenScene = (bool)go;
+                    bool isEnterHiddenScene = (bool)param;
                     cutoverScene.sliderValue = 0;
                     if (isEnterHiddenScene) 
                     {
@@ -1340,10 +1340,10 @@ public class Fight : UIBase, IXMediator
                     }
                     break;
                 case "EventAddSymbol":
-                    SymbolVo symbolvo = (SymbolVo)go;
+                    SymbolVo symbolvo = (SymbolVo)param;
                     Icon icon = null;
                     string imagename = string.Empty;
-                    int num = -1;
+                    int buffSlot = -1;
                     if (symbolvo != null)
                     {
                         // Symbol 301 is the speed buff, handled in the else branch. Every other
@@ -1354,57 +1354,57 @@ public class Fight : UIBase, IXMediator
                             icon = DBFacade.Instance.IconDB.Get(DBFacade.Instance.BuffDB.Get(symbolvo.ID).IconId);
                             if (icon.ID == 18)
                             {
-                                num = 0;
+                                buffSlot = 0;
                             }
                             else if (icon.ID == 19)
                             {
-                                num = 1;
+                                buffSlot = 1;
                             }
                             else if (icon.ID == 20)
                             {
-                                num = 2;
+                                buffSlot = 2;
                             }
                             else if (icon.ID == 21)
                             {
-                                num = 3;
+                                buffSlot = 3;
                             }
                             else if (icon.ID == 22)
                             {
-                                num = 4;
+                                buffSlot = 4;
                             }
                             else if (icon.ID == 23)
                             {
-                                num = 5;
+                                buffSlot = 5;
                             }
-                            if (icon != null && num != -1)
+                            if (icon != null && buffSlot != -1)
                             {
-                                XUtility.Helper.SetActiveSelf(buffItem[num].transform.parent.gameObject, true);
-                                buffItem[num].alpha = 1;
+                                XUtility.Helper.SetActiveSelf(buffItem[buffSlot].transform.parent.gameObject, true);
+                                buffItem[buffSlot].alpha = 1;
                                 imagename = icon.IconPath;
                                 // The sprite name is the icon path after its first slash. A path
                                 // with no slash is used whole, since IndexOf returns -1 and adding
                                 // 1 gives 0.
                                 imagename = imagename.Substring(imagename.IndexOf("/") + 1);
-                                buffItem[num].spriteName = imagename;
+                                buffItem[buffSlot].spriteName = imagename;
                                 imagename = string.Empty;
                                 runeGrid.Reposition();
-                                buffTick[num] = symbolvo.Timer;
+                                buffTick[buffSlot] = symbolvo.Timer;
                                 if (symbolvo.Timer <= 0.0f)
                                 {
-                                    XUtility.Helper.SetActiveSelf(buffItem[num].transform.parent.gameObject, false);
+                                    XUtility.Helper.SetActiveSelf(buffItem[buffSlot].transform.parent.gameObject, false);
                                 }
                                 // Only slot 2 shows a remaining count.
-                                if (num == 2)
+                                if (buffSlot == 2)
                                 {
                                     buffCount.text = string.Empty + symbolvo.Count;
                                 }
-                                num = -1;
+                                buffSlot = -1;
                             }
                         }
                         else
                         {
                             buffCursorPos.x = 153;
-                            buffMax = (float)symbolvo.Timer;
+                            buffMax = symbolvo.Timer;
                             // A negative count subtracts from the current speed bonus, and a
                             // positive count replaces it. A zero count only restarts the timer.
                             if (symbolvo.Count < 0)
@@ -1448,14 +1448,14 @@ public class Fight : UIBase, IXMediator
             {
                 case "Show_ChooseSill_Viem_G":
                     XUtility.Helper.SetActiveSelf(skillPanel.gameObject, true);
-                    int[] array = (int[])param;
+                    int[] skillIds = (int[])param;
                     // At most three skills fit, since skillID and skillvo have length 3.
-                    for (int i = 0; i < array.Length; i++)
+                    for (int i = 0; i < skillIds.Length; i++)
                     {
-                        skillID[i] = array[i];
+                        skillID[i] = skillIds[i];
                         skillvo[i] = skillProxy.Get(skillID[i]);
                     }
-                    ShowSkill(array);
+                    ShowSkill(skillIds);
                     SetCDTime(skillvo);
                     break;
                 case "ShowAvoidView_G":
@@ -1465,7 +1465,7 @@ public class Fight : UIBase, IXMediator
                     guideRemark.transform.parent.transform.localPosition = Vector3.zero;
                     // In the first tutorial map, the first dodge prompt of each showing pauses the
                     // game and explains the swipe.
-                    if (UITool.Instance.SmallMapLevel == 0 && tempOnce == 0)
+                    if (UITool.Instance.SmallMapLevel == 0 && avoidGuideCount == 0)
                     {
                         XApplication.GetInstance().SendNotification("CommandGamePause", true);
                         XUtility.Helper.SetActiveSelf(guideHand, false);
@@ -1473,7 +1473,7 @@ public class Fight : UIBase, IXMediator
                         XUtility.Helper.SetActiveSelf(backGround, true);
                         guideRemark.transform.parent.transform.localPosition = new Vector3(0, -195, 0);
                         guideRemark.text = "成功攻击巨人后，巨人有一定概率反击，你有[fff17e]1秒钟[-]的反应时间根据界面中弹出的划屏方向闪避该攻击";
-                        tempOnce++;
+                        avoidGuideCount++;
                     }
                     // When several direction flags are set, only one arrow is shown, checked in
                     // the order Up, Down, Left, Right.
@@ -1704,20 +1704,20 @@ public class Fight : UIBase, IXMediator
                 case "ShowPassTime_G":
                     min = 0;
                     second = 0;
-                    float tempTime = (float)param;
-                    int gettempTime = (int)tempTime;
+                    float passTime = (float)param;
+                    int passSeconds = (int)passTime;
                     // Exactly 60 seconds is not split into minutes, so it shows as 0:60. CountDown
                     // still counts it down correctly.
-                    if (gettempTime > 60)
+                    if (passSeconds > 60)
                     {
-                        min = gettempTime / 60;
-                        second = gettempTime % 60;
+                        min = passSeconds / 60;
+                        second = passSeconds % 60;
                     }
                     else
                     {
-                        second = gettempTime;
+                        second = passSeconds;
                     }
-                    if (gettempTime <= 0)
+                    if (passSeconds <= 0)
                     {
                         XUtility.Helper.SetActiveSelf(losePanel.gameObject, false);
                     }
@@ -1890,7 +1890,7 @@ public class Fight : UIBase, IXMediator
             {
                 if (isAllowClick[i])
                 {
-                    SeedUseSkill(i);
+                    SendUseSkill(i);
                 }
                 // The loop stops at the matched button, even when that skill is still cooling
                 // down.
@@ -1918,8 +1918,8 @@ public class Fight : UIBase, IXMediator
             // map 0, 7 while running in map 1 (or at once when fighting there), and 6 in map 2.
             if (UITool.Instance.SmallMapLevel == 0)
             {
-                tempClickCount++;
-                if (tempClickCount >= 3)
+                guideDismissCount++;
+                if (guideDismissCount >= 3)
                 {
                     XUtility.Helper.SetActive(tutorialEffect.gameObject, false);
                 }
@@ -1928,8 +1928,8 @@ public class Fight : UIBase, IXMediator
             {
                 if (heroState == HeroState.Parkour)
                 {
-                    tempClickCount++;
-                    if (tempClickCount >= 7)
+                    guideDismissCount++;
+                    if (guideDismissCount >= 7)
                     {
                         XUtility.Helper.SetActive(tutorialEffect.gameObject, false);
                     }
@@ -1941,8 +1941,8 @@ public class Fight : UIBase, IXMediator
             }
             else if (UITool.Instance.SmallMapLevel == 2)
             {
-                tempClickCount++;
-                if (tempClickCount >= 6)
+                guideDismissCount++;
+                if (guideDismissCount >= 6)
                 {
                     XUtility.Helper.SetActive(tutorialEffect.gameObject, false);
                 }
@@ -2013,7 +2013,7 @@ public class Fight : UIBase, IXMediator
         XUtility.XInput.TouchDeltaPosition = delta.y;
     }
 
-    private void ShowSkill(int[] array)
+    private void ShowSkill(int[] skillIds)
     {
         // The first skill choice in this tutorial progress freezes time to explain the one-second
         // window. The skill click path is then locked until a skill is used in map 0.
@@ -2024,7 +2024,7 @@ public class Fight : UIBase, IXMediator
             XUtility.Helper.SetActiveSelf(guideRemark.transform.parent.gameObject, true);
             XUtility.Helper.SetActiveSelf(backGround, true);
             guideRemark.text = "你有[fff17e]1秒钟[-]的技能选择时间,如果1秒钟内没有选择技能,角色将不会攻击";
-            if (tempCount == 0)
+            if (skillGuideCount == 0)
             {
                 XUtility.Helper.SetActiveSelf(guideHand, true);
                 isGuideOverSkill = true;
@@ -2034,23 +2034,23 @@ public class Fight : UIBase, IXMediator
             {
                 isGuideOverSkill = false;
             }
-            tempCount++;
+            skillGuideCount++;
             isOnce[0] = false;
         }
         Icon icon = null;
         string imagename = string.Empty;
-        int num = -1;
-        for (int i = 0; i < array.Length; i++)
+        int slashIndex = -1;
+        for (int i = 0; i < skillIds.Length; i++)
         {
             // Only slots whose ID was stored by the caller are filled.
-            if (array[i] == skillID[i])
+            if (skillIds[i] == skillID[i])
             {
-                icon = DBFacade.Instance.IconDB.Get(DBFacade.Instance.SkillDB.Get(array[i]).Icon);
+                icon = DBFacade.Instance.IconDB.Get(DBFacade.Instance.SkillDB.Get(skillIds[i]).Icon);
                 if (icon != null)
                 {
                     imagename = icon.IconPath;
-                    num = imagename.IndexOf("/");
-                    imagename = imagename.Substring(num = num + 1);
+                    slashIndex = imagename.IndexOf("/");
+                    imagename = imagename.Substring(slashIndex = slashIndex + 1);
                     skillButtonIcon[i].spriteName = imagename;
                     XUtility.Helper.SetActive(skillButton[i].gameObject, true);
                     XUtility.Helper.SetActive(skillmask[i].gameObject, true);
@@ -2063,7 +2063,7 @@ public class Fight : UIBase, IXMediator
         isSkillVisible = true;
         nowSkillTime = Time.realtimeSinceStartup;
     }
-    private void SeedUseSkill(int i)
+    private void SendUseSkill(int slot)
     {
         XUtility.Helper.SetActive(skillPanel.gameObject, false);
         if (UITool.Instance.SmallMapLevel <= 2)
@@ -2084,20 +2084,20 @@ public class Fight : UIBase, IXMediator
         XUtility.Helper.SetActive(cursorInSkillCount.gameObject, true);
         effectInSkillCount.transform.localPosition = cursorInSkillCountPos;
         XUtility.Helper.SetActive(effectInSkillCount, true);
-        Facade.Instance.SendNotification("CommandUseSkill", skillID[i]);
+        Facade.Instance.SendNotification("CommandUseSkill", skillID[slot]);
     }
 
-    private void SetCDTime(SkillVO[] array)
+    private void SetCDTime(SkillVO[] skills)
     {
         if (skillProxy != null)
         {
             for (int i = 0; i < 3; i++)
             {
-                if (array[i] == skillProxy.Get(skillID[i]))
+                if (skills[i] == skillProxy.Get(skillID[i]))
                 {
                     isAllowCD[i] = true;
                     isAllowClick[i] = false;
-                    skillmask[i].fillAmount = array[i].RemainCD / array[i].SkillDB.CdTime;
+                    skillmask[i].fillAmount = skills[i].RemainCD / skills[i].SkillDB.CdTime;
                 }
             }
         }
@@ -2201,7 +2201,7 @@ public class Fight : UIBase, IXMediator
         {
             if (UITool.Instance.SmallMapLevel == 0)
             {
-                tempCount = 0;
+                skillGuideCount = 0;
             }
             XUtility.Helper.SetActiveSelf(parkourPanel.gameObject, false);
             XUtility.Helper.SetActiveSelf(fightingPanel.gameObject, true);
@@ -2296,7 +2296,7 @@ public class Fight : UIBase, IXMediator
         gasBack.transform.localScale = gasBackScale;
         gasFore.transform.localScale = gasForeScale;
         gasLow.transform.localScale = gasLowScale;
-        gasSpeed += 12;
+        gasBarWidth += 12;
     }
 
     /// <summary>
@@ -2420,9 +2420,7 @@ public class Fight : UIBase, IXMediator
 
     private int ToRandom()
     {
-        int tempNum = -1;
-        tempNum = UnityEngine.Random.Range(0, 3);
-        return tempNum;
+        return UnityEngine.Random.Range(0, 3);
     }
     /// <summary>
     /// 更新背包情况
