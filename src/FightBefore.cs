@@ -117,9 +117,9 @@ public class FightBefore : UIBase, IXMediator
 
     int currentClickItem = -1;
 
-    bool isAgain = false;
+    bool areSlotsBuilt = false;
     
-    float RoatedSpeed = 100;
+    float rotateSpeed = 100;
 
     bool[] defaultStars = new bool[3];
     #endregion
@@ -291,11 +291,11 @@ public class FightBefore : UIBase, IXMediator
             // units by about frame 26.
             dragMovePos.x -= 0.3f;
             uiDragablePanel.MoveRelative(dragMovePos);
-            Vector3 trans = uiDragablePanel.transform.localPosition;
+            Vector3 panelPos = uiDragablePanel.transform.localPosition;
             // Once the panel is at -100 or further left, it snaps back into its bounds and the
             // auto-slide stops. This slide is used only when there are 3 items or fewer, where
             // arrow clicks cannot scroll.
-            if (trans.x <= -100)
+            if (panelPos.x <= -100)
             {
                 uiDragablePanel.ResetPosition();
                 dragMovePos.x = 0;
@@ -426,19 +426,19 @@ public class FightBefore : UIBase, IXMediator
 
         string iconPath = string.Empty;
 
-        string trueIconPath = string.Empty;
+        string levelIconPath = string.Empty;
 
-        int temp = -1;
+        int slashIndex = -1;
 
-        int temp2 = -1;
+        int levelSlashIndex = -1;
 
         Color colorBj = new Color32(135, 135, 135, 255);
 
         Color colorInfo = new Color32(206, 176, 116, 255); 
 
         #region Icon
-        Icon iconTemp = null;
-        Icon iconTemp2 = null;
+        Icon stuffIcon = null;
+        Icon levelIconData = null;
         XDB.Rune rune = null;
 
         //符文
@@ -497,18 +497,18 @@ public class FightBefore : UIBase, IXMediator
             }
             if (DBFacade.Instance.StuffDB.Get(j).IsAllowSell == 1)
             {
-                iconTemp = DBFacade.Instance.IconDB.Get(DBFacade.Instance.StuffDB.Get(j).Icon);
-                if (iconTemp != null)
+                stuffIcon = DBFacade.Instance.IconDB.Get(DBFacade.Instance.StuffDB.Get(j).Icon);
+                if (stuffIcon != null)
                 {
-                    iconPath = iconTemp.IconPath;
+                    iconPath = stuffIcon.IconPath;
 
                     if (iconPath != string.Empty)
                     {
                         // The path is cut after its first slash to get the sprite name, so
                         // "Icons/potion" becomes "potion". With no slash, IndexOf gives -1, the ++
                         // makes it 0, and the whole path is kept.
-                        temp = iconPath.IndexOf("/");
-                        iconPath = iconPath.Substring(++temp);
+                        slashIndex = iconPath.IndexOf("/");
+                        iconPath = iconPath.Substring(++slashIndex);
 
                         dictStuffIcon.Add(itemIndex, iconPath);
 
@@ -528,13 +528,13 @@ public class FightBefore : UIBase, IXMediator
         // The slots are built only on the first show. Later shows rebuild dictStuffIcon and
         // dictStuffID but keep the existing slots and itemCount, so changes to the stuff table
         // after the first show are not reflected in the slots.
-        if (!isAgain)
+        if (!areSlotsBuilt)
         {
             itemCount = itemIndex;
 
             InitStuff(itemCount);
 
-            isAgain = true;
+            areSlotsBuilt = true;
         }
 
 
@@ -563,20 +563,20 @@ public class FightBefore : UIBase, IXMediator
         }
 
         //关卡图标
-        iconTemp2 = DBFacade.Instance.IconDB.Get(DBFacade.Instance.SmallPassDB.Get(UITool.Instance.SmallMapLevel).Icon);
-        if (iconTemp2 != null)
+        levelIconData = DBFacade.Instance.IconDB.Get(DBFacade.Instance.SmallPassDB.Get(UITool.Instance.SmallMapLevel).Icon);
+        if (levelIconData != null)
         {
-            trueIconPath = iconTemp2.IconPath;
+            levelIconPath = levelIconData.IconPath;
 
             // This checks for null, not for an empty path. An empty path still goes through the
             // slash cut and gives the sprite name "_normal".
-            if (trueIconPath != null)
+            if (levelIconPath != null)
             {
-                temp2 = trueIconPath.IndexOf("/");
-                trueIconPath = trueIconPath.Substring(++temp2);
+                levelSlashIndex = levelIconPath.IndexOf("/");
+                levelIconPath = levelIconPath.Substring(++levelSlashIndex);
                 if (levelIcon != null)
                 {
-                    levelIcon.spriteName = trueIconPath + "_normal";
+                    levelIcon.spriteName = levelIconPath + "_normal";
                 }
             }
         }
@@ -811,7 +811,7 @@ public class FightBefore : UIBase, IXMediator
         {
             Destroy(heroModel);
         }
-        GameObject model = Instantiate(ResourceWraper.LoadModel(playerInfo.ID)) as GameObject;
+        GameObject model = Instantiate(ResourceWraper.LoadModel(playerInfo.ID));
         // The model is parented two levels above heroObj, so it is not a child of the drag target.
         // Dragging heroObj rotates the model through OnDrag.
         model.transform.parent = heroObj.transform.parent.parent;
@@ -868,30 +868,30 @@ public class FightBefore : UIBase, IXMediator
         dictItemPrefab.Clear();
 
         GameObject go = null;
-        ItemPrefab itemType = null;
+        ItemPrefab item = null;
 
         // Copies of the template are placed at the template's spot, and the template is then
         // hidden. The UIGrid is not repositioned here, so the copies rely on other layout to
         // spread them.
-        for (int tt = 0; tt < amount; tt++)
+        for (int i = 0; i < amount; i++)
         {
-            go = Instantiate(itemPrefab.gameObject) as GameObject;
+            go = Instantiate(itemPrefab.gameObject);
             go.transform.parent = itemPrefab.transform.parent;
             go.transform.position = itemPrefab.transform.position;
             go.transform.localScale = Vector3.one;
-            itemType = go.GetComponent<ItemPrefab>();
-            dictItemPrefab.Add(tt, itemType);
+            item = go.GetComponent<ItemPrefab>();
+            dictItemPrefab.Add(i, item);
         }
 
         Helper.SetActiveSelf(itemPrefab.gameObject, false);
 
         UIEventListener listener;
-        for (int bb = 0; bb < amount; bb++)
+        for (int i = 0; i < amount; i++)
         {
-            // Slot bb shows the icon of the bb-th sellable stuff, in table order. dictStuffIcon
+            // Slot i shows the icon of the i-th sellable stuff, in table order. dictStuffIcon
             // uses the same counter, so the slot index and the icon index line up.
-            dictItemPrefab[bb].SetIcon(dictStuffIcon[bb]);
-            listener = UIEventListener.Get(dictItemPrefab[bb].gameObject);
+            dictItemPrefab[i].SetIcon(dictStuffIcon[i]);
+            listener = UIEventListener.Get(dictItemPrefab[i].gameObject);
             listener.RegisterClick(OnClick);
         }
     }
@@ -963,7 +963,7 @@ public class FightBefore : UIBase, IXMediator
            
             // Rotation is scaled by frame time, so the same drag turns the model the same angle at
             // any frame rate: a 10 px drag at 1/60 s turns it about 16.7°.
-            heroModel.transform.Rotate(new Vector3(0, delta.x * RoatedSpeed * Time.deltaTime, 0));
+            heroModel.transform.Rotate(new Vector3(0, delta.x * rotateSpeed * Time.deltaTime, 0));
         }
     }
 
