@@ -68,9 +68,9 @@ public class PassLevel : UIBase, IXMediator
 
     private AccomplishInfo accompInfo;
     private int topTextIter;
-    private int tempIter;
+    private int risingTopTextIndex;
 
-    private int[] coinNeddStar = new int[3];
+    private int[] coinNeedStar = new int[3];
     private int[] escapeNeedStar = new int[3];
     private int[] runeNeedStar = new int[3];
     private int[] killNeedStar = new int[3];
@@ -115,7 +115,7 @@ public class PassLevel : UIBase, IXMediator
 
         dictTopText.Clear();
         topTextIter = 0;
-        tempIter = 0;
+        risingTopTextIndex = 0;
         InitData();
 
         StartCoroutine(playAnimation());
@@ -216,18 +216,18 @@ public class PassLevel : UIBase, IXMediator
         }
 
 
-        BigPass item = null;
+        BigPass bigPass = null;
         // Star requirements are read for three big maps. The mode guides below compare only
         // against the first map's values.
         for (int i = 0; i < 3; i++)
         {
-            item = XDB.DBFacade.Instance.BigPassDB.Get(i);
-            if (item != null)
+            bigPass = XDB.DBFacade.Instance.BigPassDB.Get(i);
+            if (bigPass != null)
             {
-                coinNeddStar[i] = item.CoinModeStar;
-                escapeNeedStar[i] = item.FightNeedStar;
-                runeNeedStar[i] = item.SoulNeedStar;
-                killNeedStar[i] = item.KillNeedStar;
+                coinNeedStar[i] = bigPass.CoinModeStar;
+                escapeNeedStar[i] = bigPass.FightNeedStar;
+                runeNeedStar[i] = bigPass.SoulNeedStar;
+                killNeedStar[i] = bigPass.KillNeedStar;
 
             }
         }
@@ -236,7 +236,7 @@ public class PassLevel : UIBase, IXMediator
         // mode's requirement. It also sets the matching flag for the mode screen.
         if (GuideVo.IsGuide[7] == 0)
         {
-            if (sceneProxy.StarNum[0] >= coinNeddStar[0])
+            if (sceneProxy.StarNum[0] >= coinNeedStar[0])
             {
                 UITool.Instance.IsGuideCoinMode = true;
                 UIManager.Instance.ShowUI<UIGuide>(new UIGuide.MoreInfo()
@@ -317,20 +317,20 @@ public class PassLevel : UIBase, IXMediator
     /// </summary>
     private void Update()
     {
-        if (tempIter < dictTopText.Count)
+        if (risingTopTextIndex < dictTopText.Count)
         {
-            if (dictTopText[tempIter].transform.localPosition.y <= 150f)
+            if (dictTopText[risingTopTextIndex].transform.localPosition.y <= 150f)
             {
-                Helper.SetActiveSelf(dictTopText[tempIter].gameObject, true);
+                Helper.SetActiveSelf(dictTopText[risingTopTextIndex].gameObject, true);
                 topTextPos.y += Time.deltaTime * 140;
-                dictTopText[tempIter].transform.localPosition = topTextPos;
+                dictTopText[risingTopTextIndex].transform.localPosition = topTextPos;
             }
             else
             {
-                dictTopText[tempIter].text = "";
+                dictTopText[risingTopTextIndex].text = "";
                 topTextPos.y = 0;
-                Helper.SetActiveSelf(dictTopText[tempIter].gameObject, false);
-                tempIter++;
+                Helper.SetActiveSelf(dictTopText[risingTopTextIndex].gameObject, false);
+                risingTopTextIndex++;
             }
         }
 
@@ -812,9 +812,9 @@ public class PassLevel : UIBase, IXMediator
     /// This clones the hidden template label under the same parent and registers the clone under
     /// the next sequential key. The clone stays inactive until Update starts moving it.
     /// </summary>
-    private void InitTopText(string name)
+    private void InitTopText(string text)
     {
-        GameObject go = Instantiate(toTopRewardText.gameObject) as GameObject;
+        GameObject go = Instantiate(toTopRewardText.gameObject);
         UILabel label = go.GetComponent<UILabel>();
         label.transform.parent = toTopRewardText.transform.parent;
         label.gameObject.SetActive(true);
@@ -827,7 +827,7 @@ public class PassLevel : UIBase, IXMediator
 
         if (dictTopText[topTextIter] != null)
         {
-            dictTopText[topTextIter].text = name;
+            dictTopText[topTextIter].text = text;
             topTextPos.y = 0;
             dictTopText[topTextIter].transform.localPosition = topTextPos;
             Helper.SetActiveSelf(dictTopText[topTextIter].gameObject, false);
