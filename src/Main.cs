@@ -526,7 +526,7 @@ enum RoleState
         int index = -1;
         for (int i = 0; i < DBFacade.Instance.RoleInitDB.Count; i++)
         {
-            if (DBFacade.Instance.RoleInitDB.Get(i).Type == 0)
+            if (DBFacade.Instance.RoleInitDB.Get(i).Type == (int)RoleType.Role)
             {
                 icon = DBFacade.Instance.IconDB.Get(DBFacade.Instance.RoleInitDB.Get(i).HeadId);
                 if (icon != null)
@@ -568,7 +568,7 @@ enum RoleState
         int index = -1;
         for (int i = 0; i < DBFacade.Instance.RoleInitDB.Count; i++)
         {
-            if (DBFacade.Instance.RoleInitDB.Get(i).Type == 1)
+            if (DBFacade.Instance.RoleInitDB.Get(i).Type == (int)RoleType.Pet)
             {
                 icon = DBFacade.Instance.IconDB.Get(DBFacade.Instance.RoleInitDB.Get(i).HeadId);
                 if (icon != null)
