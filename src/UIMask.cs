@@ -15,12 +15,13 @@ public class UIMask : MonoBehaviour
     }
 
     /// <summary>
-    /// Logic2 runs after Logic, so an open second panel keeps the mask on the second layer.
+    /// FollowSecondPanel runs after FollowFirstPanel, so an open second panel keeps the mask on the
+    /// second layer.
     /// </summary>
     void Update()
     {
-        Logic();
-        Logic2();
+        FollowFirstPanel();
+        FollowSecondPanel();
     }
     #endregion
 
@@ -49,8 +50,8 @@ public class UIMask : MonoBehaviour
             }
             if (panelState == PanelState.Second && UIManager.Instance.CurrentSecondPanel != "GameMessage")//第二层
             {
-                // currentSecondID keeps its -1 start until Logic2 has matched a panel, so this
-                // index relies on that match.
+                // currentSecondID keeps its -1 start until FollowSecondPanel has matched a panel, so
+                // this index relies on that match.
                 UIManager.Instance.CloseUI(secondPanel[currentSecondID]);
                 uiPanel.transform.localPosition = firstPanelPos;
                 uiPanel.ForceUpdate();
@@ -61,7 +62,7 @@ public class UIMask : MonoBehaviour
         }
     }
 
-    void Logic()
+    void FollowFirstPanel()
     {
         // This runs every frame and keeps moving the mask to the first panel's depth for as long
         // as CurrentFirstPanel names a listed panel.
@@ -78,7 +79,7 @@ public class UIMask : MonoBehaviour
         }
     }
 
-    void Logic2()
+    void FollowSecondPanel()
     {
         for (int i = 0; i < secondPanel.Length; i++)
         {
