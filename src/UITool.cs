@@ -21,11 +21,11 @@ public class UITool
 	}
 
     //大地图的位置
-    private int mBigLevl = 0;
+    private int mBigLevel = 0;
     public int BigMapLevel
     {
-        get { return mBigLevl; }
-        set { mBigLevl = value; }
+        get { return mBigLevel; }
+        set { mBigLevel = value; }
     }
 
     //小地图的位置
@@ -136,10 +136,10 @@ public class UITool
 		set{isGuideEscapeMode = value;}
 	}
 
-    Vector3 fuckPos = Vector3.zero;
+    Vector3 pos = Vector3.zero;
     public Vector3 Pos
     {
-        get { return fuckPos; }
-        set { fuckPos = value; }
+        get { return pos; }
+        set { pos = value; }
     }
 }
