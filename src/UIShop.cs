@@ -85,22 +85,22 @@ public class UIShop : UIBase, IXMediator
         switch (key)
         {
             case "EventCommandResult":
-                CommandResultVo temp = (CommandResultVo)go;
+                CommandResultVo result = (CommandResultVo)go;
                 // On success the effect is moved to UITool.Instance.Pos. It is deactivated and
                 // then reactivated so the effect restarts even when it is already playing.
-                if (temp.Result == CommandResoultCode.Success)
+                if (result.Result == CommandResoultCode.Success)
                 {
                     topEffect.transform.position = UITool.Instance.Pos;
                     Helper.SetActive(topEffect, false);
                     Helper.SetActive(topEffect, true);
                 }
-                else if (temp.Result == CommandResoultCode.DenGem)
+                else if (result.Result == CommandResoultCode.DenGem)
                 {
                     // Not enough gems or coins opens the top-up confirmation with the matching
                     // currency type.
                     UIManager.Instance.MutexSecondUI<ConfirmTip>(new ConfirmTip.ConfirmOrCancel() { By = "Gem" });
                 }
-                else if (temp.Result == CommandResoultCode.DenCoin)
+                else if (result.Result == CommandResoultCode.DenCoin)
                 {
                     UIManager.Instance.MutexSecondUI<ConfirmTip>(new ConfirmTip.ConfirmOrCancel() { By = "Coin" });
                 }
@@ -125,13 +125,13 @@ public class UIShop : UIBase, IXMediator
         Icon tempIcon=null;
         XDB.Weapon tempWeapon=null;
         string path = string.Empty;
-        int temp = -1;
+        int slashIndex = -1;
         // Weapon IDs 1 to 3 are fixed. Each weapon's WeaponFragIds must hold at least 6 entries,
         // because the loop below reads indices 0 to 5.
         for (int i = 1; i < 4; i++)
         {
             tempWeapon = DBFacade.Instance.WeaponDB.Get(i);
-            tempBottomClone = Instantiate(bottomClone) as FragmentClone;
+            tempBottomClone = Instantiate(bottomClone);
             tempBottomClone.transform.parent = bottomClone.transform.parent;
             tempBottomClone.transform.position = bottomClone.transform.position;
             tempBottomClone.transform.localScale = Vector3.one;
@@ -141,11 +141,11 @@ public class UIShop : UIBase, IXMediator
             if (tempIcon != null)
             {
                 path = tempIcon.IconPath;
-                temp = path.IndexOf("/");
+                slashIndex = path.IndexOf("/");
                 // Drops everything up to and including the first '/'. For example, "Icon/sword"
                 // becomes "sword". When there is no '/', IndexOf returns -1 and the whole path is
                 // kept.
-                path = path.Substring(temp + 1);
+                path = path.Substring(slashIndex + 1);
             }
             // When the icon is missing, path is empty, not the previous weapon's fragment icon.
             tempBottomClone.SetAttribute(path, tempWeapon.ImgName);
@@ -157,12 +157,12 @@ public class UIShop : UIBase, IXMediator
             {
                 tempStuff = DBFacade.Instance.StuffDB.Get(dictFragID[i][k]);
                 names[k] = tempStuff.Name;
-                Icon tempIcon1 = DBFacade.Instance.IconDB.Get(tempStuff.Icon);
-                if (tempIcon1 != null)
+                Icon fragIcon = DBFacade.Instance.IconDB.Get(tempStuff.Icon);
+                if (fragIcon != null)
                 {
-                    path = tempIcon1.IconPath;
-                    temp = path.IndexOf("/");
-                    path = path.Substring(temp + 1);
+                    path = fragIcon.IconPath;
+                    slashIndex = path.IndexOf("/");
+                    path = path.Substring(slashIndex + 1);
                     // When the icon is missing, imgs[k] stays null.
                     imgs[k] = path;
                 }
@@ -179,7 +179,7 @@ public class UIShop : UIBase, IXMediator
             if (tempStuff != null && tempStuff.IsAllowSell == 1 && tempStuff.Type == 100)
             {
                 tempIcon = DBFacade.Instance.IconDB.Get(tempStuff.Icon);
-                tempTopClone = Instantiate(topClone) as PropsClone;
+                tempTopClone = Instantiate(topClone);
                 tempTopClone.transform.parent = topClone.transform.parent;
                 tempTopClone.transform.position = topClone.transform.position;
                 tempTopClone.transform.localScale = Vector3.one;
@@ -191,8 +191,8 @@ public class UIShop : UIBase, IXMediator
                 if (tempIcon != null)
                 {
                     path = tempIcon.IconPath;
-                    temp = path.IndexOf("/");
-                    path = path.Substring(temp + 1);
+                    slashIndex = path.IndexOf("/");
+                    path = path.Substring(slashIndex + 1);
                 }
                 tempTopClone.SetAttribute(path, tempStuff.Name, tempStuff.ID);
                 dictTop.Add(i, tempTopClone);
@@ -221,9 +221,9 @@ public class UIShop : UIBase, IXMediator
         tempBottomClone.SetGrid();   
     }
 
-    private void OnClick(GameObject obj)
+    private void OnClick(GameObject go)
     {
-        if (obj == closeUI)
+        if (go == closeUI)
         {
             // UIMask is told to reset its first mask before the screen closes.
             UIMask.Instance.ResetFirstMask(true);
