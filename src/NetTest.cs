@@ -17,18 +17,18 @@ public class NetTest : MonoBehaviour {
         List<int> list = new List<int>(100);
         Debug.Log(list.Count);
         // 4611686018427387903 is 2^62 - 1, i.e. 0x3FFFFFFFFFFFFFFF.
-        byte[] bts = BitConverter.GetBytes((ulong)4611686018427387903);
-        byte[] temp = new byte[8];
-        // Reverses the BitConverter bytes into temp, so on a little-endian machine temp holds them
+        byte[] bytes = BitConverter.GetBytes((ulong)4611686018427387903);
+        byte[] reversed = new byte[8];
+        // Reverses the BitConverter bytes into reversed, so on a little-endian machine it holds them
         // big-endian before being read back through BitConvert.
-        for(int i = 0 ; i < bts.Length;++i){
-            temp[7-i] = bts[i];
+        for(int i = 0 ; i < bytes.Length;++i){
+            reversed[7-i] = bytes[i];
         }
-        int t = 0;
-        ulong result = BitConvert.GetUInt64(temp, ref t);
+        int offset = 0;
+        ulong result = BitConvert.GetUInt64(reversed, ref offset);
 
         // Logs the value read back beside the literal and 0x0100000000000000 for comparison.
-        Debug.Log("dd"+result+"dd"+(ulong)4611686018427387903+"sssdf"+(ulong)((ulong)0x0100000000000000));
+        Debug.Log("dd"+result+"dd"+(ulong)4611686018427387903+"sssdf"+(ulong)0x0100000000000000);
 
       
 
@@ -53,7 +53,7 @@ public class NetTest : MonoBehaviour {
                 if (register == null)
                     return;
                 // Only a non-error reply appends to msg; the error codes are only logged.
-                if (register.ReturnCode == 93)
+                if (register.ReturnCode == ReturnCodes.CodeErr_Account_Exist)
                     GlobalLog.LogError("Err_MT_Register_Account_Exist");
                 else
                     msg += "Register\n";
@@ -62,9 +62,9 @@ public class NetTest : MonoBehaviour {
                 XSocketClient.Login login = vo as XSocketClient.Login;
                 if (login == null)
                     return;
-                if (login.ReturnCode == 96)
+                if (login.ReturnCode == ReturnCodes.CodeErr_Account_UnExist)
                     GlobalLog.LogError("Err_MT_Login_Account_Wrong");
-                else if (login.ReturnCode == 95)
+                else if (login.ReturnCode == ReturnCodes.CodeErr_Account_Password)
                     GlobalLog.LogError("Err_MT_Login_Pass_Wrong");
                 else
                 {
@@ -73,13 +73,13 @@ public class NetTest : MonoBehaviour {
                 }
                 break;
             case Code.CodeUpdateScore:
-                Score s = vo as Score;
-                if (s.ReturnCode == 0)
+                Score score = vo as Score;
+                if (score.ReturnCode == ReturnCodes.CodeReturnSucceed)
                     GlobalLog.Log("CodeUpdateScore Succeed");
                 break;
             case Code.CodeGetRank:
                 Charts charts = vo as Charts;
-                if (charts.ReturnCode == 0)
+                if (charts.ReturnCode == ReturnCodes.CodeReturnSucceed)
                     GlobalLog.Log("CodeGetRank Succeed");
                 // Ranks are logged whatever ReturnCode is.
                 for (int i = 0; i < charts.Rank.Count; ++i)
@@ -90,22 +90,22 @@ public class NetTest : MonoBehaviour {
             case Code.CodeSignIn:
                 SignIn signIn = vo as SignIn;
                 Debug.Log(signIn.ReturnCode);
-                if (signIn.ReturnCode == 0)
+                if (signIn.ReturnCode == ReturnCodes.CodeReturnSucceed)
                     GlobalLog.Log("CodeSignIn Succeed! Count" + signIn.Count);
-                else if (signIn.ReturnCode == 97)
+                else if (signIn.ReturnCode == (short)ReturnCodeEnum.Err_MT_Signin_Today_Already)
                     GlobalLog.Log("Err_MT_Signin_Today_Already! Count" + signIn.Count);
                 // Appended for every return code, including the already-signed-in case.
                 msg += "Signin" + signIn.Count;
                 break;
             case Code.CodeGetSigninInfo:
-                GetSigninInfo geti = vo as GetSigninInfo;
-                if (geti.ReturnCode == 0)
-                    GlobalLog.Log("GetSigninInfo Succeed! Count" + geti.Count + geti.IsCanSign);
-                msg += "GetSigninInfo" + geti.Count + geti.IsCanSign;
+                GetSigninInfo signinInfo = vo as GetSigninInfo;
+                if (signinInfo.ReturnCode == ReturnCodes.CodeReturnSucceed)
+                    GlobalLog.Log("GetSigninInfo Succeed! Count" + signinInfo.Count + signinInfo.IsCanSign);
+                msg += "GetSigninInfo" + signinInfo.Count + signinInfo.IsCanSign;
                 break;
             case Code.CodeShare:
                 Share share = vo as Share;
-                if (share.ReturnCode == 0)
+                if (share.ReturnCode == ReturnCodes.CodeReturnSucceed)
                     GlobalLog.Log("CodeShare Succeed");
                 msg += "CodeShare\n";
                 break;
