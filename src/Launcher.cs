@@ -35,7 +35,7 @@ public class Launcher : MonoBehaviour
 			PlayerInfoProxy playerInfoProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
 			if (playerInfoProxy != null)
 			{
-				GameCoreFacade.Instance.PlayerInfo = playerInfoProxy as XDB.IPlayerInfo;
+				GameCoreFacade.Instance.PlayerInfo = playerInfoProxy;
 
 				//游戏声音
 				GameSettings.MusicOpen = GameSettingVO.MusicOpen;
