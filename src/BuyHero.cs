@@ -190,7 +190,7 @@ public class BuyHero : UIBase, IXMediator
                 GameObject.Destroy(heroModel);
             }
             //把英雄模型实例化
-            heroModel = GameObject.Instantiate(ResourceWraper.LoadModel(heroInfo.ID)) as GameObject;
+            heroModel = GameObject.Instantiate(ResourceWraper.LoadModel(heroInfo.ID));
             // Parented two levels above the drag target so the model sits beside heroObj rather
             // than inside it.
             heroModel.transform.parent = heroObj.transform.parent.parent;
@@ -256,14 +256,14 @@ public class BuyHero : UIBase, IXMediator
             }
         }
     }
-    float RoatedSpeed = 100.0f;
+    float RotateSpeed = 100.0f;
     private void OnDrag(GameObject go,Vector2 delta)
     {
         if (go == heroObj)
         {
             // Yaw follows horizontal drag, scaled by frame time. For example, delta.x 5 at 0.02 s
             // per frame gives 5 * 100 * 0.02 = 10 degrees.
-            heroModel.transform.Rotate(new Vector3(0, delta.x * RoatedSpeed * Time.deltaTime, 0));
+            heroModel.transform.Rotate(new Vector3(0, delta.x * RotateSpeed * Time.deltaTime, 0));
         }
     }
     private void OnClick(GameObject go)
