@@ -24,8 +24,8 @@ public class UIGuide : UIBase {
         moreInfo = (MoreInfo)param;
         if (moreInfo != null)
         {
-            GuideParam com = moreInfo.ReceiveObj.GetComponent<GuideParam>();
-            if (com == null)
+            GuideParam guideParam = moreInfo.ReceiveObj.GetComponent<GuideParam>();
+            if (guideParam == null)
             {
                 imgHand.transform.localEulerAngles = Vector3.zero;
             }
@@ -56,9 +56,9 @@ public class UIGuide : UIBase {
             // fixed local position.
             if (this.moreInfo.HandLocalpos != new Vector3(285f, -70f, 0f))
             {
-                GuideParam com = this.moreInfo.ReceiveObj.GetComponent<GuideParam>();
+                GuideParam guideParam = this.moreInfo.ReceiveObj.GetComponent<GuideParam>();
                 Vector3 pos = this.moreInfo.ReceiveObj.transform.position;
-                if (com == null)
+                if (guideParam == null)
                 {
                     // With no GuideParam the hand sits 0.18 world units right of and below the
                     // target, at z -1 so that it draws in front.
@@ -68,7 +68,7 @@ public class UIGuide : UIBase {
                 }
                 else
                 {
-                    pos = com.Pos;
+                    pos = guideParam.Pos;
                     pos.z = 0f;
                 }
                 this.objHand.transform.position = pos;
@@ -86,9 +86,9 @@ public class UIGuide : UIBase {
     /// The press is passed to the target's UIEventListener, so the target reacts as if it had been
     /// touched itself.
     /// </summary>
-    void OnPress(GameObject ob , bool state)
+    void OnPress(GameObject go , bool state)
     {
-        if(ob == objHand)
+        if(go == objHand)
         {
             if(moreInfo.ReceiveObj != null)
             {
@@ -101,9 +101,9 @@ public class UIGuide : UIBase {
         }
     }
 
-    void OnClic(GameObject ob)
+    void OnClic(GameObject go)
     {
-        if(ob == objHand)
+        if(go == objHand)
         {
             if(moreInfo.ReceiveObj!=null)
             {
