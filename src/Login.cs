@@ -46,20 +46,20 @@ public class Login : UIBase
 	{
 		base.Init();
 		
-		UIEventListener bg;
-		bg = UIEventListener.Get(startGame);
-		bg.RegisterClick(OnClick);
-		bg = UIEventListener.Get(about);
-		bg.RegisterClick(OnClick);
-		bg = UIEventListener.Get(playbackAnimation.gameObject);
-		bg.RegisterClick(OnClick);
-		bg = UIEventListener.Get(ratingForGame.gameObject);
-		bg.RegisterClick(OnClick);
+		UIEventListener listener;
+		listener = UIEventListener.Get(startGame);
+		listener.RegisterClick(OnClick);
+		listener = UIEventListener.Get(about);
+		listener.RegisterClick(OnClick);
+		listener = UIEventListener.Get(playbackAnimation.gameObject);
+		listener.RegisterClick(OnClick);
+		listener = UIEventListener.Get(ratingForGame.gameObject);
+		listener.RegisterClick(OnClick);
 		
 		
 		Helper.SetActive(exitGame.gameObject, true);
-		bg = UIEventListener.Get(exitGame.gameObject);
-		bg.RegisterClick(OnClick);
+		listener = UIEventListener.Get(exitGame.gameObject);
+		listener.RegisterClick(OnClick);
 	
 		
 		// Both points buttons start hidden. Their clicks only reach the static callbacks below.
