@@ -31,8 +31,8 @@ public class FragmentClone : MonoBehaviour
 
     private PlayerInfoVO playerVO;
 
-    private UISprite tempImg;
-    private XDB.Weapon tempWeapon;
+    private UISprite weaponImg;
+    private XDB.Weapon weapon;
 
     /// <summary>
     /// Fragment IDs per slot, set by SetGroup; empty until then, so clicks before SetGroup index
@@ -101,11 +101,11 @@ public class FragmentClone : MonoBehaviour
             }
         }
     }
-    private void OnClick(GameObject obj)
+    private void OnClick(GameObject go)
     {
         for (int i = 0; i < execute.Length; ++i)
         {
-            if (obj == execute[i])
+            if (go == execute[i])
             {
                 currentID = i;
                 // Stores the clicked slot's world position in UITool for later use.
@@ -125,22 +125,22 @@ public class FragmentClone : MonoBehaviour
         }
     }
 
-    private void OnPress(GameObject obj, bool state)
+    private void OnPress(GameObject go, bool state)
     {
-        if (obj == btnTip)
+        if (go == btnTip)
         {
             if (state)
             {
                 // Takes the third sprite under the tip button as the weapon image and matches it
                 // to a weapon by ImgName.
-                tempImg = btnTip.GetComponentsInChildren<UISprite>()[2];
+                weaponImg = btnTip.GetComponentsInChildren<UISprite>()[2];
                 for (int i = 0; i < DBFacade.Instance.WeaponDB.Count; i++)
                 {
-                    tempWeapon = DBFacade.Instance.WeaponDB.Get(i);
+                    weapon = DBFacade.Instance.WeaponDB.Get(i);
 
-                    if (tempWeapon.ImgName == tempImg.spriteName)
+                    if (weapon.ImgName == weaponImg.spriteName)
                     {
-                        tipValue.text = tempWeapon.Remark;
+                        tipValue.text = weapon.Remark;
                     }
                 }
                 Helper.SetActiveSelf(tipPanel.gameObject, true);
