@@ -64,9 +64,9 @@ public class PropsClone : MonoBehaviour
 
     #region Utility Function
 
-    private void OnClick(GameObject obj)
+    private void OnClick(GameObject go)
     {
-        if (execute == obj)
+        if (execute == go)
         {
             tempObj = execute;
             // Stores the button's world position in a shared field before the buy dialog opens.
