@@ -18,7 +18,7 @@ public class Loading : UIBase
 	[SerializeField]
 	private UILabel tip;
 
-	private string temp = string.Empty;
+	private string percentText = string.Empty;
 	private Vector3 cursorPos = new Vector3(31f, 0f, 0f);
 	private Vector3 textPos = new Vector3(0f, 3.0f, 0f);
 	private Vector3 heroPos = new Vector3(93f, - 20f, 0f);
@@ -149,11 +149,11 @@ public class Loading : UIBase
 
 	private int ToRandom()
     {
-         int indexnum = -1;
+         int index = -1;
          // The upper bound of the integer Range is exclusive, so the index runs from 0 to
          // tipText.Length - 1.
-         indexnum = UnityEngine.Random.Range(0, tipText.Length);
-         return indexnum;
+         index = UnityEngine.Random.Range(0, tipText.Length);
+         return index;
    	}
 
 	private void SetValue(float value)
@@ -170,18 +170,18 @@ public class Loading : UIBase
 			// Turns the value into a whole percent. 0.07 becomes "0.07", then "007"; it starts
 			// with "00", so the label shows "7%". 0.45 becomes "045", which gives "45%". From
 			// 0.995 it rounds to "100", which gives "100%".
-			temp = loading.sliderValue.ToString("0.00").Replace(".", string.Empty);
-			if(temp.Substring(0,2) == "00")
+			percentText = loading.sliderValue.ToString("0.00").Replace(".", string.Empty);
+			if(percentText.Substring(0,2) == "00")
 			{
-				rate.text = temp.Substring(2, 1) + "%";
+				rate.text = percentText.Substring(2, 1) + "%";
 			}
-			else if(temp == "100")
+			else if(percentText == "100")
 			{
 				rate.text = "100%";
 			}
 			else
 			{
-				rate.text = temp.Substring(1, 2) + "%";
+				rate.text = percentText.Substring(1, 2) + "%";
 			}
 		}
 	}
