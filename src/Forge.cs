@@ -115,10 +115,10 @@ public class Forge : UIBase
     {
         dictWeaponFrag.Clear();
 
-        string spName = string.Empty;
-        string spFName = string.Empty;
+        string iconName = string.Empty;
+        string fragIconName = string.Empty;
         Icon icon = null;
-        Icon ficon = null;
+        Icon fragIcon = null;
 
         // Looks up the weapon before the null check on forgeWeapon below, so a null parameter
         // fails here.
@@ -189,35 +189,35 @@ public class Forge : UIBase
             forgebut.isEnabled = forgeWeapon.IsForge;
             if (icon != null)
             {
-                spName = icon.IconPath;
-                if (spName != string.Empty)
+                iconName = icon.IconPath;
+                if (iconName != string.Empty)
                 {
                     // Keeps the part after the first "/" as the sprite name, e.g. "Icons/sword"
                     // becomes "sword"; with no "/" IndexOf gives -1 and the whole path stays.
-                    spName = spName.Substring(spName.IndexOf("/") + 1);
+                    iconName = iconName.Substring(iconName.IndexOf("/") + 1);
                 }
 
-                if (weaponIcon != null && spName != string.Empty)
+                if (weaponIcon != null && iconName != string.Empty)
                 {
-                    weaponIcon.spriteName = spName;
+                    weaponIcon.spriteName = iconName;
                 }
-                spName = string.Empty;
+                iconName = string.Empty;
             }
 
             // Assumes exactly six fragments per weapon and six fragment icons.
             for (int i = 0; i < 6; i++)
             {
-                ficon = DBFacade.Instance.IconDB.Get(DBFacade.Instance.StuffDB.Get(DBFacade.Instance.WeaponDB.Get(forgeWeapon.ID).WeaponFragIds[i]).Icon);
+                fragIcon = DBFacade.Instance.IconDB.Get(DBFacade.Instance.StuffDB.Get(DBFacade.Instance.WeaponDB.Get(forgeWeapon.ID).WeaponFragIds[i]).Icon);
 
-                if (ficon != null)
+                if (fragIcon != null)
                 {
-                    spFName = ficon.IconPath;
+                    fragIconName = fragIcon.IconPath;
 
-                    if (spFName != string.Empty)
+                    if (fragIconName != string.Empty)
                     {
-                        spFName = spFName.Substring(spFName.IndexOf("/") + 1);
-                        weaponFragIcon[i].spriteName = spFName;
-                        spFName = string.Empty;
+                        fragIconName = fragIconName.Substring(fragIconName.IndexOf("/") + 1);
+                        weaponFragIcon[i].spriteName = fragIconName;
+                        fragIconName = string.Empty;
                     }
                 }
             }
