@@ -79,17 +79,17 @@ public class Skill : UIBase,IXMediator
 
 	SceneProxy sceneProxy;
 
-	UIEventListener uiLister;
+	UIEventListener uiListener;
 
 	protected override void Init()
 	{
 		base.Init();
-		uiLister = UIEventListener.Get(closeUI);
-		uiLister.RegisterClick(OnClick);
+		uiListener = UIEventListener.Get(closeUI);
+		uiListener.RegisterClick(OnClick);
 		for (int i = 0; i < 4; i++)
 		{
-			uiLister = UIEventListener.Get(attackArea[i].gameObject);
-			uiLister.RegisterClick(OnClick);
+			uiListener = UIEventListener.Get(attackArea[i].gameObject);
+			uiListener.RegisterClick(OnClick);
 		}
 		XApplication.GetInstance().RegisterMediator(this,"EventCommandResult");
 		Close();
@@ -111,8 +111,8 @@ public class Skill : UIBase,IXMediator
 		// The upgrade buttons are registered on the first show only; every area shares them.
 		for (int i = 0; i < 3 && doCount == 1; i++)
 		{
-			uiLister = UIEventListener.Get(dictSkillInfo[currentArea].but[i].gameObject);
-			uiLister.RegisterClick(OnClick);
+			uiListener = UIEventListener.Get(dictSkillInfo[currentArea].but[i].gameObject);
+			uiListener.RegisterClick(OnClick);
 		}
 
         tpPanel.position = tpPanel.from + new Vector3(0, 200, 0);
