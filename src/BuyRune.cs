@@ -56,7 +56,7 @@ public class BuyRune : UIBase
     /// </summary>
     private int currentNum = 1;
     private PlayerInfoVO playVO;
-    private bool isTemp;
+    private bool isGuideShown;
     #endregion
 
     #region 覆写方法
@@ -78,14 +78,14 @@ public class BuyRune : UIBase
         buyInfo = (BuyInfo)param;
         InitData();
         // The coin hint shows only on the first small-map level while guide step 0 is unfinished.
-        // isTemp remembers this so OnClose can set IsGuideBuyRelive.
+        // isGuideShown remembers this so OnClose can set IsGuideBuyRelive.
         if (GuideVo.IsGuide[0] == 0 && UITool.Instance.SmallMapLevel == 0)
         {
             UIGuide.MoreInfo moreInfo = new UIGuide.MoreInfo();
             moreInfo.HandLocalpos = new Vector3(175.2f, -198.3f, 0);
             moreInfo.ReceiveObj = coin.gameObject;
             UIManager.Instance.ShowUI<UIGuide>(moreInfo);
-            isTemp = true;
+            isGuideShown = true;
         }
         // The hero is hidden while this dialog is open and shown again in OnClose.
         UITool.Instance.HeroActive = false;
@@ -94,7 +94,7 @@ public class BuyRune : UIBase
     {
         buyInfo = null;
         UITool.Instance.HeroActive = true;
-        if (isTemp)
+        if (isGuideShown)
         {
             UITool.Instance.IsGuideBuyRelive = true;
         }
