@@ -8,12 +8,12 @@ public class UIBase : MonoBehaviour {
     #region mb life
 
     /// <summary>
-    /// Awake turns on autoRegiste before Init, so every subclass instance adds itself to UIManager
+    /// Awake turns on autoRegister before Init, so every subclass instance adds itself to UIManager
     /// under its type name.
     /// </summary>
     void Awake()
     {
-        autoRegiste = true;
+        autoRegister = true;
         Init();
     }
 
@@ -94,7 +94,7 @@ public class UIBase : MonoBehaviour {
     /// </summary>
     protected virtual void Init()
     {
-        if (autoRegiste)
+        if (autoRegister)
         {
             UIManager.Instance.AddUI(this);
         }
@@ -109,7 +109,7 @@ public class UIBase : MonoBehaviour {
 
     #region property
 
-    protected bool autoRegiste = false;
+    protected bool autoRegister = false;
 
     protected object param;
 
