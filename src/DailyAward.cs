@@ -27,7 +27,7 @@ public class DailyAward : UIBase, IXMediator
     private static Dictionary<string, int> am;
     private Vector3 numboxScale = new Vector3(25f, 22f, 1f);
     private int currentSign = -1;
-    private string tempRewardName = string.Empty;
+    private string rewardName = string.Empty;
 
 	protected override void Init()
     {
@@ -50,7 +50,7 @@ public class DailyAward : UIBase, IXMediator
     {
         base.OnShow();
         numboxScale = new Vector3(25f, 22f, 1f);
-        tempRewardName = string.Empty;
+        rewardName = string.Empty;
         InitData();
     }
 
@@ -120,7 +120,7 @@ public class DailyAward : UIBase, IXMediator
                                 {
                                     // Stored here so the notice shown on click can name today's
                                     // reward; it stays empty when the gift has no icon.
-                                    tempRewardName = icon.Name + info.Gifts[i].Count;
+                                    rewardName = icon.Name + info.Gifts[i].Count;
                                 }
                             }
                             //可领取不到
@@ -168,7 +168,7 @@ public class DailyAward : UIBase, IXMediator
                 XApplication.GetInstance().SendNotification("CommandSignin");
                 // Closes before the notice so the notice does not appear under this window.
                 Close();
-                UIManager.Instance.ShowUI<UIToTop>(new UIToTop.ReceiveInfo() { Name = tempRewardName });
+                UIManager.Instance.ShowUI<UIToTop>(new UIToTop.ReceiveInfo() { Name = rewardName });
             }
         }
     }
