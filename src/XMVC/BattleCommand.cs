@@ -33,7 +33,7 @@ namespace XMVC
 					XDB.Skill skill = XDB.DBFacade.Instance.SkillDB.Get(skillId);
 					if (skill != null)
 					{
-						float h = playerInfoProxy.Ap;
+						float damage = playerInfoProxy.Ap;
 						XDB.Buff bufInfo = XDB.DBFacade.Instance.BuffDB.Get(skill.BuffId);
 						if (bufInfo != null)
 						{
@@ -41,14 +41,14 @@ namespace XMVC
 							{
 								// EffectPar4 is in units of 1/10000. For example, Ap 200 with
 								// EffectPar4 15000 gives 300.
-								h = h * bufInfo.EffectPar4 / 10000f;
+								damage = damage * bufInfo.EffectPar4 / 10000f;
 							}
 							npcProxy.AttachBuff(skill.BuffId);
 						}
 						// A HurtCoe of -1 means no skill multiplier.
 						if (skill.HurtCoe != -1)
 						{
-							h *= skill.HurtCoe;
+							damage *= skill.HurtCoe;
 						}
 						if (playerInfoProxy.PlayerInfo.Weapons.ContainsKey(playerInfoProxy.PlayerInfo.EquipWeapon))
 						{
@@ -57,16 +57,16 @@ namespace XMVC
 							if (weaponInfo != null)
 							{
 								// Coes is indexed by level - 1, so weapon levels start at 1.
-								h *= weaponInfo.Coes[weaponItem.Level-1];
+								damage *= weaponInfo.Coes[weaponItem.Level-1];
 								// AICoes is indexed by MonsterTypeId - 1, so type ID n needs n
 								// entries.
 								if (weaponInfo.AICoes.Length >= npcProxy.NpcVO.MonsterDB.MonsterTypeId)
 								{
-									h *= weaponInfo.AICoes[npcProxy.NpcVO.MonsterDB.MonsterTypeId-1];
+									damage *= weaponInfo.AICoes[npcProxy.NpcVO.MonsterDB.MonsterTypeId-1];
 								}
 							}
 						}
-						npcProxy.Injure(h, true);
+						npcProxy.Injure(damage, true);
 						npcProxy.AttachBuff(skill.BuffId2);
 						if (skill.BuffId3 != -1)
 						{
@@ -74,10 +74,10 @@ namespace XMVC
 						}
 					}
 				}
-				SkillProxy skillDataService=XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerSkills) as SkillProxy;
-				if(skillDataService!=null)
+				SkillProxy skillProxy=XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerSkills) as SkillProxy;
+				if(skillProxy!=null)
 				{
-					skillDataService.UpdateCD(skillId);
+					skillProxy.UpdateCD(skillId);
 				}
 				break;
 			case "CommandUseRunes": //使用符文
@@ -109,34 +109,34 @@ namespace XMVC
 			case "UseSymbol_G":
 				// Body format is "runeId,level". A negative rune ID removes the buff of rune |id|
 				// instead of applying it.
-				string str = (string)notification.Body;
-				if (string.IsNullOrEmpty(str))
+				string body = (string)notification.Body;
+				if (string.IsNullOrEmpty(body))
 				{
 					// This returns rather than breaks, which leaves Execute directly.
 					return;	
 				}
-				string[] temp = str.Split(',');
-				if (temp.Length > 1)
+				string[] parts = body.Split(',');
+				if (parts.Length > 1)
 				{
 					// An owned rune's stored level takes priority over the level in the message.
 					// The message level is used only for runes not owned.
-					ItemVO  itemVO1 = playerInfoProxy.PlayerInfo.Runes.ContainsKey(Convert.ToInt32(temp[0])) ? playerInfoProxy.PlayerInfo.Runes[Convert.ToInt32(temp[0])] : null;
-					if (itemVO1 == null)
+					ItemVO  symbolItem = playerInfoProxy.PlayerInfo.Runes.ContainsKey(Convert.ToInt32(parts[0])) ? playerInfoProxy.PlayerInfo.Runes[Convert.ToInt32(parts[0])] : null;
+					if (symbolItem == null)
 					{
-						itemVO1 = new ItemVO();
-						itemVO1.ID = Convert.ToInt32(temp[0]);
-						itemVO1.Level = Convert.ToInt32(temp[1]);
+						symbolItem = new ItemVO();
+						symbolItem.ID = Convert.ToInt32(parts[0]);
+						symbolItem.Level = Convert.ToInt32(parts[1]);
 					}
-					XDB.Rune runeInfo1 = XDB.DBFacade.Instance.RuneDB.Get(Math.Abs(itemVO1.ID));
-					if (runeInfo1 != null)
+					XDB.Rune symbolRuneInfo = XDB.DBFacade.Instance.RuneDB.Get(Math.Abs(symbolItem.ID));
+					if (symbolRuneInfo != null)
 					{
-						if (itemVO1.ID >= 0)
+						if (symbolItem.ID >= 0)
 						{
-							playerInfoProxy.UseBuff(runeInfo1.BuffIds[itemVO1.Level-1], true);
+							playerInfoProxy.UseBuff(symbolRuneInfo.BuffIds[symbolItem.Level-1], true);
 						}
 						else
 						{
-							playerInfoProxy.RemoveBuff(runeInfo1.BuffIds[itemVO1.Level-1]);
+							playerInfoProxy.RemoveBuff(symbolRuneInfo.BuffIds[symbolItem.Level-1]);
 						}
 					}
 				}
