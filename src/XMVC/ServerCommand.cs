@@ -38,12 +38,12 @@ namespace XMVC
                         serverProxy.Start();
                         // The server address ships as a setting: "ip:port" in Config/Server.
                         string[] address = XUtility.ResourceWraper.LoadText("Config/Server").Trim().Split(':');
-                        string s = address[0];
+                        string host = address[0];
                         if (notification.Body != null)
                         {
-                            s = (string)notification.Body;
+                            host = (string)notification.Body;
                         }
-                        NetworkFacade.Contect(s, int.Parse(address[1]));
+                        NetworkFacade.Contect(host, int.Parse(address[1]));
                     }
                     break;
                 case Events.CommandBuyByRMB:

@@ -38,40 +38,40 @@ namespace XMVC
             switch (code)
             {
                 case XSocketClient.ProtoCode.CodeRegister:
-                    XSocketClient.Register k = vo as XSocketClient.Register;
-                    if (k == null)
+                    XSocketClient.Register register = vo as XSocketClient.Register;
+                    if (register == null)
                     {
                         return;
                     }
-                    if (k.ReturnCode == XSocketClient.ReturnCodes.CodeErr_Account_Exist)
+                    if (register.ReturnCode == XSocketClient.ReturnCodes.CodeErr_Account_Exist)
                     {
                         GlobalLog.LogError("Err_MT_Register_Account_Exist");
                     }
                     XSocketClient.NetworkFacade.Login(account, password);
                     break;
                 case XSocketClient.ProtoCode.CodeLogin:
-                    XSocketClient.Login l = vo as XSocketClient.Login;
-                    if (l == null)
+                    XSocketClient.Login login = vo as XSocketClient.Login;
+                    if (login == null)
                     {
                         return;
                     }
-                    if (l.ReturnCode == XSocketClient.ReturnCodes.CodeErr_Account_UnExist)
+                    if (login.ReturnCode == XSocketClient.ReturnCodes.CodeErr_Account_UnExist)
                     {
                         GlobalLog.LogError("Err_MT_Login_Account_Wrong");
                     }
-                    else if (l.ReturnCode == XSocketClient.ReturnCodes.CodeErr_Account_Password)
+                    else if (login.ReturnCode == XSocketClient.ReturnCodes.CodeErr_Account_Password)
                     {
                         GlobalLog.LogError("Err_MT_Login_Pass_Wrong");
                     }
-                    else if (l.ReturnCode == XSocketClient.ReturnCodes.CodeReturnSucceed)
+                    else if (login.ReturnCode == XSocketClient.ReturnCodes.CodeReturnSucceed)
                     {
-                        GlobalLog.Log("log ok" + l.ReturnCode);
+                        GlobalLog.Log("log ok" + login.ReturnCode);
                         PlayerId = "" + XSocketClient.TCPWraper.Uid;
                     }
                     break;
                 case XSocketClient.ProtoCode.CodeUpdateScore:
-                    XSocketClient.Score s = vo as XSocketClient.Score;
-                    if (s.ReturnCode == XSocketClient.ReturnCodes.CodeReturnSucceed)
+                    XSocketClient.Score score = vo as XSocketClient.Score;
+                    if (score.ReturnCode == XSocketClient.ReturnCodes.CodeReturnSucceed)
                     {
                         GlobalLog.Log("CodeUpdateScore Succeed");
                     }
