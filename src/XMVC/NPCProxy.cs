@@ -38,7 +38,7 @@ namespace XMVC
 		/// Indices into buffs that expired this frame, removed after the scan so the loop indices
 		/// stay valid.
 		/// </summary>
-		private List<int> unuseBuff = new List<int>();
+		private List<int> expiredBuffIndices = new List<int>();
 
 		private NPCVO npcVo = null;
 
@@ -212,7 +212,7 @@ namespace XMVC
 				{
 					// Indices are collected in ascending order; they are removed later from the
 					// end so earlier indices are not shifted.
-					unuseBuff.Add( indexFor );
+					expiredBuffIndices.Add( indexFor );
 					RemoveBuff( buffs[indexFor] );
 					indexFor++;
 					continue;
@@ -235,7 +235,7 @@ namespace XMVC
 								// A lethal tick makes Injure clear the list: the scan ends here.
 								if ( buffs.Count == 0 )
 								{
-									unuseBuff.Clear();
+									expiredBuffIndices.Clear();
 									return;
 								}
 								buffs[indexFor].Buffs[i].Temp = buffs[indexFor].Timer + buffs[indexFor].Buffs[i].Param4;
@@ -248,17 +248,17 @@ namespace XMVC
 
 				indexFor++;
 			}
-			if ( unuseBuff.Count > 0 )
+			if ( expiredBuffIndices.Count > 0 )
 			{
-				indexFor = unuseBuff.Count - 1;
+				indexFor = expiredBuffIndices.Count - 1;
 				maxFor = 0;
 
 				while ( indexFor >= maxFor )
 				{
-					buffs.RemoveAt( unuseBuff[indexFor] );
+					buffs.RemoveAt( expiredBuffIndices[indexFor] );
 					indexFor--;
 				}
-				unuseBuff.Clear();
+				expiredBuffIndices.Clear();
 			}
 			if ( buffs.Count < 1 && updatebuff )
 			{
@@ -308,7 +308,7 @@ namespace XMVC
 		{
 			if ( buffs == null )
 				return 0;
-			int value = 0;
+			int count = 0;
 
 			// Re-applying a buff restarts every stacked copy with that ID; the count returned is
 			// compared against LevelMax for stacking.
@@ -317,10 +317,10 @@ namespace XMVC
 				if ( buffs[i] != null && buffs[i].ID == id )
 				{
 					buffs[i].Timer = 0;
-					value++;
+					count++;
 				}
 			}
-			return value;
+			return count;
 		}
 
 		/// <summary>
@@ -353,54 +353,54 @@ namespace XMVC
             if (id == -1)
                 return;
 
-			XDB.Buff _temp = XDB.DBFacade.Instance.BuffDB.Get( id );
-			if ( _temp != null )
+			XDB.Buff buffData = XDB.DBFacade.Instance.BuffDB.Get( id );
+			if ( buffData != null )
 			{
 				// When the stack is full the existing copies still get their timers reset, so
 				// re-casting refreshes duration.
-				if ( _temp.LevelMax <= UpdateBuff( id ) )
+				if ( buffData.LevelMax <= UpdateBuff( id ) )
 					return;
-				BuffBehaviour value = new BuffBehaviour()
+				BuffBehaviour behaviour = new BuffBehaviour()
 				{
 					ID = id,
-					Duration = _temp.ContinuousTime,
+					Duration = buffData.ContinuousTime,
 				};
 				// The first effect needs an ID above 1, while the second and third accept any ID
 				// from 0.
-				if ( _temp.EffectId1 > 1 )
+				if ( buffData.EffectId1 > 1 )
 				{
-					value.Buffs.Add( new BuffBehaviourParam()
+					behaviour.Buffs.Add( new BuffBehaviourParam()
 					{
-						EffectID = _temp.EffectId1,
-						Param1 = _temp.EffectPar,
-						Param2 = _temp.EffectPar2,
-						Param3 = _temp.EffectPar3,
-						Param4 = _temp.EffectPar4
+						EffectID = buffData.EffectId1,
+						Param1 = buffData.EffectPar,
+						Param2 = buffData.EffectPar2,
+						Param3 = buffData.EffectPar3,
+						Param4 = buffData.EffectPar4
 					} );
 				}
-				if ( _temp.EffectId2 > -1 )
+				if ( buffData.EffectId2 > -1 )
 				{
-					value.Buffs.Add( new BuffBehaviourParam()
+					behaviour.Buffs.Add( new BuffBehaviourParam()
 					{
-						EffectID = _temp.EffectId2,
-						Param1 = _temp.Effect2Par,
-						Param2 = _temp.Effect2Par2,
-						Param3 = _temp.Effect2Par3,
-						Param4 = _temp.Effect2Par4
+						EffectID = buffData.EffectId2,
+						Param1 = buffData.Effect2Par,
+						Param2 = buffData.Effect2Par2,
+						Param3 = buffData.Effect2Par3,
+						Param4 = buffData.Effect2Par4
 					} );
 				}
-				if ( _temp.EffectId3 > -1 )
+				if ( buffData.EffectId3 > -1 )
 				{
-					value.Buffs.Add( new BuffBehaviourParam()
+					behaviour.Buffs.Add( new BuffBehaviourParam()
 					{
-						EffectID = _temp.EffectId3,
-						Param1 = _temp.Effect3Par,
-						Param2 = _temp.Effect3Par2,
-						Param3 = _temp.Effect3Par3,
-						Param4 = _temp.Effect3Par4
+						EffectID = buffData.EffectId3,
+						Param1 = buffData.Effect3Par,
+						Param2 = buffData.Effect3Par2,
+						Param3 = buffData.Effect3Par3,
+						Param4 = buffData.Effect3Par4
 					} );
 				}
-				AddBuff( value );
+				AddBuff( behaviour );
 			}
 		}
 
@@ -454,7 +454,7 @@ namespace XMVC
 				// per-frame update is dropped.
 				for ( int i = 0; i < buffs.Count; i++ )
 				{
-					if ( !unuseBuff.Contains( i ) )
+					if ( !expiredBuffIndices.Contains( i ) )
 					{
 						RemoveBuff( buffs[i] );
 					}
