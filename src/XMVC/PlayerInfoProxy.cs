@@ -502,27 +502,27 @@ namespace XMVC
         /// </summary>
         public void SetPlayer()
         {
-            string tempString = XPlayerPrefs.GetString("roles", "");
-            if (!string.IsNullOrEmpty(tempString))
+            string saved = XPlayerPrefs.GetString("roles", "");
+            if (!string.IsNullOrEmpty(saved))
             {
-                var singleRole = tempString.Split(',');
-                roles = new List<int>(singleRole.Length);
-                for (int i = 0; i < singleRole.Length; i++)
+                var roleIds = saved.Split(',');
+                roles = new List<int>(roleIds.Length);
+                for (int i = 0; i < roleIds.Length; i++)
                 {
-                    roles.Add(Convert.ToInt32(singleRole[i]));
+                    roles.Add(Convert.ToInt32(roleIds[i]));
                 }
             }
             // Must follow loading roles: ChangePlayer only accepts ids in the list, and Read needs
             // PlayerInfo to exist.
             SetPlayer(XPlayerPrefs.GetInt("defaultRole", 0));
-            tempString = XPlayerPrefs.GetString("pets", "");
-            if (!string.IsNullOrEmpty(tempString))
+            saved = XPlayerPrefs.GetString("pets", "");
+            if (!string.IsNullOrEmpty(saved))
             {
-                var singlePets = tempString.Split(',');
-                pets = new List<int>(singlePets.Length);
-                for (int i = 0; i < singlePets.Length; i++)
+                var petIds = saved.Split(',');
+                pets = new List<int>(petIds.Length);
+                for (int i = 0; i < petIds.Length; i++)
                 {
-                    pets.Add(Convert.ToInt32(singlePets[i]));
+                    pets.Add(Convert.ToInt32(petIds[i]));
                 }
             }
             Pet = XPlayerPrefs.GetInt("defaultPet", -1);
@@ -700,9 +700,9 @@ namespace XMVC
             if (RecordVO.ContainsKey(mode))
             {
                 // Stored as "coins,distance,red,blue"; ReadRecord parses the same order.
-                string str = string.Empty + RecordVO[mode].MaxCoinNum + ',' + RecordVO[mode].MaxDis + ',' +
+                string record = string.Empty + RecordVO[mode].MaxCoinNum + ',' + RecordVO[mode].MaxDis + ',' +
                          RecordVO[mode].MaxRedSoulNum+','+RecordVO[mode].MaxBlueSoulNum;
-                XPlayerPrefs.SetString("gameRecordVO"+mode, str);
+                XPlayerPrefs.SetString("gameRecordVO"+mode, record);
             }
         }
 
@@ -710,10 +710,10 @@ namespace XMVC
         {
             foreach(SceneMode mode in RecordVO.Keys)
             {
-                string str = XPlayerPrefs.GetString("gameRecordVO"+mode, "");
-                if (string.IsNullOrEmpty(str))
+                string record = XPlayerPrefs.GetString("gameRecordVO"+mode, "");
+                if (string.IsNullOrEmpty(record))
                     continue;
-                string[] values = str.Split(',');
+                string[] values = record.Split(',');
                 RecordVO[mode].MaxCoinNum = Convert.ToInt32(values[0]);
                 RecordVO[mode].MaxDis = Convert.ToSingle(values[1]);
                 RecordVO[mode].MaxRedSoulNum = Convert.ToInt32(values[2]);
@@ -726,22 +726,22 @@ namespace XMVC
         /// </summary>
         private void SaveRoles()
         {
-            string tempString = "" + roles[0];
+            string ids = "" + roles[0];
             for (int i = 1; i < roles.Count; i++)
             {
-                tempString+=","+roles[i];
+                ids+=","+roles[i];
             }
-            XPlayerPrefs.SetString("roles", tempString);
+            XPlayerPrefs.SetString("roles", ids);
         }
 
         private void SavePets()
         {
-            string tempString = "" + pets[0];
+            string ids = "" + pets[0];
             for (int i = 1; i < pets.Count; i++)
             {
-                tempString += "," + pets[i];
+                ids += "," + pets[i];
             }
-            XPlayerPrefs.SetString("pets", tempString);
+            XPlayerPrefs.SetString("pets", ids);
         }
 
         /// <summary>
@@ -753,15 +753,15 @@ namespace XMVC
             string countString = XPlayerPrefs.GetString("BagsCount", "");
             if (string.IsNullOrEmpty(idString) || string.IsNullOrEmpty(countString))
                 return;
-            var idTemp = idString.Split(',');
-            var countTemp = countString.Split(',');
-            if (idTemp.Length != countTemp.Length)
+            var ids = idString.Split(',');
+            var counts = countString.Split(',');
+            if (ids.Length != counts.Length)
                 return;
             ItemVO item = null;
             PlayerInfo.Bags = new Dictionary<int, ItemVO>();
-            for (int i = 0; i < idTemp.Length; i++)
+            for (int i = 0; i < ids.Length; i++)
             {
-                item = new ItemVO() { ID = Convert.ToInt32(idTemp[i]), Count = Convert.ToInt32(countTemp[i]) };
+                item = new ItemVO() { ID = Convert.ToInt32(ids[i]), Count = Convert.ToInt32(counts[i]) };
                 PlayerInfo.Bags.Add(item.ID, item);
             }
         }
@@ -1047,14 +1047,14 @@ namespace XMVC
         /// </summary>
         public void UsePassiveSKill()
         {
-            foreach (ItemVO temp in PlayerInfo.PassiveSills.Values)
+            foreach (ItemVO passiveSkill in PlayerInfo.PassiveSills.Values)
             {
-                Gun gunDB = DBFacade.Instance.GunDB.Get(temp.ID);
+                Gun gunDB = DBFacade.Instance.GunDB.Get(passiveSkill.ID);
                 if (gunDB == null)
                     return;
-                if (temp.Level > 0)
+                if (passiveSkill.Level > 0)
                 {
-                    XDB.Skill skillDB = DBFacade.Instance.SkillDB.Get(gunDB.SkillIds[temp.Level - 1]);
+                    XDB.Skill skillDB = DBFacade.Instance.SkillDB.Get(gunDB.SkillIds[passiveSkill.Level - 1]);
                     if (skillDB != null)
                     {                        
                         BuffBehaviour theBuffBehaviour= UseBuff(skillDB.BuffId, false);
@@ -1176,14 +1176,14 @@ namespace XMVC
 					XApplication.GetInstance().SendNotification("EventAddSymbol", symbolVo);
                 }
                 // DeathIsVis 0 means the buff is removed on death.
-                var temp = new BuffBehaviour() { ID = id
+                var behaviour = new BuffBehaviour() { ID = id
                                                , Duration = buffData.ContinuousTime
                                                , DestroyWhenDie = ((buffData.DeathIsVis==0)?true:false)
                                                , NotifyUI = notifyUI};
                 // Up to three effects per buff; an effect id of -1 or lower means the slot is
                 // unused.
                 if (buffData.EffectId1 > -1)
-                    temp.Buffs.Add(new BuffBehaviourParam()
+                    behaviour.Buffs.Add(new BuffBehaviourParam()
                     {
                         EffectID = buffData.EffectId1,
                         Param1 = buffData.EffectPar,
@@ -1192,7 +1192,7 @@ namespace XMVC
                         Param4 = buffData.EffectPar4
                     });
                 if (buffData.EffectId2 > -1)
-                    temp.Buffs.Add(new BuffBehaviourParam()
+                    behaviour.Buffs.Add(new BuffBehaviourParam()
                     {
                         EffectID = buffData.EffectId2,
                         Param1 = buffData.Effect2Par,
@@ -1201,7 +1201,7 @@ namespace XMVC
                         Param4 = buffData.Effect2Par4
                     });
                 if (buffData.EffectId3 > -1)
-                    temp.Buffs.Add(new BuffBehaviourParam()
+                    behaviour.Buffs.Add(new BuffBehaviourParam()
                     {
                         EffectID = buffData.EffectId3,
                         Param1 = buffData.Effect3Par,
@@ -1209,8 +1209,8 @@ namespace XMVC
                         Param3 = buffData.Effect3Par3,
                         Param4 = buffData.Effect3Par4
                     });
-                AddBuff(temp);
-                return temp;
+                AddBuff(behaviour);
+                return behaviour;
             }
             return null;
         }
