@@ -403,7 +403,7 @@ namespace XMVC
         {
             // Each call raises the score sent to the server by 100.
             battleLevel += 100;
-            NetworkFacade.UpdateScore(4, battleLevel, null);
+            NetworkFacade.UpdateScore((short)RankType.Fight, battleLevel, null);
         }
 
         /// <param name="maxBlueSoulNum">玩家获取蓝魂的最大数量</param>
@@ -437,7 +437,7 @@ namespace XMVC
             if (dis > maxDis)
             {
                 maxDis = dis;
-                NetworkFacade.UpdateScore(3, (int) maxDis, null);
+                NetworkFacade.UpdateScore((short)RankType.Distance, (int) maxDis, null);
             }
         }
 
@@ -585,7 +585,7 @@ namespace XMVC
             if (roles.Contains(id))
             {
                 ID = id;
-                if (PlayerInfo == null || (PlayerInfo.BasicInfo as DBVOBase).ID != id)
+                if (PlayerInfo == null || PlayerInfo.BasicInfo.ID != id)
                 {
                     if (PlayerInfo == null)
                         PlayerInfo = new PlayerInfoVO();
