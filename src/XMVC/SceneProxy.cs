@@ -177,7 +177,7 @@ namespace XMVC
                         isStarChange = true;
                     }
                 }
-                List<RewardVo> temp = new List<RewardVo>();
+                List<RewardVo> rewards = new List<RewardVo>();
 
                 if (CurrentProgressMap2 < currentSceneId)
                 {
@@ -194,7 +194,7 @@ namespace XMVC
                     XPlayerPrefs.SetInt("CurrentProgressMap2", CurrentProgressMap2);
                     #endregion
                     ///是新刷新的关卡才让其解锁
-                    temp = GetAward(pass.AwardId);
+                    rewards = GetAward(pass.AwardId);
                     PlayerInfoProxy playerInfoProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
                     playerInfoProxy.UnLockPlayer(currentSceneId);
 
@@ -208,7 +208,7 @@ namespace XMVC
                 {
                     if (npcProxy.NpcVO.MonsterDB.AwardId != -1)
                     {
-                        temp.AddRange(GetAward(npcProxy.NpcVO.MonsterDB.AwardId));
+                        rewards.AddRange(GetAward(npcProxy.NpcVO.MonsterDB.AwardId));
                     }
                 }
 
@@ -223,7 +223,7 @@ namespace XMVC
                     RunTime = runTime,
                     BattleTime = time - BattleStartTime,
                     HurtCount = PlayerInfoProxy.InjuryCount,
-                    RewardVOS = temp,
+                    RewardVOS = rewards,
                     Stars = scenes[currentSceneId].Stars,
                 };
 
@@ -233,11 +233,11 @@ namespace XMVC
 
         public List<RewardVo> GetAward(int id)
         {
-            Dictionary<int, RewardVo> temp = new Dictionary<int, RewardVo>();
+            Dictionary<int, RewardVo> rewardsById = new Dictionary<int, RewardVo>();
 
             XDB.Award award = XDB.DBFacade.Instance.AwardDB.Get(id);
 
-            List<RewardVo> vos = new List<RewardVo>();
+            List<RewardVo> rewards = new List<RewardVo>();
             if (award != null)
             {
                 int i = 0;
@@ -248,7 +248,7 @@ namespace XMVC
                 {
                     if (award.FixedDropIds[i] != -1)
                     {
-                        temp.Add(award.FixedDropIds[i], new RewardVo()
+                        rewardsById.Add(award.FixedDropIds[i], new RewardVo()
                         {
                             ID = award.FixedDropIds[i],
                             Count = award.DropNumbers[i],
@@ -261,13 +261,13 @@ namespace XMVC
                 {
                     if (award.RandomDropIds[i] != -1 && Random.Range(0, 10000) < award.DropChances[i])
                     {
-                        if (temp.ContainsKey(award.RandomDropIds[i]))
+                        if (rewardsById.ContainsKey(award.RandomDropIds[i]))
                         {
-                            temp[award.RandomDropIds[i]].Count += Random.Range(award.DropMins[i], award.DropMaxs[i] + 1);
+                            rewardsById[award.RandomDropIds[i]].Count += Random.Range(award.DropMins[i], award.DropMaxs[i] + 1);
                         }
                         else
                         {
-                            temp.Add(award.RandomDropIds[i], new RewardVo()
+                            rewardsById.Add(award.RandomDropIds[i], new RewardVo()
                             {
                                 ID = award.RandomDropIds[i],
                                 Count = Random.Range(award.DropMins[i], award.DropMaxs[i] + 1)
@@ -276,16 +276,16 @@ namespace XMVC
                     }
                 }
 
-                vos = new List<RewardVo>(temp.Values);
+                rewards = new List<RewardVo>(rewardsById.Values);
                 PlayerInfoProxy playerInfoProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
                 i = 0;
-                count = vos.Count;
+                count = rewards.Count;
                 for (; i < count; i++)
                 {
-                    playerInfoProxy.UpdateItem(vos[i].ID, vos[i].Count);
+                    playerInfoProxy.UpdateItem(rewards[i].ID, rewards[i].Count);
                 }
             }
-            return vos;
+            return rewards;
         }
 
         private void Read()
@@ -307,19 +307,19 @@ namespace XMVC
                     for (int i = 0, max = starcs.Length - 1; i < max; i++)
                     {
                         vo = new SceneVO();
-                        string[] vos = starcs[i].Split(',');
-                        vo.Id = System.Convert.ToInt32(vos[0]);
+                        string[] fields = starcs[i].Split(',');
+                        vo.Id = System.Convert.ToInt32(fields[0]);
                         if (scenes.ContainsKey(vo.Id))
                             continue;
-                        vo.Stars = new bool[3] { System.Convert.ToBoolean(vos[1]), System.Convert.ToBoolean(vos[2]), System.Convert.ToBoolean(vos[3]) };
+                        vo.Stars = new bool[3] { System.Convert.ToBoolean(fields[1]), System.Convert.ToBoolean(fields[2]), System.Convert.ToBoolean(fields[3]) };
                         scenes.Add(vo.Id, vo);
                     }
                 }
             }
-            string starsl = XPlayerPrefs.GetString("StarNum", "");
-            if (!string.IsNullOrEmpty(starsl))
+            string saved = XPlayerPrefs.GetString("StarNum", "");
+            if (!string.IsNullOrEmpty(saved))
             {
-                string[] strs = starsl.Split(',');
+                string[] strs = saved.Split(',');
                 if (strs.Length == StarNum.Length)
                 {
                     for (int i = 0; i < StarNum.Length; i++)
@@ -329,10 +329,10 @@ namespace XMVC
                 }
             }
 
-            starsl = XUtility.XPlayerPrefs.GetString("RewardRecord", "");
-            if (!string.IsNullOrEmpty(starsl))
+            saved = XUtility.XPlayerPrefs.GetString("RewardRecord", "");
+            if (!string.IsNullOrEmpty(saved))
             {
-                string[] strs = starsl.Split(',');
+                string[] strs = saved.Split(',');
                 if (strs.Length == RewardRecord.Length)
                 {
                     for (int i = 0; i < RewardRecord.Length; i++)
