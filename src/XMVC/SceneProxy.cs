@@ -199,7 +199,7 @@ namespace XMVC
                     playerInfoProxy.UnLockPlayer(currentSceneId);
 
 
-                    XSocketClient.NetworkFacade.UpdateScore((short)2, CurrentProgressMap2 + 1);
+                    XSocketClient.NetworkFacade.UpdateScore((short)RankType.Level, CurrentProgressMap2 + 1);
                 }
 
                 NPCProxy npcProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyNPC) as NPCProxy;
@@ -216,7 +216,7 @@ namespace XMVC
                 {
                     SaveStars();
 
-                    XSocketClient.NetworkFacade.UpdateScore((short)1, StarNum[0] + StarNum[1] + StarNum[2]);
+                    XSocketClient.NetworkFacade.UpdateScore((short)RankType.Star, StarNum[0] + StarNum[1] + StarNum[2]);
                 }
                 AccomplishInfo info = new AccomplishInfo
                 {
