@@ -66,7 +66,7 @@ namespace XMVC
 			};
 			// Four regions, each filled on demand by GetSkill. The Read calls must run after this
 			// and after the default dictionaries are built, because they write into them.
-			Skillgrounp = new int[4][];
+			skillGroups = new int[4][];
 			
 			equipWeapon = XUtility.XPlayerPrefs.GetInt("equipWeapon", 0);
 			
@@ -147,7 +147,7 @@ namespace XMVC
 		/// Cache of up to three skill IDs for each region, built from Skills on first request. It
 		/// is not rebuilt when Skills is reloaded.
 		/// </summary>
-		private int[][] Skillgrounp;
+		private int[][] skillGroups;
 
 		/// <summary>
 		/// 保存玩家拥有的武器到本地
@@ -187,10 +187,10 @@ namespace XMVC
 			{
 				return;
 			}
-			string[] temp1 = levelStr.Split(',');
-			string[] temp2 = idStr.Split(',');
+			string[] levels = levelStr.Split(',');
+			string[] ids = idStr.Split(',');
 			// Lists of different lengths are ignored as a whole, and the defaults are kept.
-			if (temp1.Length != temp2.Length)
+			if (levels.Length != ids.Length)
 			{
 				return;
 			}
@@ -198,10 +198,10 @@ namespace XMVC
 			// weapon 0.
 			Weapons.Clear();
 			ItemVO item;
-			for (int i = 0; i < temp2.Length; i++)
+			for (int i = 0; i < ids.Length; i++)
 			{
 				// Count is not saved, so loaded weapons come back with Count 0.
-				item = new ItemVO { ID = Convert.ToInt32(temp2[i]), Level = Convert.ToInt32(temp1[i])};
+				item = new ItemVO { ID = Convert.ToInt32(ids[i]), Level = Convert.ToInt32(levels[i])};
 				Weapons.Add(item.ID, item);
 			}
 		}
@@ -241,18 +241,18 @@ namespace XMVC
 			{
 				return;
 			}
-			string[] temp1 = levelStr.Split(',');
-			string[] temp2 = idStr.Split(',');
-			if (temp1.Length != temp2.Length)
+			string[] levels = levelStr.Split(',');
+			string[] ids = idStr.Split(',');
+			if (levels.Length != ids.Length)
 			{
 				return;
 			}
 			// Unlike ReadWeapon, nothing is cleared first. A duplicate ID in the saved list throws
 			// on Add.
 			ItemVO item;
-			for (int i = 0; i < temp2.Length; i++)
+			for (int i = 0; i < ids.Length; i++)
 			{
-				item = new ItemVO { ID = Convert.ToInt32(temp2[i]), Level = Convert.ToInt32(temp1[i])};
+				item = new ItemVO { ID = Convert.ToInt32(ids[i]), Level = Convert.ToInt32(levels[i])};
 				PassiveSills.Add(item.ID, item);
 			}
 		}
@@ -282,10 +282,10 @@ namespace XMVC
 			{
 				return;
 			}
-			string[] temp = str.Split(',');
-			for (int i = 0; i < temp.Length; i++)
+			string[] levels = str.Split(',');
+			for (int i = 0; i < levels.Length; i++)
 			{
-				Runes[i].Level = Convert.ToInt32(temp[i]);
+				Runes[i].Level = Convert.ToInt32(levels[i]);
 			}
 		}
 		
@@ -316,11 +316,11 @@ namespace XMVC
 			{
 				return;
 			}
-			string[] temp = str.Split(',');
-			Skills = new int[temp.Length];
-			for (int i = 0; i < temp.Length; i++)
+			string[] skillIds = str.Split(',');
+			Skills = new int[skillIds.Length];
+			for (int i = 0; i < skillIds.Length; i++)
 			{
-				Skills[i] = Convert.ToInt32(temp[i]);
+				Skills[i] = Convert.ToInt32(skillIds[i]);
 			}
 		}
 
@@ -340,14 +340,14 @@ namespace XMVC
 				}
 			}
 
-			int[] temp = GetSkill(region);
-			if (temp != null)
+			int[] regionSkills = GetSkill(region);
+			if (regionSkills != null)
 			{ 
-				for (int i = 0, iMax = temp.Length; i < iMax; i++)
+				for (int i = 0, iMax = regionSkills.Length; i < iMax; i++)
 				{
-					if (temp[i] == skillId)
+					if (regionSkills[i] == skillId)
 					{
-						temp[i]++;
+						regionSkills[i]++;
 						break;
 					}
 				}
@@ -363,30 +363,30 @@ namespace XMVC
 		/// <param name="region">Region.</param>
 		public int[] GetSkill(int region)
 		{
-			// Valid regions are 0 to 3, matching the length of Skillgrounp. Anything else returns
+			// Valid regions are 0 to 3, matching the length of skillGroups. Anything else returns
 			// null.
-			if (region < 0 || region >= Skillgrounp.Length)
+			if (region < 0 || region >= skillGroups.Length)
 			{
 				return null;
 			}
 			
-			if (Skillgrounp[region] == null)
+			if (skillGroups[region] == null)
 			{
-				XDB.Skill temp = null;
+				XDB.Skill skill = null;
 				int count = 0;
 				// Unused slots stay 0 when a region has fewer than three skills. Skills must be
 				// loaded by the first call, or this throws.
-				Skillgrounp[region] = new int[3];
+				skillGroups[region] = new int[3];
 				for (int i = 0, iMax = Skills.Length; i < iMax; i++)
 				{
-					temp = XDB.DBFacade.Instance.SkillDB.Get(Skills[i]);
-					if (temp == null)
+					skill = XDB.DBFacade.Instance.SkillDB.Get(Skills[i]);
+					if (skill == null)
 					{
 						continue;	
 					}
-					if (temp.AttackArea == region)
+					if (skill.AttackArea == region)
 					{
-						Skillgrounp[region][count] = temp.ID;
+						skillGroups[region][count] = skill.ID;
 						count ++;
 						if (count == 3)
 						{
@@ -396,7 +396,7 @@ namespace XMVC
 				}
 			}
 			
-			return Skillgrounp[region];
+			return skillGroups[region];
 		}
 		/// <summary>
 		/// Get the specified id.
