@@ -8,8 +8,8 @@ namespace XMVC
             GiftDB = new ItemVO[]{
                 new ItemVO{ ID = TargetKind.Coin, Count = 5555},
                 new ItemVO{ ID = TargetKind.Soul1, Count = 88},
-                new ItemVO{ ID = TargetKind.Hha_Bogey_Lovely, Count = 888},
-                new ItemVO{ ID = TargetKind.Hha_Weaken_Poison_Crazy, Count = 888},
+                new ItemVO{ ID = TargetKind.Crystal, Count = 888},
+                new ItemVO{ ID = TargetKind.ReviveCrystal, Count = 888},
                 new ItemVO{ ID = TargetKind.Soul2, Count = 5},
                 new ItemVO{ ID = TargetKind.Coin, Count = 20000},
                 new ItemVO{ ID = TargetKind.Soul1, Count = 200},

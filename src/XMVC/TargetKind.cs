@@ -10,8 +10,8 @@ namespace XMVC
         public const int Soul1 = 1;
         public const int Soul2 = 2;
         // Sign-in gifts; DailyAward's sound list covers ids 0 to 4 only.
-        public const int Hha_Bogey_Lovely = 3;
-        public const int Hha_Weaken_Poison_Crazy = 4;
+        public const int Crystal = 3;
+        public const int ReviveCrystal = 4;
         // First and last rune item; the runes lie in between.
         public const int ColdDecFire = 6;
         public const int ThunderCherry = 11;
