@@ -52,7 +52,7 @@ namespace XMVC
         {
             List<RewardVo> result = new List<RewardVo>
             {
-                new RewardVo{ID = 0,Count= 600}
+                new RewardVo{ID = TargetKind.Coin,Count= 600}
             };
 
             if (playerInfoProxy != null)

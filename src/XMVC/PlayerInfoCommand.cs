@@ -60,12 +60,12 @@ namespace XMVC
 			case "CommandPlayerRelive": //玩家复活
 				// Revival uses one of item 4 from the bag and fully restores Hp. Without that
 				// item, nothing happens.
-				if (playerInfoProxy.PlayerInfo.Bags != null && playerInfoProxy.PlayerInfo.Bags.ContainsKey(4))
+				if (playerInfoProxy.PlayerInfo.Bags != null && playerInfoProxy.PlayerInfo.Bags.ContainsKey(TargetKind.ReviveCrystal))
 				{
-					ItemVO item = playerInfoProxy.PlayerInfo.Bags[4];
+					ItemVO item = playerInfoProxy.PlayerInfo.Bags[TargetKind.ReviveCrystal];
 					if (item != null && item.Count > 0)
 					{
-						playerInfoProxy.UpdateItem(4, -1);
+						playerInfoProxy.UpdateItem(TargetKind.ReviveCrystal, -1);
 						playerInfoProxy.PlayerInfo.Hp = playerInfoProxy.PlayerInfo.MaxHp;
 						XApplication.GetInstance().CoreFacade.Relive();
 						XApplication.GetInstance().SendNotification("EventPlayerInfoChange", playerInfoProxy.PlayerInfo);

@@ -1002,16 +1002,16 @@ namespace XMVC
             // is ignored.
             switch (id)
             {
-                case 0://金币
+                case TargetKind.Coin://金币
                     GetCoin(count);
                     break;
-                case 1://红魂
+                case TargetKind.Soul1://红魂
                     GetRedSoul(count);
                     break;
-                case 2://蓝魂
+                case TargetKind.Soul2://蓝魂
                     GetBlueSoul(count);
                     break;
-                case 3://水晶
+                case TargetKind.Crystal://水晶
                     GetCrystal(count);
                     break;
                 default:

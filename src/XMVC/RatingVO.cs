@@ -28,7 +28,7 @@ namespace XMVC
                 if (RateFunction != null)
                 {
                     PlayerInfoProxy proxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
-                    proxy.UpdateItem(3, 100);
+                    proxy.UpdateItem(TargetKind.Crystal, 100);
                     XPlayerPrefs.SaveAll();
                 }
             }
