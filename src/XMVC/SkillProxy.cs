@@ -43,10 +43,10 @@ namespace XMVC
 			if (skills.ContainsKey(oldId))
 			{
 				SkillVO skillVO = skills[oldId];
-				XDB.Skill newSkillVO = XDB.DBFacade.Instance.SkillDB.Get(newId);
+				XDB.Skill newSkill = XDB.DBFacade.Instance.SkillDB.Get(newId);
 				// A skill is replaced only by another level of the same SkillId. The existing
 				// SkillVO moves to the new key.
-				if (newSkillVO != null && skillVO.SkillDB != null && newSkillVO.SkillId == skillVO.SkillDB.SkillId)
+				if (newSkill != null && skillVO.SkillDB != null && newSkill.SkillId == skillVO.SkillDB.SkillId)
 				{
 					skillVO.SetSkill(newId);
 					skills.Remove(oldId);
