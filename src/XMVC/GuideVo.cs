@@ -14,13 +14,13 @@ namespace XMVC
         static GuideVo()
         {
             IsGuide = new int[15];
-            string result = XPlayerPrefs.GetString("IsGuide", "");
-            if (string.IsNullOrEmpty(result))
+            string saved = XPlayerPrefs.GetString("IsGuide", "");
+            if (string.IsNullOrEmpty(saved))
                 return;
-            string[] arr = result.Split(new char[] { ',' });
-            for (int i = 0; i < arr.Length; i++)
+            string[] values = saved.Split(new char[] { ',' });
+            for (int i = 0; i < values.Length; i++)
             {
-                IsGuide[i] = Convert.ToInt32(arr[i]);
+                IsGuide[i] = Convert.ToInt32(values[i]);
             }
         }
 

@@ -50,9 +50,9 @@ namespace XMVC
 
                     proxy.CurrentScene = (int)notification.Body;
 
-                    XDB.SmallPass pass1 = XDB.DBFacade.Instance.SmallPassDB.Get(proxy.CurrentScene);
+                    XDB.SmallPass pass = XDB.DBFacade.Instance.SmallPassDB.Get(proxy.CurrentScene);
 
-                    if (pass1 != null)
+                    if (pass != null)
                     {
                         PlayerInfoProxy playerInfoProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
                         playerInfoProxy.RemoveBuffAll();
@@ -63,7 +63,7 @@ namespace XMVC
                         playerInfoProxy.CoinNumToEnterHiddenScene = proxy.RunSceneDB.CutoverNeedCoin;
                         playerInfoProxy.InHiddenSceneTime = proxy.RunSceneDB.CutoverNeedTime;
                         playerInfoProxy.EnterHiddenSceneNum = 0;
-                        SceneWraper.Load(pass1.SceneId, pass1.FightId);
+                        SceneWraper.Load(pass.SceneId, pass.FightId);
                     }
                     break;
                 case Events.Quit_Scene_G:

@@ -28,19 +28,19 @@ namespace XMVC
             DBFacade.Instance.LoadSkill(ResourceWraper.LoadText("Config/Skill"));
             DBFacade.Instance.LoadPropertyUpgrade(ResourceWraper.LoadText("Config/PropertyUpgrade"));
 
-            PlayerInfoProxy pProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
-            if (pProxy != null)
+            PlayerInfoProxy playerInfoProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
+            if (playerInfoProxy != null)
             {
-                pProxy.SetPlayer();
+                playerInfoProxy.SetPlayer();
                 // A player with no skill array simply gets no skills added to the skill store.
-                if (pProxy.PlayerInfo.Skills != null)
+                if (playerInfoProxy.PlayerInfo.Skills != null)
                 {
-                    SkillProxy sProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerSkills) as SkillProxy;
-                    if (sProxy != null)
+                    SkillProxy skillProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerSkills) as SkillProxy;
+                    if (skillProxy != null)
                     {
-                        for (int i = 0, count = pProxy.PlayerInfo.Skills.Length; i < count; ++i)
+                        for (int i = 0, count = playerInfoProxy.PlayerInfo.Skills.Length; i < count; ++i)
                         {
-                            sProxy.AddSKill(pProxy.PlayerInfo.Skills[i]);
+                            skillProxy.AddSKill(playerInfoProxy.PlayerInfo.Skills[i]);
                         }
                     }
                 }
