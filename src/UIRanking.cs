@@ -89,7 +89,7 @@ public class UIRanking : UIBase, IXMediator
         // The cast is unchecked, so a param of another type throws here. A null param is allowed
         // and leaves byRank null.
         byRank = (ByRank)param;
-        ((Facade)(XApplication.GetInstance())).SendNotification("CommandGetRank", rankType);
+        XApplication.GetInstance().SendNotification("CommandGetRank", rankType);
         SwitchState();
         // The panel is placed 200 units above the tween start, so the first frame does not flash
         // at the resting spot before the slide-in begins.
@@ -153,7 +153,7 @@ public class UIRanking : UIBase, IXMediator
     {
         if (rankProxy == null)
         {
-            rankProxy = ((Facade)XApplication.GetInstance()).RetrieveProxy(XApplication.ProxyRank) as RankProxy;
+            rankProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyRank) as RankProxy;
         }
         switch (key)
         {
@@ -168,82 +168,82 @@ public class UIRanking : UIBase, IXMediator
 
     private void InitData()
     {
-        string temp = string.Empty;
+        string account = string.Empty;
         if (rankVO != null)
         {
             CreateInstantiate(rankVO.Ranks.Length);
             // Account names are cut to their first five characters; shorter ones are shown whole.
             // A null name still throws.
-            temp = rankVO.MyRank.Account;
-            SetOwn(rankVO.MyRank.Rank, temp.Length > 5 ? temp.Substring(0, 5) : temp, rankVO.MyRank.ScoreNum);
+            account = rankVO.MyRank.Account;
+            SetOwn(rankVO.MyRank.Rank, account.Length > 5 ? account.Substring(0, 5) : account, rankVO.MyRank.ScoreNum);
             for (int i = 0; i < rankVO.Ranks.Length; i++)
             {
-                temp = rankVO.Ranks[i].Account;
-                temp = temp.Length > 5 ? temp.Substring(0, 5) : temp;
+                account = rankVO.Ranks[i].Account;
+                account = account.Length > 5 ? account.Substring(0, 5) : account;
                 // Ranks 1 to 3 use the decorative rank font. Ranks from 4 on use the plain font.
                 // Only the rank font and rank colour differ between the two branches.
                 if (rankVO.Ranks[i].Rank < 4)
                 {
                     dictRanks[i].SetInfo(string.Empty + rankVO.Ranks[i].Rank, fontRank, new Color32(255, 255, 255, 255),
-                        temp, new Color32(206, 176, 116, 255), string.Empty + rankVO.Ranks[i].ScoreNum, new Color32(255, 253, 236, 255));
+                        account, new Color32(206, 176, 116, 255), string.Empty + rankVO.Ranks[i].ScoreNum, new Color32(255, 253, 236, 255));
                 }
                 else
                 {
                     dictRanks[i].SetInfo(string.Empty + rankVO.Ranks[i].Rank, fontYahei, new Color32(255, 253, 236, 255),
-                        temp, new Color32(206, 176, 116, 255), string.Empty + rankVO.Ranks[i].ScoreNum, new Color32(255, 253, 236, 255));
+                        account, new Color32(206, 176, 116, 255), string.Empty + rankVO.Ranks[i].ScoreNum, new Color32(255, 253, 236, 255));
                 }
             }
         }
     }
 
     /// <summary>
-    /// Resizes the pool of cloned rows to exactly Max. Existing rows are reused, missing ones are
+    /// Resizes the pool of cloned rows to exactly max. Existing rows are reused, missing ones are
     /// cloned from the template, and surplus ones are destroyed from the highest index down.
-    /// Example: with 8 rows and Max = 5, rows 7, 6 and 5 are destroyed.
+    /// Example: with 8 rows and max = 5, rows 7, 6 and 5 are destroyed.
     /// </summary>
-    private void CreateInstantiate(int Max)
+    private void CreateInstantiate(int max)
     {
-        if (dictRanks.Count < Max)
+        if (dictRanks.Count < max)
         {
-            GameObject tempGo;
-            RankPrefab tempRank;
-            for (int i = dictRanks.Count; i < Max; i++)
+            GameObject rowObject;
+            RankPrefab row;
+            for (int i = dictRanks.Count; i < max; i++)
             {
-                tempGo = Instantiate(rankPrefab.gameObject) as GameObject;
+                rowObject = Instantiate(rankPrefab.gameObject);
                 // Clones go under the template's parent and take its position; the parent's layout
                 // is what separates them visually.
-                tempGo.transform.parent = rankPrefab.transform.parent;
-                tempGo.transform.position = rankPrefab.transform.position;
-                tempGo.transform.localScale = Vector3.one;
+                rowObject.transform.parent = rankPrefab.transform.parent;
+                rowObject.transform.position = rankPrefab.transform.position;
+                rowObject.transform.localScale = Vector3.one;
                 // The row object is named after its index. For example, the third row is named
                 // "2".
-                tempGo.transform.name = string.Empty + i;
+                rowObject.transform.name = string.Empty + i;
                 // The template is hidden after the first list, so a later clone starts hidden too.
-                Helper.SetActiveSelf(tempGo, true);
-                tempRank = tempGo.GetComponent<RankPrefab>();
-                dictRanks.Add(i, tempRank);
+                Helper.SetActiveSelf(rowObject, true);
+                row = rowObject.GetComponent<RankPrefab>();
+                dictRanks.Add(i, row);
             }
         }
-        if (dictRanks.Count > Max)
+        if (dictRanks.Count > max)
         {
-            for (int i = dictRanks.Count - 1; i >= Max; i--)
+            for (int i = dictRanks.Count - 1; i >= max; i--)
             {
                 Destroy(dictRanks[i].gameObject);
                 dictRanks.Remove(i);
             }
         }
-        // The template row is only a source for cloning and is hidden every time, even when Max is
+        // The template row is only a source for cloning and is hidden every time, even when max is
         // 0.
         Helper.SetActiveSelf(rankPrefab.gameObject, false);
     }
 
-    private void SetOwn(int location,string name,int value)
+    private void SetOwn(int rank,string name,int value)
     {
         // A rank of 0 or a name equal to the empty string leaves the previous text in place. The
         // score is always written.
-        if (itemOwn[0] != null && location != 0)
+        if (itemOwn[0] != null && rank != 0)
         {
-            itemOwn[0].text = string.Empty + location;
+            itemOwn[0].text = string.Empty + rank;
         }
         if (itemOwn[1] != null && name != string.Empty)
         {
@@ -255,12 +255,12 @@ public class UIRanking : UIBase, IXMediator
         }
         // Same thresholds as the list. Ranks 1 to 3 use the rank font in white. Ranks from 4 on
         // use the plain font in green. Rank 0 or a negative rank keeps the previous styling.
-        if (location > 0 && location < 4)
+        if (rank > 0 && rank < 4)
         {
             itemOwn[0].font = fontRank;
             itemOwn[0].color = new Color32(255, 255, 255, 255);
         }
-        else if (location >= 4)
+        else if (rank >= 4)
         {
             itemOwn[0].font = fontYahei;
             itemOwn[0].color = new Color32(169, 227, 59, 255);
@@ -326,22 +326,22 @@ public class UIRanking : UIBase, IXMediator
             // rankType is updated before the request, so the tab highlight changes right away; the
             // list refreshes later when the reply arrives.
             rankType = RankType.Fight;
-            ((Facade)(XApplication.GetInstance())).SendNotification("CommandGetRank", RankType.Fight);
+            XApplication.GetInstance().SendNotification("CommandGetRank", RankType.Fight);
         }
         else if (go == byStar.gameObject)
         {
             rankType = RankType.Star;
-            ((Facade)(XApplication.GetInstance())).SendNotification("CommandGetRank", RankType.Star);
+            XApplication.GetInstance().SendNotification("CommandGetRank", RankType.Star);
         }
         else if (go == byLevel.gameObject)
         {
             rankType = RankType.Level;
-            ((Facade)(XApplication.GetInstance())).SendNotification("CommandGetRank", RankType.Level);
+            XApplication.GetInstance().SendNotification("CommandGetRank", RankType.Level);
         }
         else if (go == byDistance.gameObject)
         {
             rankType = RankType.Distance;
-            ((Facade)(XApplication.GetInstance())).SendNotification("CommandGetRank", RankType.Distance);
+            XApplication.GetInstance().SendNotification("CommandGetRank", RankType.Distance);
         }
         else if (go == mask.gameObject)
         {
