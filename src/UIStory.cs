@@ -40,7 +40,7 @@ public class UIStory : UIBase
     /// <summary>
     /// The text starts 320 units below the centre and rises 10 units per second.
     /// </summary>
-    private Vector3 tempOffset = new Vector3(0f, -320f, 0f);
+    private Vector3 remarkPosition = new Vector3(0f, -320f, 0f);
     private bool firstPhase = true;
     private bool secondPhase = false;
     private float effectAlpha;
@@ -198,7 +198,7 @@ public class UIStory : UIBase
                             }
                             else if (i == 3)
                             {
-                                SetThrid();
+                                SetThird();
                             }
                             else if (i == 4)
                             {
@@ -222,8 +222,8 @@ public class UIStory : UIBase
         {
             if (firstPhase)
             {
-                tempOffset.y += Time.deltaTime * 10f;
-                remark.transform.localPosition = tempOffset;
+                remarkPosition.y += Time.deltaTime * 10f;
+                remark.transform.localPosition = remarkPosition;
                 // After 13.5 seconds the second page begins. It uses the second music clip, a
                 // reset text position and new text, and its image fades in on slot 1.
                 if (Time.time - firstTime >= 13.5f)
@@ -236,7 +236,7 @@ public class UIStory : UIBase
                     {
                         audioBack.Play();
                     }
-                    tempOffset = new Vector3(0f, -320f, 0f);
+                    remarkPosition = new Vector3(0f, -320f, 0f);
                     hideTime = Time.time;
                     effectAlpha = 0f;
                     remark.alpha = 1f;
@@ -254,8 +254,8 @@ public class UIStory : UIBase
                 Helper.SetActive(background.gameObject, false);
                 Helper.SetActive(background2.gameObject, true);
                 background2.GetComponent<Collider>().enabled = false;
-                tempOffset.y += Time.deltaTime * 10f;
-                remark.transform.localPosition = tempOffset;
+                remarkPosition.y += Time.deltaTime * 10f;
+                remark.transform.localPosition = remarkPosition;
                 // After 13 seconds the state is reset for the next opening, with the first page's
                 // text put back, and the screen goes to the small map.
                 if (Time.time - secondTime >= 13f)
@@ -263,7 +263,7 @@ public class UIStory : UIBase
                     isVis = true;
                     firstPhase = true;
                     secondPhase = false;
-                    tempOffset = new Vector3(0f, -320f, 0f);
+                    remarkPosition = new Vector3(0f, -320f, 0f);
                     arrayVis[1] = false;
                     background2.alpha = 0f;
                     remark.alpha = 1f;
@@ -300,14 +300,14 @@ public class UIStory : UIBase
             audioBack.Play();
         }
         Helper.SetActive(background.gameObject, true);
-        BoxCollider tempCollider = background.GetComponent<Collider>() as BoxCollider;
-        tempCollider.enabled = true;
+        BoxCollider backgroundCollider = background.GetComponent<Collider>() as BoxCollider;
+        backgroundCollider.enabled = true;
         hideTime = Time.time;
         if (property.ID == 1)
         {
             // The first page of the opening cannot be clicked away. IDs 2 to 4 can be skipped with
             // a click.
-            tempCollider.enabled = false;
+            backgroundCollider.enabled = false;
             arrayVis[0] = true;
             background.mainTexture = tempTexture;
         }
@@ -332,9 +332,9 @@ public class UIStory : UIBase
         }
     }
 
-    private void OnClick(GameObject obj)
+    private void OnClick(GameObject go)
     {
-        if (obj == background.gameObject)
+        if (go == background.gameObject)
         {
             if (property != null)
             {
@@ -344,7 +344,7 @@ public class UIStory : UIBase
                 }
                 else if (property.ID == 3)
                 {
-                    SetThrid();
+                    SetThird();
                 }
                 else if (property.ID == 4)
                 {
@@ -359,7 +359,7 @@ public class UIStory : UIBase
                 }
             }
         }
-        else if (obj == background2.gameObject)
+        else if (go == background2.gameObject)
         {
             // property is dereferenced without a null check, unlike on the background branch.
             if (property.ID == 1)
@@ -370,14 +370,14 @@ public class UIStory : UIBase
                 //请求签到领奖
                 if (GuideVo.IsGuide[0] == 1)
                 {
-                    ((Facade)(XApplication.GetInstance())).SendNotification("CommandGetSignin");
+                    XApplication.GetInstance().SendNotification("CommandGetSignin");
                 }
                 UIManager.Instance.CloseUI<Login>();
                 UIManager.Instance.ShowUI<Main>();
                 UIManager.Instance.ShowUI<BigMap>();
             }
         }
-        else if (obj == background3.gameObject)
+        else if (go == background3.gameObject)
         {
             if (property.ID == 4)
             {
@@ -400,7 +400,7 @@ public class UIStory : UIBase
     /// <summary>
     /// Leaves the story with BigMapLevel set to 2, then opens the small map.
     /// </summary>
-    private void SetThrid()
+    private void SetThird()
     {
         Close();
         UITool.Instance.BigMapLevel = 2;
