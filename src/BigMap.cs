@@ -24,7 +24,7 @@ public class BigMap : UIBase
 	[SerializeField]UILabel tipRemark;
 
 	//0金币模式，1逃生模式，2符文模式， 3虐杀模式
-	int[] coinNeddStar = new int[3];
+	int[] coinNeedStar = new int[3];
 	/// <summary>
 	/// All three entries are filled, but only index 0 is read. Each mode compares it against
 	/// StarNum[0].
@@ -62,44 +62,44 @@ public class BigMap : UIBase
 		//1、新手引导
 		if (GuideVo.IsGuide[0] == 0 && UITool.Instance.SmallMapLevel == 0)
 		{
-			UIGuide.MoreInfo g1 = new UIGuide.MoreInfo();
-			g1.HandLocalpos = new Vector3(285, -70, 0);
-			g1.ReceiveObj = backGround.gameObject;
-			UIManager.Instance.ShowUI<UIGuide>(g1);
+			UIGuide.MoreInfo guide = new UIGuide.MoreInfo();
+			guide.HandLocalpos = new Vector3(285, -70, 0);
+			guide.ReceiveObj = backGround.gameObject;
+			UIManager.Instance.ShowUI<UIGuide>(guide);
 		}
 		// Each mode guide runs once its guide flag is still zero and the star count meets that
 		// mode's threshold. Several guides can be requested in one OnShow.
-		if (GuideVo.IsGuide[7] == 0 && sceneProxy.StarNum[0] >= coinNeddStar[0])
+		if (GuideVo.IsGuide[7] == 0 && sceneProxy.StarNum[0] >= coinNeedStar[0])
 		{
 			UITool.Instance.IsGuideCoinMode = true;
-			UIGuide.MoreInfo g1 = new UIGuide.MoreInfo();
-			g1.HandLocalpos = new Vector3(475, 115, 0);
-			g1.ReceiveObj = coinMode.gameObject;
-			UIManager.Instance.ShowUI<UIGuide>(g1);
+			UIGuide.MoreInfo guide = new UIGuide.MoreInfo();
+			guide.HandLocalpos = new Vector3(475, 115, 0);
+			guide.ReceiveObj = coinMode.gameObject;
+			UIManager.Instance.ShowUI<UIGuide>(guide);
 		}
 		if (GuideVo.IsGuide[8] == 0 && sceneProxy.StarNum[0] >= escapeNeedStar[0])
 		{
 			UITool.Instance.IsGuideEscapeMode = true;
-			UIGuide.MoreInfo g1 = new UIGuide.MoreInfo();
-			g1.HandLocalpos = new Vector3(475, 0, 0);
-			g1.ReceiveObj = escapeMode.gameObject;
-			UIManager.Instance.ShowUI<UIGuide>(g1);
+			UIGuide.MoreInfo guide = new UIGuide.MoreInfo();
+			guide.HandLocalpos = new Vector3(475, 0, 0);
+			guide.ReceiveObj = escapeMode.gameObject;
+			UIManager.Instance.ShowUI<UIGuide>(guide);
 		}
 		if (GuideVo.IsGuide[9] == 0 && sceneProxy.StarNum[0] >= runeNeedStar[0])
 		{
 			UITool.Instance.IsGuideRuneMode = true;
-			UIGuide.MoreInfo g1 = new UIGuide.MoreInfo();
-			g1.HandLocalpos = new Vector3(475, -90, 0);
-			g1.ReceiveObj = runeMode.gameObject;
-			UIManager.Instance.ShowUI<UIGuide>(g1);
+			UIGuide.MoreInfo guide = new UIGuide.MoreInfo();
+			guide.HandLocalpos = new Vector3(475, -90, 0);
+			guide.ReceiveObj = runeMode.gameObject;
+			UIManager.Instance.ShowUI<UIGuide>(guide);
 		}
 		if (GuideVo.IsGuide[10] == 0 && sceneProxy.StarNum[0] >= killNeedStar[0])
 		{
 			UITool.Instance.IsGuideKillMode = true;
-			UIGuide.MoreInfo g1 = new UIGuide.MoreInfo();
-			g1.HandLocalpos = new Vector3(475, -180, 0);
-			g1.ReceiveObj = killMode.gameObject;
-			UIManager.Instance.ShowUI<UIGuide>(g1);
+			UIGuide.MoreInfo guide = new UIGuide.MoreInfo();
+			guide.HandLocalpos = new Vector3(475, -180, 0);
+			guide.ReceiveObj = killMode.gameObject;
+			UIManager.Instance.ShowUI<UIGuide>(guide);
 		}
 	}
 	protected override void OnClose()
@@ -148,18 +148,18 @@ public class BigMap : UIBase
 		}
 
 		//BigPass
-		BigPass bb;
+		BigPass bigPass;
 		// A missing BigPass record leaves that slot at its earlier value. On the first load that
 		// value is 0, which means always unlocked.
 		for (int i = 0; i < 3; i++)
 		{
-			bb = DBFacade.Instance.BigPassDB.Get(i);
-			if (bb != null)
+			bigPass = DBFacade.Instance.BigPassDB.Get(i);
+			if (bigPass != null)
 			{
-				coinNeddStar[i] = bb.CoinModeStar;
-				escapeNeedStar[i] = bb.FightNeedStar;
-				runeNeedStar[i] = bb.SoulNeedStar;
-				killNeedStar[i] = bb.KillNeedStar;
+				coinNeedStar[i] = bigPass.CoinModeStar;
+				escapeNeedStar[i] = bigPass.FightNeedStar;
+				runeNeedStar[i] = bigPass.SoulNeedStar;
+				killNeedStar[i] = bigPass.KillNeedStar;
 			}
 		}
 		#region 背景
@@ -183,31 +183,31 @@ public class BigMap : UIBase
 		{
 			backGround.spriteName = "BigMap_bg_level1";
 			effectBack.spriteName = "Effect_Map_01";
-			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou")) as GameObject;
-			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing")) as GameObject;
-            stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing")) as GameObject;
+			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou"));
+			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing"));
+            stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing"));
 		}
 		else if (sceneProxy.CurrentProgressMap == 1)
 		{
 			backGround.spriteName = "BigMap_bg_level2";
 			effectBack.spriteName = "Effect_Map_02";
-			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan")) as GameObject;
-			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou")) as GameObject;
-			stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing")) as GameObject;
+			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan"));
+			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou"));
+			stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing"));
 		}
 		else if (sceneProxy.CurrentProgressMap == 2)
 		{
 			backGround.spriteName = "BigMap_bg_level3";
 			effectBack.spriteName = "Effect_Map_03";
-			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan")) as GameObject;
-			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan")) as GameObject;
+			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan"));
+			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan"));
 			if (sceneProxy.CurrentProgressMap2 < 89)
 			{
-				stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou")) as GameObject;
+				stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou"));
 			}
 			else
 			{
-				stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan")) as GameObject;
+				stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan"));
 			}
 		}
 		// The icons share the backdrop's parent so they move and draw with the map. The positions
@@ -239,7 +239,7 @@ public class BigMap : UIBase
 				Helper.SetActive(tipText, true);
 				if (needStar != null)
 				{
-					needStar.text = string.Empty + sceneProxy.StarNum[0] + "/" + coinNeddStar[0];
+					needStar.text = string.Empty + sceneProxy.StarNum[0] + "/" + coinNeedStar[0];
 				}
 				if (tipRemark != null)
 				{
@@ -249,7 +249,7 @@ public class BigMap : UIBase
 			else
 			{
 				Helper.SetActive(tipText, false);
-				if (sceneProxy.StarNum[0] >= coinNeddStar[0])
+				if (sceneProxy.StarNum[0] >= coinNeedStar[0])
 				{
 					// SmallMapLevel values 200 to 203 mark a bonus mode instead of a stage.
 					// ByWhatInto records that the entry came from the world map.
@@ -356,10 +356,10 @@ public class BigMap : UIBase
 			// give (256,128). The texture must be readable for GetPixel.
 			pos.x = pos.x / Screen.width * textBack.width;
 			pos.y = pos.y / Screen.height * textBack.height;
-			Color32 testColor = textBack.GetPixel((int)pos.x, (int)pos.y);
+			Color32 regionColor = textBack.GetPixel((int)pos.x, (int)pos.y);
 			// Only exact pure blue, green or red pixels select a region. Blended edge pixels or
 			// any other colour do nothing.
-			if (testColor == Color.blue)
+			if (regionColor == Color.blue)
 			{
 				// A region opens only when CurrentProgressMap has reached its index: blue needs 0,
 				// green needs 1 and red needs 2.
@@ -375,7 +375,7 @@ public class BigMap : UIBase
 					UIManager.Instance.ShowUI<SmallMap>();
 				}
 			}
-			else if (testColor == Color.green)
+			else if (regionColor == Color.green)
 			{
 				if (sceneProxy.CurrentProgressMap >= 1)
 				{
@@ -386,7 +386,7 @@ public class BigMap : UIBase
 					UIManager.Instance.ShowUI<SmallMap>();
 				}
 			}
-			else if (testColor == Color.red)
+			else if (regionColor == Color.red)
 			{
 				if (sceneProxy.CurrentProgressMap >= 2)
 				{
