@@ -241,7 +241,7 @@ public class SmallMap : UIBase, IXMediator {
     /// Per-level cursor into that level's path dots for the step-by-step reveal. It is reset to 0
     /// when a reveal finishes.
     /// </summary>
-    private int[] count = new int[90];
+    private int[] pathCursor = new int[90];
 
     private SceneProxy sceneProxy;
 
@@ -249,7 +249,7 @@ public class SmallMap : UIBase, IXMediator {
     /// Star thresholds per region (index = BigMapLevel) for each game mode, filled from BigPassDB
     /// in OnShow.
     /// </summary>
-    private int[] coinNeddStar = new int[3];
+    private int[] coinNeedStar = new int[3];
     private int[] escapeNeedStar = new int[3];
     private int[] runeNeedStar = new int[3];
     private int[] killNeedStar = new int[3];
@@ -263,7 +263,7 @@ public class SmallMap : UIBase, IXMediator {
     private int tempAwardID = -1;
     private int tempAwardNum = -1;
     private int tempAwardFly = -1;
-    private GameObject tempEffectObj;
+    private GameObject rewardEffect;
 
     /// <summary>
     /// Builds the 90 level buttons once, at the positions of the mapLevel anchors, then hides the
@@ -283,7 +283,7 @@ public class SmallMap : UIBase, IXMediator {
         for (int i = 0; i < 90; i++) {
             // The prefab is cloned while still active, so the copies start active. It is hidden
             // only after the loop.
-            GameObject go = Instantiate(levelPrefab.gameObject) as GameObject;
+            GameObject go = Instantiate(levelPrefab.gameObject);
             go.transform.parent = mapLevel[i].transform.parent;
             go.transform.position = mapLevel[i].transform.position;
             go.transform.localScale = Vector3.one;
@@ -297,10 +297,10 @@ public class SmallMap : UIBase, IXMediator {
             listener.RegisterPress(OnPress);
 
             if (i == 0) {
-                count[i] = -1;
+                pathCursor[i] = -1;
             }
             else {
-                count[i] = 0;
+                pathCursor[i] = 0;
             }
         }
 
@@ -323,16 +323,16 @@ public class SmallMap : UIBase, IXMediator {
             sceneProxy = (XApplication.GetInstance().RetrieveProxy(XApplication.ProxyScene) as SceneProxy);
         }
 
-        BigPass bigDB = null;
+        BigPass bigPass = null;
         for (int i = 0; i < 3; i++) {
-            bigDB = DBFacade.Instance.BigPassDB.Get(i);
+            bigPass = DBFacade.Instance.BigPassDB.Get(i);
             // A missing BigPass row leaves that region's thresholds at their previous value, which
             // is 0 before the first load.
-            if (bigDB != null) {
-                coinNeddStar[i] = bigDB.CoinModeStar;
-                escapeNeedStar[i] = bigDB.FightNeedStar;
-                runeNeedStar[i] = bigDB.SoulNeedStar;
-                killNeedStar[i] = bigDB.KillNeedStar;
+            if (bigPass != null) {
+                coinNeedStar[i] = bigPass.CoinModeStar;
+                escapeNeedStar[i] = bigPass.FightNeedStar;
+                runeNeedStar[i] = bigPass.SoulNeedStar;
+                killNeedStar[i] = bigPass.KillNeedStar;
             }
         }
 
@@ -375,7 +375,7 @@ public class SmallMap : UIBase, IXMediator {
     /// </summary>
     private void InitData() {
         string iconStr = string.Empty;
-        int tempPos = -1;
+        int slashIndex = -1;
         Icon icon = null;
 
         int curMaxLevel = -1;
@@ -391,11 +391,11 @@ public class SmallMap : UIBase, IXMediator {
             curMaxLevel = 90;
         }
 
-        SmallPass smallDB = null;
+        SmallPass smallPass = null;
         for (int i = curMaxLevel - 30; i < curMaxLevel; i++) {
-            smallDB = DBFacade.Instance.SmallPassDB.Get(i);
-            if (smallDB != null) {
-                icon = DBFacade.Instance.IconDB.Get(smallDB.Icon);
+            smallPass = DBFacade.Instance.SmallPassDB.Get(i);
+            if (smallPass != null) {
+                icon = DBFacade.Instance.IconDB.Get(smallPass.Icon);
             }
             if (icon != null) {
                 iconStr = icon.IconPath;
@@ -403,8 +403,8 @@ public class SmallMap : UIBase, IXMediator {
                     // Keeps the part of the path after the first '/', for example "Icons/lv3"
                     // becomes "lv3". With no '/', IndexOf gives -1 and the +1 turns it into 0, so
                     // the whole string is kept.
-                    tempPos = iconStr.IndexOf("/");
-                    iconStr = iconStr.Substring(tempPos += 1);
+                    slashIndex = iconStr.IndexOf("/");
+                    iconStr = iconStr.Substring(slashIndex += 1);
                     levels[i].SetIcon(iconStr + "_normal", iconStr + "_disable");
                     levels[i].SetLock(false);
                 }
@@ -423,7 +423,7 @@ public class SmallMap : UIBase, IXMediator {
         // Each mode guide shows once the first region's stars reach that mode's threshold and the
         // guide has not been done yet. When several apply, the sprite set by the last matching
         // check is the one left showing.
-        if (GuideVo.IsGuide[7] == 0 && sceneProxy.StarNum[0] >= coinNeddStar[0]) {
+        if (GuideVo.IsGuide[7] == 0 && sceneProxy.StarNum[0] >= coinNeedStar[0]) {
             UITool.Instance.IsGuideCoinMode = true;
             guideRemark.spriteName = "Icon_jinbimoshi";
             Helper.SetActive(guideRemark.transform.parent.gameObject, true);
@@ -554,12 +554,12 @@ public class SmallMap : UIBase, IXMediator {
     /// stops repeating.
     /// </summary>
     private void ShowPath() {
-        dictLevelPath[pathByLevel][count[pathByLevel]].spriteName = "Icon_point_normal";
-        if (count[pathByLevel] < dictLevelPath[pathByLevel].Length - 1) {
-            count[pathByLevel] += 1;
+        dictLevelPath[pathByLevel][pathCursor[pathByLevel]].spriteName = "Icon_point_normal";
+        if (pathCursor[pathByLevel] < dictLevelPath[pathByLevel].Length - 1) {
+            pathCursor[pathByLevel] += 1;
         }
         else {
-            count[pathByLevel] = 0;
+            pathCursor[pathByLevel] = 0;
             levels[pathByLevel].SetEnable(true);
             CancelInvoke("ShowPath");
         }
@@ -714,49 +714,49 @@ public class SmallMap : UIBase, IXMediator {
     /// 20-star reward.
     /// </summary>
     private void UpdateAward() {
-        BigPass dta = DBFacade.Instance.BigPassDB.Get(UITool.Instance.BigMapLevel);
-        if (dta == null) {
+        BigPass bigPass = DBFacade.Instance.BigPassDB.Get(UITool.Instance.BigMapLevel);
+        if (bigPass == null) {
             return;
         }
 
-        int exceptionLevel = sceneProxy.RewardRecord[UITool.Instance.BigMapLevel];
-        if (exceptionLevel >= dta.AwardIDs.Length) {
+        int rewardIndex = sceneProxy.RewardRecord[UITool.Instance.BigMapLevel];
+        if (rewardIndex >= bigPass.AwardIDs.Length) {
             reward.isEnabled = false;
-            Helper.SetActive(tempEffectObj, false);
-            tempRewardName = DBFacade.Instance.IconDB.Get(DBFacade.Instance.StuffDB.Get(dta.AwardIDs[exceptionLevel - 1]).Icon).Name + "*" + dta.AwardNums[exceptionLevel - 1];
+            Helper.SetActive(rewardEffect, false);
+            tempRewardName = DBFacade.Instance.IconDB.Get(DBFacade.Instance.StuffDB.Get(bigPass.AwardIDs[rewardIndex - 1]).Icon).Name + "*" + bigPass.AwardNums[rewardIndex - 1];
             return;
         }
-        reward.isEnabled = sceneProxy.StarNum[UITool.Instance.BigMapLevel] >= dta.AwardStars[exceptionLevel];
+        reward.isEnabled = sceneProxy.StarNum[UITool.Instance.BigMapLevel] >= bigPass.AwardStars[rewardIndex];
 
         Helper.SetActiveSelf(awardState.gameObject, !reward.isEnabled);
 
         if (reward.isEnabled) {
             // The glow effect is created on first use and then only toggled.
-            if (tempEffectObj == null) {
-                tempEffectObj = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_Attack")) as GameObject;
-                tempEffectObj.transform.parent = reward.transform.parent;
-                tempEffectObj.transform.position = reward.transform.position;
+            if (rewardEffect == null) {
+                rewardEffect = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_Attack"));
+                rewardEffect.transform.parent = reward.transform.parent;
+                rewardEffect.transform.position = reward.transform.position;
             }
-            Helper.SetActive(tempEffectObj, true);
+            Helper.SetActive(rewardEffect, true);
         } else {
-            if (tempEffectObj != null) {
-                Helper.SetActive(tempEffectObj, false);
+            if (rewardEffect != null) {
+                Helper.SetActive(rewardEffect, false);
             }
         }
 
-        tempAwardStar = dta.AwardStars[exceptionLevel];
-        tempAwardID = dta.AwardIDs[exceptionLevel];
-        tempAwardNum = dta.AwardNums[exceptionLevel];
+        tempAwardStar = bigPass.AwardStars[rewardIndex];
+        tempAwardID = bigPass.AwardIDs[rewardIndex];
+        tempAwardNum = bigPass.AwardNums[rewardIndex];
         // tempAwardFly is the count of the milestone before the current one. After a claim
         // advances the record, this is the count of the reward just taken, and it is used with
         // that reward's icon in the reward name.
-        if (exceptionLevel != 0) {
-            tempAwardFly = dta.AwardNums[exceptionLevel - 1];
-            tempRewardName = DBFacade.Instance.IconDB.Get(DBFacade.Instance.StuffDB.Get(dta.AwardIDs[exceptionLevel - 1]).Icon).Name + "*" + tempAwardFly;
+        if (rewardIndex != 0) {
+            tempAwardFly = bigPass.AwardNums[rewardIndex - 1];
+            tempRewardName = DBFacade.Instance.IconDB.Get(DBFacade.Instance.StuffDB.Get(bigPass.AwardIDs[rewardIndex - 1]).Icon).Name + "*" + tempAwardFly;
         }
 
         if (haveStar != null) {
-            haveStar.text = string.Empty + dta.AwardStars[exceptionLevel];
+            haveStar.text = string.Empty + bigPass.AwardStars[rewardIndex];
         }
 
         Stuff stuff = DBFacade.Instance.StuffDB.Get(tempAwardID);
