@@ -34,7 +34,7 @@ public class Rune : UIBase, IXMediator
     /// </summary>
     private int currentRune = 0;
     private Dictionary<int, string> dictRuneIcon = new Dictionary<int, string>();
-    private Dictionary<int, string> dictRuenName = new Dictionary<int, string>();
+    private Dictionary<int, string> dictRuneName = new Dictionary<int, string>();
     private Dictionary<int, string[]> dictRuneRemark = new Dictionary<int, string[]>();
     private Dictionary<int, string[]> dictRuneNextRemark = new Dictionary<int, string[]>();
 
@@ -75,7 +75,7 @@ public class Rune : UIBase, IXMediator
     private GameObject SuccesEffect;
 
     private PlayerInfoVO playVO = null;
-    private int doCount = 0;
+    private int initCount = 0;
     #endregion
 
     #region [方法关闭窗口接口实现]
@@ -107,7 +107,7 @@ public class Rune : UIBase, IXMediator
     {
         base.Init();
         dictRuneIcon.Clear();
-        dictRuenName.Clear();
+        dictRuneName.Clear();
         dictRuneRemark.Clear();
         dictRuneNextRemark.Clear();
 
@@ -125,10 +125,10 @@ public class Rune : UIBase, IXMediator
         //初始化当前符文的等级
         if (null == playVO)
         {
-            PlayerInfoProxy pfp = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
-            if (null != pfp)
+            PlayerInfoProxy playerProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
+            if (null != playerProxy)
             {
-                playVO = pfp.PlayerInfo;
+                playVO = playerProxy.PlayerInfo;
             }
         }
 
@@ -226,7 +226,7 @@ public class Rune : UIBase, IXMediator
     /// Results are ignored while the panel is hidden. A successful upgrade raises the local level,
     /// capped at 4, without asking the server for the new level.
     /// </summary>
-    public void RefreshMediator(string key, object go)
+    public void RefreshMediator(string key, object param)
     {
         if (false == IsShowing)
         {
@@ -241,8 +241,8 @@ public class Rune : UIBase, IXMediator
         switch (key)
         {
             case "EventCommandResult":
-                CommandResultVo cv = (CommandResultVo)go;
-                if (cv.Result == CommandResoultCode.SUCCESS)
+                CommandResultVo result = (CommandResultVo)param;
+                if (result.Result == CommandResoultCode.SUCCESS)
                 {
                     if (runeLevel[currentRune] < 4)
                     {
@@ -256,14 +256,14 @@ public class Rune : UIBase, IXMediator
                     Helper.SetActive(SuccesEffect, false);
                     Helper.SetActive(SuccesEffect, true);
                 }
-                else if (cv.Result == CommandResoultCode.NOT_ENOUGH_GEM)
+                else if (result.Result == CommandResoultCode.NOT_ENOUGH_GEM)
                 {
                     UIManager.Instance.MutexSecondUI<ConfirmTip>(new ConfirmTip.ConfirmOrCancel()
                     {
                         By = "Gem"
                     });
                 }
-                else if (cv.Result == CommandResoultCode.NOT_ENOUGH_COIN)
+                else if (result.Result == CommandResoultCode.NOT_ENOUGH_COIN)
                 {
                     UIManager.Instance.MutexSecondUI<ConfirmTip>(new ConfirmTip.ConfirmOrCancel()
                     {
@@ -282,15 +282,15 @@ public class Rune : UIBase, IXMediator
     private void InitData()
     {
         //图标和名字
-        string runeIcon = string.Empty;
-        int start = -1;
-        string[] runeRemark;
-        string[] runeNextRemark;
+        string iconPath = string.Empty;
+        int slashIndex = -1;
+        string[] remarks;
+        string[] nextRemarks;
         Icon icon = null;
 
         // The rune tables are built only on the first show. Later shows reuse them, since Add
         // would throw on duplicate keys.
-        if (0 == doCount)
+        if (0 == initCount)
         {
             for (int key = 0; key < 6; key++)
             {
@@ -300,45 +300,45 @@ public class Rune : UIBase, IXMediator
                 {
                     // A missing rune row stops loading midway; the tables are emptied so the next
                     // show builds them again instead of adding keys that are already there.
-                    dictRuenName.Clear();
+                    dictRuneName.Clear();
                     dictRuneIcon.Clear();
                     dictRuneRemark.Clear();
                     dictRuneNextRemark.Clear();
                     return;
                 }
 
-                dictRuenName.Add(key, rune.Name);
+                dictRuneName.Add(key, rune.Name);
 
                 icon = DBFacade.Instance.IconDB.Get(rune.Icon);
                 if (null != icon)
                 {
-                    runeIcon = icon.IconPath;
-                    if (!string.IsNullOrEmpty(runeIcon))
+                    iconPath = icon.IconPath;
+                    if (!string.IsNullOrEmpty(iconPath))
                     {
-                        start = runeIcon.IndexOf("/");
-                        runeIcon = runeIcon.Substring(start += 1);
-                        dictRuneIcon.Add(key, runeIcon);
+                        slashIndex = iconPath.IndexOf("/");
+                        iconPath = iconPath.Substring(slashIndex += 1);
+                        dictRuneIcon.Add(key, iconPath);
                     }
                 }
 
                 // Five levels per rune. The next-level text at level i is the remark of buff i+1.
                 // At the top level it is empty.
-                runeRemark = new string[5];
-                runeNextRemark = new string[5];
+                remarks = new string[5];
+                nextRemarks = new string[5];
                 for (int i = 0; i < 5; i++)
                 {
-                    runeRemark[i] = DBFacade.Instance.BuffDB.Get(rune.BuffIds[i]).Remark;
+                    remarks[i] = DBFacade.Instance.BuffDB.Get(rune.BuffIds[i]).Remark;
                     if (i < 4)
                     {
-                        runeNextRemark[i] = DBFacade.Instance.BuffDB.Get(rune.BuffIds[i + 1]).Remark;
+                        nextRemarks[i] = DBFacade.Instance.BuffDB.Get(rune.BuffIds[i + 1]).Remark;
                     }
                     else
                     {
-                        runeNextRemark[i] = string.Empty;
+                        nextRemarks[i] = string.Empty;
                     }
                 }
-                dictRuneRemark.Add(key, runeRemark);
-                dictRuneNextRemark.Add(key, runeNextRemark);
+                dictRuneRemark.Add(key, remarks);
+                dictRuneNextRemark.Add(key, nextRemarks);
 
             }
 
@@ -351,7 +351,7 @@ public class Rune : UIBase, IXMediator
             //初始化符文名称
             if (null != runeName)
             {
-                runeName.text = dictRuenName[0];
+                runeName.text = dictRuneName[0];
             }
 
             if (null != this.runeRemark)
@@ -367,7 +367,7 @@ public class Rune : UIBase, IXMediator
             }
         }
 
-        doCount++;
+        initCount++;
     }
 
     /// <summary>
@@ -375,10 +375,10 @@ public class Rune : UIBase, IXMediator
     /// </summary>
     private void SwitchData(int key)
     {
-        if (null != runeName && dictRuenName.ContainsKey(key))
+        if (null != runeName && dictRuneName.ContainsKey(key))
         {
 
-            runeName.text = dictRuenName[key];
+            runeName.text = dictRuneName[key];
         }
 
         if (null != runeRemark && dictRuneRemark.ContainsKey(key))
