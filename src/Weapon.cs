@@ -51,7 +51,7 @@ public class Weapon : UIBase ,IXMediator
     /// <summary>
     /// Indexed by meaning: 0 forgeable, 1 equipped, 2 owned but not equipped, 3 missing fragments.
     /// </summary>
-    string[] doState = new string[]{ "Icon_kehecheng", "Icon_yizhuangbei", "Icon_weizhuangbei", "Icon_weihecheng" };
+    string[] stateSprites = new string[]{ "Icon_kehecheng", "Icon_yizhuangbei", "Icon_weizhuangbei", "Icon_weihecheng" };
     bool[] isForgeWeapon = new bool[6];
     /// <summary>
     /// Slot 0 starts owned, equipped and upgradable; RefreshWeaponState overwrites these from
@@ -59,8 +59,8 @@ public class Weapon : UIBase ,IXMediator
     /// </summary>
     bool[] isEquipWeapon = new bool[] { true, false, false, false, false, false};
     bool[] isUpgradeWeapon = new bool[] { true, false, false, false, false, false};
-    int currentWeaponState = -1;
-    int currentGunState = -1;
+    int currentWeapon = -1;
+    int currentGun = -1;
 
     //技能大厅Vec
     Vector3 dragMoveOffset = new Vector3(0f, 102f, 0f);
@@ -105,9 +105,9 @@ public class Weapon : UIBase ,IXMediator
         }
         // Needs playerVO set; if the proxy lookup failed this throws before the mediator is
         // registered.
-        foreach(ItemVO v in playerVO.PassiveSills.Values)
+        foreach(ItemVO skill in playerVO.PassiveSills.Values)
         {
-            gunLevel[v.ID] = v.Level;
+            gunLevel[skill.ID] = skill.Level;
         }
         XApplication.GetInstance().RegisterMediator(this, "EventCommandResult");
         InitGun();
@@ -179,21 +179,21 @@ public class Weapon : UIBase ,IXMediator
         tpPanel.Reset();
     }
 
-    public void RefreshMediator(string key, object go)
+    public void RefreshMediator(string key, object param)
     {
         if (IsShowing)
         {
             switch(key)
             {
                 case "EventCommandResult":
-                    CommandResultVo v = (CommandResultVo)go;
-                    if(v.Result==CommandResoultCode.Success)
+                    CommandResultVo result = (CommandResultVo)param;
+                    if(result.Result==CommandResoultCode.Success)
                     {
-                        if (v.CommandName == "CommandUpgradWeapon")//铸造成功
+                        if (result.CommandName == "CommandUpgradWeapon")//铸造成功
                         {
-                            // Relies on currentWeaponState set by the last click; it is -1 if
+                            // Relies on currentWeapon set by the last click; it is -1 if
                             // nothing was picked and indexing throws.
-                            SuccesEffect.transform.position = weaponItem[currentWeaponState].transform.position;
+                            SuccesEffect.transform.position = weaponItem[currentWeapon].transform.position;
                             
                             // Toggled off then on so the effect restarts even if it is still
                             // active.
@@ -202,23 +202,23 @@ public class Weapon : UIBase ,IXMediator
                             RefreshWeaponState();
                         }
 
-                        if (v.CommandName == "CommandUpgradePassiveSkill")//技能升级成功
+                        if (result.CommandName == "CommandUpgradePassiveSkill")//技能升级成功
                         {
-                            SuccesEffect.transform.position = skillIcon[currentGunState].transform.position;
+                            SuccesEffect.transform.position = skillIcon[currentGun].transform.position;
                             
                             XUtility.Helper.SetActive(SuccesEffect, false);
                             XUtility.Helper.SetActive(SuccesEffect, true);
                             // Level is advanced only on a success result, then the row is redrawn
                             // from the new value.
-                            gunLevel[currentGunState]++;
+                            gunLevel[currentGun]++;
                             RefreshGunState();
                         }
                     }
-                    else if(v.Result==CommandResoultCode.NotGemNumber)
+                    else if(result.Result==CommandResoultCode.NotGemNumber)
                     {
                         UIManager.Instance.MutexSecondUI<ConfirmTip>(new ConfirmTip.ConfirmOrCancel { By = "Gem" });
                     }
-                    else if(v.Result==CommandResoultCode.NotCoinNumber)
+                    else if(result.Result==CommandResoultCode.NotCoinNumber)
                     {
                         UIManager.Instance.MutexSecondUI<ConfirmTip>(new ConfirmTip.ConfirmOrCancel { By = "Coin" });
                     }
@@ -236,31 +236,31 @@ public class Weapon : UIBase ,IXMediator
 
     void InitWeapon()
     {
-        string name = string.Empty;
-        XDB.Weapon w = null;
+        string iconName = string.Empty;
+        XDB.Weapon weapon = null;
         Icon icon = null;
-        int index=-1;
+        int slashIndex=-1;
         // Stops at the first missing weapon record, so later slots get no icon, no fragments entry
         // and no state refresh.
         for (int i = 0; i < 6; i++)
         {
-            w = XDB.DBFacade.Instance.WeaponDB.Get(i);
-            if (w== null)
+            weapon = XDB.DBFacade.Instance.WeaponDB.Get(i);
+            if (weapon== null)
             {
                 return;
             }
-            icon = XDB.DBFacade.Instance.IconDB.Get(w.Icon);
+            icon = XDB.DBFacade.Instance.IconDB.Get(weapon.Icon);
             if (icon!= null)
             {
-                name = icon.IconPath;
-                if (name != string.Empty)
+                iconName = icon.IconPath;
+                if (iconName != string.Empty)
                 {
                     // Keeps only the text after the first slash as the sprite name, e.g.
                     // "atlas/gun01" gives "gun01"; with no slash IndexOf is -1 and the whole path
                     // is kept.
-                    index = name.IndexOf("/");
-                    name = name.Substring(index = index + 1);
-                    weaponIcon[i].spriteName = name;
+                    slashIndex = iconName.IndexOf("/");
+                    iconName = iconName.Substring(slashIndex = slashIndex + 1);
+                    weaponIcon[i].spriteName = iconName;
                 }
                 // Only weapons with an icon record get a fragment list; RefreshWeaponState reads
                 // this for every unowned slot.
@@ -285,12 +285,12 @@ public class Weapon : UIBase ,IXMediator
                 Icon icon = XDB.DBFacade.Instance.IconDB.Get(XDB.DBFacade.Instance.SkillDB.Get(gun.SkillIds[0]).Icon);
                 if (icon != null)
                 {
-                    string name = icon.IconPath;
-                    if (name != string.Empty)
+                    string iconName = icon.IconPath;
+                    if (iconName != string.Empty)
                     {
-                        int index = name.IndexOf("/");
-                        name = name.Substring(index = index + 1);
-                        skillIcon[i].spriteName = name;
+                        int slashIndex = iconName.IndexOf("/");
+                        iconName = iconName.Substring(slashIndex = slashIndex + 1);
+                        skillIcon[i].spriteName = iconName;
                     }
                 }
 
@@ -320,26 +320,26 @@ public class Weapon : UIBase ,IXMediator
     }
 
     /// <summary>
-    /// Redraws only the row at currentGunState, always with level-up sprites, since a learned skill
+    /// Redraws only the row at currentGun, always with level-up sprites, since a learned skill
     /// never returns to the study look.
     /// </summary>
     void RefreshGunState()
     {
-        Gun gun = DBFacade.Instance.GunDB.Get(currentGunState);
+        Gun gun = DBFacade.Instance.GunDB.Get(currentGun);
         if(null!=skillRemark)
         {
-            skillRemark[currentGunState].text = DBFacade.Instance.SkillDB.Get(gun.SkillIds[gunLevel[currentGunState]==0?0:gunLevel[currentGunState]-1]).Remark;
+            skillRemark[currentGun].text = DBFacade.Instance.SkillDB.Get(gun.SkillIds[gunLevel[currentGun]==0?0:gunLevel[currentGun]-1]).Remark;
         }
         if(null!=skillLevel)
         {
-            skillLevel[currentGunState].text = "Lv" + gunLevel[currentGunState];
+            skillLevel[currentGun].text = "Lv" + gunLevel[currentGun];
         }
-        upgrade[currentGunState].normalSprite = "But_shengji_normal";
-        upgrade[currentGunState].hoverSprite = "But_shengji_normal";
-        upgrade[currentGunState].pressedSprite = "But_shengji_pressed";
-        upgrade[currentGunState].disabledSprite = "But_quqianghua_disable";
-        upgrade[currentGunState].UpdateImage();
-        upgrade[currentGunState].isEnabled = gun.SkillIds.Length > gunLevel[currentGunState] && (gun.SkillIds[gunLevel[currentGunState]] != -1);
+        upgrade[currentGun].normalSprite = "But_shengji_normal";
+        upgrade[currentGun].hoverSprite = "But_shengji_normal";
+        upgrade[currentGun].pressedSprite = "But_shengji_pressed";
+        upgrade[currentGun].disabledSprite = "But_quqianghua_disable";
+        upgrade[currentGun].UpdateImage();
+        upgrade[currentGun].isEnabled = gun.SkillIds.Length > gunLevel[currentGun] && (gun.SkillIds[gunLevel[currentGun]] != -1);
        
     }
 
@@ -358,11 +358,11 @@ public class Weapon : UIBase ,IXMediator
 
                 if (playerVO.EquipWeapon == i)
                 {
-                    weaponState[i].spriteName = doState[1];
+                    weaponState[i].spriteName = stateSprites[1];
                 }
                 else
                 {
-                    weaponState[i].spriteName = doState[2];
+                    weaponState[i].spriteName = stateSprites[2];
                 }
                 isUpgradeWeapon[i] = true;
                 isEquipWeapon[i] = true;
@@ -380,14 +380,14 @@ public class Weapon : UIBase ,IXMediator
                     if (!playerVO.Bags.ContainsKey(dictWeaponFrag[i][j]))
                     {
                         weaponIcon[i].color = Color.gray;
-                        weaponState[i].spriteName = doState[3];
+                        weaponState[i].spriteName = stateSprites[3];
                         isForgeWeapon[i] = false;
                         break;
                     }
                 }
                 // j reaches 6 only when no fragment was missing.
                 if (j == 6) {
-                    weaponState[i].spriteName = doState[0];
+                    weaponState[i].spriteName = stateSprites[0];
                     isForgeWeapon[i] = true;
                 }
            }
@@ -398,13 +398,13 @@ public class Weapon : UIBase ,IXMediator
         // The sprites change right after sending the command, without waiting for a result.
         if(ok) //1.装备武器
         {
-            XApplication.GetInstance().SendNotification("CommandEquipWeapon",currentWeaponState);
-            weaponState[currentWeaponState].spriteName = doState[1];
+            XApplication.GetInstance().SendNotification("CommandEquipWeapon",currentWeapon);
+            weaponState[currentWeapon].spriteName = stateSprites[1];
             for (int i = 0; i < 6; i++)
             {
-                if(i!=currentWeaponState&&isEquipWeapon[i])
+                if(i!=currentWeapon&&isEquipWeapon[i])
                 {
-                    weaponState[i].spriteName = doState[2];
+                    weaponState[i].spriteName = stateSprites[2];
                 }
             }
         }          
@@ -415,15 +415,15 @@ public class Weapon : UIBase ,IXMediator
     {
         if(gem)
         {
-            XApplication.GetInstance().SendNotification("CommandUpgradePassiveSkill", new ConsumeVO { ID = currentGunState, Money = MoneyType.E_Gem });
+            XApplication.GetInstance().SendNotification("CommandUpgradePassiveSkill", new ConsumeVO { ID = currentGun, Money = MoneyType.E_Gem });
         }
         else
         {
-            XApplication.GetInstance().SendNotification("CommandUpgradePassiveSkill", new ConsumeVO { ID = currentGunState, Money = MoneyType.E_Coin });
+            XApplication.GetInstance().SendNotification("CommandUpgradePassiveSkill", new ConsumeVO { ID = currentGun, Money = MoneyType.E_Coin });
         }
         // The result has already arrived here and a success has redrawn the row; a skill still
         // unlearned keeps its study look.
-        if (gunLevel[currentGunState] != 0)
+        if (gunLevel[currentGun] != 0)
         {
             RefreshGunState();
         }
@@ -435,10 +435,10 @@ public class Weapon : UIBase ,IXMediator
         {
             // Marks the slot owned locally before the command; the RefreshWeaponState right after
             // rebuilds these flags from player data.
-            isEquipWeapon[currentWeaponState] = true;
-            isUpgradeWeapon[currentWeaponState] = true;
-            weaponState[currentWeaponState].spriteName = doState[0];
-            XApplication.GetInstance().SendNotification("CommandMakeWeapon", currentWeaponState);
+            isEquipWeapon[currentWeapon] = true;
+            isUpgradeWeapon[currentWeapon] = true;
+            weaponState[currentWeapon].spriteName = stateSprites[0];
+            XApplication.GetInstance().SendNotification("CommandMakeWeapon", currentWeapon);
             RefreshWeaponState();
         }
     }
@@ -446,10 +446,10 @@ public class Weapon : UIBase ,IXMediator
     {
         if (go == pullDown)
         {
-            Vector3 vec = draggablePanel.transform.localPosition;
+            Vector3 panelPosition = draggablePanel.transform.localPosition;
             // Scrolls the skill list down by 102 units per press while the panel is at or below y
             // = 220.
-            if (vec.y <= 220)
+            if (panelPosition.y <= 220)
             {
                 draggablePanel.MoveRelative(dragMoveOffset);
             }
@@ -465,7 +465,7 @@ public class Weapon : UIBase ,IXMediator
         {
             if (go == weaponItem[i] && isEquipWeapon[i])
             {
-                currentWeaponState = i;
+                currentWeapon = i;
                 UIManager.Instance.MutexSecondUI<GameMessage>(new GameMessage.OneOrTwo { Fun = EquipOrNot, By = "EquipWeapon" });
             }
             // Forge clicks are handled only for slots 0 to 4, though six forge buttons are
@@ -474,23 +474,23 @@ public class Weapon : UIBase ,IXMediator
             {
                 if (go == forge[i].gameObject)
                 {
-                    currentWeaponState = i;
+                    currentWeapon = i;
                     RefreshWeaponState();
                     UIManager.Instance.MutexSecondUI<WeaponIofo>(new WeaponIofo.CurrentInfo {Fun = ForgeWeapon,ID=i,IsUpgrade=isUpgradeWeapon[i],CanMake=isForgeWeapon[i]});
                     
                 }
                 if (go == upgrade[i].gameObject)
                 {      
-                    currentGunState = i;
+                    currentGun = i;
                     // An unlearned skill opens the tip without a level, which is how learning
                     // differs from levelling.
-                    if(!playerVO.PassiveSills.ContainsKey(currentGunState))
+                    if(!playerVO.PassiveSills.ContainsKey(currentGun))
                     {
                         UIManager.Instance.MutexSecondUI<BuyTip>(new BuyTip.GemOrCoin { Fun = GemOrCoin,By = "UpgradeGun"});
                     }
                     else
                     {
-                        UIManager.Instance.MutexSecondUI<BuyTip>(new BuyTip.GemOrCoin { Fun = GemOrCoin, By = "UpgradeGun",Level=playerVO.PassiveSills[currentGunState].Level });
+                        UIManager.Instance.MutexSecondUI<BuyTip>(new BuyTip.GemOrCoin { Fun = GemOrCoin, By = "UpgradeGun",Level=playerVO.PassiveSills[currentGun].Level });
                     }
                    
                 }
