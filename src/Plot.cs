@@ -65,7 +65,7 @@ public class Plot : UIBase
     /// <summary>
     /// Handoff flags: the begin panel may advance only after the next panel spoke, and the reverse.
     /// </summary>
-    private bool isNexgtTalkOver = false;
+    private bool isNextTalkOver = false;
     private int talkMax = 0;
     private int iter = 0;
     private int iterName = 0;
@@ -73,9 +73,9 @@ public class Plot : UIBase
     /// <summary>
     /// Click counter. Its parity picks which panel the click advances.
     /// </summary>
-    private int count = 0;
+    private int clickCount = 0;
     PlayerInfoVO playVO = null;
-    private int nameIter = 0;
+    private int nameCount = 0;
 
     private ChoosePlot choosePlot = null;
 
@@ -137,13 +137,13 @@ public class Plot : UIBase
         isStart = false;
         isInitOver = false;
         isBeginTalkOver = false;
-        isNexgtTalkOver = false;
+        isNextTalkOver = false;
         iter = 0;
         talkMax = 0;
         iterName = 0;
         iterHead = 0;
-        nameIter = 0;
-        count = 0;
+        nameCount = 0;
+        clickCount = 0;
 
         //init data
         InitData();
@@ -228,19 +228,19 @@ public class Plot : UIBase
         // The player info is fetched once and kept across shows.
         if (null == playVO)
         {
-            PlayerInfoProxy pfp = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
-            if (null != pfp)
+            PlayerInfoProxy playerProxy = XApplication.GetInstance().RetrieveProxy(XApplication.ProxyPlayerInfo) as PlayerInfoProxy;
+            if (null != playerProxy)
             {
-                playVO = pfp.PlayerInfo;
+                playVO = playerProxy.PlayerInfo;
             }
         }
 
-        int start = -1;
+        int slashIndex = -1;
         Icon icon = null;
-        string dicTalk = string.Empty;
-        string dicName = string.Empty;
-        string str = string.Empty;
-        int iters = 0;
+        string talk = string.Empty;
+        string speakerName = string.Empty;
+        string headPath = string.Empty;
+        int headCount = 0;
         int id = -1;
 
         //choose id
@@ -264,8 +264,8 @@ public class Plot : UIBase
         {
             if (-1 != id)
             {
-                dicTalk = DBFacade.Instance.PlotDB.Get(id).Contentss[i];
-                dicName = DBFacade.Instance.PlotDB.Get(id).Names[i];
+                talk = DBFacade.Instance.PlotDB.Get(id).Contentss[i];
+                speakerName = DBFacade.Instance.PlotDB.Get(id).Names[i];
                 // icon is not reset between slots. A slot with no icon row reuses the previous
                 // slot's icon, which adds its head again.
                 icon = DBFacade.Instance.IconDB.Get(DBFacade.Instance.PlotDB.Get(id).HeadIds[i]);
@@ -273,35 +273,35 @@ public class Plot : UIBase
 
             if (null != icon)
             {
-                str = icon.IconPath;
+                headPath = icon.IconPath;
 
                 // The icon path loses everything up to the first slash, so "a/b/c" becomes "b/c".
                 // It is then loaded from HeadImage/.
-                if (str != string.Empty)
+                if (headPath != string.Empty)
                 {
-                    start = str.IndexOf("/");
-                    str = str.Substring(start += 1);
-                    dictHead.Add(iters, str);
-                    iters++;
+                    slashIndex = headPath.IndexOf("/");
+                    headPath = headPath.Substring(slashIndex += 1);
+                    dictHead.Add(headCount, headPath);
+                    headCount++;
                 }
 
-                if (dicName != string.Empty)
+                if (speakerName != string.Empty)
                 {
-                    dictName.Add(nameIter, "Name_" + dicName);
-                    nameIter++;
+                    dictName.Add(nameCount, "Name_" + speakerName);
+                    nameCount++;
                 }
 
-                str = string.Empty;
-                dicName = string.Empty;
+                headPath = string.Empty;
+                speakerName = string.Empty;
             }
 
             // Lines are gathered independently of names and heads. When the counts differ, the
             // three indices drift apart.
-            if (false == string.IsNullOrEmpty(dicTalk))
+            if (false == string.IsNullOrEmpty(talk))
             {
-                dictTalk.Add(talkMax, dicTalk);
+                dictTalk.Add(talkMax, talk);
                 talkMax++;
-                dicTalk = string.Empty;
+                talk = string.Empty;
             }
         }
 
@@ -377,7 +377,7 @@ public class Plot : UIBase
             }
             #endregion
 
-            if (0 == count % 2)
+            if (0 == clickCount % 2)
             {
                 // The first click fills the next panel from index 1 of each map that has one, so a
                 // plot of a single line, name or head still reaches its end.
@@ -397,7 +397,7 @@ public class Plot : UIBase
                         nextHead.mainTexture = ResourceWraper.Load<Texture>("HeadImage/" + dictHead[iterHead]);
                     }
                     isStart = false;
-                    isNexgtTalkOver = true;
+                    isNextTalkOver = true;
                 }
                 else
                 {
@@ -423,13 +423,13 @@ public class Plot : UIBase
                         }
 
                         isBeginTalkOver = false;
-                        isNexgtTalkOver = true;
+                        isNextTalkOver = true;
                     }
                 }
             }
             else
             {
-                if (isNexgtTalkOver)
+                if (isNextTalkOver)
                 {
                     if (++iter < dictTalk.Count)
                     {
@@ -448,12 +448,12 @@ public class Plot : UIBase
                         beginHead.mainTexture = ResourceWraper.Load<Texture>("HeadImage/" + dictHead[iterHead]);
                     }
 
-                    isNexgtTalkOver = false;
+                    isNextTalkOver = false;
                     isBeginTalkOver = true;
 
                 }
             }
-            count++;
+            clickCount++;
         }
     }
     #endregion
