@@ -71,12 +71,12 @@ public class UIManager : MonoBehaviour
             // A name found in neither uis nor uiResources is ignored without a message.
             if (uiResources.ContainsKey(uiName))
             {
-                Object o = Resources.Load(uiResources[uiName]);
+                Object prefab = Resources.Load(uiResources[uiName]);
                 // The Add calls throw if an entry is already there; Unload clears the entry when
                 // the prefab panel is closed.
-                uiPrefab.Add(uiName, o);
+                uiPrefab.Add(uiName, prefab);
 
-                GameObject uiObj = Instantiate(o) as GameObject;
+                GameObject uiObj = Instantiate(prefab) as GameObject;
                 uiObj.transform.parent = uiRoot;
 
                 uiObj.transform.localScale = Vector3.one;
