@@ -306,7 +306,7 @@ public class UIEventListener : MonoBehaviour
     /// Any other event name is sent as a message over to the game object.
     /// </summary>
 
-    public void Notify(string funcName, object obj)
+    public void Notify(string funcName, object payload)
     {
         switch (funcName)
         {
@@ -316,18 +316,18 @@ public class UIEventListener : MonoBehaviour
             case "OnSubmit": if (onSubmit != null) onSubmit(gameObject); break;
             case "OnClick": if (onClick != null) onClick(gameObject); break;
             case "OnDoubleClick": if (onDoubleClick != null) onDoubleClick(gameObject); break;
-            case "OnHover": if (onHover != null) onHover(gameObject, (bool)obj); break;
-            case "OnPress": if (onPress != null) onPress(gameObject, (bool)obj); break;
-            case "OnSelect": if (onSelect != null) onSelect(gameObject, (bool)obj); break;
-            case "OnScroll": if (onScroll != null) onScroll(gameObject, (float)obj); break;
-            case "OnDrag": if (onDrag != null) onDrag(gameObject, (Vector2)obj); break;
-            case "OnDrop": if (onDrop != null) onDrop(gameObject, (GameObject)obj); break;
-            case "OnInput": if (onInput != null) onInput(gameObject, (string)obj); break;
-            case "OnKey": if (onKey != null) onKey(gameObject, (KeyCode)obj); break;
+            case "OnHover": if (onHover != null) onHover(gameObject, (bool)payload); break;
+            case "OnPress": if (onPress != null) onPress(gameObject, (bool)payload); break;
+            case "OnSelect": if (onSelect != null) onSelect(gameObject, (bool)payload); break;
+            case "OnScroll": if (onScroll != null) onScroll(gameObject, (float)payload); break;
+            case "OnDrag": if (onDrag != null) onDrag(gameObject, (Vector2)payload); break;
+            case "OnDrop": if (onDrop != null) onDrop(gameObject, (GameObject)payload); break;
+            case "OnInput": if (onInput != null) onInput(gameObject, (string)payload); break;
+            case "OnKey": if (onKey != null) onKey(gameObject, (KeyCode)payload); break;
             default:
                 {
                     // DontRequireReceiver keeps an unhandled name from raising an error.
-                    gameObject.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+                    gameObject.SendMessage(funcName, payload, SendMessageOptions.DontRequireReceiver);
                     break;
                 }
         }
@@ -338,7 +338,7 @@ public class UIEventListener : MonoBehaviour
     /// Without one, the message is sent over to the game object itself.
     /// </summary>
     
-    public static void Notify(GameObject go, string funcName, object obj)
+    public static void Notify(GameObject go, string funcName, object payload)
     {
         // Unity's overloaded == also treats a destroyed GameObject as null here.
         if (go == null) return;
@@ -351,11 +351,11 @@ public class UIEventListener : MonoBehaviour
             // Once a listener is registered, the names it knows are consumed even without a
             // handler, so other scripts on the object never get them through this path. Unknown
             // names still reach the object through the default branch.
-            listener.Notify(funcName, obj);
+            listener.Notify(funcName, payload);
         }
         else
         {
-            go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+            go.SendMessage(funcName, payload, SendMessageOptions.DontRequireReceiver);
         }
     }
 
