@@ -137,7 +137,7 @@ public class UIEventListener : MonoBehaviour
         }
     }
 
-    public void RegisteroKey(KeyCodeDelegate fun)
+    public void RegisterKey(KeyCodeDelegate fun)
     {
         if (onKey == null)
         {
