@@ -256,14 +256,14 @@ public class BuyHero : UIBase, IXMediator
             }
         }
     }
-    float RotateSpeed = 100.0f;
+    float rotateSpeed = 100.0f;
     private void OnDrag(GameObject go,Vector2 delta)
     {
         if (go == heroObj)
         {
             // Yaw follows horizontal drag, scaled by frame time. For example, delta.x 5 at 0.02 s
             // per frame gives 5 * 100 * 0.02 = 10 degrees.
-            heroModel.transform.Rotate(new Vector3(0, delta.x * RotateSpeed * Time.deltaTime, 0));
+            heroModel.transform.Rotate(new Vector3(0, delta.x * rotateSpeed * Time.deltaTime, 0));
         }
     }
     private void OnClick(GameObject go)
