@@ -222,10 +222,10 @@ public class PlayerMoveCtrl : BasicMove
 	/// </summary>
 	/// <returns>成功 失败</returns>
 	/// <param name="point">目标世界坐标位置</param>
-	/// <param name="forwar">向地面方向 确定移动方向</param>
-	public bool Jet(Vector3 point, Vector3 forwar)
+	/// <param name="forward">向地面方向 确定移动方向</param>
+	public bool Jet(Vector3 point, Vector3 forward)
 	{
-		return Jet(point, forwar, null, null);
+		return Jet(point, forward, null, null);
 	}
 
 	public delegate float JetCallbacfFunction(object param);
@@ -271,7 +271,7 @@ public class PlayerMoveCtrl : BasicMove
 		}
 	}
 
-	public bool Jet(Vector3 point, Vector3 forwar, JetCallbacfFunction method, object param)
+	public bool Jet(Vector3 point, Vector3 forward, JetCallbacfFunction method, object param)
 	{
 		if (fsm.Transmit((int)FSMEvnetKey.Jet))
 		{
@@ -283,7 +283,7 @@ public class PlayerMoveCtrl : BasicMove
 			{
 				point.y = moveBounds.BottomPositionY + realHeight / 2f + 0.03f;
 			}
-			float angle = Vector3.Angle(forwar, point - jetEngine.Anchor.position);
+			float angle = Vector3.Angle(forward, point - jetEngine.Anchor.position);
 			Idle = false;
 			useGravity = false;
 			speed = currentDirection * ScreenSetting.Instance.PixelToWorld.x * RunSpeed * 1.7f;
@@ -310,7 +310,7 @@ public class PlayerMoveCtrl : BasicMove
 			{
 				speed.y = -speed.y;
 			}
-			currentDirection = forwar;
+			currentDirection = forward;
 			if (currentDirection == Vector3.right)
 			{
 				transform.localEulerAngles = Vector3.zero;
@@ -758,11 +758,11 @@ public class MoveAttackedFsm : MoveFsmBase
 	public MoveAttackedFsm(int id, PlayerMoveCtrl player)
 		: base(id, player)
 	{
-		GameObject obj = ResourceWraper.LoadEffect(effectName, controller.transform, "xiongbu");
-		particle = obj.GetComponent<ParticlePlay>();
+		GameObject goEffect = ResourceWraper.LoadEffect(effectName, controller.transform, "xiongbu");
+		particle = goEffect.GetComponent<ParticlePlay>();
 		if (particle == null)
 		{
-			particle = obj.AddComponent<ParticlePlay>();
+			particle = goEffect.AddComponent<ParticlePlay>();
 		}
 		particle.PlayOnStart = false;
 	}
@@ -925,7 +925,7 @@ public class MoveJetFsm : MoveFsmBase
 		{
 			effect.Play();
 		}
-		GameSettings.ItemIgnoreHit[1] = true;
+		GameSettings.ItemIgnoreHit[(int)ItemBehaviour.ItemType.Hinder] = true;
 
 	}
 
@@ -981,7 +981,7 @@ public class MoveJetFsm : MoveFsmBase
 		GameSettings.GravityF = -9.8f;
 		controller.jetEngine.Stop();
 		controller.IsAttacking = false;
-		GameSettings.ItemIgnoreHit[1] = false;
+		GameSettings.ItemIgnoreHit[(int)ItemBehaviour.ItemType.Hinder] = false;
 		GlobalMessageRouter.Instance.Unsubscribe(@"GameCor_SpeedUpFaild", SpeedUp);
 
 	}
@@ -996,8 +996,8 @@ public class MoveJetFsm : MoveFsmBase
 			controller.State = MoveState.Discontinue;
 			// The callback returns how long to wait before movement resumes. The callback is
 			// cleared so it runs only once per dash.
-			float t = controller.JetCallback(controller.jetCallbackParam);
-			CustomerCoroutine.AddCoroutine(ContinueMove, t);
+			float resumeDelay = controller.JetCallback(controller.jetCallbackParam);
+			CustomerCoroutine.AddCoroutine(ContinueMove, resumeDelay);
 			controller.JetCallback = null;
 		}
 		else
