@@ -45,17 +45,17 @@ public class PlayerBehaviour : MonoBehaviour
 		{
 			if (runEffectResource != null)
 			{
-				RunEffect = GameObject.Instantiate(runEffectResource) as ParticlePlay;
+				RunEffect = GameObject.Instantiate(runEffectResource);
 				Helper.Fixto(RunEffect.transform, Helper.FindChild(parent, runEffectResource.Mounting), true);
 			}
 			if (jumpEffectResource != null)
 			{
-				JumpEffect = GameObject.Instantiate(jumpEffectResource) as ParticlePlay;
+				JumpEffect = GameObject.Instantiate(jumpEffectResource);
 				Helper.Fixto(JumpEffect.transform, Helper.FindChild(parent, jumpEffectResource.Mounting), true);
 			}
 			if (jump2EffectResource != null)
 			{
-				Jump2Effect = GameObject.Instantiate(jump2EffectResource) as ParticlePlay;
+				Jump2Effect = GameObject.Instantiate(jump2EffectResource);
 				Helper.Fixto(Jump2Effect.transform, Helper.FindChild(parent, jump2EffectResource.Mounting), true);
 			}
 			if (speedUpEffectResource != null)
@@ -63,7 +63,7 @@ public class PlayerBehaviour : MonoBehaviour
 				// For player ID 3 the clone gets no linked effect; the shared resource keeps its own.
 				bool noRelate = GameCoreFacade.Instance.PlayerInfo != null && GameCoreFacade.Instance.PlayerInfo.ID == 3;
 
-				SpeedUpEffect = GameObject.Instantiate(speedUpEffectResource) as ParticlePlay;
+				SpeedUpEffect = GameObject.Instantiate(speedUpEffectResource);
 				Helper.Fixto(SpeedUpEffect.transform, Helper.FindChild(parent, speedUpEffectResource.Mounting), true);
 				if (noRelate)
 					SpeedUpEffect.Relate = null;
@@ -71,7 +71,7 @@ public class PlayerBehaviour : MonoBehaviour
 				if (!noRelate && speedUpEffectResource.Relate != null)
 				{
 					// The linked effect is created separately and stored on the clone.
-					SpeedUpEffect.Relate = GameObject.Instantiate(speedUpEffectResource.Relate) as ParticlePlay;
+					SpeedUpEffect.Relate = GameObject.Instantiate(speedUpEffectResource.Relate);
 					Helper.Fixto(SpeedUpEffect.Relate.transform, Helper.FindChild(parent, speedUpEffectResource.Relate.Mounting), true);
 				}
 			}
@@ -162,10 +162,10 @@ public class PlayerBehaviour : MonoBehaviour
 
 		// Game over is sent only after the die animation's length, so the animation finishes
 		// first. OnDestroy removes only the reset callback, not this one.
-		CustomerCoroutine.AddCoroutine(SendMsg, animationControler.AnimationTime(AnimationController.AnimationKey.Die));
+		CustomerCoroutine.AddCoroutine(SendGameOver, animationControler.AnimationTime(AnimationController.AnimationKey.Die));
 	}
 
-	private void SendMsg(object param)
+	private void SendGameOver(object param)
 	{
 		GlobalMessageRouter.Instance.Notify("Game_Over_G", GameOverResult.UnluckyDie);
 	}
@@ -216,11 +216,11 @@ public class PlayerBehaviour : MonoBehaviour
 	/// 跳底
 	/// </summary>
 	/// <param name="point">点击的点</param>
-	public void Jet(Vector3 point, bool isbattle)
+	public void Jet(Vector3 point, bool isBattle)
 	{
 		if (controller.Jet(point))
 		{
-			controller.IsAttacking = isbattle;
+			controller.IsAttacking = isBattle;
 			audios.Play("Jet", 0.9f, true);
 		}
 	}
@@ -250,8 +250,7 @@ public class PlayerBehaviour : MonoBehaviour
 	{
 		if (getCoinEffect == null)
 		{
-			GameObject obj = ResourceWraper.LoadEffect("Effects/Effect_Buff_XiJinXing", transform, "xiongbu");
-			getCoinEffect = Helper.GetComponent<ParticlePlay>(obj);
+			getCoinEffect = Helper.GetComponent<ParticlePlay>(ResourceWraper.LoadEffect("Effects/Effect_Buff_XiJinXing", transform, "xiongbu"));
 		}
 
 		getCoinEffect.RePlay();
@@ -265,8 +264,7 @@ public class PlayerBehaviour : MonoBehaviour
 	{
 		if (smallJumpEffect == null)
 		{
-			GameObject obj = ResourceWraper.LoadEffect("Effects/Effect_PenQi", transform, "youwuqi");
-			smallJumpEffect = Helper.GetComponent<ParticlePlay>(obj);
+			smallJumpEffect = Helper.GetComponent<ParticlePlay>(ResourceWraper.LoadEffect("Effects/Effect_PenQi", transform, "youwuqi"));
 		}
 
 		smallJumpEffect.RePlay();
@@ -338,9 +336,9 @@ public class PlayerBehaviour : MonoBehaviour
 			return 0;
 
 		int id = Convert.ToInt32(skillId);
-		XDB.Skill xs = DBFacade.Instance.SkillDB.Get(id);
+		XDB.Skill skill = DBFacade.Instance.SkillDB.Get(id);
 
-		if (xs == null || string.IsNullOrEmpty(xs.ActionRes))
+		if (skill == null || string.IsNullOrEmpty(skill.ActionRes))
 			return 0;
 
 		// 播放指定动作时，停止移动
@@ -349,27 +347,27 @@ public class PlayerBehaviour : MonoBehaviour
 		else
 			controller.Move(Vector3.right);
 
-		animationControler.CrossFade(xs.ActionRes);
+		animationControler.CrossFade(skill.ActionRes);
 		// This length sets both the position reset delay and the return value passed back to the
 		// move controller.
-		float time = animationControler.AnimationTime(xs.ActionRes);
+		float time = animationControler.AnimationTime(skill.ActionRes);
 
 		// 动作播放完，复位位置
 		CustomerCoroutine.AddCoroutine(resetPositionByAnimation, time);
 		
 		// Player ID 4 uses the second effect id; every other player uses the first.
-		Effect effect = DBFacade.Instance.EffectDB.Get(GameCoreFacade.Instance.PlayerInfo.ID == 4 ? xs.EffectId2 : xs.EffectId1);
+		Effect effect = DBFacade.Instance.EffectDB.Get(GameCoreFacade.Instance.PlayerInfo.ID == 4 ? skill.EffectId2 : skill.EffectId1);
 		if (effect != null)
 		{
-			GameObject obj = ResourceWraper.LoadEffect("Effects/" + effect.Path1, transform, effect.Mounting1);
-			if (obj.audio != null)
-				obj.audio.enabled = GameSettings.SoundOpen;
+			GameObject effectObject = ResourceWraper.LoadEffect("Effects/" + effect.Path1, transform, effect.Mounting1);
+			if (effectObject.audio != null)
+				effectObject.audio.enabled = GameSettings.SoundOpen;
 
 			// Spawned effects are destroyed after 10 seconds whatever their length.
-			GameObject.Destroy(obj, 10);
+			GameObject.Destroy(effectObject, 10);
 
 			// 释放技能时，通知怪物被攻击
-			EffectHint hint = obj.GetComponent<EffectHint>();
+			EffectHint hint = effectObject.GetComponent<EffectHint>();
 			if (GameCoreFacade.Instance.CurrentNPC != null)
 			{
 				if (Motion.IsBattle)
@@ -401,13 +399,13 @@ public class PlayerBehaviour : MonoBehaviour
 			if (!string.IsNullOrEmpty(effect.Path2))
 			{
 				// Path2 is known non-empty here, so this always loads Path2.
-				obj = ResourceWraper.LoadEffect("Effects/" + (!string.IsNullOrEmpty(effect.Path2) ? effect.Path2 : effect.Path1), transform, effect.Mounting2);
-				if (obj != null)
+				effectObject = ResourceWraper.LoadEffect("Effects/" + (!string.IsNullOrEmpty(effect.Path2) ? effect.Path2 : effect.Path1), transform, effect.Mounting2);
+				if (effectObject != null)
 				{
-					if (obj.audio != null)
-						obj.audio.enabled = GameSettings.SoundOpen;
+					if (effectObject.audio != null)
+						effectObject.audio.enabled = GameSettings.SoundOpen;
 
-					GameObject.Destroy(obj, 10);
+					GameObject.Destroy(effectObject, 10);
 				}
 			}
 		}
@@ -467,9 +465,9 @@ public class PlayerBehaviour : MonoBehaviour
 				audios.Play(runAudio[UnityEngine.Random.Range(0, 4)], 0.3f, false);
 				break;
 			case MoveState.Idle:
-				// ol holds the state from the previous LateUpdate; when it is nonzero the landing
-				// buffer is played before Idle.
-				if (ol != 0)
+				// lastState holds the state from the previous LateUpdate; when it is not Idle the
+				// landing buffer is played before Idle.
+				if (lastState != MoveState.Idle)
 				{
 					animationControler.CrossFade("luoxiahuanchong");
 					animationControler.CrossFadeQueued(AnimationController.AnimationKey.Idle);
@@ -510,7 +508,7 @@ public class PlayerBehaviour : MonoBehaviour
 		}
 
 		// Recorded after the switch so the next frame compares against this frame's state.
-		ol = controller.State;
+		lastState = controller.State;
 	}
 
 	/// <summary>
@@ -556,7 +554,7 @@ public class PlayerBehaviour : MonoBehaviour
 				GameObject model = ResourceWraper.LoadModel(role.ModelId);
 				if (model != null)
 				{
-					model = GameObject.Instantiate(model) as GameObject;
+					model = GameObject.Instantiate(model);
 
 					// Removes the existing placeholder model immediately so the new model becomes
 					// the only child.
@@ -581,7 +579,7 @@ public class PlayerBehaviour : MonoBehaviour
 	public bool IsAvoid = false;
 
 	// 上一次移动状态，在播放动画时判断使用
-	private MoveState ol = MoveState.Max;
+	private MoveState lastState = MoveState.Max;
 
 	private void Start()
 	{
@@ -666,10 +664,10 @@ public class PlayerBehaviour : MonoBehaviour
 			GameObject model = ResourceWraper.LoadModel(GameCoreFacade.Instance.PlayerInfo.Pet);
 			if (model != null)
 			{
-				model = GameObject.Instantiate(model) as GameObject;
+				model = GameObject.Instantiate(model);
 
-				PetBehaviour pb = model.AddComponent<PetBehaviour>();
-				pb.Target = transform;
+				PetBehaviour pet = model.AddComponent<PetBehaviour>();
+				pet.Target = transform;
 			}
 		}
 	}
@@ -684,7 +682,7 @@ public class PlayerBehaviour : MonoBehaviour
 	/// <summary>
 	/// 跑动中使用技能
 	/// </summary>
-	private void HaHa()
+	private void UseRunSkill()
 	{
 		Vector3 pos = transform.position + new Vector3(0.5f, 0.5f, 0);
 		// Picks skill id 96 or 97, since the int upper bound is excluded.
@@ -704,7 +702,7 @@ public class PlayerBehaviour : MonoBehaviour
 
 	private void UseSkillAtRun(string key, object para)
 	{
-		HaHa();
+		UseRunSkill();
 	}
 
 	private void Update()
@@ -735,15 +733,15 @@ public class PlayerBehaviour : MonoBehaviour
 		// 跳跃
 		if (XInput.Jump())
 		{
-			float x = controller.Jump();
-			if (x > 0)
+			float riseTime = controller.Jump();
+			if (riseTime > 0)
 			{
 				animationControler.Stop();
 
 				// 第一次跳跃
 				if (controller.State == MoveState.JumpUp)
 				{
-					animationControler.Play(AnimationController.AnimationKey.JumpUp, x);
+					animationControler.Play(AnimationController.AnimationKey.JumpUp, riseTime);
 
 					if (Effects != null)
 						SwitchEffect(Effects.JumpEffect);
@@ -754,7 +752,7 @@ public class PlayerBehaviour : MonoBehaviour
 				else if (controller.State == MoveState.JumpAgain)
 				{
 					// The second jump's animation is given twice the value the controller returns.
-					animationControler.Play(AnimationController.AnimationKey.Jump2, x*2);
+					animationControler.Play(AnimationController.AnimationKey.Jump2, riseTime*2);
 
 					if (Effects != null)
 						SwitchEffect(Effects.Jump2Effect);
@@ -797,10 +795,9 @@ public class PlayerBehaviour : MonoBehaviour
 				{
 					GameCoreFacade.Instance.PlayerInfo.ConsumeMp(1);
 
-					Vector3 p = this.transform.position;
 					// Exact float comparison, so the animation choice updates only when the player
 					// sits exactly on the bottom bound.
-					if (p.y == Motion.Bound.BottomPositionY)
+					if (this.transform.position.y == Motion.Bound.BottomPositionY)
 						GameCoreFacade.UseAnimation = point.y <= -0.3f ? 1 : 0;
 
 					audios.Play("Jet", 0.9f, true);
