@@ -69,7 +69,7 @@ public class ItemBehaviour : MonoBehaviour
 
 		// After a hit the item ignores further hits for one second, so a Hinder that stays alive
 		// deals damage at most once a second.
-		if (Time.time < triggerTiem)
+		if (Time.time < triggerTime)
 			return false;
 
 		if (GameSettings.ItemIgnoreHit[(int)Type])
@@ -87,7 +87,7 @@ public class ItemBehaviour : MonoBehaviour
 			if (dis.y <= TriggerSize.y && dis.y >= -TriggerSize.y - player.Motion.RealHeight)
 			{
 				TriggerPlayer();
-				triggerTiem = Time.time + 1;
+				triggerTime = Time.time + 1;
 				return true;
 			}
 		}
@@ -99,7 +99,7 @@ public class ItemBehaviour : MonoBehaviour
 				if (nextPos.x >= transform.position.x + TriggerCenter.x && dis.y <= TriggerSize.y && dis.y >= -TriggerSize.y - player.Motion.RealHeight)
 				{
 					TriggerPlayer();
-					triggerTiem = Time.time + 1;
+					triggerTime = Time.time + 1;
 					return true;
 				}
 			}
@@ -138,29 +138,29 @@ public class ItemBehaviour : MonoBehaviour
 		{
 			case ItemType.Hinder:
 
-				((MessageRouter<string>)GlobalMessageRouter.Instance).Notify("Player_Hp_Change_G", -changeValue);
+				GlobalMessageRouter.Instance.Notify("Player_Hp_Change_G", -changeValue);
 				break;
 			case ItemType.RedSoul:
-				((MessageRouter<string>)GlobalMessageRouter.Instance).Notify("PlayerHitRedSoul_G", 4);
+				GlobalMessageRouter.Instance.Notify("PlayerHitRedSoul_G", 4);
 
 				Destroy(gameObject);
 				break;
 			case ItemType.BlueSoul:
-				((MessageRouter<string>)GlobalMessageRouter.Instance).Notify("PlayerHitBlueSoul_G", 4);
+				GlobalMessageRouter.Instance.Notify("PlayerHitBlueSoul_G", 4);
 
 				Destroy(gameObject);
 				break;
 			case ItemType.Coin:
 				GameCoreFacade.Instance.TriggerCoin();
 				
-				((MessageRouter<string>)GlobalMessageRouter.Instance).Notify("Player_Coin_Change_G", changeValue);
+				GlobalMessageRouter.Instance.Notify("Player_Coin_Change_G", changeValue);
 				// Removed immediately, unlike the other pickups, so OnDestroy unregisters the coin
 				// from ItemManager at once instead of at end of frame.
 				DestroyImmediate(gameObject);
 
 				break;
 			case ItemType.Symbol:
-				((MessageRouter<string>)GlobalMessageRouter.Instance).Notify("UseSymbol_G", "" + ID + "," + Level);
+				GlobalMessageRouter.Instance.Notify("UseSymbol_G", "" + ID + "," + Level);
 				Destroy(gameObject);
 				break;
 		}
@@ -216,7 +216,7 @@ public class ItemBehaviour : MonoBehaviour
 	}
 
 	Vector3 lastPos;
-	float triggerTiem;
+	float triggerTime;
 
 	AudioSource audio;
 	[SerializeField]
@@ -247,34 +247,34 @@ public class ItemBehaviour : MonoBehaviour
 			ItemManager.Instance.Remove(itemType, guid);
 	}
 
-	Vector3 pos;
-	Vector3 pos2;
-	Vector3 pos3;
-	Vector3 pos4;
+	Vector3 left;
+	Vector3 right;
+	Vector3 bottomLeft;
+	Vector3 bottomRight;
 	void OnDrawGizmosSelected()
 	{
-		pos = transform.position;
-		pos.x += TriggerCenter.x;
-		pos.y += TriggerCenter.y;
+		left = transform.position;
+		left.x += TriggerCenter.x;
+		left.y += TriggerCenter.y;
 
-		pos2 = pos;
-		pos.x -= TriggerSize.x;
-		pos.y -= TriggerSize.y;
-		pos2.x += TriggerSize.x;
-		pos2.y -= TriggerSize.y;
+		right = left;
+		left.x -= TriggerSize.x;
+		left.y -= TriggerSize.y;
+		right.x += TriggerSize.x;
+		right.y -= TriggerSize.y;
 
 
 
-		Gizmos.DrawLine(pos, pos2);
+		Gizmos.DrawLine(left, right);
 
-		pos3 = pos;
-		pos4 = pos2;
-		pos.y += TriggerSize.y * 2;
-		pos2.y += TriggerSize.y * 2;
+		bottomLeft = left;
+		bottomRight = right;
+		left.y += TriggerSize.y * 2;
+		right.y += TriggerSize.y * 2;
 
-		Gizmos.DrawLine(pos, pos2);
-		Gizmos.DrawLine(pos3, pos);
-		Gizmos.DrawLine(pos4, pos2);
+		Gizmos.DrawLine(left, right);
+		Gizmos.DrawLine(bottomLeft, left);
+		Gizmos.DrawLine(bottomRight, right);
 	}
 }
 
@@ -301,11 +301,11 @@ public class ItemManager
 	/// </summary>
 	public bool Hit(Vector3 pos,Vector3 nextPos)
 	{
-		foreach (Hashtable ht in items.Values)
+		foreach (Hashtable itemsOfType in items.Values)
 		{
-			foreach (ItemBehaviour behav in ht.Values)
+			foreach (ItemBehaviour item in itemsOfType.Values)
 			{
-				if (behav.Hit(pos,nextPos))
+				if (item.Hit(pos,nextPos))
 					return true;
 			}
 		}
