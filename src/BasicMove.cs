@@ -195,28 +195,28 @@ public class BasicMove : MonoBehaviour
 
 		// The world origin is at the centre of the first screen. Scene size is counted in screens,
 		// and an x size of -1 means the level has no right edge.
-		float bounds = -ScreenSetting.Instance.ScreenWorldSize.y / 2;
-		float top = bounds + SceneManager.Instance.Size.y * ScreenSetting.Instance.ScreenWorldSize.y;
+		float bottom = -ScreenSetting.Instance.ScreenWorldSize.y / 2;
+		float top = bottom + SceneManager.Instance.Size.y * ScreenSetting.Instance.ScreenWorldSize.y;
 
 
 		moveBounds.LeftPositionX = -ScreenSetting.Instance.ScreenWorldSize.x / 2 + Radius;
 		moveBounds.RightPositionX = SceneManager.Instance.Size.x != -1 ? -ScreenSetting.Instance.ScreenWorldSize.x / 2 + SceneManager.Instance.Size.x * ScreenSetting.Instance.ScreenWorldSize.x - Radius : float.MaxValue;
 		
 		// The vertical bounds depend on where the pivot sits on the character; for example, with a
-		// Center pivot and a height of 2 the bottom bound is bounds + 1.
+		// Center pivot and a height of 2 the bottom bound is bottom + 1.
 		if (pivot == Pivot.Center)
 		{
-			moveBounds.BottomPositionY = bounds + realHeight / 2;
+			moveBounds.BottomPositionY = bottom + realHeight / 2;
 			moveBounds.TopPositionY = top - realHeight / 2;
 		}
 		else if (pivot == Pivot.Bottom)
 		{
-			moveBounds.BottomPositionY = bounds;
+			moveBounds.BottomPositionY = bottom;
 			moveBounds.TopPositionY = top - realHeight;
 		}
 		else if (pivot == Pivot.Top)
 		{
-			moveBounds.BottomPositionY = bounds + realHeight;
+			moveBounds.BottomPositionY = bottom + realHeight;
 			moveBounds.TopPositionY = top;
 		}
 
@@ -303,7 +303,7 @@ public class BasicMove : MonoBehaviour
                     {
                         if (SceneManager.Instance.Infinite)
                         {
-                            ((XUtility.MessageRouter<string>)XUtility.GlobalMessageRouter.Instance).Notify("Game_Over_G", GameOverResult.Success);
+                            XUtility.GlobalMessageRouter.Instance.Notify("Game_Over_G", GameOverResult.Success);
                             GameCoreFacade.Instance.PlayerBeh.StopGame();
 
                         }
