@@ -10,7 +10,7 @@ public class WalkCollider : MonoBehaviour
 	public bool ForceUp = false;
 
 	float left;
-	float rigth;
+	float right;
 
 	uint mGuid;
 
@@ -38,7 +38,7 @@ public class WalkCollider : MonoBehaviour
 		// The move lands if it crosses the ledge line from above, or, with ForceUp, if it ends
 		// below the line by no more than height, which snaps the character up onto the ledge; x
 		// must be within the ledge span at the start or the end.
-		if ( ((pos.y >= side.y && nextPos.y <= side.y) || (ForceUp && nextPos.y < side.y && side.y - nextPos.y <= height)) && (pos.x >= left && pos.x <= rigth || nextPos.x >= left && nextPos.x <= rigth ) )
+		if ( ((pos.y >= side.y && nextPos.y <= side.y) || (ForceUp && nextPos.y < side.y && side.y - nextPos.y <= height)) && (pos.x >= left && pos.x <= right || nextPos.x >= left && nextPos.x <= right ) )
 		{
 			newPos.y = side.y;
 			return true;
@@ -69,7 +69,7 @@ public class WalkCollider : MonoBehaviour
 		side.y += TriggerCenter.y;
 
 		left = side.x - TriggerSize;
-		rigth = side.x + TriggerSize;
+		right = side.x + TriggerSize;
 	}
 
 	void OnDestroy()
@@ -78,19 +78,19 @@ public class WalkCollider : MonoBehaviour
 			walks.Remove(mGuid);
 	}
 
-	Vector3 pos;
-	Vector3 pos2;
+	Vector3 lineStart;
+	Vector3 lineEnd;
 
 	void OnDrawGizmosSelected()
 	{
-		pos = transform.position;
-		pos.x += TriggerCenter.x;
-		pos.y += TriggerCenter.y;
+		lineStart = transform.position;
+		lineStart.x += TriggerCenter.x;
+		lineStart.y += TriggerCenter.y;
 
-		pos2 = pos;
-		pos.x -= TriggerSize;
-		pos2.x += TriggerSize;
+		lineEnd = lineStart;
+		lineStart.x -= TriggerSize;
+		lineEnd.x += TriggerSize;
 
-		Gizmos.DrawLine(pos, pos2);
+		Gizmos.DrawLine(lineStart, lineEnd);
 	}
 }
