@@ -49,7 +49,7 @@ public class AnimationController : MonoBehaviour
 		""
 	};
 	
-	private Vector3 bipPositioin;
+	private Vector3 bipPosition;
 	private Vector3 bipRotation;
 	
 	private Transform bip;
@@ -66,7 +66,7 @@ public class AnimationController : MonoBehaviour
 		}
 	
 		Vector3 old = bip.position;
-		bip.localPosition = bipPositioin;
+		bip.localPosition = bipPosition;
 		bip.localEulerAngles = bipRotation;
 		
 		return old;
@@ -431,7 +431,7 @@ public class AnimationController : MonoBehaviour
 			
 			if( bip != null )
 			{
-				bipPositioin = bip.localPosition;
+				bipPosition = bip.localPosition;
 				bipRotation = bip.localEulerAngles;
 			}
 		}

@@ -56,8 +56,8 @@ public class BuffManager
 	
 	public void AddBuff( int id )
 	{
-		Buff db = DBFacade.Instance.BuffDB.Get( id );
-		Effect effect = DBFacade.Instance.EffectDB.Get( db.EffectId );
+		Buff buff = DBFacade.Instance.BuffDB.Get( id );
+		Effect effect = DBFacade.Instance.EffectDB.Get( buff.EffectId );
 		BuffRes buffRes = new BuffRes(){ ID = id };
 		
 		if( effect != null )
@@ -74,7 +74,7 @@ public class BuffManager
 			
 			// A non-positive duration is one-shot. Its effects are destroyed after 5 s and never
 			// tracked, so RemoveBuff cannot find them.
-			if( db.ContinuousTime <= 0 )
+			if( buff.ContinuousTime <= 0 )
 			{
 				buffRes.Destroy( 5 );
 			}

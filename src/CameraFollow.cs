@@ -111,10 +111,10 @@ public class CameraFollow : MonoBehaviour
 
     void Start()
     {
-        AudioListener lis = GetComponent<AudioListener>();
+        AudioListener listener = GetComponent<AudioListener>();
         // This camera's AudioListener is removed, so listening is left to another listener.
-        if (lis != null)
-            Destroy(lis);
+        if (listener != null)
+            Destroy(listener);
 
         // The camera centre ranges over screens 0 to Size-1; for example, 3 screens 10 units wide
         // give a right limit of 20.

@@ -71,8 +71,7 @@ public class DynamicItem : ItemBehaviour
 		
 		if( player != null )
 		{
-			Vector3 pos = player.position;
-			if( pos.x - transform.position.x > 3 )
+			if( player.position.x - transform.position.x > 3 )
 			{
 				Object.Destroy( gameObject );
 				return;
