@@ -139,7 +139,7 @@ public class AIBase : MonoBehaviour
                             GameObject prefab = ResourceWraper.Load<GameObject>("Model/" + model.Resource);
                             if (prefab != null)
                             {
-                                prefab = Instantiate(prefab);
+                                prefab = Instantiate(prefab) as GameObject;
                                 Helper.Fixto(prefab.transform, modelFixedPoint, true);
                             }
                             // ScaleCoe of -1 means no coefficient; otherwise the scale is

@@ -119,7 +119,7 @@ public class BattleAI : AIBase
             {
                 return null;
             }
-            GameObject clone = Instantiate(Region.gameObject);
+            GameObject clone = Instantiate(Region.gameObject) as GameObject;
             if (clone != null)
             {
                 // The clone is discarded if the fixed point child is not found, so no orphan

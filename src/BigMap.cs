@@ -183,31 +183,31 @@ public class BigMap : UIBase
 		{
 			backGround.spriteName = "BigMap_bg_level1";
 			effectBack.spriteName = "Effect_Map_01";
-			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou"));
-			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing"));
-            stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing"));
+			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou")) as GameObject;
+			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing")) as GameObject;
+            stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing")) as GameObject;
 		}
 		else if (sceneProxy.CurrentProgressMap == 1)
 		{
 			backGround.spriteName = "BigMap_bg_level2";
 			effectBack.spriteName = "Effect_Map_02";
-			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan"));
-			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou"));
-			stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing"));
+			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan")) as GameObject;
+			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou")) as GameObject;
+			stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanLing")) as GameObject;
 		}
 		else if (sceneProxy.CurrentProgressMap == 2)
 		{
 			backGround.spriteName = "BigMap_bg_level3";
 			effectBack.spriteName = "Effect_Map_03";
-			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan"));
-			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan"));
+			stateEffect1 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan")) as GameObject;
+			stateEffect2 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan")) as GameObject;
 			if (sceneProxy.CurrentProgressMap2 < 89)
 			{
-				stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou"));
+				stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_ZhanDou")) as GameObject;
 			}
 			else
 			{
-				stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan"));
+				stateEffect3 = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_TongGuan")) as GameObject;
 			}
 		}
 		// The icons share the backdrop's parent so they move and draw with the map. The positions

@@ -190,7 +190,7 @@ public class BuyHero : UIBase, IXMediator
                 GameObject.Destroy(heroModel);
             }
             //把英雄模型实例化
-            heroModel = GameObject.Instantiate(ResourceWraper.LoadModel(heroInfo.ID));
+            heroModel = GameObject.Instantiate(ResourceWraper.LoadModel(heroInfo.ID)) as GameObject;
             // Parented two levels above the drag target so the model sits beside heroObj rather
             // than inside it.
             heroModel.transform.parent = heroObj.transform.parent.parent;

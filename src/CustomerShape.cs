@@ -80,7 +80,7 @@ public class CustomerShape : MonoBehaviour {
 				if(Data.Get(row,col) != 0) {
 					GameObject go,prefab;
 					if((prefab = prefabs[Data.Get(row,col) - 1]) != null) {
-						go = Instantiate(prefab);
+						go = Instantiate(prefab) as GameObject;
 						go.transform.parent = transform;
 						go.transform.position = transform.position + new Vector3(col * coinWidth,- row * coinHight);
 					}

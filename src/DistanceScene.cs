@@ -23,7 +23,7 @@ public class DistanceScene : InfiniteScene
 								jetCount = 4;
 								while (jetCount > 0) {
 
-										jet = Instantiate (jetRes);
+										jet = Instantiate (jetRes) as GameObject;
 										jet.transform.parent = fixedTo;
 										jet.transform.localScale = Vector3.one;
 										jet.transform.position = startPos + new Vector3 (-length * jetCount / 4, Random.Range (-0.25f, 0.5f), 0);

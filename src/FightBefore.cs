@@ -811,7 +811,7 @@ public class FightBefore : UIBase, IXMediator
         {
             Destroy(heroModel);
         }
-        GameObject model = Instantiate(ResourceWraper.LoadModel(playerInfo.ID));
+        GameObject model = Instantiate(ResourceWraper.LoadModel(playerInfo.ID)) as GameObject;
         // The model is parented two levels above heroObj, so it is not a child of the drag target.
         // Dragging heroObj rotates the model through OnDrag.
         model.transform.parent = heroObj.transform.parent.parent;
@@ -875,7 +875,7 @@ public class FightBefore : UIBase, IXMediator
         // spread them.
         for (int i = 0; i < amount; i++)
         {
-            go = Instantiate(itemPrefab.gameObject);
+            go = Instantiate(itemPrefab.gameObject) as GameObject;
             go.transform.parent = itemPrefab.transform.parent;
             go.transform.position = itemPrefab.transform.position;
             go.transform.localScale = Vector3.one;

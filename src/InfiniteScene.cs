@@ -51,7 +51,7 @@ public class InfiniteScene : MonoBehaviour
         {
             for (int i = 0; i < count; i++)
             {
-                GameObject go = Instantiate(Blocks[Random.Range(0, Blocks.Length)]);
+                GameObject go = Instantiate(Blocks[Random.Range(0, Blocks.Length)]) as GameObject;
                 go.transform.position = startPos + new Vector3(length * (i + 1) / (count + 1), 0, 0);
                 go.transform.parent = fixedTo;
             }

@@ -13,7 +13,7 @@ public class NPCPrefab : MonoBehaviour
 		private void Awake ()
 		{
 				if (Model != null) {
-						GameObject go = Instantiate (Model);
+						GameObject go = Instantiate (Model) as GameObject;
 						go.transform.parent = transform;
 						go.transform.localPosition = Vector3.zero;
 						go.transform.localScale = Vector3.one;

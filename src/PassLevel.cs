@@ -814,7 +814,7 @@ public class PassLevel : UIBase, IXMediator
     /// </summary>
     private void InitTopText(string text)
     {
-        GameObject go = Instantiate(toTopRewardText.gameObject);
+        GameObject go = Instantiate(toTopRewardText.gameObject) as GameObject;
         UILabel label = go.GetComponent<UILabel>();
         label.transform.parent = toTopRewardText.transform.parent;
         label.gameObject.SetActive(true);

@@ -45,17 +45,17 @@ public class PlayerBehaviour : MonoBehaviour
 		{
 			if (runEffectResource != null)
 			{
-				RunEffect = GameObject.Instantiate(runEffectResource);
+				RunEffect = GameObject.Instantiate(runEffectResource) as ParticlePlay;
 				Helper.Fixto(RunEffect.transform, Helper.FindChild(parent, runEffectResource.Mounting), true);
 			}
 			if (jumpEffectResource != null)
 			{
-				JumpEffect = GameObject.Instantiate(jumpEffectResource);
+				JumpEffect = GameObject.Instantiate(jumpEffectResource) as ParticlePlay;
 				Helper.Fixto(JumpEffect.transform, Helper.FindChild(parent, jumpEffectResource.Mounting), true);
 			}
 			if (jump2EffectResource != null)
 			{
-				Jump2Effect = GameObject.Instantiate(jump2EffectResource);
+				Jump2Effect = GameObject.Instantiate(jump2EffectResource) as ParticlePlay;
 				Helper.Fixto(Jump2Effect.transform, Helper.FindChild(parent, jump2EffectResource.Mounting), true);
 			}
 			if (speedUpEffectResource != null)
@@ -63,7 +63,7 @@ public class PlayerBehaviour : MonoBehaviour
 				// For player ID 3 the clone gets no linked effect; the shared resource keeps its own.
 				bool noRelate = GameCoreFacade.Instance.PlayerInfo != null && GameCoreFacade.Instance.PlayerInfo.ID == 3;
 
-				SpeedUpEffect = GameObject.Instantiate(speedUpEffectResource);
+				SpeedUpEffect = GameObject.Instantiate(speedUpEffectResource) as ParticlePlay;
 				Helper.Fixto(SpeedUpEffect.transform, Helper.FindChild(parent, speedUpEffectResource.Mounting), true);
 				if (noRelate)
 					SpeedUpEffect.Relate = null;
@@ -71,7 +71,7 @@ public class PlayerBehaviour : MonoBehaviour
 				if (!noRelate && speedUpEffectResource.Relate != null)
 				{
 					// The linked effect is created separately and stored on the clone.
-					SpeedUpEffect.Relate = GameObject.Instantiate(speedUpEffectResource.Relate);
+					SpeedUpEffect.Relate = GameObject.Instantiate(speedUpEffectResource.Relate) as ParticlePlay;
 					Helper.Fixto(SpeedUpEffect.Relate.transform, Helper.FindChild(parent, speedUpEffectResource.Relate.Mounting), true);
 				}
 			}
@@ -554,7 +554,7 @@ public class PlayerBehaviour : MonoBehaviour
 				GameObject model = ResourceWraper.LoadModel(role.ModelId);
 				if (model != null)
 				{
-					model = GameObject.Instantiate(model);
+					model = GameObject.Instantiate(model) as GameObject;
 
 					// Removes the existing placeholder model immediately so the new model becomes
 					// the only child.
@@ -664,7 +664,7 @@ public class PlayerBehaviour : MonoBehaviour
 			GameObject model = ResourceWraper.LoadModel(GameCoreFacade.Instance.PlayerInfo.Pet);
 			if (model != null)
 			{
-				model = GameObject.Instantiate(model);
+				model = GameObject.Instantiate(model) as GameObject;
 
 				PetBehaviour pet = model.AddComponent<PetBehaviour>();
 				pet.Target = transform;

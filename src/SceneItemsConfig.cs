@@ -314,7 +314,7 @@ public class SceneItemsConfig
                     GameObject symbol = ResourceWraper.LoadSysbol(id == -1 ? symbolId[Random.Range(0,symbolId.Length)] : id, count);
                     if (symbol != null)
                     {
-                        symbol = Object.Instantiate(symbol);
+                        symbol = Object.Instantiate(symbol) as GameObject;
                         tempVector3 = symbol.transform.localScale;
                         // Fixto can change local scale, so the prefab's own scale is saved first
                         // and put back after.

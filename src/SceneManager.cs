@@ -143,7 +143,7 @@ public class SceneManager : MonoBehaviour
 								roll = Random.Range (0, 10000);
 								if (roll < dynamicBlock [i].SceneChaces [itemsConfigIndex [extendSceneGroup]]) {
 										
-										blockGo = Instantiate (XUtility.ResourceWraper.Load<GameObject> ("DynamicBlock/" + dynamicBlock [i].BlockType));
+										blockGo = Instantiate (XUtility.ResourceWraper.Load<GameObject> ("DynamicBlock/" + dynamicBlock [i].BlockType)) as GameObject;
 										dynamicBlockItem = blockGo.GetComponent<DynamicItem> ();
 										dynamicBlockItem.Pos = items [extendSceneGroup].transform.position;
 										// A vertical dynamic block suppresses the next configured

@@ -283,7 +283,7 @@ public class SmallMap : UIBase, IXMediator {
         for (int i = 0; i < 90; i++) {
             // The prefab is cloned while still active, so the copies start active. It is hidden
             // only after the loop.
-            GameObject go = Instantiate(levelPrefab.gameObject);
+            GameObject go = Instantiate(levelPrefab.gameObject) as GameObject;
             go.transform.parent = mapLevel[i].transform.parent;
             go.transform.position = mapLevel[i].transform.position;
             go.transform.localScale = Vector3.one;
@@ -733,7 +733,7 @@ public class SmallMap : UIBase, IXMediator {
         if (reward.isEnabled) {
             // The glow effect is created on first use and then only toggled.
             if (rewardEffect == null) {
-                rewardEffect = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_Attack"));
+                rewardEffect = Instantiate(Resources.Load<GameObject>("Effects/Fight/Effect_Icon_Attack")) as GameObject;
                 rewardEffect.transform.parent = reward.transform.parent;
                 rewardEffect.transform.position = reward.transform.position;
             }

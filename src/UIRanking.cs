@@ -209,7 +209,7 @@ public class UIRanking : UIBase, IXMediator
             RankPrefab row;
             for (int i = dictRanks.Count; i < max; i++)
             {
-                rowObject = Instantiate(rankPrefab.gameObject);
+                rowObject = Instantiate(rankPrefab.gameObject) as GameObject;
                 // Clones go under the template's parent and take its position; the parent's layout
                 // is what separates them visually.
                 rowObject.transform.parent = rankPrefab.transform.parent;

@@ -131,7 +131,7 @@ public class UIShop : UIBase, IXMediator
         for (int i = 1; i < 4; i++)
         {
             tempWeapon = DBFacade.Instance.WeaponDB.Get(i);
-            tempBottomClone = Instantiate(bottomClone);
+            tempBottomClone = Instantiate(bottomClone) as FragmentClone;
             tempBottomClone.transform.parent = bottomClone.transform.parent;
             tempBottomClone.transform.position = bottomClone.transform.position;
             tempBottomClone.transform.localScale = Vector3.one;
@@ -179,7 +179,7 @@ public class UIShop : UIBase, IXMediator
             if (tempStuff != null && tempStuff.IsAllowSell == 1 && tempStuff.Type == 100)
             {
                 tempIcon = DBFacade.Instance.IconDB.Get(tempStuff.Icon);
-                tempTopClone = Instantiate(topClone);
+                tempTopClone = Instantiate(topClone) as PropsClone;
                 tempTopClone.transform.parent = topClone.transform.parent;
                 tempTopClone.transform.position = topClone.transform.position;
                 tempTopClone.transform.localScale = Vector3.one;

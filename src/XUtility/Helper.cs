@@ -152,7 +152,7 @@ namespace XUtility
         /// </summary>
         public static GameObject Instantiate(GameObject prefab, Transform parent, Curve curve, float t)
         {
-            GameObject go = Object.Instantiate(prefab);
+            GameObject go = Object.Instantiate(prefab) as GameObject;
             Vector3 scale = go.transform.localScale;
             go.transform.parent = parent;
             go.transform.localPosition = curve.GetPoint(t);

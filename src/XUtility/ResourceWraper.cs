@@ -58,7 +58,7 @@ namespace XUtility
             {
                 return null;
             }
-            GameObject effect = Object.Instantiate(prefab);
+            GameObject effect = Object.Instantiate(prefab) as GameObject;
             if (parent != null)
             {
                 Transform mount = string.IsNullOrEmpty(mountName) ? null : Helper.FindChild(parent, mountName, true);
@@ -94,7 +94,7 @@ namespace XUtility
             {
                 return null;
             }
-            GameObject npc = Object.Instantiate(prefab);
+            GameObject npc = Object.Instantiate(prefab) as GameObject;
             AIBase ai = npc.GetComponent<AIBase>();
             if (ai != null)
             {
